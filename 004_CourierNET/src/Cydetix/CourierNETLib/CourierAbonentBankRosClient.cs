@@ -1,0 +1,25 @@
+using System;
+using System.Collections.Generic;
+using System.Data.Common;
+using Courier.NET.DB;
+
+namespace CourierNETLib.DB
+{
+    public class CourierAbonentBankRosClient : CourierAbonent
+    {
+        public CourierAbonentBankRosClient(DbConnection connection) : base(connection) { }
+
+        public override List<CourierAbonent> getAvailableContragents()
+        {
+            return AGenericDBRecord.getAll<CourierAbonent>("(ABN_TYPE IN ('ПБР')) AND ABN_DELETED=0 AND ABN_BLOCKED=0", ABN_CODE);
+        }
+
+        public override bool isLicenseCheckNeeded()
+        {
+            if (String.IsNullOrEmpty(subjectIdentifier) || String.IsNullOrEmpty(code))
+                return false;
+
+            return true;
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace CourierNETLib.VisualComponents
+{
+    /// <summary>
+    /// умеет формировать транспортный XML
+    /// </summary>
+    public interface IGeneratingTransportXml
+    {
+        byte[] generateTransportXml();
+    }
+}
