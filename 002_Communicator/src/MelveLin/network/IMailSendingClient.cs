@@ -1,0 +1,9 @@
+using System;
+
+namespace MelveLin.network
+{
+    // Клиент отправки почты (SMTP)
+    public interface IMailSendingClient
+    {
+    }
+}
