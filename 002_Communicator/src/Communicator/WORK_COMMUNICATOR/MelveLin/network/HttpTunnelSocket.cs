@@ -31,7 +31,7 @@ namespace MelveLin.network
                 while (strSizeAvail < 512)
                 {
                     strSizeAvail += nStream.Read(rb, strSizeAvail, 1);
-                    if ((rb[strSizeAvail - 1] == 13 || rb[strSizeAvail - 1] == 10) && !(nStream.DataAvailable))
+                    if (Encoding.ASCII.GetString(rb, 0, strSizeAvail).EndsWith("\r\n\r\n")) // конец ответа прокси; дальше - данные сервера
                         break;
                 }
             }

@@ -53,7 +53,7 @@ namespace MelveLin.network
             if (shb[1] == 2)
             {
                 k = 0;
-                sha[k++] = 5; //  version of subnegotiation
+                sha[k++] = 1; //  version of subnegotiation
                 sha[k++] = (byte)proxyLogin.Length;
                 byte[] shbtmp = Encoding.Default.GetBytes(proxyLogin);
                 shbtmp.CopyTo(sha, k);
@@ -91,16 +91,23 @@ namespace MelveLin.network
             shbtmp2.CopyTo(sha, k);
             k +=shbtmp2.Length;
 
-            byte[] hp = Encoding.Default.GetBytes(port.ToString());
-            for (int i = hp.Length - 1; i >= 0; i--)
-                sha[k++] = hp[i];
+            sha[k++] = (byte)(port >> 8);
+            sha[k++] = (byte)port;
 
             nStream.Write(sha, 0, k);
 
+            nStream.ReadByte(); // версия
             int n = nStream.ReadByte();
             if (n == 0)
+            {
+                // пропускаем остаток ответа: RSV, тип адреса, адрес, порт
+                nStream.ReadByte();
+                int atyp = nStream.ReadByte();
+                int len = atyp == 1 ? 4 : atyp == 4 ? 16 : nStream.ReadByte();
+                for (int i = 0; i < len + 2; i++)
+                    nStream.ReadByte();
                 return;
-            n = nStream.ReadByte();
+            }
             
             if (Connected)
                 Close();
