@@ -469,7 +469,7 @@ namespace com.rennefen.mns.formatchecker.test
 		}
 		public static void  main(System.String[] args)
 		{
-			com.rennefen.mns.formatchecker.standardmask.MNSFormatCache cache = new com.rennefen.mns.formatchecker.standardmask.MNSFormatCache("./XDesc");
+			com.rennefen.mns.formatchecker.MNSFormatCache cache = new com.rennefen.mns.formatchecker.MNSFormatCache("./XDesc");
 			com.rennefen.mns.formatchecker.test.MaskCheckerTestCases tCase = new com.rennefen.mns.formatchecker.test.MaskCheckerTestCases(args[0], cache);
 			tCase.test();
 		}

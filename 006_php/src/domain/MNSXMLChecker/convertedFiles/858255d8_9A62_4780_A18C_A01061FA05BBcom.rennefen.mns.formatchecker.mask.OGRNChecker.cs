@@ -23,7 +23,10 @@ namespace com.rennefen.mns.formatchecker.mask
 			72,
 			107
 		})]
-		public OGRNChecker() : base(13, false)
+		public OGRNChecker() : this(13, false)
+		{
+		}
+		public OGRNChecker(int length, bool allowEmpty) : base(length, allowEmpty)
 		{
 			this.eleven = new BigInteger("11");
 			this.thirteen = new BigInteger("13");

@@ -10,7 +10,7 @@ namespace com.rennefen.mns.formatchecker.v20x
     {
         "com.rennefen.mns.formatchecker.intf.IMNSFormChecker"
     })]
-    public class MNSDoc2xxChecker : global::com.rennefen.mns.formatchecker.v20x.GenericMNSFormChecker, global::com.rennefen.mns.formatchecker.intf.IMNSFormChecker
+    public class MNSDoc2xxChecker : global::com.rennefen.mns.formatchecker.GenericMNSFormChecker, global::com.rennefen.mns.formatchecker.intf.IMNSFormChecker
     {
         [Signature("Ljava/util/List<Lcom/rennefen/mns/formatchecker/util/CaseInsensitiveHashMap<" +
 "Ljava/lang/String;>;>;")]
