@@ -20,6 +20,7 @@ namespace com.rennefen.mns.formatchecker.mask
 			this.allowEmpty = allowEmpty;
 			mask = "N" + length + (altLength != length ? "|N" + altLength : "");
 			maskDescription = "Число из " + length + (altLength != length ? " или " + altLength : "") + " цифр";
+			errorMsg = "Значение не соответствует маске"; // для наследников со своей проверкой (КПП)
 		}
 
 		public override bool check(string val)
