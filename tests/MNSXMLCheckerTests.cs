@@ -72,5 +72,37 @@ namespace Courier.NET.Tests
             string xsd = IdFile.Replace("1A2B3C", "XSD");
             Assert.Contains("ИННЮЛТип", RunMain(xsd, Report(xsd, inn: "770123456"), Cp1251));
         }
+
+        const string TextDoc = "ИдФайл:7701234560**77010100120240115120000\nТипИнф:ОТЧЕТНОСТЬНП\nВерсФорм:3.00\nИдПол:7701\n" +
+            "КолДок:1\nНаимОтпрЮл:ООО РОМАШКА\nТелОтпр:4951234567\n###\nИдДок:7701234560**770101001202300000001\n" +
+            "КНД:1151001\nВерФОтч:3.00\nПризВидДок:1\nПризПериодОтч:3\nНомерПериодОтч:04\nГодПериодОтч:2023\nКодНО:7701\n" +
+            "ИННЮЛ:7701234560\nКППЮЛ:770101001\nНаимОрг:ООО РОМАШКА\n###\nКБК:18210301000011000110\nОКАТО:45286555000\n" +
+            "СумНалУпл:1000\nСумНалВозм:0\nДатаУпл:20.01.2024\n###\n@@@\n===\n";
+
+        [Fact]
+        public void TextReportIsCheckedAndDigested()
+        {
+            var checker = new MNSFormatChecker("XDesc");
+            string file = Path.Combine(dir, "report.txt");
+            File.WriteAllBytes(file, Encoding.GetEncoding(866).GetBytes(TextDoc));
+            Assert.Equal(0, checker.checkDocFile(file).size());
+            var payer = (com.rennefen.mns.formatchecker.doc.SimpleMNSPayer)checker.getFileDigest().getPayers().get(0);
+            Assert.Equal("7701234560", payer.getInfo().get("иннюл"));
+            var kbk = (com.rennefen.mns.formatchecker.util.MNSLineReqValue)((java.util.List)payer.getKbkLists().get(0)).get(0);
+            Assert.Equal("18210301000011000110", kbk.getValue());
+
+            var errors = checker.checkDocument(TextDoc.Replace("ИННЮЛ:7701234560", "ИННЮЛ:7701234561")
+                .Replace("СумНалВозм:0", "СумНалВозм:5").Replace("ДатаУпл:20.01.2024\n", "").Replace("КолДок:1", "КолДок:2"));
+            string all = "";
+            for (var it = errors.iterator(); it.hasNext(); )
+            {
+                var e = (com.rennefen.mns.formatchecker.intf.IMNSFormatError)it.next();
+                all += e.getErrorLine() + ":" + e.getErrorDesc() + "\n";
+            }
+            Assert.Contains("17:Неверное значение реквизита ИННЮЛ: Ошибка в контрольном разряде", all);
+            Assert.Contains("реквизит ДатаУпл", all);
+            Assert.Contains("не могут быть указаны одновременно", all);
+            Assert.Contains("Количество документов в файле (1) не совпадает со значением КолДок (2)", all);
+        }
     }
 }
