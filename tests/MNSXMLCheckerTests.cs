@@ -104,5 +104,31 @@ namespace Courier.NET.Tests
             Assert.Contains("не могут быть указаны одновременно", all);
             Assert.Contains("Количество документов в файле (1) не совпадает со значением КолДок (2)", all);
         }
+
+        [Fact]
+        public void HeaderReaderIsPickedByFilePrefix()
+        {
+            var cache = new MNSFormatCache("XDesc");
+            cache.loadLifespan();
+            string year = DateTime.Now.Year.ToString();
+            var cases = new[] {
+                new[] { "NO_PRIB_", "MNSXMLHeaderReader", "Документ", "34", "2023" },
+                new[] { "ON_ZVLRPOK_", "TCZayavHeaderReader", "Документ", "99", year },
+                new[] { "ON_OPDOCNO_", "SFOpisHeaderReader", "Документ", "99", year },
+                new[] { "ON_INSCHET_", "INSCHETHeaderReader", "Документ", "34", "2023" },
+                new[] { "ON_SFAKT_", "MNSXMLHeaderReaderNoPeriod", "Документ", "99", year },
+                new[] { "ON_SCHFDOPPOK_", "KNDInfPokHeaderReader", "ИнфПок", "99", year },
+                new[] { "UT_UVKNRSD_", "MNSXMLHeaderReader", "Документ", "34", "2023" },
+                new[] { "SR_", "UT229HeaderReader", "Документ", "99", year } };
+            foreach (var c in cases)
+            {
+                MNSXMLHeaderReader reader = MNSXMLHeaderReaderFactory.createHeaderReader(c[0] + "7701_7701_X.xml", cache);
+                Assert.Equal(c[1], reader.GetType().Name);
+                string xml = Report(c[0] + "X").Replace("Документ", c[2]).Replace("Период=\"34\"", c[3] == "34" ? "Период=\"34\"" : "");
+                Assert.True(reader.parseHeaders(Cp1251.GetBytes(xml)), c[0] + reader.getErrorMsg());
+                Assert.Equal(new[] { c[0], "1151006", "5.01", "7701234560", "770101001", "7701", c[3], c[4] }, new[] { c[0], reader.getKnd(),
+                    reader.getFormatVersion(), reader.getTaxpayerINN(), reader.getTaxpayerKPP(), reader.getTaxcode(), reader.getPeriodCode(), reader.getPeriodYear() });
+            }
+        }
     }
 }
