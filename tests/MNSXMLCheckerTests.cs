@@ -130,5 +130,79 @@ namespace Courier.NET.Tests
                     reader.getFormatVersion(), reader.getTaxpayerINN(), reader.getTaxpayerKPP(), reader.getTaxcode(), reader.getPeriodCode(), reader.getPeriodYear() });
             }
         }
+
+        [Fact]
+        public void MaskCheckersApplyChecksumsLengthsAndAlternatives()
+        {
+            var cache = new MNSFormatCache("XDesc");
+            Func<string, string, string> check = (mask, value) => cache.getCheckerForMask(mask).checkValue(value);
+            Assert.Null(check("I3(10)", "7701234560"));
+            Assert.Equal("Ошибка в контрольном разряде", check("I3(10)", "7701234561"));
+            Assert.Null(check("I4(9)", "7701AB001"));
+            Assert.NotNull(check("I4(9)", "770101Z01"));
+            Assert.Equal("Не должен состоять из одних нулей или единиц", check("I4(9)", "111111111"));
+            Assert.Null(check("I6(13)", "1027700123450"));
+            Assert.Equal("Ошибка в контрольном разряде", check("I6(13)", "1027700123451"));
+            Assert.Null(check("I7(15)", "304770000012347"));
+            Assert.NotNull(check("I7(15)", "1027700123450"));
+            Assert.Null(check("D(10)", "29.02.2024"));
+            Assert.Equal("Дата не соответствует формату", check("D(10)", "31.02.2023"));
+            Assert.Null(check("T(5)|E(0)", ""));
+            Assert.Contains("ни одному из вариантов", check("K(2)|N(1)", "ABC"));
+            var kbk = new com.rennefen.mns.formatchecker.mask.KBKChecker();
+            Assert.True(kbk.check("1821010") && kbk.check("18210101011011000110"));
+            Assert.False(kbk.check("18210101011011000") || kbk.check("182101A"));
+        }
+
+        [Fact]
+        public void PeriodsAreComputedFromCodeTypeAndYear()
+        {
+            var f = new java.text.SimpleDateFormat("dd.MM.yyyy");
+            Func<java.util.Date, string> s = d => f.format(d);
+            Assert.Equal("01.10.2023-31.12.2023", s(com.rennefen.mns.formatchecker.util.MNSPeriodHelper.getPeriodStart(4, 3, 2023)) + "-" +
+                s(com.rennefen.mns.formatchecker.util.MNSPeriodHelper.getPeriodEnd(4, 3, 2023)));
+            Assert.Equal("01.02.2024-29.02.2024", s(com.rennefen.mns.formatchecker.util.MNSPeriodHelper.getPeriodStart(2, 1, 2024)) + "-" +
+                s(com.rennefen.mns.formatchecker.util.MNSPeriodHelper.getPeriodEnd(2, 1, 2024)));
+            Assert.Equal("01.01.2023-31.12.2023", s(com.rennefen.mns.formatchecker.util.MNSPeriodHelper.getPeriodStart(1, 0, 2023)) + "-" +
+                s(com.rennefen.mns.formatchecker.util.MNSPeriodHelper.getPeriodEnd(1, 0, 2023)));
+        }
+
+        [Fact]
+        public void ConditionScriptsAreTranslatedAndBadOnesRejected()
+        {
+            var ids = new java.util.ArrayList();
+            Assert.Equal("! jsHelper.isEmpty(jsHelper.getValue('КБК'))  &&  jsHelper.getValue('СумНал') > 0 || 'Ошибка А' == ''",
+                com.rennefen.mns.formatchecker.script.MNSConditionScript.parseConditionScript("not empty(КБК) and СумНал > 0 or \"Ошибка А\" == ''", ids));
+            Assert.Equal(2, ids.size());
+            var e = Assert.ThrowsAny<java.lang.Exception>(() => new com.rennefen.mns.formatchecker.script.MNSConditionScript("А xor Б", ids));
+            Assert.Contains("^^", e.getMessage());
+        }
+
+        [Fact]
+        public void FormatDescriptionGivesBlockOrder()
+        {
+            var cache = new MNSFormatCache("XDesc");
+            cache.loadLifespan();
+            var schema = cache.getSchema("1151001", "3.00");
+            var header = schema.getBlockForRequisite("иддок");
+            var section = schema.getBlockForRequisite("КБК");
+            Assert.Equal("Раздел 1", section.getChapter().getName());
+            Assert.True(schema.isCorrectSequence(null, header) && schema.isCorrectSequence(header, section)
+                && schema.isCorrectSequence(section, section) && schema.isCorrectSequence(section, null));
+            Assert.False(schema.isCorrectSequence(null, section) || schema.isCorrectSequence(section, header) || schema.isCorrectSequence(header, null));
+            Assert.Contains("отсутствует шаблон проверки", Assert.ThrowsAny<java.lang.Exception>(() => cache.getSchema("1151001", "2.01")).getMessage());
+        }
+
+        [Fact]
+        public void CaseInsensitiveMapIgnoresCaseOfStringKeys()
+        {
+            var map = new com.rennefen.mns.formatchecker.util.CaseInsensitiveHashMap();
+            map.put("ИдФайл", "1");
+            map.put("ИДФАЙЛ", "2");
+            map.put(5, "5");
+            Assert.Equal("2", map.get("идфайл"));
+            Assert.Equal("5", map.get(5));
+            Assert.Equal(2, map.size());
+        }
     }
 }
