@@ -190,7 +190,7 @@ namespace Courier.NET.Tests
             Assert.True(schema.isCorrectSequence(null, header) && schema.isCorrectSequence(header, section)
                 && schema.isCorrectSequence(section, section) && schema.isCorrectSequence(section, null));
             Assert.False(schema.isCorrectSequence(null, section) || schema.isCorrectSequence(section, header) || schema.isCorrectSequence(header, null));
-            Assert.Contains("отсутствует шаблон проверки", Assert.ThrowsAny<java.lang.Exception>(() => cache.getSchema("1151001", "2.01")).getMessage());
+            Assert.Contains("отсутствует шаблон проверки", Assert.ThrowsAny<java.lang.Exception>(() => cache.getSchema("1151001", "2.00")).getMessage());
         }
 
         [Fact]
@@ -203,6 +203,26 @@ namespace Courier.NET.Tests
             Assert.Equal("2", map.get("идфайл"));
             Assert.Equal("5", map.get(5));
             Assert.Equal(2, map.size());
+        }
+
+        [Fact]
+        public void TextReport201IsCheckedThroughPayerAndFormBlocks()
+        {
+            string doc = "ИдФайл:7701234560**77010100120240115120000\nТипИнф:ОТЧЕТНОСТЬНП\nВерсФорм:2.01\nИдПол:7701\nКолДок:1\n" +
+                "НаимОтпрЮл:ООО РОМАШКА\nТелОтпр:4951234567\n###\nИдДок:7701234560**770101001202300000001\nДатаДок:15.01.2024\n" +
+                "КодНО:7701\nНаимОИВ:\nДокПредст:1\nСвидетельство:,,\nОКВЭД:\nКолФОтч:1\n###\nНаимЮЛПол:ООО РОМАШКА\n" +
+                "ИННЮЛ:7701234560\nКППЮЛ:770101001\nОГРН:1027700123450\nПризАдр:1\nАдрЮр:643,101000,77,,МОСКВА,,ТВЕРСКАЯ УЛ,1,,1\n###\n" +
+                "ФИОРук:ИВАНОВ,ИВАН,ИВАНОВИЧ\nИННРук:\nТелРук:4951234567\nУдЛичнРук:21,4500 123456\nДатаУдЛичнРук:01.01.2010\n" +
+                "АдрМЖРукРФ:643,101000,77,,МОСКВА,,ТВЕРСКАЯ УЛ,2,,3\nФИОБух:,,\nФИОУпПред:,,\n###\nПризФОтч:1\nКНД:1151001\n" +
+                "ВерФОтч:2.01\nНачПериодОтч:01.10.2023\nКонПериодОтч:31.12.2023\n###\nКБК:18210301000011000110\nОКАТО:45286555000\n" +
+                "СумНалУпл:0\nСумНалВозм:0\n###\n@@@\n===\n";
+            var checker = new MNSFormatChecker("XDesc");
+            Assert.Equal(0, checker.checkDocument(doc).size());
+            var payer = (com.rennefen.mns.formatchecker.doc.SimpleMNSPayer)checker.getFileDigest().getPayers().get(0);
+            Assert.Equal("ООО РОМАШКА", payer.getInfo().get("НаимЮЛПол"));
+            var errors = checker.checkDocument(doc.Replace("НачПериодОтч:01.10.2023", "НачПериодОтч:01.11.2023"));
+            Assert.Equal(1, errors.size());
+            Assert.Contains("не является ни месяцом, ни кварталом", ((com.rennefen.mns.formatchecker.intf.IMNSFormatError)errors.get(0)).getErrorDesc());
         }
     }
 }
