@@ -7,6 +7,10 @@ using Xunit;
 
 namespace Courier.NET.Tests
 {
+    /// <summary>Тесты меняют текущий каталог процесса: не параллельно с другими.</summary>
+    [CollectionDefinition("MNSXMLChecker", DisableParallelization = true)]
+    public class MNSXMLCheckerCollection { }
+
     /// <summary>Проверщик отчетов ФНС (006): запуск программы, XML- и текстовый формат, заголовки, правила.</summary>
     [Collection("MNSXMLChecker")]
     public class MNSXMLCheckerTests : IDisposable
