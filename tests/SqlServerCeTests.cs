@@ -57,19 +57,20 @@ namespace Courier.NET.Tests
         }
 
         [Theory]
-        [InlineData("SELECT TOP 1 ABN_NAME FROM ABONENTS ORDER BY ABN_ID DESC", "БЕТА")]
-        [InlineData("SELECT TOP(1) ABN_CODE FROM ABONENTS WHERE ABN_ID IN (SELECT TOP (1) ABN_ID FROM ABONENTS ORDER BY ABN_ID DESC);", "77_1")]
-        [InlineData("SELECT COUNT(*) FROM ABONENTS WHERE ABN_CODE LIKE '%[_]1'", 1)]
-        [InlineData("SELECT COUNT(*) FROM ABONENTS WHERE ABN_NAME LIKE '%бет%' OR ABN_NAME LIKE 'ооо [а-я]%'", 2)]
-        [InlineData("SELECT COUNT(*) FROM ABONENTS WHERE ABN_TYPE='нп' AND ABN_DELETED=CAST(0 as bit) AND [ABN_BLOCKED]=0", 2)]
+        [InlineData("select top(1) DOC_ID from DOCS where DOC_GUID=@param1 AND DOC_ID<@param3 AND (DOC_SENDER_ABN_ID=@param2) AND DOC_PURGED=0 AND DOC_STATE<>'DELETED' order by DOC_ID desc", 2, "g1", 1, 100)]
+        [InlineData("SELECT TOP 1 ABN_CODE FROM ABONENTS WHERE ABN_ID IN (SELECT TOP (1) ABN_ID FROM ABONENTS ORDER BY ABN_ID DESC) AND ABN_BLOCKED=@param1; ", "77_1", false)]
+        [InlineData("select count(*) from DOCS where DOC_FILENAME=@param1 and DOC_PURGED=CAST(0 as bit) AND [DOC_SENDER_ABN_ID]=@param2", 1, "f0.xml", 1)]
+        [InlineData("SELECT COUNT(*) FROM ABONENTS WHERE ABN_CODE LIKE @param1 OR ABN_CODE LIKE '7_0%'", 2, "%[_]1")]
+        [InlineData("SELECT COUNT(*) FROM ABONENTS WHERE ABN_NAME LIKE '%бет%' OR ABN_NAME LIKE 'ооо [а-я]%' OR ABN_TYPE='нп'", 2)]
         [InlineData("SELECT ISNULL(ABN_PARENT_ABN_ID, -1) + LEN(ABN_CODE) FROM ABONENTS WHERE ABN_ID=1", 3)]
         [InlineData("SELECT COUNT(*) FROM DOCS WITH (NOLOCK) WHERE DOC_CREATE_DATE>(getDate()-3) AND DOC_CREATE_DATE<=getdate()", 1)]
         [InlineData("SELECT COUNT(*) FROM DOCS WHERE DOC_CREATE_DATE>=(CONVERT(DATETIME, '2020-01-01 00:00:00', 102))", 2)]
-        [InlineData("(SELECT TOP(100) DOC_FILENAME, DOC_CREATE_DATE FROM DOCS) ORDER BY DATEPART(year, DOC_CREATE_DATE) DESC, DATEPART(dayofyear, DOC_CREATE_DATE) DESC", "f0.xml")]
-        public void RunsTheTSqlOfTheCode(string sql, object expected)
+        [InlineData(@"(SELECT TOP(100) DOC.*, DT.* FROM (DOCS AS DOC LEFT OUTER JOIN DOC_TYPES AS DT ON DOC.DOC_TYPE_ID = DT.DT_ID)
+            WHERE DOC_PURGED=0 AND DOC_CREATE_DATE>(getDate()-365)) ORDER BY DATEPART(year, DOC_CREATE_DATE) DESC, DATEPART(dayofyear, DOC_CREATE_DATE) DESC", 1)]
+        public void RunsTheTSqlOfTheCode(string sql, object expected, params object[] args)
         {
             using (SqlCeConnection c = NewDb())
-                Assert.Equal(expected, Exec(c, sql));
+                Assert.Equal(expected, Exec(c, sql, args));
         }
 
         [Fact]
