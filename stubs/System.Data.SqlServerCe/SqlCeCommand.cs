@@ -11,9 +11,12 @@ namespace System.Data.SqlServerCe
     {
         readonly SqlCeParameterCollection parameters = new SqlCeParameterCollection();
 
-        public SqlCeCommand() { }
+        public SqlCeCommand()
+        {
+            CommandType = CommandType.Text;
+        }
 
-        public SqlCeCommand(string commandText)
+        public SqlCeCommand(string commandText) : this()
         {
             CommandText = commandText;
         }

@@ -31,7 +31,8 @@ namespace System.Data.SqlServerCe
 
     /// <summary>
     /// Файл .sdf: 16 байт метки, по смещению 16 - сигнатура версии SQL CE (её читает SQLCEDBUtils.DetermineVersion),
-    /// дальше - образ базы SQLite. Соединения работают с временной копией образа и пишут её обратно после каждого изменения.
+    /// дальше - образ базы SQLite. Соединения процесса работают с общей временной копией образа и пишут её обратно после каждого изменения
+    /// (файл - для одного процесса, как и рекомендует сам код для SQLCE).
     /// </summary>
     internal class SdfFile
     {
@@ -47,6 +48,12 @@ namespace System.Data.SqlServerCe
         static SdfFile()
         {
             TSql.Register();
+            AppDomain.CurrentDomain.ProcessExit += delegate
+            {
+                lock (shared)
+                    foreach (SdfFile f in shared.Values)
+                        f.Drop();
+            };
         }
 
         SdfFile(string path, bool anyVersion)
