@@ -127,12 +127,22 @@ namespace Courier.NET.Tests
                 click(form, "проверитьЯщикСейчасToolStripMenuItem");
                 Assert.Contains("Есть новая почта на СОЭД!", field<Label>(form, "StateLabel").Text);
                 string arm = Path.Combine(startup, "Courier.NET.exe"), started = Path.Combine(startup, "arm.started");
-                File.WriteAllText(arm, "#!/bin/sh\ntouch \"" + started + "\"\n");
-                System.Diagnostics.Process.Start("chmod", "+x \"" + arm + "\"").WaitForExit();
-                File.Delete(started);
-                click(form, "запуститьАРМToolStripMenuItem");
-                for (int i = 0; i < 50 && !File.Exists(started); i++) Thread.Sleep(100);
-                Assert.True(File.Exists(started));
+                if (File.Exists(arm)) File.Copy(arm, arm + ".bak", true);
+                try
+                {
+                    // a script in place of Courier.NET.exe records that the watcher started it
+                    File.WriteAllText(arm, "#!/bin/sh\ntouch \"" + started + "\"\n");
+                    System.Diagnostics.Process.Start("chmod", "+x \"" + arm + "\"").WaitForExit();
+                    File.Delete(started);
+                    click(form, "запуститьАРМToolStripMenuItem");
+                    for (int i = 0; i < 50 && !File.Exists(started); i++) Thread.Sleep(100);
+                    Assert.True(File.Exists(started));
+                }
+                finally
+                {
+                    File.Delete(arm);
+                    if (File.Exists(arm + ".bak")) File.Move(arm + ".bak", arm);
+                }
                 Assert.True(form.IsDisposed);
             }
             Form1 f2 = new Form1();
