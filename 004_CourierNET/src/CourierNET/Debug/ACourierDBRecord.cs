@@ -2,10 +2,7 @@ using System.Data.Common;
 using Courier.NET.engine;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using Courier.NET.DB.EPAY;
 using Courier.NET.GUI;
-using Courier.NET.logger;
-using Courier.NET.exceptions;
 using MelveLin.util;
 
 namespace Courier.NET.DB
