@@ -508,5 +508,67 @@ namespace MelveLin.util
             }
         }
 
+        /// <summary>
+        /// Проверка XML по XSD-схеме: список ошибок "строка:позиция: текст" (пустой, если ошибок нет)
+        /// </summary>
+        public static List<string> xsdCheck(Stream xml, string xsdFile, string targetNamespace = null)
+        {
+            return getErrorsAsStringList(xsdCheck1(xml, xsdFile, targetNamespace));
+        }
+
+        public static List<com.rennefen.mns.formatchecker.intf.IMNSFormatError> xsdCheck1(byte[] content, string xsdFile)
+        {
+            return xsdCheck1(new MemoryStream(content), xsdFile, null);
+        }
+
+        /// <summary>
+        /// Проверка XML по XSD-схеме: ошибки в виде ошибок формата (строка, позиция, описание)
+        /// </summary>
+        public static List<com.rennefen.mns.formatchecker.intf.IMNSFormatError> xsdCheck1(Stream xml, string xsdFile, string targetNamespace)
+        {
+            var errors = new List<com.rennefen.mns.formatchecker.intf.IMNSFormatError>();
+            XmlReaderSettings settings = new XmlReaderSettings();
+            settings.ValidationType = ValidationType.Schema;
+            using (XmlReader xsd = XmlReader.Create(xsdFile))
+                settings.Schemas.Add(targetNamespace, xsd);
+            settings.ValidationEventHandler += (s, e) => errors.Add(new com.rennefen.mns.formatchecker.MNSFormatError("",
+                com.rennefen.mns.formatchecker.MNSFormatError.WRONG_VALUE, e.Message, e.Exception.LineNumber, e.Exception.LinePosition));
+            try
+            {
+                using (XmlReader r = XmlReader.Create(xml, settings))
+                    while (r.Read()) { }
+            }
+            catch (XmlException ex)
+            {
+                errors.Add(new com.rennefen.mns.formatchecker.MNSFormatError("", com.rennefen.mns.formatchecker.MNSFormatError.WRONG_STRUCT, ex.Message, ex.LineNumber, ex.LinePosition));
+            }
+            return errors;
+        }
+
+        public static List<string> getErrorsAsStringList(List<com.rennefen.mns.formatchecker.intf.IMNSFormatError> errors)
+        {
+            return errors.ConvertAll(e => e.getErrorLine() + ":" + e.getErrorCol() + ": " + e.getErrorDesc());
+        }
+
+        /// <summary>
+        /// Дочерние узлы с заданным локальным именем (без учета пространства имен)
+        /// </summary>
+        public static List<XmlNode> getSubnodesByLocalName(XmlNode node, string localName)
+        {
+            List<XmlNode> res = new List<XmlNode>();
+            foreach (XmlNode n in node.ChildNodes)
+                if (n.LocalName == localName) res.Add(n);
+            return res;
+        }
+
+        /// <summary>
+        /// Текст первого узла с заданным именем или значение по умолчанию, если узла нет
+        /// </summary>
+        public static string getNodeInnerText(XmlDocument xml, string nodeName, string defaultValue)
+        {
+            XmlNodeList nodes = xml.GetElementsByTagName(nodeName);
+            return nodes.Count > 0 ? nodes[0].InnerText : defaultValue;
+        }
+
     }
 }
