@@ -168,3 +168,6 @@ CREATE TABLE UPDATES (
   UPD_FILE image NULL,
   UPD_MD5 nvarchar(64) NULL
 );
+-- Блокировки: документ и действие в учетной записи захватываются одной строкой (повторная вставка отвергается)
+CREATE UNIQUE INDEX UX_DOC_BLOCKINGS ON DOC_BLOCKINGS (BLK_DOC_ID);
+CREATE UNIQUE INDEX UX_ABN_BLOCKINGS ON ABN_BLOCKINGS (ABLK_ABN_ID, ABLK_OPERATION);

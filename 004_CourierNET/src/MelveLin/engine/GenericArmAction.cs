@@ -118,7 +118,7 @@ namespace MelveLin.engine
     }
 
     /// <summary>Список действий, загружаемый из actions.xml (Actions/Action; ActionIcons/Icon - иконки событий истории)</summary>
-    public abstract class GenericArmActions
+    public class GenericArmActions
     {
         public GenericArmEngine engine;
         protected Dictionary<string, GenericArmAction> actions = new Dictionary<string, GenericArmAction>();
@@ -126,7 +126,7 @@ namespace MelveLin.engine
 
         public ICollection<GenericArmAction> Actions { get { return actions.Values; } }
 
-        protected abstract GenericArmAction createAction();
+        protected virtual GenericArmAction createAction() { return new GenericArmAction(); }
 
         public void loadActionsList(string file)
         {

@@ -21,7 +21,7 @@ namespace MelveLin.engine
     /// Папки из folders.xml. Переменные (Var Name Value) подставляются в запросы вместо ${Name}; они общие для всех
     /// списков папок и доступны через resolveVariables.
     /// </summary>
-    public abstract class GenericArmFolders
+    public class GenericArmFolders
     {
         protected static Dictionary<string, string> variables = new Dictionary<string, string>();
         protected List<GenericArmFolder> folders = new List<GenericArmFolder>();
@@ -31,8 +31,8 @@ namespace MelveLin.engine
 
         public GenericArmFolders(GenericArmEngine engine) { Engine = engine; }
 
-        public abstract IFilterPlugin getFolderFilterPlugin(string filterName);
-        public abstract ITreeFolderPlugin getTreeFolderPlugin(string filterName);
+        public virtual IFilterPlugin getFolderFilterPlugin(string filterName) { return Engine.pluginsManager.getFolderFilterPlugin(filterName); }
+        public virtual ITreeFolderPlugin getTreeFolderPlugin(string filterName) { return Engine.pluginsManager.getTreeFolderPlugin(filterName); }
 
         /// <summary>Подставляет значения переменных ${Name} (переменные могут ссылаться друг на друга)</summary>
         public static string resolveVariables(string sql)

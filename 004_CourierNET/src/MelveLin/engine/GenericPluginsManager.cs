@@ -13,7 +13,7 @@ namespace MelveLin.engine
     /// Находит классы плагинов по атрибутам в сборке программы и в Plugins/*.dll. Плагины действий, столбцов, папок
     /// и фильтров ищутся по полному имени класса или по короткому; прочие атрибуты разбирает наследник (loadPlugin).
     /// </summary>
-    public abstract class GenericPluginsManager
+    public class GenericPluginsManager
     {
         public static bool pluginsLoadingInProgress;
 

@@ -2,6 +2,8 @@ using System;
 using System.Data.Common;
 using System.Data.SqlClient;
 using System.Data.SqlServerCe;
+using System.IO;
+using System.Linq;
 using System.Text;
 
 namespace MelveLin.util
@@ -106,6 +108,23 @@ namespace MelveLin.util
         public override DbProviderFactory Factory { get { return SqlCeProviderFactory.Instance; } }
         public override string getDBType() { return "SQLCE"; }
         public override string getDBUserName() { return "sa"; }
+
+        /// <summary>Новый пустой файл БД по схеме courier6.sql (операторы разделены ';') из рабочего каталога программы</summary>
+        public static void createDatabase(string connectionString)
+        {
+            using (SqlCeEngine en = new SqlCeEngine(connectionString)) en.CreateDatabase();
+            string script = File.ReadAllText("courier6.sql");
+            using (SqlCeConnection c = new SqlCeConnection(connectionString))
+            {
+                c.Open();
+                foreach (string stmt in script.Split(';'))
+                {
+                    string sql = string.Join("\n", stmt.Split('\n').Where(l => !l.TrimStart().StartsWith("--"))).Trim();
+                    if (sql != "") new SqlCeCommand(sql, c).ExecuteNonQuery();
+                }
+            }
+            RennefenLogger.info("Создана новая БД " + connectionString);
+        }
     }
 
     /// <summary>Многопользовательская БД MS SQL Server</summary>

@@ -190,6 +190,7 @@ namespace Courier.NET.DB
 
         public static void UpgradeTo40IfNecessary(string sqlconn) 
         {
+            if (!File.Exists(DbName)) CourierSQLCEDBAdapter.createDatabase(sqlconn); // новая установка: пустая БД по схеме
             SQLCEVersion version = DetermineVersion(DbName);
             if (version == SQLCEVersion.SQLCE35) {
                 MessageBox.Show(Form.ActiveForm, "Сейчас будет произведено обновление БД " + DbName + " до версии SQLCE 4.0.\r\n"+

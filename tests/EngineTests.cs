@@ -1,0 +1,222 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Xml;
+using Courier.NET.DB;
+using Courier.NET.engine;
+using MelveLin.engine;
+using MelveLin.GUI;
+using MelveLin.util;
+using Xunit;
+
+namespace Courier.NET.Tests
+{
+    /// <summary>
+    /// Рабочий каталог программы во временной папке: config/ и courier6.sql из 004_CourierNET/app, свежая БД.
+    /// Движок собирается из частей GenericArmEngine так же, как в конструкторе CourierEngine (его самого пока нет в сборке).
+    /// </summary>
+    public class ArmWorkDir : IDisposable
+    {
+        readonly string cwd = Environment.CurrentDirectory;
+        public readonly string Dir = Path.Combine(Path.GetTempPath(), "arm" + Guid.NewGuid().ToString("N"));
+
+        public ArmWorkDir()
+        {
+            string d = AppDomain.CurrentDomain.BaseDirectory;
+            while (!Directory.Exists(Path.Combine(d, "004_CourierNET"))) d = Path.GetDirectoryName(d);
+            string app = Path.Combine(d, "004_CourierNET", "app");
+            Directory.CreateDirectory(Path.Combine(Dir, "config"));
+            foreach (string f in Directory.GetFiles(Path.Combine(app, "config")))
+                File.Copy(f, Path.Combine(Dir, "config", Path.GetFileName(f)));
+            File.Copy(Path.Combine(app, "courier6.sql"), Path.Combine(Dir, "courier6.sql"));
+            Environment.CurrentDirectory = Dir;
+        }
+
+        public void Dispose()
+        {
+            GenericArmEngine.Instance?.closeDBConnection();
+            Environment.CurrentDirectory = cwd;
+            Directory.Delete(Dir, true);
+        }
+    }
+
+    public class TestEngine : GenericArmEngine
+    {
+        public TestEngine()
+        {
+            Instance = this;
+            loadSettingsFile();
+            XmlNode db = settings.SelectSingleNode("/Settings/DataBase");
+            dbProv = XmlUtil.getAttrValue(db, "DBProvider");
+            connectionString = XmlUtil.getAttrValue(db, "ConnectionString");
+            if (!File.Exists("courier6.sdf")) CourierSQLCEDBAdapter.createDatabase(connectionString);
+            string login = "sa", pwd = null;
+            authorizeUser(ref login, ref pwd, false);
+            DBHelper.DBEngine = this;
+            AGenericDBRecord.DBEngine = this;
+            pluginsManager = new GenericPluginsManager { Engine = this };
+            pluginsManager.loadPlugins();
+            actionList = new GenericArmActions { engine = this };
+            actionList.loadActionsList("./config/actions.xml");
+            listViews = new Views(this);
+            listViews.loadFromXML("./config/ListViews.xml");
+            folders = new GenericArmFolders(this);
+            folders.loadFromXML("./config/folders.xml");
+        }
+
+        public void grant(params string[] actions) { calcState = actions.ToDictionary(a => a); }
+        Dictionary<string, string> calcState;
+        public override void calcActionState(GenericArmAction action, List<IGenericArmDocument> docs) { calcActionState(action, calcState, docs); }
+
+        class Views : GenericArmDocListViews
+        {
+            readonly GenericArmEngine e;
+            public Views(GenericArmEngine e) { this.e = e; }
+            protected override GenericArmDocListView createDocListView() { return new View { listViews = this, e = e }; }
+            public override string saveState(string s) { return s; }
+            public override void loadState(string s) { }
+        }
+
+        [Serializable]
+        class View : GenericArmDocListView
+        {
+            [NonSerialized] public GenericArmEngine e;
+            public override IColumnPlugin getColumnFormatterPlugin(string p) { return e.pluginsManager.getColumnFormatterPlugin(p); }
+            public override List<CourierListRow> getDocuments(System.Data.Common.DbConnection c, string q, Dictionary<string, object> p) { return null; }
+        }
+    }
+
+    /// <summary>Строка выборки папки как документ списка</summary>
+    public class RowDoc : IGenericArmDocument
+    {
+        public RowDoc(Dictionary<string, object> f) { dbFields = f; state = (string)f["DOC_STATE"]; }
+        public int Id { get { return Convert.ToInt32(dbFields["DOC_ID"]); } }
+        public Dictionary<string, object> dbFields { get; set; }
+        public string state { get; set; }
+        public string extState { get; set; }
+        public string docType { get { return (string)dbFields["DT_TYPE"]; } }
+        public string Code { get { return (string)dbFields["DT_CODE"]; } }
+        public string version { get; set; }
+        public string filename { get; set; }
+        public string description { get { return null; } }
+        public int? relatedOriginalDocId { get; set; }
+        public bool hasAttachments { get; set; }
+        public string getDocContentXML() { return null; }
+    }
+
+    public class TestGui : GenericArmGUI
+    {
+        public List<string> Warnings = new List<string>();
+        public override void showWarningMessage(string msg, Exception ex = null) { Warnings.Add(msg); }
+    }
+
+    [Collection("MNSXMLChecker")] // меняет текущий каталог процесса, как и тесты проверщика
+    public class EngineTests : IDisposable
+    {
+        readonly ArmWorkDir work = new ArmWorkDir();
+        public void Dispose() { work.Dispose(); }
+
+        [Fact]
+        public void EngineStartsOnConfigAndFreshDatabase()
+        {
+            TestEngine e = new TestEngine();
+            Assert.True(File.Exists(Path.Combine(work.Dir, "courier6.sdf")));
+            Assert.Equal(0, DBHelper.executeScalar<int>("SELECT COUNT(*) FROM DOCS"));
+            Assert.Equal("SQLCE", e.dbAdapter.getDBType());
+            Assert.False(e.dbAdapter.isMultiUser);
+            Assert.False(e.useDBFileStore);
+            Assert.Equal("CourierPluginNalogPFR.standard_actions.ExchangeActionPlugin", GenericArmEngine.ActionList.getAction("MAIL").pluginClassName);
+            Assert.NotNull(GenericArmEngine.ListViews.getListView("OUT"));
+            Assert.Equal("Черновики", GenericArmEngine.Folders.getFolder("DRAFTS").title);
+        }
+
+        [Fact]
+        public void PerformActionRunsThePluginOfItsCodeAndAnswersUnknownCodes()
+        {
+            TestEngine e = new TestEngine();
+            TestGui gui = new TestGui();
+            Assert.True(e.performAction("TWEAK_GUI Синяя тема"));
+            Assert.False(e.performAction("NO_SUCH_ACTION x"));
+            Assert.Contains("NO_SUCH_ACTION", gui.Warnings.Single());
+        }
+
+        [Fact]
+        public void ActionAvailabilityFollowsRoleAndSelection()
+        {
+            TestEngine e = new TestEngine();
+            new TestGui();
+            GenericArmAction tweak = GenericArmEngine.ActionList.getAction("TWEAK_GUI"), sign = GenericArmEngine.ActionList.getAction("SIGN");
+            e.grant("MAIL");
+            Assert.False(e.performAction("TWEAK_GUI"));
+            Assert.False(tweak.ActionVisible);
+            e.grant("ADMIN");
+            e.calcActionState(tweak, new List<IGenericArmDocument>());
+            Assert.True(tweak.ActionEnabled);
+            e.calcActionState(sign, new List<IGenericArmDocument>());
+            Assert.True(sign.ActionVisible);
+            Assert.False(sign.ActionEnabled); // действие над документами без выбранных документов
+        }
+
+        [Fact]
+        public void PluginsAreFoundByAttributeUnderFullAndShortName()
+        {
+            TestEngine e = new TestEngine();
+            Assert.IsType<DefaultTweakGUIAction>(e.pluginsManager.getActionPlugin("Courier.NET.engine.DefaultTweakGUIAction"));
+            Assert.IsType<DefaultTweakGUIAction>(e.pluginsManager.getActionPlugin("DefaultTweakGUIAction"));
+            Assert.Null(e.pluginsManager.getActionPlugin("GenericVerboseDocStatePlugin")); // столбец, не действие
+            ITreeFolderPlugin dev = e.pluginsManager.getTreeFolderPlugin("DevModeTreeFolderPlugin");
+            GenericArmEngine.devMode = false;
+            Assert.False(dev.isVisibleInCurrentMode());
+            Assert.True(e.pluginsManager.getTreeFolderPlugin("DefaultTreeFolderPlugin").isVisibleInCurrentMode());
+        }
+
+        [Fact]
+        public void FolderGivesItsDocumentsInTheColumnsOfItsListView()
+        {
+            new TestEngine();
+            DBHelper.execute("INSERT INTO DOC_TYPES (DT_TYPE, DT_CODE, DT_VERSION) VALUES ('UT229', '1110009', '5.03')");
+            DateTime created = new DateTime(2024, 3, 5, 14, 30, 0);
+            foreach (string st in new[] { "DRAFT", "SENT" })
+                DBHelper.execute("INSERT INTO DOCS (DOC_FILENAME, DOC_CREATE_DATE, DOC_SENDER_ABN_ID, DOC_RECIPIENT_ABN_ID, DOC_TYPE_ID, DOC_STATE) VALUES (@param1, @param2, 1, 2, 1, @param3)",
+                    st + ".xml", created, st);
+            GenericArmFolder drafts = GenericArmEngine.Folders.getFolder("DRAFTS");
+            Assert.DoesNotContain("${", drafts.sqlQuery + drafts.sqlQueryHotCount);
+            var rows = DBHelper.executeQuery(drafts.sqlQuery);
+            Assert.Equal("DRAFT.xml", rows.Single()["DOC_FILENAME"]);
+            Assert.Equal(1, DBHelper.executeScalar<int>(drafts.sqlQueryHotCount));
+            GenericArmDocListView view = GenericArmEngine.ListViews.getListView(drafts.listViewType);
+            var cells = view.getRowData(new RowDoc(rows[0]));
+            Assert.Equal(view.Columns.Select(c => c.title), new[] { "", "Статус", "Доп. статус", "Файл", "Описание", "Создан" });
+            Assert.Equal("Черновик (не прошел ФЛК)", cells[1].text);
+            Assert.Equal("DRAFT.xml", cells[3].text);
+            Assert.Equal("05.03.2024 14:30", cells[5].text);
+            Assert.Equal("20240305143000", cells[5].sortTag);
+        }
+
+        [Fact]
+        public void FolderVariablesAreResolvedInsideOtherVariablesAndLeftAsIsWhenUnknown()
+        {
+            new TestEngine();
+            Assert.Equal("SELECT * FROM (SELECT D.*, T.DT_TYPE, T.DT_CODE, T.DT_VERSION FROM DOCS D LEFT JOIN DOC_TYPES T ON D.DOC_TYPE_ID=T.DT_ID WHERE D.DOC_INCOMING=0) AS VOD WHERE DOC_PURGED=0 AND DOC_ARCHIVED=0 AND DOC_STATE<>'DELETED' ${NOPE}",
+                GenericArmFolders.resolveVariables("SELECT * FROM ${V_OUT_DOCS} WHERE ${ACTIVE} ${NOPE}"));
+        }
+
+        [Fact]
+        public void SettingIsSavedToSettingsXmlAndReadOnTheNextStart()
+        {
+            TestEngine e = new TestEngine();
+            e.setSetting("Cryptography", "AutoCryptSigned", "true");
+            e.setSetting("NewSection", "Limit", "42");
+            e.closeDBConnection();
+            TestEngine next = new TestEngine();
+            Assert.True(next.getBoolSetting("Cryptography", "AutoCryptSigned", false));
+            Assert.Equal(42, next.getIntSetting("NewSection", "Limit", 0));
+            Assert.Equal("Courier.NET", next.getSetting("ProductInfo", "codename"));
+            Assert.Equal("dflt", next.getSetting("NoSection", "Key", "dflt"));
+            Assert.Equal("", next.getSetting("GP3", "NoKey"));
+            Assert.Equal(7, next.getIntSetting("Cryptography", "CheckCertChain", 7)); // не число
+            Assert.True(next.getBoolSetting("GUI", "NoKey", true));
+        }
+    }
+}
