@@ -231,10 +231,7 @@ namespace Courier.NET.DB
         public void recordToHashMap(DbDataReader reader, Dictionary<string, object> map, string[] columnNames)
         {
             for (int i = 0; i < columnNames.Length; i++)
-            {
-                object v = reader.GetValue(i);
-                map[columnNames[i]] = v is DBNull ? null : v;
-            }
+                map[columnNames[i]] = reader.GetValue(i); // NULL остается DBNull.Value
         }
 
         public string getNullableStrValue(DbDataReader reader, string field)
