@@ -318,7 +318,26 @@ namespace MelveLin.engine
         }
         #endregion
 
-        protected virtual void updateUpdaterFiles() { }
+        /// <summary>Запускает утилиту из настроек (Util Name=...); false, если ее нет</summary>
+        public bool runUtil(string name, bool silent)
+        {
+            foreach (XmlNode n in settings.GetElementsByTagName("Util"))
+                if (XmlUtil.getAttrValue(n, "Name") == name)
+                    return new UtilityRunner(n).runUtil(false) != null;
+            if (!silent) GenericArmGUI.getInstance()?.showWarningMessage("Не удалось найти утилиту " + name, null);
+            return false;
+        }
+
+        /// <summary>Новая версия программы обновления (CourierUpdater.ex_), оставленная обновлением, заменяет прежнюю</summary>
+        protected static void updateUpdaterFilesStatic()
+        {
+            string updater = Path.Combine(Application.StartupPath, "CourierUpdater");
+            if (!File.Exists(updater + ".ex_")) return;
+            if (File.Exists(updater + ".exe")) File.Delete(updater + ".exe");
+            File.Move(updater + ".ex_", updater + ".exe");
+        }
+
+        protected virtual void updateUpdaterFiles() { updateUpdaterFilesStatic(); }
         public virtual void setRequiredAppVersion(string reqVersion) { }
         public virtual string getUserLogin() { return null; }
         public virtual string getUserSupportIdentifier() { return getUserLogin(); }

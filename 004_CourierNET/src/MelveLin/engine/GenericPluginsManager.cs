@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using Courier.NET.engine;
 using MelveLin.GUI;
 using MelveLin.util;
 
@@ -107,7 +108,7 @@ namespace MelveLin.engine
         public IGenericArmDocumentPlugin getDocPlugin(IGenericArmDocument doc)
         {
             IGenericArmDocumentPlugin p = getDocPlugin(doc.docType, doc.Code, doc.version);
-            (p as IGenericDocPlugin)?.setDocument(doc);
+            p?.setDocument(doc);
             return p;
         }
     }

@@ -15,12 +15,6 @@ namespace MelveLin.engine
     /// <summary>Плагин панели фильтра папки</summary>
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class FilterPluginAttribute : Attribute { }
-    /// <summary>Плагин документа (тип, код, версия)</summary>
-    [AttributeUsage(AttributeTargets.Class)]
-    public sealed class CourierDocPluginAttribute : Attribute { }
-    /// <summary>Форма редактирования данных учетной записи своего типа</summary>
-    [AttributeUsage(AttributeTargets.Class)]
-    public sealed class CourierAbnFormAttribute : Attribute { }
 
     public interface IActionPlugin
     {
@@ -52,15 +46,38 @@ namespace MelveLin.engine
     public interface IGenericArmAbonent { }
 
     /// <summary>Плагин документа, через который движок выполняет действия над документом</summary>
-    public interface IGenericArmDocumentPlugin
+    public interface IGenericArmDocumentPlugin : Courier.NET.engine.IGenericDocPlugin
     {
-        Dictionary<string, object> multiDocContext { get; set; }
-        void setEngine(GenericArmEngine engine);
         bool isActionEnabled(string actionName);
         bool isActionVisible(string actionName);
         bool isActionAdvertised(string actionName);
-        bool performAction(string actionName, string parameter, params object[] targets);
+        bool performAction(string actionName, string parameter = "", params object[] targets);
     }
+
+    public interface ITreeFolderPlugin
+    {
+        bool isVisibleInCurrentMode();
+    }
+
+    public interface IFilterPlugin
+    {
+        void setGUIEnabled(bool enabled);
+        string getSQLFilterExpression();
+        Dictionary<string, object> getSQLFilterParams();
+    }
+}
+
+namespace Courier.NET.engine
+{
+    using MelveLin.engine;
+
+    /// <summary>Плагин документа (тип, код, версия)</summary>
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class CourierDocPluginAttribute : Attribute { }
+
+    /// <summary>Форма редактирования данных учетной записи своего типа</summary>
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class CourierAbnFormAttribute : Attribute { }
 
     public interface IGenericDocPlugin
     {
@@ -75,17 +92,5 @@ namespace MelveLin.engine
         GenericArmEngine getEngine();
         void setDocument(IGenericArmDocument document);
         IGenericArmDocument getDocument();
-    }
-
-    public interface ITreeFolderPlugin
-    {
-        bool isVisibleInCurrentMode();
-    }
-
-    public interface IFilterPlugin
-    {
-        void setGUIEnabled(bool enabled);
-        string getSQLFilterExpression();
-        Dictionary<string, object> getSQLFilterParams();
     }
 }
