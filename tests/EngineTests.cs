@@ -217,6 +217,23 @@ namespace Courier.NET.Tests
             Assert.Equal("", next.getSetting("GP3", "NoKey"));
             Assert.Equal(7, next.getIntSetting("Cryptography", "CheckCertChain", 7)); // не число
             Assert.True(next.getBoolSetting("GUI", "NoKey", true));
+            File.WriteAllText("updateSettings.xml", "<Settings><GUI WizardMode='false' /></Settings>");
+            next.updateSettings("updateSettings.xml");
+            Assert.False(File.Exists("updateSettings.xml"));
+            Assert.False(new TestEngine().getBoolSetting("GUI", "WizardMode", true));
+        }
+
+        [Fact]
+        public void FileVersionsAreCheckedAgainstTheChecklist()
+        {
+            TestEngine e = new TestEngine();
+            File.Copy(typeof(XmlUtil).Assembly.Location, "MelveLin.util.dll");
+            File.WriteAllText("checklist.xml", "<CheckList Version='6.1.0' DBVersion='12'><File Name='MelveLin.util.dll' /><File Name='a.txt' /></CheckList>");
+            Assert.True(e.checkFileVersions(true));
+            Assert.Equal("12", e.CurrentDBVersionFromCheckList);
+            Assert.False(e.checkFileVersions(false)); // a.txt нет
+            File.WriteAllText("checklist.xml", "<CheckList><File Name='MelveLin.util.dll' Version='999.0' /></CheckList>");
+            Assert.False(e.checkFileVersions(true));
         }
     }
 }

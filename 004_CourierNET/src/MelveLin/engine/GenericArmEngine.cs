@@ -262,23 +262,24 @@ namespace MelveLin.engine
         }
 
         /// <summary>
-        /// Сверяет версии файлов программы с checklist.xml (CheckList/File@Name,Version); quick - только exe и dll.
+        /// Сверяет версии файлов программы (каталог запуска - текущий) с checklist.xml (CheckList/File@Name,Version); quick - только exe и dll.
         /// Запоминает требуемую версию БД (CheckList@DBVersion).
         /// </summary>
         public bool checkFileVersions(bool quick)
         {
             XmlDocument doc = new XmlDocument();
-            doc.Load(Path.Combine(Application.StartupPath, "checklist.xml"));
+            doc.Load("checklist.xml");
             CurrentDBVersionFromCheckList = XmlUtil.getAttrValue(doc.DocumentElement, "DBVersion");
             bool ok = true;
             foreach (XmlNode f in doc.SelectNodes("/CheckList/File"))
             {
                 string name = XmlUtil.getAttrValue(f, "Name");
                 if (quick && !name.EndsWith(".exe", StringComparison.OrdinalIgnoreCase) && !name.EndsWith(".dll", StringComparison.OrdinalIgnoreCase)) continue;
-                string path = Path.Combine(Application.StartupPath, name);
+                string path = name;
                 string need = XmlUtil.getAttrValue(f, "Version");
                 string have = File.Exists(path) ? FileVersionInfo.GetVersionInfo(path).FileVersion ?? "" : null;
-                if (have == null || (need != "" && new Version(have) < new Version(need)))
+                Version h, n;
+                if (have == null || (Version.TryParse(need, out n) && (!Version.TryParse(have, out h) || h < n)))
                 {
                     RennefenLogger.warn("Файл " + name + (have == null ? " отсутствует" : " версии " + have + ", требуется " + need));
                     ok = false;
