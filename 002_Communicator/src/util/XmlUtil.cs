@@ -570,5 +570,13 @@ namespace MelveLin.util
             return nodes.Count > 0 ? nodes[0].InnerText : defaultValue;
         }
 
+        public static byte[] getXmlByteArray(XmlDocument xml, Encoding encoding, bool makeIndents, string indentChars)
+        {
+            MemoryStream ms = new MemoryStream();
+            using (XmlWriter w = XmlWriter.Create(ms, new XmlWriterSettings { Encoding = encoding ?? Encoding.GetEncoding(1251), Indent = makeIndents, IndentChars = indentChars }))
+                xml.WriteTo(w);
+            return ms.ToArray();
+        }
+
     }
 }

@@ -9,6 +9,7 @@ namespace CourierNETLib.Properties
         static readonly Settings defaultInstance = (Settings)Synchronized(new Settings());
         public static Settings Default { get { return defaultInstance; } }
 
+        [UserScopedSetting, DefaultSettingValue("")] public string DBPWD { get { return (string)this["DBPWD"]; } set { this["DBPWD"] = value; } }
         [UserScopedSetting, DefaultSettingValue("")] public string Theme { get { return (string)this["Theme"]; } set { this["Theme"] = value; } }
         [UserScopedSetting, DefaultSettingValue("")] public string UserDBLogin { get { return (string)this["UserDBLogin"]; } set { this["UserDBLogin"] = value; } }
         [UserScopedSetting, DefaultSettingValue("")] public string ListViewsState { get { return (string)this["ListViewsState"]; } set { this["ListViewsState"] = value; } }
@@ -37,6 +38,7 @@ namespace CourierNETLib.Properties
         [UserScopedSetting, DefaultSettingValue("0")] public int ExtFileDialog_filterByDate_SelectedIndex_RS { get { return (int)this["ExtFileDialog_filterByDate_SelectedIndex_RS"]; } set { this["ExtFileDialog_filterByDate_SelectedIndex_RS"] = value; } }
         [UserScopedSetting, DefaultSettingValue("0")] public int ExtFileDialog_filterByDate_SelectedIndex_SF { get { return (int)this["ExtFileDialog_filterByDate_SelectedIndex_SF"]; } set { this["ExtFileDialog_filterByDate_SelectedIndex_SF"] = value; } }
         [UserScopedSetting, DefaultSettingValue("0")] public int ExtFileDialog_filterByDate_SelectedIndex_SVERKA { get { return (int)this["ExtFileDialog_filterByDate_SelectedIndex_SVERKA"]; } set { this["ExtFileDialog_filterByDate_SelectedIndex_SVERKA"] = value; } }
+        [UserScopedSetting, DefaultSettingValue("False")] public bool RememberPassword { get { return (bool)this["RememberPassword"]; } set { this["RememberPassword"] = value; } }
         [UserScopedSetting, DefaultSettingValue("False")] public bool SimpleMode { get { return (bool)this["SimpleMode"]; } set { this["SimpleMode"] = value; } }
         [UserScopedSetting, DefaultSettingValue("True")] public bool MultiUserGUIUpdate { get { return (bool)this["MultiUserGUIUpdate"]; } set { this["MultiUserGUIUpdate"] = value; } }
         [UserScopedSetting, DefaultSettingValue("False")] public bool DisableOneWindowMode { get { return (bool)this["DisableOneWindowMode"]; } set { this["DisableOneWindowMode"] = value; } }

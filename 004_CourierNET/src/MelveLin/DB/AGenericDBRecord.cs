@@ -194,7 +194,7 @@ namespace Courier.NET.DB
             return res;
         }
 
-        public static List<T> getAll<T>(string where, string orderBy, params object[] prms) where T : AGenericDBRecord, new()
+        public static List<T> getAll<T>(string where, string orderBy = null, params object[] prms) where T : AGenericDBRecord, new()
         {
             T proto = new T();
             string sql = "SELECT * FROM " + proto.getTableName();

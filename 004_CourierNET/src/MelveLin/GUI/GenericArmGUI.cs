@@ -37,7 +37,7 @@ namespace MelveLin.GUI
             MessageBox.Show(msg + (ex == null ? "" : "\r\n" + ex.Message), GenericArmEngine.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error);
         }
 
-        public virtual bool showConfirmDlg(string msg, string title)
+        public virtual bool showConfirmDlg(string msg, string title = null)
         {
             return MessageBox.Show(msg, title ?? GenericArmEngine.ProductName, MessageBoxButtons.OKCancel, MessageBoxIcon.Question) == DialogResult.OK;
         }
