@@ -3,7 +3,6 @@ using Courier.NET.engine;
 using System.Data.Common;
 using System.Data.SqlClient;
 using MelveLin.util;
-using Courier.NET.util;
 
 namespace Courier.NET.DB
 {

@@ -2,7 +2,6 @@ using System;
 using MelveLin.util;
 using MelveLin.engine;
 using System.Data.Common;
-using Courier.NET.util;
 using System.Data.SqlClient;
 using Courier.NET.engine;
 using System.Security.Cryptography.X509Certificates;

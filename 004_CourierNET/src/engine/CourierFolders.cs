@@ -5,7 +5,6 @@ using System.Data.SqlClient;
 using MelveLin.GUI;
 using Courier.NET.GUI;
 using Courier.NET.VisualComponents;
-using Courier.NET.Components;
 
 namespace Courier.NET.engine
 {

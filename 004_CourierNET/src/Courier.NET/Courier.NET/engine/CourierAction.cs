@@ -4,14 +4,9 @@ namespace Courier.NET.engine
     using System.Threading;
     using MelveLin.engine;
     using MelveLin.util;
-    using Courier.NET.dlg;
-    using Courier.NET.util;
     using Courier.NET.DB;
     using CourierNETLib.DB;
     using MelveLin.GUI;
-    using Courier.NET.dlg.dsigwizard;
-    using Courier.NET.dlg.zipwizard;
-    using Courier.NET.util.additionalSignature;
     using Courier.NET.GUI;
 
 	/**

@@ -7,7 +7,6 @@ namespace Courier.NET.engine
     using MelveLin.util;
     using Courier.NET.GUI;
     using System.Windows.Forms;
-    using Courier.NET.util;
     using System.Runtime.Serialization.Formatters.Binary;
     using System.IO;
 

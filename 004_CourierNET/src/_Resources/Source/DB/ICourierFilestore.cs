@@ -6,10 +6,8 @@ using MelveLin.GUI;
 using MelveLin.util;
 using Courier.NET.GUI;
 using Courier.NET.VisualComponents;
-using Courier.NET.properties;
 using MelveLin;
 using Courier.NET.engine;
-using CourierNETLib.util;
 
 namespace Courier.NET.DB
 {
