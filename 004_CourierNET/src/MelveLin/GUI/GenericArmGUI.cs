@@ -9,7 +9,7 @@ namespace MelveLin.GUI
     /// Основа GUI АРМ: сообщения пользователю и выбранные документы. Здесь - то, что нужно движку;
     /// главная форма, дерево папок и списки дополняются вместе с GUI программы.
     /// </summary>
-    public class GenericArmGUI
+    public partial class GenericArmGUI
     {
         protected static GenericArmGUI instance;
         public GenericArmEngine engine;
@@ -20,7 +20,7 @@ namespace MelveLin.GUI
 
         public static GenericArmActions ActionList { get { return GenericArmEngine.ActionList; } }
 
-        public virtual List<IGenericArmDocument> getSelectedDocs() { return new List<IGenericArmDocument>(); }
+        public virtual List<IGenericArmDocument> getSelectedDocs() { return getSelectedListDocs(); }
 
         public virtual void showMessage(string msg, Exception ex = null)
         {

@@ -10,7 +10,7 @@ namespace MelveLin.GUI
     {
         public Label StateLabel;
         public ProgressBar Progress;
-        public ProgressBar SubProgress;
+        public Label SubStateLabel;
 
         public ProgressForm()
         {
@@ -22,8 +22,8 @@ namespace MelveLin.GUI
             Size = new Size(420, 120);
             StateLabel = new Label { Left = 10, Top = 8, Width = 390, Height = 20 };
             Progress = new ProgressBar { Left = 10, Top = 32, Width = 390, Height = 18 };
-            SubProgress = new ProgressBar { Left = 10, Top = 56, Width = 390, Height = 10, Visible = false };
-            Controls.AddRange(new Control[] { StateLabel, Progress, SubProgress });
+            SubStateLabel = new Label { Left = 10, Top = 56, Width = 390, Height = 20, ForeColor = Color.Gray };
+            Controls.AddRange(new Control[] { StateLabel, Progress, SubStateLabel });
         }
 
         /// <summary>Текст и процент выполнения; percent &lt; 0 - объем неизвестен.</summary>
@@ -31,6 +31,7 @@ namespace MelveLin.GUI
         {
             Text = text;
             StateLabel.Text = text;
+            SubStateLabel.Text = "";
             if (percent < 0) Progress.Style = ProgressBarStyle.Marquee;
             else
             {
@@ -39,10 +40,10 @@ namespace MelveLin.GUI
             }
         }
 
-        public void setSubProgress(int percent)
+        /// <summary>Текущий шаг внутри операции.</summary>
+        public void setSubState(string text)
         {
-            SubProgress.Visible = percent >= 0;
-            if (percent >= 0) SubProgress.Value = System.Math.Min(100, percent);
+            SubStateLabel.Text = text;
         }
     }
 }
