@@ -182,7 +182,6 @@ namespace MelveLin.GUI
         {
             int selectId = relatedList ? (getSelectedDocument() == null ? 0 : getSelectedDocument().Id) : lastSelectedDocId;
             list.BeginUpdate();
-            list.ListViewItemSorter = null;
             list.Items.Clear();
             ListViewItem toSelect = null;
             try
@@ -271,10 +270,19 @@ namespace MelveLin.GUI
             }
         }
 
+        /// <summary>Переставляет строки списка (сортировка самим списком не везде переставляет Items).</summary>
         protected void sortDocList(ListView list)
         {
-            list.ListViewItemSorter = new DocListComparer(currSortByN, currSortAsc);
-            list.Sort();
+            ListViewItem[] items = new ListViewItem[list.Items.Count];
+            list.Items.CopyTo(items, 0);
+            ListViewItem[] selected = new ListViewItem[list.SelectedItems.Count];
+            list.SelectedItems.CopyTo(selected, 0);
+            Array.Sort(items, new DocListComparer(currSortByN, currSortAsc).Compare);
+            list.BeginUpdate();
+            list.Items.Clear();
+            list.Items.AddRange(items);
+            foreach (ListViewItem item in selected) item.Selected = true;
+            list.EndUpdate();
         }
 
         /// <summary>Стрелка направления сортировки в заголовке столбца.</summary>
