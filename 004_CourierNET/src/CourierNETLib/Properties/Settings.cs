@@ -12,8 +12,6 @@ namespace CourierNETLib.Properties
         [UserScopedSetting, DefaultSettingValue("")] public string DBPWD { get { return (string)this["DBPWD"]; } set { this["DBPWD"] = value; } }
         [UserScopedSetting, DefaultSettingValue("")] public string Theme { get { return (string)this["Theme"]; } set { this["Theme"] = value; } }
         [UserScopedSetting, DefaultSettingValue("")] public string UserDBLogin { get { return (string)this["UserDBLogin"]; } set { this["UserDBLogin"] = value; } }
-        [UserScopedSetting, DefaultSettingValue("")] public string DBPWD { get { return (string)this["DBPWD"]; } set { this["DBPWD"] = value; } }
-        [UserScopedSetting, DefaultSettingValue("False")] public bool RememberPassword { get { return (bool)this["RememberPassword"]; } set { this["RememberPassword"] = value; } }
         [UserScopedSetting, DefaultSettingValue("")] public string ListViewsState { get { return (string)this["ListViewsState"]; } set { this["ListViewsState"] = value; } }
         [UserScopedSetting, DefaultSettingValue("")] public string HttpProxyPwd { get { return (string)this["HttpProxyPwd"]; } set { this["HttpProxyPwd"] = value; } }
         [UserScopedSetting, DefaultSettingValue("")] public string ExtraParams { get { return (string)this["ExtraParams"]; } set { this["ExtraParams"] = value; } }
