@@ -120,11 +120,6 @@ namespace MelveLin.GUI
             return MessageBox.Show(owner, msg, title ?? GenericArmEngine.ProductName, buttons, icon);
         }
 
-        public bool showConfirmDlg(string msg)
-        {
-            return showConfirmDlg(msg, null);
-        }
-
         public bool showConfirmDlgYesNo(string msg, string title = null)
         {
             return showDialogBoxStatic(msg, title, MessageBoxButtons.YesNo, MessageBoxIcon.Question, mainForm) == DialogResult.Yes;

@@ -1,0 +1,16 @@
+using System;
+
+namespace CourierNETLib
+{
+    /// <summary>
+    /// Точка входа Courier.NET.exe: весь запуск - в CourierLauncher.start().
+    /// </summary>
+    static class Program
+    {
+        [STAThread]
+        static void Main()
+        {
+            CourierLauncher.start();
+        }
+    }
+}
