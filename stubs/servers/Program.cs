@@ -1,4 +1,4 @@
-// Starts the loopback stand-ins: StubServers.exe <mailRoot> <pop3Port> <httpPort> login:password [login:password ...]
+// Starts the loopback stand-ins: StubServers.exe <mailRoot> <pop3Port> <httpPort> <smtpPort> login:password [login:password ...]
 using System;
 using System.Threading;
 
@@ -9,13 +9,13 @@ namespace StubServers
         static void Main(string[] args)
         {
             SoedServer soed = new SoedServer(args[0]);
-            for (int i = 3; i < args.Length; i++)
+            for (int i = 4; i < args.Length; i++)
             {
                 string[] a = args[i].Split(new[] { ':' }, 2);
                 soed.Accounts[a[0]] = a[1];
             }
-            soed.Start(int.Parse(args[1]), int.Parse(args[2]));
-            Console.WriteLine("SOED stand-in: POP3 127.0.0.1:" + soed.Pop3Port + ", portal http://127.0.0.1:" + soed.HttpPort);
+            soed.Start(int.Parse(args[1]), int.Parse(args[2]), int.Parse(args[3]));
+            Console.WriteLine("SOED stand-in: POP3 127.0.0.1:" + soed.Pop3Port + ", SMTP 127.0.0.1:" + soed.SmtpPort + ", portal http://127.0.0.1:" + soed.HttpPort);
             Thread.Sleep(Timeout.Infinite);
         }
     }

@@ -1,5 +1,6 @@
-// Stand-in for the SOED exchange servers on loopback: the POP3 mail server (with the SOED command QSTAT) and the
-// HTTP portal's message list. Every answer is computed from the message files it holds: <mailRoot>/<login>/*.
+// Stand-in for the SOED exchange servers on loopback: the POP3 mail server (with the SOED command QSTAT), the SMTP
+// server (SoedSmtp.cs) and the HTTP portal: message list here, registration calls in SoedRegistration.cs.
+// Every answer is computed from the files it holds: messages in <mailRoot>/<login>/*, registrations in <mailRoot>/reginfo/.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -11,15 +12,16 @@ using System.Threading;
 
 namespace StubServers
 {
-    public class SoedServer : IDisposable
+    public partial class SoedServer : IDisposable
     {
         public readonly string MailRoot;
         public readonly Dictionary<string, string> Accounts = new Dictionary<string, string>();
         public bool SupportsQStat = true;
         public int Pop3Port { get; private set; }
         public int HttpPort { get; private set; }
+        public int SmtpPort { get; private set; }
 
-        TcpListener pop3;
+        TcpListener pop3, smtp;
         HttpListener http;
         static readonly Encoding cp1251 = Encoding.GetEncoding(1251);
 
@@ -28,12 +30,12 @@ namespace StubServers
             MailRoot = mailRoot;
         }
 
-        public void Start(int pop3Port, int httpPort)
+        public void Start(int pop3Port, int httpPort, int smtpPort = 0)
         {
-            pop3 = new TcpListener(IPAddress.Loopback, pop3Port);
-            pop3.Start();
+            smtp = listen(smtpPort, "220 127.0.0.1 SOED ESMTP ready", serveSmtp);
+            SmtpPort = ((IPEndPoint)smtp.LocalEndpoint).Port;
+            pop3 = listen(pop3Port, "+OK SOED POP3 ready", servePop3);
             Pop3Port = ((IPEndPoint)pop3.LocalEndpoint).Port;
-            new Thread(acceptPop3) { IsBackground = true }.Start();
 
             HttpPort = httpPort != 0 ? httpPort : freePort();
             http = new HttpListener();
@@ -64,57 +66,93 @@ namespace StubServers
             return login != null && Accounts.TryGetValue(login, out pwd) && pwd == password;
         }
 
-        void acceptPop3()
+        static TcpListener listen(int port, string greeting, Action<StreamReader, StreamWriter> serve)
         {
-            try
+            TcpListener l = new TcpListener(IPAddress.Loopback, port);
+            l.Start();
+            new Thread(() =>
             {
-                while (true)
+                try
                 {
-                    TcpClient c = pop3.AcceptTcpClient();
-                    new Thread(() => servePop3(c)) { IsBackground = true }.Start();
+                    while (true)
+                    {
+                        TcpClient c = l.AcceptTcpClient();
+                        new Thread(() => session(c, greeting, serve)) { IsBackground = true }.Start();
+                    }
                 }
-            }
-            catch (Exception) { }
+                catch (Exception) { }
+            }) { IsBackground = true }.Start();
+            return l;
         }
 
-        void servePop3(TcpClient client)
+        static void session(TcpClient client, string greeting, Action<StreamReader, StreamWriter> serve)
         {
             using (client)
             using (NetworkStream s = client.GetStream())
             {
-                StreamReader r = new StreamReader(s, cp1251);
                 StreamWriter w = new StreamWriter(s, cp1251) { NewLine = "\r\n", AutoFlush = true };
-                w.WriteLine("+OK SOED POP3 ready");
-                string user = null;
-                bool authed = false;
-                string line;
-                while ((line = r.ReadLine()) != null)
+                try
                 {
-                    string[] p = line.Split(new[] { ' ' }, 2);
-                    string cmd = p[0].ToUpperInvariant(), arg = p.Length > 1 ? p[1] : "";
-                    if (cmd == "QUIT") { w.WriteLine("+OK bye"); return; }
-                    if (cmd == "USER") { user = arg; w.WriteLine("+OK"); }
-                    else if (cmd == "PASS")
-                    {
-                        authed = authorized(user, arg);
-                        w.WriteLine(authed ? "+OK logged in" : "-ERR invalid login or password");
-                    }
-                    else if (!authed) w.WriteLine("-ERR not authenticated");
-                    else if (cmd == "STAT" || (cmd == "QSTAT" && SupportsQStat))
-                    {
-                        List<FileInfo> m = Messages(user);
-                        w.WriteLine("+OK " + m.Count + " " + m.Sum(f => f.Length));
-                    }
-                    else if (cmd == "LIST")
-                    {
-                        List<FileInfo> m = Messages(user);
-                        w.WriteLine("+OK " + m.Count + " messages");
-                        for (int i = 0; i < m.Count; i++)
-                            w.WriteLine((i + 1) + " " + m[i].Length);
-                        w.WriteLine(".");
-                    }
-                    else w.WriteLine("-ERR unknown command");
+                    w.WriteLine(greeting);
+                    serve(new StreamReader(s, cp1251), w);
                 }
+                catch (Exception) { } // клиент оборвал соединение или прислал негодную команду
+            }
+        }
+
+        void servePop3(StreamReader r, StreamWriter w)
+        {
+            string user = null;
+            List<FileInfo> box = null; // ящик на время сеанса; удаленные (DELE) стираются по QUIT
+            HashSet<int> deleted = new HashSet<int>();
+            string line;
+            while ((line = r.ReadLine()) != null)
+            {
+                string[] p = line.Split(new[] { ' ' }, 2);
+                string cmd = p[0].ToUpperInvariant(), arg = p.Length > 1 ? p[1] : "";
+                string[] a = arg.Split(' ');
+                int n;
+                FileInfo msg = int.TryParse(a[0], out n) && box != null && n >= 1 && n <= box.Count && !deleted.Contains(n) ? box[n - 1] : null;
+                if (cmd == "QUIT")
+                {
+                    foreach (int d in deleted) box[d - 1].Delete();
+                    w.WriteLine("+OK bye"); return;
+                }
+                if (cmd == "USER") { user = arg; w.WriteLine("+OK"); }
+                else if (cmd == "PASS")
+                {
+                    box = authorized(user, arg) ? Messages(user) : null;
+                    w.WriteLine(box != null ? "+OK logged in" : "-ERR invalid login or password");
+                }
+                else if (box == null) w.WriteLine("-ERR not authenticated");
+                else if (cmd == "STAT" || (cmd == "QSTAT" && SupportsQStat))
+                {
+                    List<FileInfo> m = box.Where((f, i) => !deleted.Contains(i + 1)).ToList();
+                    w.WriteLine("+OK " + m.Count + " " + m.Sum(f => f.Length));
+                }
+                else if ((cmd == "LIST" || cmd == "UIDL") && arg != "")
+                    w.WriteLine(msg == null ? "-ERR no such message" : "+OK " + n + " " + (cmd == "LIST" ? msg.Length.ToString() : msg.Name));
+                else if (cmd == "LIST" || cmd == "UIDL")
+                {
+                    w.WriteLine("+OK");
+                    for (int i = 1; i <= box.Count; i++)
+                        if (!deleted.Contains(i)) w.WriteLine(i + " " + (cmd == "LIST" ? box[i - 1].Length.ToString() : box[i - 1].Name));
+                    w.WriteLine(".");
+                }
+                else if (cmd == "NOOP") w.WriteLine("+OK");
+                else if (cmd == "RSET") { deleted.Clear(); w.WriteLine("+OK"); }
+                else if (msg == null && (cmd == "RETR" || cmd == "TOP" || cmd == "DELE")) w.WriteLine("-ERR no such message");
+                else if (cmd == "DELE") { deleted.Add(n); w.WriteLine("+OK message " + n + " deleted"); }
+                else if (cmd == "RETR" || (cmd == "TOP" && a.Length > 1))
+                {
+                    // TOP n k: заголовки, пустая строка и k строк тела
+                    string[] lines = File.ReadAllLines(msg.FullName, cp1251);
+                    int count = cmd == "RETR" ? lines.Length : Math.Min(lines.Length, Array.IndexOf(lines, "") + 1 + int.Parse(a[1]));
+                    w.WriteLine("+OK " + msg.Length + " octets");
+                    foreach (string l in lines.Take(count)) w.WriteLine(l.StartsWith(".") ? "." + l : l);
+                    w.WriteLine(".");
+                }
+                else w.WriteLine("-ERR unknown command");
             }
         }
 
@@ -127,7 +165,9 @@ namespace StubServers
                     HttpListenerContext ctx = http.GetContext();
                     string body;
                     string email = ctx.Request.Headers["Email"];
-                    if (ctx.Request.Url.AbsolutePath != "/Mail/ReadMessageList")
+                    if (ctx.Request.Url.AbsolutePath.StartsWith("/Registration/"))
+                        body = registration(ctx.Request.Url.AbsolutePath.Substring(14), ctx.Request);
+                    else if (ctx.Request.Url.AbsolutePath != "/Mail/ReadMessageList")
                         body = "<Result><Error>Неизвестный запрос " + ctx.Request.Url.AbsolutePath + "</Error></Result>";
                     else if (!authorized(email, ctx.Request.Headers["Password"]))
                         body = "<Result><Error>Неверный адрес или пароль</Error></Result>";
@@ -148,6 +188,7 @@ namespace StubServers
         public void Dispose()
         {
             if (pop3 != null) pop3.Stop();
+            if (smtp != null) smtp.Stop();
             if (http != null) http.Close();
         }
     }

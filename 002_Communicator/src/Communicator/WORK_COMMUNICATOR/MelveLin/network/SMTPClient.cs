@@ -149,7 +149,7 @@ namespace MelveLin.network
             //  Вытаскиваем запрошенный сервером код
             string shash = LastServerResponse.Substring(4);
             shash = decodeFromBase64(shash);
-            shash = UserName + " " + this.HMAC_MD5(shash, Password);
+            shash = UserName + " " + this.HMAC_MD5(Password, shash).ToLower(); // RFC 2195: ключ - пароль, hex строчными
             // Отправляем код 
             writeLine(this.encodeToBase64(shash));
             return (readServerResponse() == 235);
@@ -175,7 +175,7 @@ namespace MelveLin.network
         // helo
         protected bool helo()
         {
-            this.writeLine("HELO " + Environment.GetEnvironmentVariable("COMPUTERNAME"));
+            this.writeLine("HELO " + Environment.MachineName);
             int code = this.readServerResponse();
             return (code >= 250 && code <= 259);
         }
@@ -184,7 +184,7 @@ namespace MelveLin.network
         // ehlo()
         protected bool ehlo()
         {
-            writeLine("EHLO " + Environment.GetEnvironmentVariable("COMPUTERNAME"));
+            writeLine("EHLO " + Environment.MachineName);
             int code=readServerResponse();
             readServerCapabilities();
             return (code >= 250 && code <= 259);
@@ -275,6 +275,8 @@ namespace MelveLin.network
             if (code != 354)
                 return false;
 
+            System.Text.Encoding latin1 = System.Text.Encoding.GetEncoding(28591); // dot-stuffing (RFC 5321, 4.5.2)
+            content = latin1.GetBytes(("\n" + latin1.GetString(content)).Replace("\n.", "\n..").Substring(1));
             int cts = content.Length;
             if (cts < 4096)
                 stream.Write(content, 0, cts);

@@ -112,5 +112,37 @@ namespace MelveLin.network
             return tr.ReadToEnd();                  
         }
 
+        //-----------------------------------------------
+        // Регистрационная информация абонента портала (REGINFO; ERROR, если не найден),
+        // сертификаты - с телами только при withCerts
+        public XmlDocument getRegInfo(string subjId, string abnType, bool withCerts)
+        {
+            HttpWebRequest request1 = this.getRequest("/Registration/GetRegInfo?SubjectIdentifier=" + Uri.EscapeDataString(subjId)
+                + "&AbnType=" + Uri.EscapeDataString(abnType) + "&WithCertificates=" + (withCerts ? "true" : "false"));
+            return processResult(request1.GetResponse());
+        }
+
+        //-----------------------------------------------
+        // Поиск контрагента по ИНН и КПП (REGINFO без тел сертификатов; ERROR с ErrorType ABN_NOT_FOUND, если нет)
+        public XmlDocument getContragentInfo(string abnType, string inn, string kpp)
+        {
+            HttpWebRequest request1 = this.getRequest("/Registration/GetContragentInfo?AbnType=" + Uri.EscapeDataString(abnType)
+                + "&INN=" + Uri.EscapeDataString(inn ?? "") + "&KPP=" + Uri.EscapeDataString(kpp ?? ""));
+            return processResult(request1.GetResponse());
+        }
+
+        //-----------------------------------------------
+        // Отправка подписанной (PKCS#7) регистрационной информации: ответ с атрибутом success и замечаниями, или ERROR
+        public XmlDocument sendRegInfo(byte[] signedData)
+        {
+            HttpWebRequest request1 = this.getRequest("/Registration/SendRegInfo");
+            request1.Method = "POST";
+            request1.ContentType = "application/pkcs7-mime";
+            request1.ContentLength = signedData.Length;
+            using (Stream s = request1.GetRequestStream())
+                s.Write(signedData, 0, signedData.Length);
+            return processResult(request1.GetResponse());
+        }
+
     }
 }

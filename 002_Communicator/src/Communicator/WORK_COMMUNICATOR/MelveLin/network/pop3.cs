@@ -212,7 +212,7 @@ namespace MelveLin.network
             while (!line.Equals("."))
             {
                 currentMessageTransferredSize += line.Length + 2;
-                sb.AppendLine(line);
+                sb.AppendLine(line.StartsWith(".") ? line.Substring(1) : line); // dot-unstuffing (RFC 1939)
                 line = readLine();
                 if (OnTransferProgress != null)
                     OnTransferProgress(currentMessageTransferredSize);

@@ -1,0 +1,132 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net.Sockets;
+using System.Security.Cryptography.Pkcs;
+using System.Security.Cryptography.X509Certificates;
+using System.Text;
+using System.Xml;
+using MelveLin.network;
+using MelveLin.util;
+using StubServers;
+using Xunit;
+
+namespace Courier.NET.Tests
+{
+    public class ExchangeBaseTests : IDisposable
+    {
+        readonly string dir = Path.Combine(Path.GetTempPath(), "exchange-" + Guid.NewGuid().ToString("N"));
+        readonly SoedServer soed;
+
+        public ExchangeBaseTests()
+        {
+            Directory.CreateDirectory(dir);
+            soed = new SoedServer(dir);
+            soed.Accounts["org@soed.test"] = "secret";
+            soed.Accounts["pfr@soed.test"] = "pfr";
+            soed.Start(0, 0);
+        }
+
+        public void Dispose() { soed.Dispose(); Directory.Delete(dir, true); }
+
+        SMTPClient smtp(string authType, string pwd = "secret")
+        {
+            SMTPClient c = new SMTPClient(new TcpClient()) { UserName = "org@soed.test", Password = pwd, AuthType = authType };
+            c.connect("127.0.0.1", soed.SmtpPort, 5000, 5000);
+            return c;
+        }
+
+        POP3Client pop3(string pwd = "pfr")
+        {
+            POP3Client c = new POP3Client(new TcpClient()) { UserName = "pfr@soed.test", Password = pwd };
+            c.connect("127.0.0.1", soed.Pop3Port, 5000, 5000);
+            return c;
+        }
+
+        [Theory]
+        [InlineData(SMTPClient.AUTH_LOGIN)]
+        [InlineData(SMTPClient.AUTH_CRAMMD5)]
+        public void MailSentBySmtpIsRetrievedByPop3(string auth)
+        {
+            string msg = "From: org@soed.test\r\nSubject: отчет\r\n\r\n.line starting with a dot\r\n.\r\nend\r\n";
+            byte[] content = Encoding.GetEncoding(1251).GetBytes(msg);
+            SMTPClient s = smtp(auth);
+            Assert.True(s.login(), s.LastServerResponse);
+            Assert.True(s.sendMail("org@soed.test", "pfr@soed.test", content.Length, content), s.LastServerResponse);
+            Assert.True(s.quit());
+            POP3Client p = pop3();
+            Assert.True(p.login());
+            Assert.True(p.stat());
+            Assert.Equal(1, p.TotalMsgCount);
+            Assert.Equal(msg, p.retrieveMessage(1).Replace("\r\n", "\n").Replace("\n", "\r\n"));
+            Assert.True(p.deleteMessage(1));
+            Assert.True(p.quit());
+            Assert.Empty(soed.Messages("pfr@soed.test"));
+        }
+
+        [Fact]
+        public void WrongLoginOrNoLoginIsRefused()
+        {
+            Assert.False(smtp(SMTPClient.AUTH_LOGIN, "wrong").login());
+            Assert.False(smtp(SMTPClient.AUTH_CRAMMD5, "wrong").login());
+            SMTPClient s = smtp(SMTPClient.AUTH_NONE);
+            Assert.True(s.login());
+            Assert.False(s.sendMail("org@soed.test", "pfr@soed.test", 1, new byte[] { 65 }));
+            Assert.StartsWith("530", s.LastServerResponse);
+            Assert.False(pop3("wrong").login());
+            Assert.Empty(soed.Messages("pfr@soed.test"));
+        }
+
+        [Fact]
+        public void PortalKeepsRegistrationAndRefusesForeignSigner()
+        {
+            X509Certificate2 own = makeCert("own"), foreign = makeCert("foreign");
+            SOEDHttpPortalClient portal = new SOEDHttpPortalClient { Url = "http://127.0.0.1:" + soed.HttpPort };
+            Assert.Equal("true", portal.sendRegInfo(regInfoPackage(own)).DocumentElement.GetAttribute("success"));
+
+            XmlElement reg = portal.getRegInfo("SUBJ-1", "Страхователь", false).DocumentElement;
+            Assert.Equal("REGINFO", reg.Name);
+            Assert.Equal("ООО Ромашка", reg.GetAttribute("ABN_NAME"));
+            Assert.Equal("087001", reg.GetAttribute("ABN_KPP")); // код участка ПФР страхователя
+            XmlElement cert = (XmlElement)reg.GetElementsByTagName("CERTIFICATE")[0];
+            Assert.Equal(own.Thumbprint, cert.GetAttribute("ASG_SIGN_STAMP"));
+            Assert.Equal("1", cert.GetAttribute("ASG_CRYPT_FLAG"));
+            Assert.Equal("", cert.InnerText);
+            cert = (XmlElement)portal.getRegInfo("SUBJ-1", "Страхователь", true).GetElementsByTagName("CERTIFICATE")[0];
+            Assert.Equal(own.RawData, Convert.FromBase64String(cert.InnerText));
+
+            Assert.Equal("SUBJ-1", portal.getContragentInfo("Страхователь", "7701000001", "087001").DocumentElement.GetAttribute("ABN_SUBJECT_IDENTIFIER"));
+            Assert.Equal("ABN_NOT_FOUND", portal.getContragentInfo("Страхователь", "7701000002", "").DocumentElement.GetAttribute("ErrorType"));
+            Assert.Equal("ABN_NOT_FOUND", portal.getRegInfo("SUBJ-1", "Респондент", false).DocumentElement.GetAttribute("ErrorType"));
+            Assert.Equal("ACCESS_DENIED", portal.sendRegInfo(regInfoPackage(foreign)).DocumentElement.GetAttribute("ErrorType"));
+        }
+
+        // Пакет, как его собирает CourierAbonent.getXmlRegInfoPackage: XML абонента, подписанный с вложенными данными
+        static byte[] regInfoPackage(X509Certificate2 cert)
+        {
+            XmlDocument doc = new XmlDocument();
+            doc.LoadXml("<Абонент ABN_CODE='087-001-000001' ABN_NAME='ООО Ромашка' ABN_TYPE='Страхователь' ABN_IDENTIFIER='SUBJ-1'"
+                + " ABN_EMAIL='org@soed.test' ABN_CARD_ID='7701000001' ABN_EXT_INFO='&lt;extInfo&gt;&lt;КодУчасткаПФР&gt;087001&lt;/КодУчасткаПФР&gt;&lt;/extInfo&gt;'>"
+                + "<Сертификаты><Сертификат CERT_SIGN_STAMP='" + cert.Thumbprint + "' CERT_SIGN_RIGHTS='8' CERT_CRYPT_FLAG='True'>"
+                + Convert.ToBase64String(cert.RawData) + "</Сертификат></Сертификаты></Абонент>");
+            SignedCms cms = new SignedCms(new ContentInfo(XmlUtil.getXmlByteArray(doc, null, false, " ")), false);
+            cms.ComputeSignature(new CmsSigner(cert));
+            return cms.Encode();
+        }
+
+        X509Certificate2 makeCert(string cn)
+        {
+            string key = Path.Combine(dir, cn + ".key"), pem = Path.Combine(dir, cn + ".pem"), pfx = Path.Combine(dir, cn + ".pfx");
+            openssl("req -x509 -newkey rsa:2048 -nodes -days 2 -subj /CN=" + cn + " -keyout " + key + " -out " + pem);
+            openssl("pkcs12 -export -inkey " + key + " -in " + pem + " -out " + pfx + " -passout pass:1 -keypbe PBE-SHA1-3DES -certpbe PBE-SHA1-3DES -macalg sha1");
+            return new X509Certificate2(pfx, "1");
+        }
+
+        static void openssl(string args)
+        {
+            Process p = Process.Start(new ProcessStartInfo("openssl", args) { UseShellExecute = false, RedirectStandardError = true });
+            p.StandardError.ReadToEnd();
+            p.WaitForExit();
+        }
+    }
+}
