@@ -858,11 +858,11 @@ namespace Courier.NET
             this.MenuAndLogoPanel.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Percent, 100F));
             this.MenuAndLogoPanel.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.AutoSize));
             this.MenuAndLogoPanel.Dock = System.Windows.Forms.DockStyle.Top;
-            this.MenuAndLogoPanel.AutoSize = true;
+            this.MenuAndLogoPanel.Height = 30;
             this.MenuAndLogoPanel.Controls.Add(this.MainMenu, 0, 0);
             this.MenuAndLogoPanel.Controls.Add(this.LogoBox, 1, 0);
             this.MainMenu.Dock = System.Windows.Forms.DockStyle.Fill;
-            this.LogoBox.Size = new System.Drawing.Size(120, 40);
+            this.LogoBox.Size = new System.Drawing.Size(120, 28);
             this.LogoBox.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
             this.LogoBox.Visible = false;
             // Панель инструментов и рабочая область
@@ -870,6 +870,7 @@ namespace Courier.NET
             this.MainToolBar.Dock = System.Windows.Forms.DockStyle.None;
             this.MainToolBar.Location = new System.Drawing.Point(3, 0);
             this.toolStripContainer1.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.toolStripContainer1.Size = new System.Drawing.Size(1000, 600);
             this.toolStripContainer1.TopToolStripPanel.Controls.Add(this.MainToolBar);
             this.toolStripContainer1.ContentPanel.Controls.Add(this.splitContainer1);
             this.splitContainer1.Dock = System.Windows.Forms.DockStyle.Fill;
@@ -915,6 +916,7 @@ namespace Courier.NET
             this.linkLabel1.Size = new System.Drawing.Size(130, 30);
             this.linkLabel1.Text = "Мастер отправки";
             // Правая панель: предупреждения, фильтр, список документов и просмотр
+            this.splitContainer2.Size = new System.Drawing.Size(766, 560);
             this.splitContainer1.Panel2.Controls.Add(this.splitContainer2);
             this.splitContainer1.Panel2.Controls.Add(this.FilterBox);
             this.splitContainer1.Panel2.Controls.Add(this.WarningsPanel);
@@ -934,7 +936,6 @@ namespace Courier.NET
             this.FilterBox.Visible = false;
             this.splitContainer2.Dock = System.Windows.Forms.DockStyle.Fill;
             this.splitContainer2.Orientation = System.Windows.Forms.Orientation.Horizontal;
-            this.splitContainer2.Size = new System.Drawing.Size(766, 560);
             this.splitContainer2.SplitterDistance = 260;
             this.splitContainer2.Panel1.Controls.Add(this.MainTabControl);
             this.splitContainer2.Panel2.Controls.Add(this.PreviewBox);
@@ -1016,9 +1017,9 @@ namespace Courier.NET
             this.toolStripTextBox1.Visible = false;
             this.toolStripButton11.Visible = false;
             this.OnlineSearchBox.Visible = false;
+            this.splitPreviewAttContainer.Size = new System.Drawing.Size(766, 230);
             this.splitPreviewAttContainer.Dock = System.Windows.Forms.DockStyle.Fill;
             this.splitPreviewAttContainer.Orientation = System.Windows.Forms.Orientation.Horizontal;
-            this.splitPreviewAttContainer.Size = new System.Drawing.Size(766, 230);
             this.splitPreviewAttContainer.SplitterDistance = 160;
             this.splitPreviewAttContainer.Panel2Collapsed = true;
             this.splitPreviewAttContainer.Panel1.Controls.Add(this.PreviewArea);
