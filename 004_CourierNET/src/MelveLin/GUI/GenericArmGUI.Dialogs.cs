@@ -130,9 +130,9 @@ namespace MelveLin.GUI
             return showWarningDlg(msg, (string)null);
         }
 
-        public bool showWarningDlg(string msg, string title)
+        public bool showWarningDlg(string msg, string title, MessageBoxIcon icon = MessageBoxIcon.Warning)
         {
-            return showDialogBoxStatic(msg, title, MessageBoxButtons.OKCancel, MessageBoxIcon.Warning, mainForm) == DialogResult.OK;
+            return showDialogBoxStatic(msg, title, MessageBoxButtons.OKCancel, icon, mainForm) == DialogResult.OK;
         }
 
         /// <summary>Предупреждение; ответ с ключом info.Key запоминается в доп. параметрах и больше не спрашивается.</summary>
@@ -185,7 +185,7 @@ namespace MelveLin.GUI
         }
 
         /// <summary>Ввод строки; pattern - регулярное выражение для проверки (если задано), maxLength - 0 без ограничения. null - отказ.</summary>
-        public string getSimpleTextInputFromUser(string title, string defaultText, string pattern, int maxLength)
+        public static string getSimpleTextInputFromUser(string title, string defaultText, string pattern, int maxLength)
         {
             using (SimpleEnterTextForm frm = new SimpleEnterTextForm())
             {
@@ -196,7 +196,7 @@ namespace MelveLin.GUI
                 {
                     if (String.IsNullOrEmpty(pattern) || System.Text.RegularExpressions.Regex.IsMatch(frm.textBox1.Text, pattern))
                         return frm.textBox1.Text;
-                    showWarningMessage("Значение не соответствует формату!");
+                    getInstance().showWarningMessage("Значение не соответствует формату!");
                 }
                 return null;
             }
@@ -226,6 +226,12 @@ namespace MelveLin.GUI
                 if (!String.IsNullOrEmpty(filter)) dlg.Filter = filter;
                 return dlg.ShowDialog(mainForm) == DialogResult.OK ? dlg.FileName : null;
             }
+        }
+
+        /// <summary>Выполнение в потоке главной формы.</summary>
+        public object Invoke(Delegate method)
+        {
+            return mainForm != null && mainForm.InvokeRequired ? mainForm.Invoke(method) : method.DynamicInvoke();
         }
 
         public static void setFormIconAsMainform(Form form)

@@ -18,7 +18,8 @@ namespace MelveLin.GUI
 
         public static GenericArmGUI getInstance() { return instance; }
 
-        public static GenericArmActions ActionList { get { return GenericArmEngine.ActionList; } }
+        private static GenericArmActions actionList;
+        public static GenericArmActions ActionList { get { return actionList ?? GenericArmEngine.ActionList; } set { actionList = value; } }
 
         public virtual List<IGenericArmDocument> getSelectedDocs() { return getSelectedListDocs(); }
 

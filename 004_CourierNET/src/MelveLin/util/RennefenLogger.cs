@@ -35,6 +35,8 @@ namespace MelveLin.util
         public static void infoDevMode(string msg) { if (IsDevMode) write("INFO", msg); }
         public static void warn(string msg) { write("WARN", msg); }
         public static void warn(string msg, Exception e) { write("WARN", msg + (e == null ? "" : ": " + e.Message)); }
+        /// <summary>Предупреждение; collect=false - без добавления в непросмотренные</summary>
+        public static void warn(string msg, bool collect) { lock (sync) { bool c = collectUnseenWarnings; collectUnseenWarnings &= collect; write("WARN", msg); collectUnseenWarnings = c; } }
         public static void error(string msg) { write("ERROR", msg); }
         public static void error(string msg, Exception e) { write("ERROR", msg + (e == null ? "" : "\r\n" + e)); }
         public static void fatal(string msg) { write("FATAL", msg); }
