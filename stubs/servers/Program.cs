@@ -1,4 +1,5 @@
 // Starts the loopback stand-ins: StubServers.exe <mailRoot> <pop3Port> <httpPort> login:password [login:password ...]
+// and the licence server on 127.0.0.1:18090 (config/settings.xml, OnlineService/LicenseServerURL).
 using System;
 using System.Threading;
 
@@ -16,6 +17,8 @@ namespace StubServers
             }
             soed.Start(int.Parse(args[1]), int.Parse(args[2]));
             Console.WriteLine("SOED stand-in: POP3 127.0.0.1:" + soed.Pop3Port + ", portal http://127.0.0.1:" + soed.HttpPort);
+            new LicenseServer().Start(18090);
+            Console.WriteLine("Licence server stand-in: http://127.0.0.1:18090/licenses/");
             Thread.Sleep(Timeout.Infinite);
         }
     }
