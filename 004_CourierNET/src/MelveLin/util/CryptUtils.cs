@@ -232,7 +232,8 @@ namespace MelveLin.util
         {
             signedCms = new SignedCms();
             signedCms.Decode(signature);
-            if (signedCms.Detached)
+            // Mono не выставляет Detached при разборе: отделённую подпись узнаём по отсутствию содержимого
+            if (signedCms.Detached || signedCms.ContentInfo.Content.Length == 0)
             {
                 checkDetachedSignature(content, signature, out signedCms);
                 return;
@@ -255,7 +256,7 @@ namespace MelveLin.util
             checkDetachedSignature(readAll(content), signature, out signedCms);
         }
 
-        static byte[] readAll(Stream stream)
+        internal static byte[] readAll(Stream stream)
         {
             MemoryStream ms = new MemoryStream();
             stream.CopyTo(ms);
