@@ -36,7 +36,8 @@ namespace Courier.NET.Tests
         public LinkLabel getWarningsLabel() { return warnings; }
         public SplitContainer getRightSplitContainer() { return null; }
         public string getCurrentDocListDescription() { return ""; }
-        public ArmWindow() { Controls.Add(Docs); Docs.Handle.ToString(); } // выделение в списке Mono ведет при созданном окне
+        public Panel WarningsPanel = new Panel();
+        public ArmWindow() { Controls.Add(Docs); WarningsPanel.Controls.Add(warnings); Docs.Handle.ToString(); } // выделение в списке Mono ведет при созданном окне
     }
 
     [Collection("MNSXMLChecker")] // меняет текущий каталог процесса
@@ -152,6 +153,26 @@ namespace Courier.NET.Tests
             controls.updateActionState();
             Assert.False(create.Enabled);
             Assert.True(toolbar.Items.Cast<ToolStripItem>().First(i => "MAIL".Equals(i.Tag)).Enabled);
+        }
+
+        [Fact]
+        public void WarningsPanelShowsWarningsWithTheirLinksUntilCleared()
+        {
+            ArmWindow window = new ArmWindow();
+            TestGui gui = new TestGui();
+            gui.init(window);
+            gui.addGenericWarning("BACKUP", "Копии занимают 900MB. Рекомендуем запустить {Менеджер копий|BACKUP}");
+            gui.addGenericWarning("OneWindowDisabled", "Режим одного окна деактивирован");
+            LinkLabel label = window.getWarningsLabel();
+            Assert.True(window.WarningsPanel.Visible);
+            Assert.Equal("Копии занимают 900MB. Рекомендуем запустить Менеджер копий\r\nРежим одного окна деактивирован", label.Text);
+            Assert.Equal("BACKUP", label.Links[0].LinkData);
+            Assert.Equal("Менеджер копий", label.Text.Substring(label.Links[0].Start, label.Links[0].Length));
+            Assert.Contains("{Менеджер копий|BACKUP}", gui.NotEmptyFoldersWarnings); // предупреждения со ссылками - при выходе
+            Assert.DoesNotContain("Режим", gui.NotEmptyFoldersWarnings);
+            gui.clearGenericWarning("BACKUP");
+            gui.clearGenericWarning("OneWindowDisabled");
+            Assert.False(window.WarningsPanel.Visible);
         }
 
         [Fact]
