@@ -103,6 +103,7 @@ namespace Courier.NET.Tests
         public int? relatedOriginalDocId { get; set; }
         public bool hasAttachments { get; set; }
         public string getDocContentXML() { return null; }
+        public bool isUnread() { return false; }
     }
 
     public class TestGui : GenericArmGUI

@@ -490,13 +490,13 @@ namespace Courier.NET.GUI {
 			}
 		}
 
-		public void openAttachment(CourierAttachment attachment, string parameter) {
+		public void openAttachment(CourierAttachment attachment, string parameter = "") {
             CourierDocument courierDocument = getSelectedDocument() as CourierDocument;
 			IGenericArmDocumentPlugin docFunctions = engine.PluginsManager.getDocPlugin(courierDocument);
             docFunctions.performAction("VIEW_ATTACHMENT", parameter, attachment);
 		}
 
-        public void openAttachment(CourierDocument doc, CourierAttachment attachment, string parameter) {
+        public void openAttachment(CourierDocument doc, CourierAttachment attachment, string parameter = "") {
             IGenericArmDocumentPlugin docFunctions = engine.PluginsManager.getDocPlugin(doc);
             docFunctions.performAction("VIEW_ATTACHMENT", parameter, attachment);
         }

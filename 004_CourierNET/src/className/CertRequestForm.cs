@@ -21,7 +21,6 @@ using Courier.NET.GUI;
 
 using System.Globalization;
 using MelveLin.GUI;
-using MelveLin.GUI.Http;
 using System.Text;
 
 namespace Courier.NET

@@ -270,7 +270,7 @@ namespace Courier.NET.engine {
             ZaltatoMode = getBoolSetting("GUI", "ZaltatoMode", ZaltatoMode);
             if (ZaltatoMode)
             {
-                CourierNETLib.zaltato.ZaltatoTweaker.onEngineStart();
+                CourierNETLib.ZaltatoTweaker.onEngineStart();
             }
             else
             {

@@ -11,8 +11,6 @@ using Courier.NET.DB;
 using Courier.NET.engine;
 using Courier.NET.forms;
 using Courier.NET.GUI;
-using Courier.NET.service;
-using Courier.NET.util;
 using MelveLin.engine;
 using MelveLin.util;
 using MelveLin.GUI;

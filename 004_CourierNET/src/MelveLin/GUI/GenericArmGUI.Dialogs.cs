@@ -138,11 +138,16 @@ namespace MelveLin.GUI
         /// <summary>Предупреждение; ответ с ключом info.Key запоминается в доп. параметрах и больше не спрашивается.</summary>
         public bool showWarningDlg(string msg, NeverAskAgainInfo? info)
         {
+            return showWarningDlg(msg, null, info);
+        }
+
+        public bool showWarningDlg(string msg, string title, NeverAskAgainInfo? info)
+        {
             string key = info.HasValue && !String.IsNullOrEmpty(info.Value.Key) ? "NeverAsk_" + info.Value.Key : null;
             GenericArmEngine eng = getEngine();
             if (key != null && eng != null && eng.ExtraParams != null && eng.ExtraParams.ContainsKey(key))
                 return eng.ExtraParams[key] == "true";
-            bool res = showWarningDlg(msg);
+            bool res = showWarningDlg(msg, title);
             if (key != null && eng != null && eng.ExtraParams != null) eng.setExtraParam(key, res ? "true" : "false");
             return res;
         }

@@ -429,7 +429,7 @@ namespace MelveLin.GUI
         /// <summary>Переход браузера области просмотра; адрес запоминается в LastNavigatedUrl.</summary>
         public static string LastNavigatedUrl;
 
-        public void navigate(WebBrowser browser, string url)
+        public static void navigate(WebBrowser browser, string url)
         {
             LastNavigatedUrl = url;
             try

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Xml;
 using MelveLin.GUI;
 using MelveLin.util;
@@ -22,7 +23,7 @@ namespace MelveLin.engine
         public string abnType = "";
         public string GoToFolder = "";
         public string pluginClassName = "";
-        public string UpdateHotCountFolders = "";
+        public List<string> UpdateHotCountFolders = new List<string>();
         protected string iconName = "";
         protected bool docOriented, localOrgOnly, abnScopeLock;
         public bool ActionAdvertisedByDesign;
@@ -55,7 +56,7 @@ namespace MelveLin.engine
             iconName = XmlUtil.getAttrValue(node, "Icon");
             abnType = XmlUtil.getAttrValue(node, "AbnType");
             GoToFolder = XmlUtil.getAttrValue(node, "GoToFolder");
-            UpdateHotCountFolders = XmlUtil.getAttrValue(node, "UpdateHotCountFolders");
+            UpdateHotCountFolders = XmlUtil.getAttrValue(node, "UpdateHotCountFolders").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(f => f.Trim()).ToList();
             docOriented = XmlUtil.getAttrValue(node, "DocOriented") == "true";
             localOrgOnly = XmlUtil.getAttrValue(node, "LocalOrgOnly") == "true";
             abnScopeLock = XmlUtil.getAttrValue(node, "AbnScopeLock") == "true";

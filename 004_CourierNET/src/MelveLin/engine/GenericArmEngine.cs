@@ -194,6 +194,12 @@ namespace MelveLin.engine
             return performAction(actionWithParam, GenericArmGUI.getInstance() == null ? new List<IGenericArmDocument>() : GenericArmGUI.getInstance().getSelectedDocs());
         }
 
+        /// <summary>Выполняет действие от элемента GUI (кнопки, меню) над выбранными документами</summary>
+        public bool performAction(string actionWithParam, object sender)
+        {
+            return performAction(actionWithParam);
+        }
+
         public bool performAction(string actionWithParam, List<IGenericArmDocument> docs)
         {
             string s = (actionWithParam ?? "").Trim();

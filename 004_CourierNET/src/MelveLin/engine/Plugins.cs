@@ -41,6 +41,8 @@ namespace MelveLin.engine
         int? relatedOriginalDocId { get; set; }
         bool hasAttachments { get; set; }
         string getDocContentXML();
+        /// <summary>входящий документ ещё не просмотрен</summary>
+        bool isUnread();
     }
 
     public interface IGenericArmAbonent { }
@@ -64,6 +66,10 @@ namespace MelveLin.engine
         void setGUIEnabled(bool enabled);
         string getSQLFilterExpression();
         Dictionary<string, object> getSQLFilterParams();
+        /// <summary>исходное состояние фильтра</summary>
+        void init();
+        /// <summary>отбор за период (конец не задан - по сегодняшний день)</summary>
+        void setCustomPeriod(DateTime? begin, DateTime? end);
     }
 }
 

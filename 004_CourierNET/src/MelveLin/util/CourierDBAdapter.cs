@@ -77,6 +77,13 @@ namespace MelveLin.util
         }
 
         public virtual string getDBUserName() { return null; }
+        /// <summary>Логин, под которым открыто соединение (User ID строки соединения), иначе - учётная запись Windows</summary>
+        public virtual string getDBUserLogin()
+        {
+            var b = new DbConnectionStringBuilder { ConnectionString = ConnectionString };
+            object login;
+            return b.TryGetValue("User ID", out login) && !string.IsNullOrEmpty(login as string) ? (string)login : getUserName();
+        }
         public virtual string getDBUserNameForLogin(string login) { return login; }
         public virtual string getDBUserRole(string dbUser) { return null; }
         public virtual string getDBUserSchema(string dbUser) { return "dbo"; }

@@ -49,6 +49,18 @@ namespace MelveLin.util
             using (DbCommand cmd = prepare(sql, prms)) return cmd.ExecuteNonQuery();
         }
 
+        /// <summary>Скалярный запрос на заданном соединении (и транзакции, если задана)</summary>
+        public static T executeScalar<T>(DbConnection conn, DbTransaction tr, string sql, params object[] prms)
+        {
+            using (DbCommand cmd = createCommand(sql, conn))
+            {
+                cmd.Transaction = tr;
+                for (int i = 0; i < prms.Length; i++) addWithValue(cmd, "param" + (i + 1), prms[i]);
+                object o = cmd.ExecuteScalar();
+                return o == null || o is DBNull ? default(T) : (T)Convert.ChangeType(o, typeof(T));
+            }
+        }
+
         public static object executeScalar(string sql, params object[] prms)
         {
             using (DbCommand cmd = prepare(sql, prms)) return cmd.ExecuteScalar();

@@ -5,7 +5,6 @@ using System.Text;
 using System.Windows.Forms;
 using Courier.NET.DB;
 using Courier.NET.engine;
-using Courier.NET.isolated_app_domain;
 using MelveLin.engine;
 using MelveLin.GUI;
 using Courier.NET.GUI;

@@ -171,7 +171,7 @@ namespace Courier.NET.VisualComponents {
 
 		public void loadSubEditForm(CourierDocumentBaseForm.FormEditMode editMode = CourierDocumentBaseForm.FormEditMode.OTHER) {
 			if (subEditForm == null) {
-                subEditForm = (CourierDocumentBaseForm)CourierEngine.Instance.PluginsManager.getDocFormPlugin(SubEditForm);
+                subEditForm = (CourierDocumentBaseForm)CourierEngine.Instance.PluginsManager.getDocFormPlugin(SubEditForm, null, null);
                 subEditForm.EditMode = CourierDocumentBaseForm.FormEditMode.OTHER;
                 subEditForm.init(CourierEngine.Instance);
 			}

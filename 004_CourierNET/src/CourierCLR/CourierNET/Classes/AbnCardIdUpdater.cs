@@ -8,7 +8,6 @@ using Courier.NET.engine;
 using Courier.NET.DB;
 using MelveLin.GUI;
 using Courier.NET.GUI;
-using Courier.NET.Errors;
 
 namespace Courier.NET.Utils
 {

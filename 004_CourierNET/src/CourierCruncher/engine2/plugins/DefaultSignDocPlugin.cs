@@ -45,7 +45,7 @@ namespace Courier.NET.engine
 
         public virtual void checkSignatures()
         {
-            List<CourierSignature> signatures = document.getSignatures(getContent: false, abbreviated: false);
+            List<CourierSignature> signatures = document.getSignatures();
             byte[] content = engine.Filestore.readFile(document.Id, document.filename, true);
             foreach (CourierSignature sert in signatures)
                 checkSignature(content, sert);
@@ -53,7 +53,7 @@ namespace Courier.NET.engine
 
         public int getSignatureFlags()
         {
-            List<CourierSignature> signatures = document.getSignatures(getContent: false, abbreviated: false);
+            List<CourierSignature> signatures = document.getSignatures();
             int res = 0;
             foreach (CourierSignature sert in signatures)
                 res |= sert.Flags;

@@ -13,10 +13,7 @@ using com.rennefen.mns.formatchecker.intf;
 using System.Linq;
 using System.Text;
 using System.Drawing;
-using MelveLin.Export.MNS.FormatChecker;
 using MelveLin.GUI;
-using MelveLin.Export.MNS.Schemes;
-using MelveLin.Export;
 
 namespace Courier.NET.VisualComponents
 {

@@ -5,7 +5,6 @@ using System.Threading;
 using System.IO;
 using Courier.NET.engine;
 using Courier.NET.DB;
-using Courier.NET.logger;
 
 namespace Courier.NET.Debug
 {

@@ -9,7 +9,6 @@ using Courier.NET.engine;
 using MelveLin.GUI;
 using MelveLin.engine;
 using Courier.NET.updates;
-using Courier.NET.util;
 using Courier.NET.VisualComponents;
 using MelveLin.util;
 

@@ -5,12 +5,9 @@ using Courier.NET.VisualComponents;
 using System.IO;
 using MelveLin.util;
 using System.Xml;
-using MelveLin.exchange;
 using Courier.NET.DB;
 using System.Windows.Forms;
 using MelveLin;
-using MelveLin.tableAdapters;
-using Courier.NET.utils;
 
 namespace Courier.NET.engine
 {

@@ -8,7 +8,6 @@ using System.Windows.Forms;
 using Courier.NET.engine;
 using System.IO;
 using MelveLin.util;
-using Courier.NET.form;
 using MelveLin.engine;
 using Courier.NET.DB;
 using MelveLin.GUI;
@@ -17,29 +16,17 @@ using CourierPluginMaintaince;
 using System.Diagnostics;
 using Courier.NET.GUI;
 using System.Reflection;
-using Courier.NET.DB.MemoryDB;
-using MelveLin.exceptions;
-using MelveLin.xml.xsd;
 using MNSXMLChecker;
 using System.Threading;
 using CourierNETLib.Properties;
-using Courier.NET.xml;
 using Courier.NET.Debug;
-using MelveLin.pfrexchange.engine;
 using library.soap.xml.ReplyAdv;
-using CourierPluginNalogPFR.exchange;
-using MelveLin.xml;
-using CourierPluginExchange.exchange;
-using Courier.NET.Upgrader;
-using Courier.NET.Reports;
-using MelveLin.pfrexchange;
 using System.Runtime.InteropServices;
 using CourierPluginExchange.forms;
 using MelveLin.util.crypto;
 using System.Security.Cryptography;
 using System.Xml.Serialization;
 using System.Windows;
-using CourierPluginExchange.hmac;
 
 namespace Courier.NET
 {
