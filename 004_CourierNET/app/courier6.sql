@@ -171,3 +171,9 @@ CREATE TABLE UPDATES (
 -- Блокировки: документ и действие в учетной записи захватываются одной строкой (повторная вставка отвергается)
 CREATE UNIQUE INDEX UX_DOC_BLOCKINGS ON DOC_BLOCKINGS (BLK_DOC_ID);
 CREATE UNIQUE INDEX UX_ABN_BLOCKINGS ON ABN_BLOCKINGS (ABLK_ABN_ID, ABLK_OPERATION);
+-- Начальные данные новой БД: роли, незаполненная локальная организация и пользователь sa, под которым программа входит в БД SQLCE;
+-- пустой код организации при запуске ведет к мастеру учетной записи (WELCOME_WIZARD).
+INSERT INTO USER_ROLES (ROLE_NAME, ROLE_DESCRIPTION, ROLE_ACTIONS) VALUES ('Администратор', 'Все полномочия', 'ADMIN');
+INSERT INTO USER_ROLES (ROLE_NAME, ROLE_DESCRIPTION, ROLE_ACTIONS) VALUES ('Без прав', 'Вход в программу запрещен', '');
+INSERT INTO ABONENTS (ABN_NAME, ABN_EMAIL, ABN_CODE, ABN_TYPE) VALUES ('Новая организация', '', '', 'НП');
+INSERT INTO USERS (USER_LOGIN, USER_NAME, USER_POSITION, USER_PHONE, USER_EMAIL, USER_ABN_ID, USER_ROLE_ID) VALUES ('sa', 'Администратор', '', '', '', 1, 1);
