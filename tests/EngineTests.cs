@@ -87,23 +87,21 @@ namespace Courier.NET.Tests
         }
     }
 
-    /// <summary>Строка выборки папки как документ списка</summary>
-    public class RowDoc : IGenericArmDocument
+    /// <summary>Документы выборки папки, прочитанные так же, как при заполнении списка (CourierDocListView.getDocument)</summary>
+    public static class FolderDocs
     {
-        public RowDoc(Dictionary<string, object> f) { dbFields = f; state = (string)f["DOC_STATE"]; }
-        public int Id { get { return Convert.ToInt32(dbFields["DOC_ID"]); } }
-        public Dictionary<string, object> dbFields { get; set; }
-        public string state { get; set; }
-        public string extState { get; set; }
-        public string docType { get { return (string)dbFields["DT_TYPE"]; } }
-        public string Code { get { return (string)dbFields["DT_CODE"]; } }
-        public string version { get; set; }
-        public string filename { get; set; }
-        public string description { get { return null; } }
-        public int? relatedOriginalDocId { get; set; }
-        public bool hasAttachments { get; set; }
-        public string getDocContentXML() { return null; }
-        public bool isUnread() { return false; }
+        public static List<CourierDocument> read(string sql)
+        {
+            var conn = GenericArmEngine.Instance.getDBConnection();
+            var res = new List<CourierDocument>();
+            using (var cmd = DBHelper.createCommand(sql, conn))
+            using (var r = cmd.ExecuteReader())
+            {
+                string[] cols = AGenericDBRecord.getColumnNames(r);
+                while (r.Read()) res.Add(new CourierDocListView(null).getDocument(conn, r, cols));
+            }
+            return res;
+        }
     }
 
     public class TestGui : GenericArmGUI
@@ -187,7 +185,7 @@ namespace Courier.NET.Tests
             Assert.Equal("DRAFT.xml", rows.Single()["DOC_FILENAME"]);
             Assert.Equal(1, DBHelper.executeScalar<int>(drafts.sqlQueryHotCount));
             GenericArmDocListView view = GenericArmEngine.ListViews.getListView(drafts.listViewType);
-            var cells = view.getRowData(new RowDoc(rows[0]));
+            var cells = view.getRowData(FolderDocs.read(drafts.sqlQuery).Single());
             Assert.Equal(view.Columns.Select(c => c.title), new[] { "", "Статус", "Доп. статус", "Файл", "Описание", "Создан" });
             Assert.Equal("Черновик (не прошел ФЛК)", cells[1].text);
             Assert.Equal("DRAFT.xml", cells[3].text);

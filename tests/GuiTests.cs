@@ -89,7 +89,7 @@ namespace Courier.NET.Tests
             GenericArmDocListView view = GenericArmEngine.ListViews.getListView(folder.listViewType);
             gui.currentListView = view;
             gui.updateListViewColumns(view.Columns, window.Docs);
-            var rows = DBHelper.executeQuery(folder.sqlQuery).Select(r => { var d = new RowDoc(r) { filename = (string)r["DOC_FILENAME"] }; return new CourierListRow(d, view.getRowData(d)); }).ToList();
+            var rows = FolderDocs.read(folder.sqlQuery).Select(d => new CourierListRow(d, view.getRowData(d))).ToList();
             gui.abortCurrentListFilling = false;
             gui.lastSelectedDocId = 3;
             gui.fillDocList(rows);
