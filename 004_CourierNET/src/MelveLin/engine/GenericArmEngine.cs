@@ -32,6 +32,12 @@ namespace MelveLin.engine
         public static bool FolderWasChanged;
         public static readonly IFormatProvider providerDMY = CultureInfo.GetCultureInfo("ru-RU");
 
+        /// <summary>при запуске создается каталог временных файлов (tmp рядом с программой): в него пишут страницы и плагины</summary>
+        protected GenericArmEngine()
+        {
+            Directory.CreateDirectory(TempPath);
+        }
+
         public static string TempPath
         {
             get

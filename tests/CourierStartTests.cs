@@ -1,0 +1,65 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Courier.NET.DB;
+using Courier.NET.engine;
+using MelveLin.engine;
+using MelveLin.util;
+using Xunit;
+
+namespace Courier.NET.Tests
+{
+    /// <summary>
+    /// Движок CourierEngine, как его создает программа: главное окно создает CourierGUI, а тот - CourierEngine
+    /// в каталоге запуска Courier.NET.exe (каталог теста) на свежей БД. Окна сообщений закрываются таймером и запоминаются.
+    /// </summary>
+    [Collection("MNSXMLChecker")]
+    public class CourierStartTests
+    {
+        [Fact]
+        public void FirstStartOpensTheMainWindowOnAFreshDatabase()
+        {
+            string dir = Path.GetDirectoryName(typeof(CourierEngine).Assembly.Location), cwd = Environment.CurrentDirectory;
+            string settingsFile = Path.Combine(dir, "config", "settings.xml"), settings = File.ReadAllText(settingsFile);
+            File.Delete(Path.Combine(dir, "courier6.sdf"));
+            var boxes = new List<string>();
+            var timer = new Timer { Interval = 300 };
+            timer.Tick += (s, e) =>
+            {
+                foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
+                {
+                    boxes.Add(string.Join(" ", f.Controls.Cast<Control>().Select(c => c.Text)) + f.Text);
+                    f.Close();
+                }
+            };
+            timer.Start();
+            try
+            {
+                using (CourierNETMainForm form = new CourierNETMainForm())
+                {
+                    CourierEngine e = CourierEngine.Instance;
+                    Assert.True(File.Exists(Path.Combine(dir, "courier6.sdf")));
+                    Assert.Equal("sa", e.User.login);
+                    Assert.Equal("Новая организация", e.LocalOrganization.Name);
+                    Assert.True(e.LocalOrganization.isLocal());
+                    Assert.Equal("Черновики", GenericArmEngine.Folders.getFolder("DRAFTS").title);
+                    Assert.NotNull(GenericArmEngine.ListViews.getListView("OUT"));
+                    Assert.True(form.MainTreeView.Nodes.Count > 0);
+                    Assert.True(e.performAction("TWEAK_GUI Синяя тема"));
+                    Assert.False(e.performAction("NO_SUCH_ACTION x"));
+                    e.setSetting("NewSection", "Limit", "42");
+                    Assert.Contains("Limit=\"42\"", File.ReadAllText(settingsFile));
+                }
+            }
+            finally
+            {
+                timer.Stop();
+                GenericArmEngine.Instance?.closeDBConnection();
+                File.WriteAllText(settingsFile, settings);
+                Environment.CurrentDirectory = cwd;
+            }
+        }
+    }
+}
