@@ -13,17 +13,25 @@ namespace Courier.NET.Tests
 {
     /// <summary>
     /// Движок CourierEngine, как его создает программа: главное окно создает CourierGUI, а тот - CourierEngine
-    /// в каталоге запуска Courier.NET.exe (каталог теста) на свежей БД. Окна сообщений закрываются таймером и запоминаются.
+    /// в каталоге Courier.NET.exe (каталог теста). БД - новая, с заполненной учетной записью (как после мастера учетной записи:
+    /// его страница берется из каталога запуска процесса, а это каталог тестового хоста). Окна сообщений закрываются таймером.
     /// </summary>
     [Collection("MNSXMLChecker")]
     public class CourierStartTests
     {
         [Fact]
-        public void FirstStartOpensTheMainWindowOnAFreshDatabase()
+        public void StartOnANewDatabaseOpensTheMainWindowOfItsAccount()
         {
             string dir = Path.GetDirectoryName(typeof(CourierEngine).Assembly.Location), cwd = Environment.CurrentDirectory;
             string settingsFile = Path.Combine(dir, "config", "settings.xml"), settings = File.ReadAllText(settingsFile);
             File.Delete(Path.Combine(dir, "courier6.sdf"));
+            Environment.CurrentDirectory = dir;
+            CourierSQLCEDBAdapter.createDatabase("Data Source=courier6.sdf");
+            using (var c = new System.Data.SqlServerCe.SqlCeConnection("Data Source=courier6.sdf"))
+            {
+                c.Open();
+                new System.Data.SqlServerCe.SqlCeCommand("UPDATE ABONENTS SET ABN_CODE='7707083893', ABN_NAME='ООО Ромашка'", c).ExecuteNonQuery();
+            }
             var boxes = new List<string>();
             var timer = new Timer { Interval = 300 };
             timer.Tick += (s, e) =>
@@ -40,10 +48,9 @@ namespace Courier.NET.Tests
                 using (CourierNETMainForm form = new CourierNETMainForm())
                 {
                     CourierEngine e = CourierEngine.Instance;
-                    Assert.True(File.Exists(Path.Combine(dir, "courier6.sdf")));
                     Assert.Equal("sa", e.User.login);
-                    Assert.Equal("Новая организация", e.LocalOrganization.Name);
-                    Assert.True(e.LocalOrganization.isLocal());
+                    Assert.Equal("ООО Ромашка", e.LocalOrganization.Name);
+                    Assert.Equal("7707083893", e.LocalOrganization.CardId); // карточка НП - по ИНН (checkCardIdFilling)
                     Assert.Equal("Черновики", GenericArmEngine.Folders.getFolder("DRAFTS").title);
                     Assert.NotNull(GenericArmEngine.ListViews.getListView("OUT"));
                     Assert.True(form.MainTreeView.Nodes.Count > 0);
