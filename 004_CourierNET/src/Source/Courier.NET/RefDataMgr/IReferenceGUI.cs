@@ -5,7 +5,6 @@ using MelveLin.GUI;
 using MelveLin.util;
 using Courier.NET.DB;
 using Courier.NET.GUI;
-using Courier.NET.properties;
 
 namespace Courier.NET
 {
