@@ -171,3 +171,19 @@ CREATE TABLE UPDATES (
 -- Блокировки: документ и действие в учетной записи захватываются одной строкой (повторная вставка отвергается)
 CREATE UNIQUE INDEX UX_DOC_BLOCKINGS ON DOC_BLOCKINGS (BLK_DOC_ID);
 CREATE UNIQUE INDEX UX_ABN_BLOCKINGS ON ABN_BLOCKINGS (ABLK_ABN_ID, ABLK_OPERATION);
+
+-- Справочники формы банковской гарантии (категории в config/references.xml)
+INSERT INTO REFERENCE (REF_CATEGORY, REF_KEY, REF_VALUE, REF_VAL2) VALUES ('ТаможенныеОрганы', '10000000', 'ФТС России', NULL);
+INSERT INTO REFERENCE (REF_CATEGORY, REF_KEY, REF_VALUE, REF_VAL2) VALUES ('ТаможенныеОрганы', '10100000', 'Центральное таможенное управление', NULL);
+INSERT INTO REFERENCE (REF_CATEGORY, REF_KEY, REF_VALUE, REF_VAL2) VALUES ('ТаможенныеОрганы', '10200000', 'Северо-Западное таможенное управление', NULL);
+INSERT INTO REFERENCE (REF_CATEGORY, REF_KEY, REF_VALUE, REF_VAL2) VALUES ('ВидОбязат', '200000', 'Генеральное обеспечение исполнения обязанности по уплате таможенных платежей', NULL);
+INSERT INTO REFERENCE (REF_CATEGORY, REF_KEY, REF_VALUE, REF_VAL2) VALUES ('ВидОбязат', '060100', 'Обеспечение уплаты таможенных платежей при таможенном транзите', NULL);
+INSERT INTO REFERENCE (REF_CATEGORY, REF_KEY, REF_VALUE, REF_VAL2) VALUES ('ВидОбязат', '080100', 'Обязательства импортера об использовании приобретенных акцизных марок в соответствии с их назначением', NULL);
+INSERT INTO REFERENCE (REF_CATEGORY, REF_KEY, REF_VALUE, REF_VAL2) VALUES ('ВидОбязат', '080200', 'Обязательства организации об использовании акцизных марок в соответствии с их назначением', NULL);
+INSERT INTO REFERENCE (REF_CATEGORY, REF_KEY, REF_VALUE, REF_VAL2) VALUES ('Гражданство', '643', 'Россия', 'RU');
+INSERT INTO REFERENCE (REF_CATEGORY, REF_KEY, REF_VALUE, REF_VAL2) VALUES ('Гражданство', '112', 'Беларусь', 'BY');
+INSERT INTO REFERENCE (REF_CATEGORY, REF_KEY, REF_VALUE, REF_VAL2) VALUES ('Гражданство', '398', 'Казахстан', 'KZ');
+INSERT INTO REFERENCE (REF_CATEGORY, REF_KEY, REF_VALUE, REF_VAL2) VALUES ('ДокУЛ', '21', 'Паспорт гражданина Российской Федерации', NULL);
+INSERT INTO REFERENCE (REF_CATEGORY, REF_KEY, REF_VALUE, REF_VAL2) VALUES ('ДокУЛ', '10', 'Паспорт иностранного гражданина', NULL);
+INSERT INTO REFERENCE (REF_CATEGORY, REF_KEY, REF_VALUE, REF_VAL2) VALUES ('КодЯзыка', 'RU', 'Русский', NULL);
+INSERT INTO REFERENCE (REF_CATEGORY, REF_KEY, REF_VALUE, REF_VAL2) VALUES ('КодЯзыка', 'E', 'Английский', NULL);

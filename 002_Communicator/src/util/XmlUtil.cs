@@ -529,6 +529,8 @@ namespace MelveLin.util
             var errors = new List<com.rennefen.mns.formatchecker.intf.IMNSFormatError>();
             XmlReaderSettings settings = new XmlReaderSettings();
             settings.ValidationType = ValidationType.Schema;
+            // предупреждение "нет схемы для элемента" (чужое пространство имен) - тоже ошибка
+            settings.ValidationFlags |= System.Xml.Schema.XmlSchemaValidationFlags.ReportValidationWarnings;
             using (XmlReader xsd = XmlReader.Create(xsdFile))
                 settings.Schemas.Add(targetNamespace, xsd);
             settings.ValidationEventHandler += (s, e) => errors.Add(new com.rennefen.mns.formatchecker.MNSFormatError("",

@@ -1,0 +1,71 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Xml;
+using System.Xml.Xsl;
+using CourierPluginBank.util;
+using Xunit;
+
+namespace Courier.NET.Tests
+{
+    // Банковская гарантия (ФТСБГ): проверка файла BankGarantFileParser (XSD из XDesc и правило срока по акцизным маркам), просмотр через XSLT
+    [Collection("MNSXMLChecker")]
+    public class BankGarantTests : IDisposable
+    {
+        readonly string cwd = Environment.CurrentDirectory;
+
+        public BankGarantTests()
+        {
+            var d = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+            while (!Directory.Exists(Path.Combine(d.FullName, "004_CourierNET", "app", "XDesc"))) d = d.Parent;
+            Environment.CurrentDirectory = Path.Combine(d.FullName, "004_CourierNET", "app");
+        }
+
+        public void Dispose() { Environment.CurrentDirectory = cwd; }
+
+        // Гарантия в том виде, как ее пишет BankGarantXmlGenerator (бенефициар уже перенесен за принципала)
+        static byte[] garant(string ns, string srokDeist, bool beneficiarFirst = false)
+        {
+            string benef = "<СведенияБенефициар КодТО=\"10000000\" НаимТО=\"ФТС России\"/>";
+            string princ = "<СведенияПринципал НаимПринципал=\"ООО Импортер\" КодЯзыка=\"RU\" ПризнакРез=\"1\" ТипПринципал=\"1\">" +
+                "<ПринципалРез ПринципалИНН=\"7707083893\" КПП=\"773601001\"/><АдресПринципал ИндексПринц=\"101000\" КодСтраны=\"RU\" НаимСтраны=\"Россия\"/></СведенияПринципал>";
+            string xml = "<Гарантия xmlns=\"" + ns + "\" ИдДокум=\"3f2504e0-4f89-11d3-9a0c-0305e82c3301\" НомерГарант=\"БГ-17\" Сумма=\"150000.00\" " +
+                "ДатаВыдачи=\"2026-03-02\" ДатаВступ=\"2026-03-02\" СрокДейст=\"" + srokDeist + "\" СрокОплата=\"5\" БКИ=\"0\" ТипГарант=\"0\" ВидГарант=\"1\" " +
+                "ВидОбязат=\"080100\" ПризнПереоформ=\"0\" СоглСумма=\"1\" СоглФакт=\"1\" ПризнОтзв=\"1\" СогласиеТип=\"1\" ОбязатСумма=\"1\">" +
+                "<СведенияГарант НаимГарант=\"АО Банк\" ИННГарант=\"7707083893\" ОГРН=\"1027700132195\" БИК=\"044525225\">" +
+                "<АдресГаранта КодСтраны=\"RU\" НаимСтраны=\"Российская Федерация\"/><Лицензия НомЛиц=\"1481\" ДатаЛиц=\"2015-08-11\"/></СведенияГарант>" +
+                (beneficiarFirst ? benef + princ : princ + benef) +
+                "<СведенияМарки СрокОбязат=\"2026-05-28\"><РеквОбязат НомОбязат=\"7\"/></СведенияМарки>" +
+                "<СведенияПодписант ФИО1=\"Иванов И.И.\" Должность1=\"Председатель\"/></Гарантия>";
+            return Encoding.UTF8.GetBytes(xml);
+        }
+
+        [Fact]
+        public void GeneratedGuaranteePassesBothSchemasAndShowsAsHtml()
+        {
+            byte[] v2 = garant("urn:cbr-garant:gar3:v0.3..3", "2026-08-31");
+            Assert.Empty(new BankGarantFileParser().checkFile("", v2));
+            Assert.Empty(new BankGarant2019FileParser().checkFile("", garant("urn:cbr-bankgarant:bankgar:v2..3", "2026-08-31")));
+            // чужое пространство имен и нарушенный порядок разделов схема отвергает
+            Assert.NotEmpty(new BankGarant2019FileParser().checkFile("", v2));
+            Assert.NotEmpty(new BankGarantFileParser().checkFile("", garant("urn:cbr-garant:gar3:v0.3..3", "2026-08-31", true)));
+
+            var xslt = new XslCompiledTransform();
+            xslt.Load("xml/ФТСБГ_Гарантия.xsl.saxon");
+            var html = new StringWriter();
+            xslt.Transform(XmlReader.Create(new MemoryStream(v2)), null, html);
+            Assert.Contains("Банковская гарантия № БГ-17 от 02.03.2026", html.ToString());
+            Assert.Contains("10000000 ФТС России", html.ToString());
+        }
+
+        [Fact]
+        public void GuaranteeEndingBeforeStampObligationTermPlusThreeMonthsIsRejected()
+        {
+            // обязательство до 28.05.2026: +3 мес. +1 день = суббота 29.08.2026, переносится на понедельник 31.08.2026
+            var err = new BankGarantFileParser().checkFile1("", garant("urn:cbr-garant:gar3:v0.3..3", "2026-08-29")).Single();
+            Assert.Equal("СрокОбязат", err.getRequisite());
+            Assert.Contains("меньше ожидаемого 31.08.2026, исходя из срока обязательства №7 28.05.2026", err.getErrorDesc());
+        }
+    }
+}
