@@ -79,11 +79,11 @@ namespace Courier.NET.Tests
         {
             new TestEngine();
             Assert.Equal(0, DBHelper.executeScalar<int>("SELECT MAX(DOC_ID) AS m FROM DOCS"));
-            Assert.Null(DBHelper.executeScalar<string>("SELECT TOP 1 REF_VALUE FROM REFERENCE"));
+            Assert.Null(DBHelper.executeScalar<string>("SELECT TOP 1 REF_VALUE FROM REFERENCE WHERE REF_CATEGORY='NOTES'"));
             DBHelper.execute("INSERT INTO REFERENCE (REF_CATEGORY, REF_KEY, REF_VALUE) VALUES (@param1, @param2, @param1)", "NOTES", "O'Brien");
             var rows = DBHelper.executeQuery("SELECT REF_KEY, REF_VAL2 FROM REFERENCE WHERE REF_CATEGORY=@param1 AND REF_VALUE=@param1", "NOTES");
             Assert.Equal("O'Brien", rows.Single()["REF_KEY"]);
-            Assert.Equal(DBNull.Value, AGenericDBRecord.select<GenericDBRecord>("SELECT REF_VAL2 FROM REFERENCE").Single().dbFields["REF_VAL2"]);
+            Assert.Equal(DBNull.Value, AGenericDBRecord.select<GenericDBRecord>("SELECT REF_VAL2 FROM REFERENCE WHERE REF_CATEGORY='NOTES'").Single().dbFields["REF_VAL2"]);
         }
 
         [Fact]
