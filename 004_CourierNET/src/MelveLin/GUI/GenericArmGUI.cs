@@ -9,7 +9,7 @@ namespace MelveLin.GUI
     /// Основа GUI АРМ: сообщения пользователю и выбранные документы. Здесь - то, что нужно движку;
     /// главная форма, дерево папок и списки дополняются вместе с GUI программы.
     /// </summary>
-    public class GenericArmGUI
+    public partial class GenericArmGUI
     {
         protected static GenericArmGUI instance;
         public GenericArmEngine engine;
@@ -18,9 +18,10 @@ namespace MelveLin.GUI
 
         public static GenericArmGUI getInstance() { return instance; }
 
-        public static GenericArmActions ActionList { get { return GenericArmEngine.ActionList; } }
+        private static GenericArmActions actionList;
+        public static GenericArmActions ActionList { get { return actionList ?? GenericArmEngine.ActionList; } set { actionList = value; } }
 
-        public virtual List<IGenericArmDocument> getSelectedDocs() { return new List<IGenericArmDocument>(); }
+        public virtual List<IGenericArmDocument> getSelectedDocs() { return getSelectedListDocs(); }
 
         public virtual void showMessage(string msg, Exception ex = null)
         {
