@@ -9,8 +9,6 @@ using MelveLin.GUI;
 using MelveLin.util;
 using System.IO;
 using System.Xml;
-using Courier.NET.Archiving;
-using MelveLin.common;
 using MelveLin.engine;
 using ReportingCloud.Engine;
 using ReportingCloud.Viewer;
