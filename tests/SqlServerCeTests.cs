@@ -126,6 +126,13 @@ namespace Courier.NET.Tests
                 "WHERE DOC_CREATE_DATE > getdate()-365 AND DOC_STATE<>'DELETED' ORDER BY DOC_ID DESC", new SqlCeConnection("Data Source=" + copy)).Fill(t);
             Assert.Equal(new object[] { 2, 1 }, t.Rows.Cast<DataRow>().Select(r => r["DOC_ID"]).ToArray());
             Assert.Equal("ООО Альфа", t.Rows[0]["ABN_NAME"]);
+            using (SqlCeConnection c = new SqlCeConnection("Data Source=" + copy))
+            {
+                c.Open();
+                t = new DataTable(); // a header the document lacks comes as null (HEADER_VALUE itself is NOT NULL)
+                t.Load(new SqlCeCommand("SELECT DOC_ID, (SELECT HEADER_VALUE FROM DOC_HEADERS WHERE HEADER_DOC_ID=DOC_ID) AS H FROM DOCS", c).ExecuteReader());
+                Assert.Equal(DBNull.Value, t.Rows[0]["H"]);
+            }
         }
 
         [Fact]

@@ -101,7 +101,14 @@ namespace System.Data.SqlServerCe
         public override string GetString(int ordinal) { return (string)GetValue(ordinal); }
         public override bool IsDBNull(int ordinal) { return r.IsDBNull(ordinal); }
         public override bool NextResult() { return r.NextResult(); }
-        public override DataTable GetSchemaTable() { return r.GetSchemaTable(); }
+        public override DataTable GetSchemaTable()
+        {
+            // SQLite reports the NOT NULL of a subquery's origin column; such a result column may still be null
+            DataTable t = r.GetSchemaTable();
+            foreach (DataRow row in t.Rows)
+                row["AllowDBNull"] = true;
+            return t;
+        }
         public override IEnumerator GetEnumerator() { return new DbEnumerator(this); }
     }
 
