@@ -187,3 +187,10 @@ INSERT INTO REFERENCE (REF_CATEGORY, REF_KEY, REF_VALUE, REF_VAL2) VALUES ('До
 INSERT INTO REFERENCE (REF_CATEGORY, REF_KEY, REF_VALUE, REF_VAL2) VALUES ('ДокУЛ', '10', 'Паспорт иностранного гражданина', NULL);
 INSERT INTO REFERENCE (REF_CATEGORY, REF_KEY, REF_VALUE, REF_VAL2) VALUES ('КодЯзыка', 'RU', 'Русский', NULL);
 INSERT INTO REFERENCE (REF_CATEGORY, REF_KEY, REF_VALUE, REF_VAL2) VALUES ('КодЯзыка', 'E', 'Английский', NULL);
+
+-- Начальные данные новой БД: роли, незаполненная локальная организация и пользователь sa, под которым программа входит в БД SQLCE;
+-- пустой код организации при запуске ведет к мастеру учетной записи (WELCOME_WIZARD).
+INSERT INTO USER_ROLES (ROLE_NAME, ROLE_DESCRIPTION, ROLE_ACTIONS) VALUES ('Администратор', 'Все полномочия', 'ADMIN');
+INSERT INTO USER_ROLES (ROLE_NAME, ROLE_DESCRIPTION, ROLE_ACTIONS) VALUES ('Без прав', 'Вход в программу запрещен', '');
+INSERT INTO ABONENTS (ABN_NAME, ABN_EMAIL, ABN_CODE, ABN_TYPE) VALUES ('Новая организация', '', '', 'НП');
+INSERT INTO USERS (USER_LOGIN, USER_NAME, USER_POSITION, USER_PHONE, USER_EMAIL, USER_ABN_ID, USER_ROLE_ID) VALUES ('sa', 'Администратор', '', '', '', 1, 1);
