@@ -8,10 +8,7 @@ using Courier.NET.GUI;
 using MelveLin.GUI;
 using Courier.NET.DB;
 using Courier.NET.engine;
-using Courier.NET.CJB.CReferences;
 using MelveLin.util;
-using Courier.NET.IEngine;
-using Courier.NET.Filters;
 
 namespace Courier.NET.VisualComponents
 {

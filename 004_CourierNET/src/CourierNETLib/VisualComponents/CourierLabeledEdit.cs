@@ -6,7 +6,6 @@ using MelveLin.GUI;
 using MelveLin.util;
 using System.Xml;
 using Courier.NET.GUI;
-using Courier.NET.util;
 using CourierNETLib.GUI;
 using CourierNETLib.VisualComponents;
 

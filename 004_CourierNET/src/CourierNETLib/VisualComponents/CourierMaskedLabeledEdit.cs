@@ -6,7 +6,6 @@ using System.Xml;
 using MelveLin.GUI;
 using MelveLin.util;
 using Courier.NET.GUI;
-using Courier.NET.util;
 using CourierNETLib.GUI;
 using CourierNETLib.VisualComponents;
 

@@ -6,7 +6,6 @@ using System.Xml;
 using MelveLin.util;
 using Courier.NET.engine;
 using Courier.NET.GUI;
-using Courier.NET.util;
 
 namespace Courier.NET.VisualComponents
 {
