@@ -3,8 +3,7 @@ using System;
 namespace Courier.NET.engine
 {
     /// <summary>
-    /// Дополнительная кнопка окна справочника от плагина справочника (IReferencePlugin.CustomButtons):
-    /// надпись и действие над окном справочника.
+    /// Дополнительная кнопка панели справочника, которую задаёт плагин справочника (IReferencePlugin.CustomButtons).
     /// </summary>
     public class ReferenceToolbarButton
     {

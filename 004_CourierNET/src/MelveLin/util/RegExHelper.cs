@@ -2,28 +2,24 @@ using System.Text.RegularExpressions;
 
 namespace MelveLin.util
 {
-    /// <summary>
-    /// Проверки значений полей по регулярным выражениям: сумма, рег. номер в ПФР, адрес электронной почты.
-    /// </summary>
+    /// <summary>Проверки значений полей по маскам</summary>
     public static class RegExHelper
     {
-        /// <summary>сумма: до totalDigits цифр, из них до 2 после точки (123.45 или 678), при allowSign - со знаком минус</summary>
-        public static bool IsValidCurrency(string value, int totalDigits, bool allowSign)
+        public static bool IsValidEmail(string s)
         {
-            if (value == null) return false;
-            Match m = Regex.Match(value, allowSign ? @"^-?(\d+)(\.(\d{1,2}))?$" : @"^(\d+)(\.(\d{1,2}))?$");
-            return m.Success && m.Groups[1].Length + m.Groups[3].Length <= totalDigits;
+            return s != null && Regex.IsMatch(s, @"^[^@\s]+@[^@\s]+\.[^@\s]+$");
         }
 
-        /// <summary>регистрационный номер страхователя в ПФР: XXX-XXX-XXXXXX</summary>
-        public static bool IsValidPFRNum(string value)
+        /// <summary>Регистрационный номер в ПФР: 000-000-000000</summary>
+        public static bool IsValidPFRNum(string s)
         {
-            return value != null && Regex.IsMatch(value, @"^\d{3}-\d{3}-\d{6}$");
+            return s != null && Regex.IsMatch(s, @"^\d{3}-\d{3}-\d{6}$");
         }
 
-        public static bool IsValidEmail(string value)
+        /// <summary>Сумма: до maxDigits цифр целой части, до 2 знаков после точки, со знаком - если allowSign</summary>
+        public static bool IsValidCurrency(string s, int maxDigits, bool allowSign)
         {
-            return value != null && Regex.IsMatch(value, @"^[\w.+-]+@[\w-]+(\.[\w-]+)+$");
+            return s != null && Regex.IsMatch(s, "^" + (allowSign ? "-?" : "") + @"\d{1," + maxDigits + @"}(\.\d{1,2})?$");
         }
     }
 }

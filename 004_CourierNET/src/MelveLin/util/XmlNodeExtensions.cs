@@ -12,16 +12,5 @@ namespace MelveLin.util
         {
             return XmlUtil.getFirstSubnodeByTag(node, nodeName);
         }
-
-        /// <summary>Добавляет дочерний элемент (со значением) и возвращает его</summary>
-        public static XmlElement AppendNode(this XmlNode node, string nodeName, string value = null)
-        {
-            return XmlUtil.AppendNode(node, nodeName, value);
-        }
-
-        public static void setAttrValue(this XmlNode node, string attrName, string attrValue)
-        {
-            XmlUtil.setAttrValue(node, attrName, attrValue);
-        }
     }
 }
