@@ -1,4 +1,3 @@
-using System;
 using System.ComponentModel;
 using System.Windows.Forms;
 using System.Xml;
@@ -8,75 +7,100 @@ using MelveLin.util;
 namespace Courier.NET.VisualComponents
 {
     /// <summary>
-    /// Флажок формы документа: внутренняя сериализация true/false, внешняя (по формату) - 1/0, как у CourierRadioButton.
+    /// Флажок Курьера: значение "1"/"0" во внутреннем XML формы и во внешнем XML (тэг или атрибут, xs:boolean).
     /// </summary>
     public class CourierCheckBox : CheckBox, ICourierVisualComponent
     {
-        private string xmlTagName;
-        private ToolTip tooltip;
+        public ToolTip TooltipBaloon = null;
 
         public ICourierDocumentBaseForm form { get; set; }
-        [Category("Курьер")]
-        public string XmlTagName
-        {
-            get { return string.IsNullOrWhiteSpace(xmlTagName) ? Name + "_" + ExternalXMLField : xmlTagName; }
-            set { xmlTagName = value; }
-        }
-        [Category("Курьер")] public string CheckPattern { get; set; }
-        [Category("Курьер")] public bool DontCheckEmpty { get; set; }
-        [Category("Курьер")] public bool IsDocHeader { get; set; }
-        [Category("Курьер")] public string Description { get; set; }
-        [Category("Курьер")] public string ToolTipText { get; set; }
-        [Category("Курьер")] public bool Required { get; set; }
-        [Category("Курьер")] public bool IsExternalXMLAttr { get; set; }
-        [Category("Курьер")] public string ExternalXMLField { get; set; }
-        [Category("Курьер")] public bool ExternalXMLWriteEmpty { get; set; }
-
-        public event CheckFieldEventHandler CustomCheck;
 
         public void init(ICourierDocumentBaseForm form)
         {
             this.form = form;
-            if (tooltip == null) tooltip = VisualComponentUtils.generateTooltipForComponent(this);
-            else VisualComponentUtils.updateToolTipForComponent(this, this, tooltip);
+            TooltipBaloon = VisualComponentUtils.generateTooltipForComponent(this);
+        }
+
+        [Category(CourierAcceptableProps.CATEGORY_NAME), Description("Имя XML-тэга для ВНУТРЕННЕЙ сериализации. Обязано быть уникальным в пределах формы!")]
+        public string XmlTagName { get; set; }
+
+        [Category(CourierAcceptableProps.CATEGORY_NAME), Description("Паттерн RegExp для проверки значения")]
+        public string CheckPattern { get; set; }
+
+        [Category(CourierAcceptableProps.CATEGORY_NAME), Browsable(false)]
+        public bool DontCheckEmpty { get; set; }
+
+        [Category(CourierAcceptableProps.CATEGORY_NAME), Description("Добавлять ли значение в таблицу DocHeaders")]
+        public bool IsDocHeader { get; set; }
+
+        [Category(CourierAcceptableProps.CATEGORY_NAME), Description("Краткое описание поля")]
+        public string Description { get; set; }
+
+        [Category(CourierAcceptableProps.CATEGORY_NAME), Description("Полное описание поля для подсказки")]
+        public string ToolTipText { get; set; }
+
+        /// <summary>у флажка значение есть всегда ("0" тоже значение): обязательность проверкой не требует отметки</summary>
+        [Category(CourierAcceptableProps.CATEGORY_NAME), Description("Обязано ли поле иметь непустое значение")]
+        public bool Required { get; set; }
+
+        [Category(CourierAcceptableProps.CATEGORY_NAME), Description("Выводить ли поле как атрибут, а не тэг, при ВНЕШНЕЙ сериализации (по формату)")]
+        public bool IsExternalXMLAttr { get; set; }
+
+        [Category(CourierAcceptableProps.CATEGORY_NAME), Description("Имя тэга, при ВНЕШНЕЙ сериализации (по формату)")]
+        public string ExternalXMLField { get; set; }
+
+        [Category(CourierAcceptableProps.CATEGORY_NAME), Description("Выводить ли в файл пустое значение, при ВНЕШНЕЙ сериализации (по формату)")]
+        public bool ExternalXMLWriteEmpty { get; set; }
+
+        public string getValue()
+        {
+            return Checked ? "1" : "0";
+        }
+
+        public void setValue(string value)
+        {
+            value = (value ?? "").Trim();
+            Checked = value == "1" || value.ToLower() == "true";
         }
 
         public XmlNode writeToXML(XmlNode parent)
         {
-            XmlNode me = VisualComponentUtils.createComponentXmlNode(this, parent);
-            me.InnerText = Checked ? "true" : "false";
-            if (IsDocHeader) XmlUtil.setAttrValue(me, "header", "true");
-            return me;
+            XmlNode node = VisualComponentUtils.createComponentXmlNode(this, parent);
+            node.InnerText = getValue();
+            if (IsDocHeader) XmlUtil.setAttrValue(node, "header", "true");
+            return node;
         }
 
         public void readFromXML(XmlNode node)
         {
-            bool b;
-            if (bool.TryParse(node.InnerText, out b)) Checked = b;
+            setValue(node.InnerText);
         }
-
-        public string getValue() { return Checked.ToString(); }
-
-        public void setValue(string value) { Checked = "true".Equals(value, StringComparison.InvariantCultureIgnoreCase); }
 
         public XmlNode writeToExternalXML(XmlNode parent)
         {
             if (string.IsNullOrEmpty(ExternalXMLField)) return parent;
-            string text = Checked ? "1" : "0";
-            if (!IsExternalXMLAttr) return XmlUtil.AppendNode(parent, ExternalXMLField, text);
-            if (ExternalXMLWriteEmpty || Checked) XmlUtil.setAttrValue(parent, ExternalXMLField, text);
-            return parent;
+            if (IsExternalXMLAttr)
+            {
+                XmlUtil.setAttrValue(parent, ExternalXMLField, getValue());
+                return parent;
+            }
+            XmlElement node = XmlUtil.AppendNode(parent, ExternalXMLField);
+            node.InnerText = getValue();
+            return node;
         }
 
         public bool check(out string errorMessage)
         {
             errorMessage = "";
+            if (!Enabled) return true;
             return CustomCheck == null || CustomCheck(this, out errorMessage);
         }
 
+        public event CheckFieldEventHandler CustomCheck;
+
         protected override void Dispose(bool disposing)
         {
-            if (tooltip != null && form != null) VisualComponentUtils.disposeOfToolTip(form, tooltip);
+            if (TooltipBaloon != null) VisualComponentUtils.disposeOfToolTip(form, TooltipBaloon);
             base.Dispose(disposing);
         }
     }
