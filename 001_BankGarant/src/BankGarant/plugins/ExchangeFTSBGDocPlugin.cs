@@ -28,6 +28,9 @@ namespace CourierPluginBank.plugins
             code = "Гарантия";
         }
 
+        public override X509Certificate2Collection getRecipientCerts(byte[] content) { return new X509Certificate2Collection(); } // обмен с ФТС без шифрования
+        public override String generateMsgSubject() { return "ФТС: " + document.filename; }
+
         public override Boolean prepareToSend(X509Certificate2Collection rcptCerts)
         {
             return true;

@@ -6,11 +6,9 @@ using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Xml;
 using MelveLin.engine;
-using MelveLin.exceptions;
 using MelveLin.util;
 using Courier.NET.DB;
 using Courier.NET.engine;
-using Courier.NET.util;
 using System.Windows.Forms;
 using MelveLin.GUI;
 using CourierPluginBank.util;
@@ -124,7 +122,7 @@ namespace CourierPluginBank.plugins
             XmlNode xnd = d.getDocumentXmlNode();
             d.addXmlDocHeader(xnd, "Результат", errMsg == "" ? "0" : "1", true);
             if (errMsg != "")
-                d.addXmlDocHeader(xnd, "Ошибка", errMsg);
+                d.addXmlDocHeader(xnd, "Ошибка", errMsg, true);
             d.isIncoming = false;
             d.isServiceMessage = true;
             d.transferDate = DateTime.Now;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Xml;
 using MelveLin.util;
+using MelveLin.engine;
 using Courier.NET.DB;
 using Courier.NET.engine;
 

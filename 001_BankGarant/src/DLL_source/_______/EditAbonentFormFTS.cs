@@ -4,14 +4,11 @@ using System.Drawing;
 using System.Text;
 using System.Windows.Forms;
 using Courier.NET;
-using MelveLin.xml;
-using MelveLin.frames;
 using Courier.NET.VisualComponents;
 using MelveLin;
 using MelveLin.util;
 using MelveLin.GUI;
 using System.Text.RegularExpressions;
-using CourierPluginStandard.GUI;
 using MelveLin.engine;
 
 namespace CourierPluginBank

@@ -447,7 +447,27 @@ namespace MelveLin.GUI
         {
             string file = Path.Combine(GenericArmEngine.TempPath, "doc" + doc.Id + ".htm");
             File.WriteAllBytes(file, html);
-            navigate(iArmMainForm.getPreviewArea(), "file://" + file);
+            navigate(iArmMainForm?.getPreviewArea(), "file://" + file);
+        }
+
+        /// <summary>
+        /// Просмотр документа через XSLT-шаблон (у производителя - Saxon; здесь XslCompiledTransform, шаблон на XSLT 1.0).
+        /// inPreviewArea: в область просмотра главного окна, иначе - отдельным окном.
+        /// </summary>
+        public void showWithSaxon(IGenericArmDocument doc, byte[] content, byte[] xslt, bool inPreviewArea)
+        {
+            MemoryStream html = new MemoryStream();
+            using (XmlReader r = XmlReader.Create(new MemoryStream(content)))
+                XsltUtils.load(xslt).Transform(r, null, html);
+            if (inPreviewArea)
+            {
+                showDocumentAsHtml(doc, html.ToArray());
+                return;
+            }
+            Form f = new Form { Text = doc.ToString(), Width = 900, Height = 700 };
+            WebBrowser b = new WebBrowser { Dock = DockStyle.Fill, DocumentText = Encoding.UTF8.GetString(html.ToArray()) };
+            f.Controls.Add(b);
+            f.Show();
         }
 
         /// <summary>XML, преобразованный шаблоном forms/&lt;xsltName&gt;.xslt, - в область просмотра.</summary>

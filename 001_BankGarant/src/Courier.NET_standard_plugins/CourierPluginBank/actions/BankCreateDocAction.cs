@@ -9,10 +9,8 @@ namespace CourierPluginBank.actions {
 	using MelveLin.GUI;
 	using MelveLin.util;
 	using MelveLin.engine;
-	using MelveLin.plugins.standard;
 	using Courier.NET.standard_actions;
 	using Courier.NET;
-    using Courier.NET.MNSXMLChecker;
 
 	//---------------------------------------------------------------------------
 	public class BankCreateDocAction : StandardCreateDocAction {

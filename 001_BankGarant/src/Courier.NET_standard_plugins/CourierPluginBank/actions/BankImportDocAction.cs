@@ -9,7 +9,6 @@ namespace CourierPluginBank.actions {
 	using MelveLin.GUI;
 	using MelveLin.util;
 	using MelveLin.engine;
-	using MelveLin.plugins.standard;
 	using Courier.NET.standard_actions;
 
 	//---------------------------------------------------------------------------
