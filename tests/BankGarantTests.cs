@@ -3,8 +3,10 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Xml;
-using System.Xml.Xsl;
+using Courier.NET.DB;
+using CourierPluginBank.plugins;
 using CourierPluginBank.util;
+using MelveLin.GUI;
 using Xunit;
 
 namespace Courier.NET.Tests
@@ -51,12 +53,20 @@ namespace Courier.NET.Tests
             Assert.NotEmpty(new BankGarant2019FileParser().checkFile("", v2));
             Assert.NotEmpty(new BankGarantFileParser().checkFile("", garant("urn:cbr-garant:gar3:v0.3..3", "2026-08-31", true)));
 
-            var xslt = new XslCompiledTransform();
-            xslt.Load("xml/ФТСБГ_Гарантия.xsl.saxon");
-            var html = new StringWriter();
-            xslt.Transform(XmlReader.Create(new MemoryStream(v2)), null, html);
-            Assert.Contains("Банковская гарантия № БГ-17 от 02.03.2026", html.ToString());
-            Assert.Contains("10000000 ФТС России", html.ToString());
+        }
+
+        // Просмотр гарантии (EditFTSBGDocPlugin.showBG): шаблон xml/ФТСБГ_Гарантия.xsl.saxon дает HTML для области просмотра
+        [Fact]
+        public void GuaranteeIsViewedAsHtmlThroughItsStylesheet()
+        {
+            new TestGui();
+            string xsl = Path.Combine(System.Windows.Forms.Application.StartupPath, "xml");
+            Directory.CreateDirectory(xsl);
+            File.Copy("xml/ФТСБГ_Гарантия.xsl.saxon", Path.Combine(xsl, "ФТСБГ_Гарантия.xsl.saxon"), true);
+            EditFTSBGDocPlugin.showBG(new CourierDocument(), garant("urn:cbr-garant:gar3:v0.3..3", "2026-08-31"));
+            string html = File.ReadAllText(new Uri(GenericArmGUI.LastNavigatedUrl).LocalPath);
+            Assert.Contains("Банковская гарантия № БГ-17 от 02.03.2026", html);
+            Assert.Contains("10000000 ФТС России", html);
         }
 
         [Fact]
