@@ -77,5 +77,22 @@ namespace Courier.NET.Tests
             Assert.Equal("СрокОбязат", err.getRequisite());
             Assert.Contains("меньше ожидаемого 31.08.2026, исходя из срока обязательства №7 28.05.2026", err.getErrorDesc());
         }
+
+        // Ответы ФТС меняют доп. статус гарантии по приоритету (BankGarantDocPlugin.getStatePriority): запоздавшее уведомление не затирает квитанцию
+        [Fact]
+        public void GuaranteeStateFollowsFtsAnswersByPriority()
+        {
+            using (new ArmWorkDir())
+            {
+                new TestEngine();
+                MelveLin.util.DBHelper.execute("INSERT INTO DOCS (DOC_FILENAME, DOC_CREATE_DATE, DOC_SENDER_ABN_ID, DOC_RECIPIENT_ABN_ID, DOC_TYPE_ID, DOC_STATE) VALUES ('G.xml', @param1, 1, 2, 1, 'SENT')", DateTime.Now);
+                CourierDocument g = CourierDocument.select<CourierDocument>("SELECT * FROM DOCS", new object[0]).Single();
+                Func<string, int> p = BankGarantDocPlugin.getStatePriority;
+                Assert.True(g.updateExtStateByPriority("CONFIRMED", p, true)); // квитанция на архив
+                Assert.False(g.updateExtStateByPriority("DELIVERED", p, true)); // уведомление о приеме архива пришло позже
+                Assert.True(g.updateExtStateByPriority("REJECTED", p, true)); // квитанция на гарантию с ошибкой
+                Assert.Equal("REJECTED", MelveLin.util.DBHelper.executeScalar<string>("SELECT DOC_EXT_STATE FROM DOCS"));
+            }
+        }
     }
 }
