@@ -78,6 +78,18 @@ namespace Courier.NET.Tests
             Assert.Contains("меньше ожидаемого 31.08.2026, исходя из срока обязательства №7 28.05.2026", err.getErrorDesc());
         }
 
+        // Фильтр диалога выбора файла гарантий: столбцы getExtraColumnNames заполняются из разобранного файла
+        [Fact]
+        public void FileDialogFilterFillsGuaranteeColumns()
+        {
+            string f = Path.GetTempFileName();
+            File.WriteAllBytes(f, garant("urn:cbr-garant:gar3:v0.3..3", "2026-08-31"));
+            var filter = new FTSBGFParsingFilterPlugin();
+            Assert.True(filter.parse(f));
+            File.Delete(f);
+            Assert.Equal(new[] { "БГ-17", "150000.00", "02.03.2026", "31.08.2026" }, filter.getExtraColumnNames().Select(c => filter.getHeaders()[c]));
+        }
+
         // Ответы ФТС меняют доп. статус гарантии по приоритету (BankGarantDocPlugin.getStatePriority): запоздавшее уведомление не затирает квитанцию
         [Fact]
         public void GuaranteeStateFollowsFtsAnswersByPriority()
