@@ -6,6 +6,9 @@ using System.Xml;
 using Courier.NET.DB;
 using CourierPluginBank.plugins;
 using CourierPluginBank.util;
+using Courier.NET.VisualComponents;
+using CourierPluginBank;
+using MelveLin.DB;
 using MelveLin.GUI;
 using Xunit;
 
@@ -53,6 +56,39 @@ namespace Courier.NET.Tests
             Assert.NotEmpty(new BankGarant2019FileParser().checkFile("", v2));
             Assert.NotEmpty(new BankGarantFileParser().checkFile("", garant("urn:cbr-garant:gar3:v0.3..3", "2026-08-31", true)));
 
+        }
+
+        // Карточка банка (FTSClientForm): каталог обмена, лицензия, признак "без подписи" - в доп. сведения участника; лицензия с лидирующим нулем не принимается
+        [Fact]
+        public void BankCardKeepsExchangeFolderLicenceAndNoSignFlag()
+        {
+            using (new ArmWorkDir())
+            {
+                new TestEngine();
+                new TestGui();
+                CourierAbonent abn = AGenericDBRecord.getAll<CourierAbonent>("ABN_ID=1").Single();
+                var form = new FTSClientForm();
+                bool keptOpen = false;
+                form.Shown += (s, a) =>
+                {
+                    form.nameTextBox.Text = "АО Банк";
+                    form.codeTextBox.Text = "044525225";
+                    var f = VisualComponentUtils.getAllDatafieldControls(form).ToDictionary(c => c.XmlTagName);
+                    string[][] vals = { new[] { "OGRN", "1027700132195" }, new[] { "OKPO", "00032537" }, new[] { "CorrSchetNum", "30101810400000000225" },
+                        new[] { "Address/OKATO", "45293" }, new[] { "Address/NasPunkt", "МОСКВА" }, new[] { "Address/StreetAddr", "УЛ. ВАВИЛОВА, 19" },
+                        new[] { "Address/Index", "117997" }, new[] { "LicenseNum", "01481" }, new[] { "FTSExchangeDir", "/srv/fts" }, new[] { "NoSignCertFTS", "1" } };
+                    foreach (string[] v in vals) f[v[0]].setValue(v[1]);
+                    form.okButton.PerformClick();
+                    keptOpen = form.Visible && form.DialogResult == System.Windows.Forms.DialogResult.None;
+                    f["LicenseNum"].setValue("1481");
+                    form.okButton.PerformClick();
+                };
+                form.Abonent = abn; // карточка без edit(): списки сертификатов и пользователей требуют полного CourierEngine
+                form.Show();
+                Assert.True(keptOpen);
+                abn = AGenericDBRecord.getAll<CourierAbonent>("ABN_ID=1").Single();
+                Assert.Equal(new[] { "1481", "/srv/fts", "1", "117997" }, new[] { "LicenseNum", "FTSExchangeDir", "NoSignCertFTS", "Address/Index" }.Select(abn.getExtProperty));
+            }
         }
 
         // Просмотр гарантии (EditFTSBGDocPlugin.showBG): шаблон xml/ФТСБГ_Гарантия.xsl.saxon дает HTML для области просмотра

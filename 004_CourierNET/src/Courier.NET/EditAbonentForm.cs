@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Security.Cryptography.X509Certificates;
 using System.Windows.Forms;
+using System.Xml;
 using MelveLin.DB;
 using MelveLin.GUI;
 using MelveLin.util;
@@ -113,6 +114,7 @@ namespace Courier.NET
             emailTextBox.Text = abn.email;
             AbnCardTextEdit.Text = abn.CardId;
             blockedCheckBox.Checked = abn.isBlocked;
+            VisualComponentUtils.restoreControlsState(this, extInfo().DocumentElement);
             loadLists();
             return ShowDialog() == DialogResult.OK;
         }
@@ -142,6 +144,20 @@ namespace Courier.NET
             codeErrorLabel.Text = checkAbnCode(codeTextBox.Text.Trim()) ? "" : "Неверный код";
             emailErrorLabel.Text = emailTextBox.Text.Trim() == "" || emailTextBox.Text.Contains("@") ? "" : "Неверный адрес e-mail";
             if (nameErrorLabel.Text + codeErrorLabel.Text + emailErrorLabel.Text != "") return;
+            // поля форм типов участников (XmlTagName - путь в доп. сведениях ABN_EXT_INFO, напр. Address/Index)
+            List<ICourierVisualComponent> fields = VisualComponentUtils.getAllDatafieldControls(this);
+            if (fields.Count > 0)
+            {
+                if (VisualComponentUtils.checkGroup(this).Count > 0) return;
+                XmlDocument x = extInfo();
+                foreach (ICourierVisualComponent f in fields)
+                {
+                    XmlNode n = x.DocumentElement.SelectSingleNode(f.XmlTagName);
+                    if (n != null) n.ParentNode.RemoveChild(n);
+                }
+                VisualComponentUtils.saveControlsState(this, x.DocumentElement);
+                Abonent.extendedInfo = x.OuterXml;
+            }
             Abonent.Name = nameTextBox.Text.Trim();
             Abonent.code = codeTextBox.Text.Trim();
             Abonent.subjectIdentifier = identifierTextBox.Text.Trim();
@@ -150,6 +166,13 @@ namespace Courier.NET
             Abonent.isBlocked = blockedCheckBox.Checked;
             Abonent.update();
             DialogResult = DialogResult.OK;
+        }
+
+        private XmlDocument extInfo()
+        {
+            XmlDocument x = new XmlDocument();
+            x.LoadXml(String.IsNullOrEmpty(Abonent.extendedInfo) ? "<extInfo/>" : Abonent.extendedInfo);
+            return x;
         }
 
         private static T selected<T>(ListView list) where T : class
