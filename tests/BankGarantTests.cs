@@ -3,8 +3,13 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Xml;
-using System.Xml.Xsl;
+using Courier.NET.DB;
+using CourierPluginBank.plugins;
 using CourierPluginBank.util;
+using Courier.NET.VisualComponents;
+using CourierPluginBank;
+using MelveLin.DB;
+using MelveLin.GUI;
 using Xunit;
 
 namespace Courier.NET.Tests
@@ -51,12 +56,53 @@ namespace Courier.NET.Tests
             Assert.NotEmpty(new BankGarant2019FileParser().checkFile("", v2));
             Assert.NotEmpty(new BankGarantFileParser().checkFile("", garant("urn:cbr-garant:gar3:v0.3..3", "2026-08-31", true)));
 
-            var xslt = new XslCompiledTransform();
-            xslt.Load("xml/ФТСБГ_Гарантия.xsl.saxon");
-            var html = new StringWriter();
-            xslt.Transform(XmlReader.Create(new MemoryStream(v2)), null, html);
-            Assert.Contains("Банковская гарантия № БГ-17 от 02.03.2026", html.ToString());
-            Assert.Contains("10000000 ФТС России", html.ToString());
+        }
+
+        // Карточка банка (FTSClientForm): каталог обмена, лицензия, признак "без подписи" - в доп. сведения участника; лицензия с лидирующим нулем не принимается
+        [Fact]
+        public void BankCardKeepsExchangeFolderLicenceAndNoSignFlag()
+        {
+            using (new ArmWorkDir())
+            {
+                new TestEngine();
+                new TestGui();
+                CourierAbonent abn = AGenericDBRecord.getAll<CourierAbonent>("ABN_ID=1").Single();
+                var form = new FTSClientForm();
+                bool keptOpen = false;
+                form.Shown += (s, a) =>
+                {
+                    form.nameTextBox.Text = "АО Банк";
+                    form.codeTextBox.Text = "044525225";
+                    var f = VisualComponentUtils.getAllDatafieldControls(form).ToDictionary(c => c.XmlTagName);
+                    string[][] vals = { new[] { "OGRN", "1027700132195" }, new[] { "OKPO", "00032537" }, new[] { "CorrSchetNum", "30101810400000000225" },
+                        new[] { "Address/OKATO", "45293" }, new[] { "Address/NasPunkt", "МОСКВА" }, new[] { "Address/StreetAddr", "УЛ. ВАВИЛОВА, 19" },
+                        new[] { "Address/Index", "117997" }, new[] { "LicenseNum", "01481" }, new[] { "FTSExchangeDir", "/srv/fts" }, new[] { "NoSignCertFTS", "1" } };
+                    foreach (string[] v in vals) f[v[0]].setValue(v[1]);
+                    form.okButton.PerformClick();
+                    keptOpen = form.Visible && form.DialogResult == System.Windows.Forms.DialogResult.None;
+                    f["LicenseNum"].setValue("1481");
+                    form.okButton.PerformClick();
+                };
+                form.Abonent = abn; // карточка без edit(): списки сертификатов и пользователей требуют полного CourierEngine
+                form.Show();
+                Assert.True(keptOpen);
+                abn = AGenericDBRecord.getAll<CourierAbonent>("ABN_ID=1").Single();
+                Assert.Equal(new[] { "1481", "/srv/fts", "1", "117997" }, new[] { "LicenseNum", "FTSExchangeDir", "NoSignCertFTS", "Address/Index" }.Select(abn.getExtProperty));
+            }
+        }
+
+        // Просмотр гарантии (EditFTSBGDocPlugin.showBG): шаблон xml/ФТСБГ_Гарантия.xsl.saxon дает HTML для области просмотра
+        [Fact]
+        public void GuaranteeIsViewedAsHtmlThroughItsStylesheet()
+        {
+            new TestGui();
+            string xsl = Path.Combine(System.Windows.Forms.Application.StartupPath, "xml");
+            Directory.CreateDirectory(xsl);
+            File.Copy("xml/ФТСБГ_Гарантия.xsl.saxon", Path.Combine(xsl, "ФТСБГ_Гарантия.xsl.saxon"), true);
+            EditFTSBGDocPlugin.showBG(new CourierDocument(), garant("urn:cbr-garant:gar3:v0.3..3", "2026-08-31"));
+            string html = File.ReadAllText(new Uri(GenericArmGUI.LastNavigatedUrl).LocalPath);
+            Assert.Contains("Банковская гарантия № БГ-17 от 02.03.2026", html);
+            Assert.Contains("10000000 ФТС России", html);
         }
 
         [Fact]
@@ -66,6 +112,35 @@ namespace Courier.NET.Tests
             var err = new BankGarantFileParser().checkFile1("", garant("urn:cbr-garant:gar3:v0.3..3", "2026-08-29")).Single();
             Assert.Equal("СрокОбязат", err.getRequisite());
             Assert.Contains("меньше ожидаемого 31.08.2026, исходя из срока обязательства №7 28.05.2026", err.getErrorDesc());
+        }
+
+        // Фильтр диалога выбора файла гарантий: столбцы getExtraColumnNames заполняются из разобранного файла
+        [Fact]
+        public void FileDialogFilterFillsGuaranteeColumns()
+        {
+            string f = Path.GetTempFileName();
+            File.WriteAllBytes(f, garant("urn:cbr-garant:gar3:v0.3..3", "2026-08-31"));
+            var filter = new FTSBGFParsingFilterPlugin();
+            Assert.True(filter.parse(f));
+            File.Delete(f);
+            Assert.Equal(new[] { "БГ-17", "150000.00", "02.03.2026", "31.08.2026" }, filter.getExtraColumnNames().Select(c => filter.getHeaders()[c]));
+        }
+
+        // Ответы ФТС меняют доп. статус гарантии по приоритету (BankGarantDocPlugin.getStatePriority): запоздавшее уведомление не затирает квитанцию
+        [Fact]
+        public void GuaranteeStateFollowsFtsAnswersByPriority()
+        {
+            using (new ArmWorkDir())
+            {
+                new TestEngine();
+                MelveLin.util.DBHelper.execute("INSERT INTO DOCS (DOC_FILENAME, DOC_CREATE_DATE, DOC_SENDER_ABN_ID, DOC_RECIPIENT_ABN_ID, DOC_TYPE_ID, DOC_STATE) VALUES ('G.xml', @param1, 1, 2, 1, 'SENT')", DateTime.Now);
+                CourierDocument g = CourierDocument.select<CourierDocument>("SELECT * FROM DOCS", new object[0]).Single();
+                Func<string, int> p = BankGarantDocPlugin.getStatePriority;
+                Assert.True(g.updateExtStateByPriority("CONFIRMED", p, true)); // квитанция на архив
+                Assert.False(g.updateExtStateByPriority("DELIVERED", p, true)); // уведомление о приеме архива пришло позже
+                Assert.True(g.updateExtStateByPriority("REJECTED", p, true)); // квитанция на гарантию с ошибкой
+                Assert.Equal("REJECTED", MelveLin.util.DBHelper.executeScalar<string>("SELECT DOC_EXT_STATE FROM DOCS"));
+            }
         }
     }
 }
