@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using Courier.NET.GUI;
 using Courier.NET.engine;
-using MelveLin.gost;
 using MelveLin.DB;
 using MelveLin.util;
 using MelveLin.GUI;

@@ -1,24 +1,16 @@
 using System;
 using System.IO;
 using System.Windows.Forms;
-using Courier.NET.folders.all;
 using System.Timers;
-using Courier.NET.folders.fak;
 using MelveLin.GUI;
-using Courier.NET.exchange;
-using Courier.NET.exchange.transports;
 using Courier.NET.GUI;
 using MelveLin.engine;
 using Courier.NET.engine;
 using System.Xml;
 using MelveLin.util;
-using MelveLin.communications;
 using Courier.NET.standard_actions;
 using CourierPluginNalogPFR.standard_actions;
 using ApplicationServices;
-using CourierPluginNalogPFR.transports;
-using Courier.NET.exchange.alphabet;
-using MelveLin.exchange;
 using Courier.NET;
 
 namespace CourierPluginNalogPFR.standard_actions
