@@ -66,8 +66,6 @@ namespace CourierPluginNalogPFR.standard_actions
 			bool httpPortalPfr = engine.getBoolSetting( "PFRParams", "HttpPortal", false );
 			if ( httpPortalPfr ) {
 				act = (StandardExchangeAction) engine.PluginsManager.getActionPlugin( "CourierPluginNalogPFR.standard_actions.PFRHttpExchangeAction" );
-				dialupWorked &= act.execute( engine, "CHECKMAIL" );
-                if ( !string.IsNullOrEmpty( act.checkMailBoxResultMsg ) ) totalResultInfoMsg += act.checkMailBoxResultMsg + "\r\n";
             } else {
 				act = (StandardExchangeAction) engine.PluginsManager.getActionPlugin( "CourierPluginNalogPFR.standard_actions.PfrCscpExchangeAction" );
 			}
