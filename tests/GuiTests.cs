@@ -149,10 +149,10 @@ namespace Courier.NET.Tests
             create.PerformClick();
             window.Docs.ContextMenuStrip.Items.Cast<ToolStripItem>().First(i => "VIEW".Equals(i.Tag)).PerformClick();
             Assert.Equal(new[] { "CREATEDOC", "VIEW" }, clicked);
-            e.grant("MAIL");
+            e.grant("HELP"); // MAIL теперь решает сам по учетной записи CourierEngine (ExchangeActionPlugin)
             controls.updateActionState();
             Assert.False(create.Enabled);
-            Assert.True(toolbar.Items.Cast<ToolStripItem>().First(i => "MAIL".Equals(i.Tag)).Enabled);
+            Assert.True(toolbar.Items.Cast<ToolStripItem>().First(i => "HELP".Equals(i.Tag)).Enabled);
         }
 
         [Fact]
