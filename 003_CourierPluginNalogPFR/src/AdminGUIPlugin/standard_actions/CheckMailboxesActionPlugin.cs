@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using Courier.NET.GUI;
 using Courier.NET.engine;
-using MelveLin.gost;
 using MelveLin.DB;
 using MelveLin.util;
 using MelveLin.GUI;
@@ -67,8 +66,6 @@ namespace CourierPluginNalogPFR.standard_actions
 			bool httpPortalPfr = engine.getBoolSetting( "PFRParams", "HttpPortal", false );
 			if ( httpPortalPfr ) {
 				act = (StandardExchangeAction) engine.PluginsManager.getActionPlugin( "CourierPluginNalogPFR.standard_actions.PFRHttpExchangeAction" );
-				dialupWorked &= act.execute( engine, "CHECKMAIL" );
-                if ( !string.IsNullOrEmpty( act.checkMailBoxResultMsg ) ) totalResultInfoMsg += act.checkMailBoxResultMsg + "\r\n";
             } else {
 				act = (StandardExchangeAction) engine.PluginsManager.getActionPlugin( "CourierPluginNalogPFR.standard_actions.PfrCscpExchangeAction" );
 			}
