@@ -5,7 +5,6 @@ using System.Text;
 using MelveLin.engine;
 using MelveLin.util;
 using Courier.NET.GUI;
-using Courier.NET.util;
 using MelveLin.GUI;
 using Courier.NET.engine;
 using CourierPluginMaintaince;

@@ -1,7 +1,6 @@
 using System.Windows.Forms;
 using MelveLin.engine;
 using Courier.NET.GUI;
-using Courier.NET.util;
 using MelveLin.GUI;
 using Courier.NET.engine;
 

@@ -1,7 +1,6 @@
 using System.Windows.Forms;
 using Courier.NET.GUI;
 using Courier.NET.engine;
-using MelveLin.gost;
 using MelveLin.DB;
 using MelveLin.util;
 using MelveLin.GUI;

@@ -1,11 +1,8 @@
 using System.Windows.Forms;
 using MelveLin.engine;
 using MelveLin.util;
-using Courier.NET.Security;
 using MelveLin.DB;
-using MelveLin.gost;
 using Courier.NET.GUI;
-using Courier.NET.util;
 using MelveLin.GUI;
 using Courier.NET.DB;
 using Courier.NET.engine;

@@ -6,7 +6,6 @@ using MelveLin.engine;
 using MelveLin.util;
 using Courier.NET.GUI;
 using Courier.NET.standard_plugins;
-using Courier.NET.util;
 using MelveLin.GUI;
 using Courier.NET.DB;
 using System.Collections.Generic;

@@ -6,7 +6,6 @@ using System.IO;
 using MelveLin.engine;
 using Courier.NET.engine;
 using Courier.NET.DB;
-using CourierNETLib.sh;
 using MelveLin.util;
 using Courier.NET.GUI;
 using System.Windows.Forms;

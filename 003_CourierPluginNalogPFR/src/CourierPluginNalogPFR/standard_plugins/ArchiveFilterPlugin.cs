@@ -5,6 +5,7 @@ using MelveLin.engine;
 using MelveLin.util;
 using MelveLin.VisualControls;
 using Courier.NET.standard_plugins;
+using Courier.NET.VisualComponents;
 using System.Drawing;
 
 namespace CourierPluginNalogPFR.standard_plugins

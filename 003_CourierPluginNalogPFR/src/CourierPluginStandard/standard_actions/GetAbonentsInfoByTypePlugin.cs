@@ -3,11 +3,9 @@ using System.Text;
 using MelveLin.engine;
 using Courier.NET.engine;
 using Courier.NET.DB;
-using CourierNETLib.sh;
 using MelveLin.util;
 using Courier.NET.GUI;
 using System.Windows.Forms;
-using Courier.NET.business_logic;
 using MelveLin.GUI;
 namespace CourierPluginStandard.standard_actions
 {

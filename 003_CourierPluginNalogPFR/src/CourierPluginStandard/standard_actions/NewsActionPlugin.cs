@@ -4,11 +4,9 @@ using MelveLin.engine;
 using Courier.NET.engine;
 using Courier.NET.DB;
 using System.IO;
-using CourierNETLib.sh;
 using MelveLin.util;
 using Courier.NET.GUI;
 using System.Windows.Forms;
-using Courier.NET.business_logic;
 using MelveLin.GUI;
 
 namespace CourierPluginStandard.standard_actions

@@ -7,15 +7,11 @@ using Courier.NET.DB;
 using MelveLin.GUI;
 using System.IO;
 using Courier.NET;
-using Courier.NET.engine.folder;
 using MelveLin.util;
 using MelveLin.engine;
 using System.Timers;
 using Courier.NET.standard_plugins;
-using MelveLin.data.mime;
-using MelveLin.data;
 using Courier.NET.standard_actions;
-using Courier.NET.data.mime.ds;
 using CourierPluginNalogPFR.standard_plugins;
 
 namespace CourierPluginNalogPFR.standard_actions

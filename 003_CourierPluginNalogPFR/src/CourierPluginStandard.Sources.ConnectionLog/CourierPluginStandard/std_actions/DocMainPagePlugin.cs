@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Windows.Forms;
 using System.Text;
-using Courier.NET.folders.сcdoc;
 using Courier.NET.engine;
 using MelveLin.engine;
 using MelveLin.util;

@@ -16,7 +16,6 @@ using Courier.NET.engine;
 using Courier.NET.DB;
 using Courier.NET.Utils;
 using Courier.NET.GUI;
-using Courier.NET.Plan.DB.plan_filters;
 using System.Linq;
 
 
