@@ -67,6 +67,11 @@ namespace CourierPluginMaintaince
             catch (Exception) { return "Не установлен!"; }
         }
 
+        /// <summary>версия КриптоПро CSP из реестра; "Файлы не обнаружены", если не установлен</summary>
+        public static string getCryptoProVersionFromRegister() { return CSPInfoUtil.getCryptoProVersionFromRegistry() ?? "Файлы не обнаружены"; }
+
+        public static string getVipNetVersion() { return CSPInfoUtil.getVipNetVersion() ?? ""; }
+
         public static void logMainDiagInfo()
         {
             RennefenLogger.info("ОС: " + SysInfoUtil.getOSVersion() + "; .NET: " + SysInfoUtil.getDotNetFrameworkVersion()

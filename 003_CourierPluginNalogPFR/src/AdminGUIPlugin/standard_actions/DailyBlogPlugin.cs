@@ -80,7 +80,7 @@ namespace CourierPluginNalogPFR.standard_actions
 		/// <param name="sb"></param>
 		protected void fillDailyBlog( StringBuilder sb, DateTime? from, DateTime? to )
 		{
-			CourierGUI gui = CourierGUI.getInstance();
+			CourierGUI gui = (CourierGUI)CourierGUI.getInstance();
 			try {
 				StringBuilder sb1 = new StringBuilder();
 

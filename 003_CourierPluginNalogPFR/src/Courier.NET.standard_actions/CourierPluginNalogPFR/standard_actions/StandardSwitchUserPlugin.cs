@@ -49,7 +49,7 @@ namespace CourierPluginNalogPFR.standard_actions
             }
 
 
-            engine.getGUI().showMessage("Активный пользователь: [" + engine.User.login + "] " + engine.User.name + "\r\n" + "Активная организация: " + engine.LocalOrganization.code + " " + engine.LocalOrganization.Name, "Смена учетной записи");
+            engine.getGUI().showMessage("Активный пользователь: [" + engine.User.login + "] " + engine.User.name + "\r\n" + "Активная организация: " + engine.LocalOrganization.code + " " + engine.LocalOrganization.Name);
             return true;
         }
 

@@ -15,6 +15,8 @@ namespace CourierNETLib.Utils
 
         public String codeFieldName = "Код";
         public List<AbnExtraCol> extraColumns = new List<AbnExtraCol>();
+        public string extraFieldName { get { return extraColumns.Count > 0 ? extraColumns[0].colName : null; } }
+        public string extraFieldXPath { get { return extraColumns.Count > 0 ? extraColumns[0].colXPath : null; } }
 
         public AbnTypeReference(string abnType)
         {
