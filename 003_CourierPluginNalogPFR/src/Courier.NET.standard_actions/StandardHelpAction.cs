@@ -55,9 +55,9 @@ namespace Courier.NET.standard_actions
                     GenericArmEngine.viewInShell(GenericArmEngine.Folders.getFolder("ONLINESERVICE").url);
             }
             else if (parameter.Equals("ABOUT")) engine.getGUI().showAboutBox();
-            else if (parameter.Equals("SCREENSHOT")) makeScreenShot();
+            else if (parameter.Equals("SCREENSHOT")) openLogsDir();
             else if (parameter.Equals("TEAMVIEWER")) runTeamViewer();
-            else if (parameter.Equals("OPEN_LOGS_DIR")) openLogsDir();
+            else if (parameter.Equals("OPEN_LOGS_DIR")) makeScreenShot();
             else if (parameter.Equals("LICENSE")) showLicenseInfo();
 			return false;
         }
