@@ -22,7 +22,7 @@ namespace MelveLin.engine
     }
 
     /// <summary>Действие, которое само решает, доступно ли оно в текущем режиме</summary>
-    public interface IActionPluginExt
+    public interface IActionPluginExt : IActionPlugin
     {
         bool isAvailableInCurrentMode();
     }
