@@ -27,10 +27,10 @@ namespace Courier.NET.Tests
                 Assert.True(e.pluginsManager.getActionPlugin(GenericArmEngine.ActionList.getAction(tag).pluginClassName) != null, tag);
         }
 
-        static int count(string folder, IFilterPlugin f)
+        static int count(IFilterPlugin f)
         {
             string expr = f.getSQLFilterExpression();
-            using (var cmd = DBHelper.createCommand("SELECT COUNT(*) FROM (" + GenericArmEngine.Folders.getFolder(folder).sqlQuery + ") as t1"
+            using (var cmd = DBHelper.createCommand("SELECT COUNT(*) FROM (" + GenericArmEngine.Folders.getFolder("ARCHIVE").sqlQuery + ") as t1"
                 + (expr == "" ? "" : " WHERE " + expr), GenericArmEngine.Instance.getDBConnection()))
             {
                 foreach (var p in f.getSQLFilterParams()) DBHelper.addWithValue(cmd, p.Key, p.Value);
@@ -39,23 +39,23 @@ namespace Courier.NET.Tests
         }
 
         [Fact]
-        public void SearchPanelSelectsFolderDocumentsByStateFileNameAndPeriod()
+        public void ArchiveSearchPanelSelectsDocumentsByStateFileNameAndPeriod()
         {
             var e = new TestEngine();
             foreach (var d in new[] { Tuple.Create("a_report.xml", "SENT", -40), Tuple.Create("b_report.xml", "SENT", -2), Tuple.Create("c_letter.txt", "SENT", -1), Tuple.Create("d_report.xml", "DRAFT", -1) })
-                DBHelper.execute("INSERT INTO DOCS (DOC_FILENAME, DOC_CREATE_DATE, DOC_SENDER_ABN_ID, DOC_RECIPIENT_ABN_ID, DOC_TYPE_ID, DOC_STATE) VALUES (@param1, @param2, 1, 2, 1, @param3)",
+                DBHelper.execute("INSERT INTO DOCS (DOC_FILENAME, DOC_CREATE_DATE, DOC_SENDER_ABN_ID, DOC_RECIPIENT_ABN_ID, DOC_TYPE_ID, DOC_STATE, DOC_ARCHIVED) VALUES (@param1, @param2, 1, 2, 1, @param3, 1)",
                     d.Item1, DateTime.Today.AddDays(d.Item3), d.Item2);
-            var f = (DefaultFilterPlugin)e.pluginsManager.getFolderFilterPlugin("ArchiveFilterPlugin");
-            Assert.Equal(4, count("RELATED", f));
+            var f = (DefaultFilterPlugin)GenericArmEngine.Folders.getFolder("ARCHIVE").filterPlugin;
+            Assert.Equal(4, count(f));
             var state = (ComboBox)f.Controls["StateBox"];
             state.SelectedItem = state.Items.OfType<TextAndValueItem>().First(i => i.value == "SENT");
-            Assert.Equal(3, count("RELATED", f));
+            Assert.Equal(3, count(f));
             f.FileNameEdit.Text = "report";
-            Assert.Equal(2, count("RELATED", f));
+            Assert.Equal(2, count(f));
             f.setCustomPeriod(DateTime.Today.AddDays(-7), null);
-            Assert.Equal(1, count("RELATED", f));
+            Assert.Equal(1, count(f));
             f.init();
-            Assert.Equal(4, count("RELATED", f));
+            Assert.Equal(4, count(f));
         }
     }
 }
