@@ -12,6 +12,7 @@ using MelveLin.engine;
 using MelveLin.GUI;
 using MelveLin.util;
 using Courier.NET.GUI;
+using Courier.NET.isolated_app_domain;
 
 namespace Courier.NET.Utils {
     public class ImageChecker {
@@ -26,7 +27,7 @@ namespace Courier.NET.Utils {
             try {
                 checkImageException(filename);
             } catch (Exception e) {
-                CourierEngine.Instance.getGUI().showWarningMessage(e.Message);
+                CourierEngine.Instance.getGUI().showWarningMessage(e.Message, "Предупреждение");
             }
         }
 
