@@ -6,7 +6,6 @@ using MelveLin.engine;
 using MelveLin.util;
 using Courier.NET.GUI;
 using Courier.NET.standard_plugins;
-using Courier.NET.util;
 using MelveLin.GUI;
 using Courier.NET.DB;
 using System.Collections.Generic;
@@ -81,7 +80,7 @@ namespace CourierPluginNalogPFR.standard_actions
 		/// <param name="sb"></param>
 		protected void fillDailyBlog( StringBuilder sb, DateTime? from, DateTime? to )
 		{
-			CourierGUI gui = CourierGUI.getInstance();
+			CourierGUI gui = (CourierGUI)CourierGUI.getInstance();
 			try {
 				StringBuilder sb1 = new StringBuilder();
 
