@@ -12,7 +12,6 @@ using MelveLin.engine;
 using MelveLin.GUI;
 using MelveLin.util;
 using Courier.NET.GUI;
-using Courier.NET.isolated_app_domain;
 
 namespace Courier.NET.Utils {
     public class ImageChecker {
@@ -27,7 +26,7 @@ namespace Courier.NET.Utils {
             try {
                 checkImageException(filename);
             } catch (Exception e) {
-                CourierEngine.Instance.getGUI().showWarningMessage(e.Message, "Предупреждение");
+                CourierEngine.Instance.getGUI().showWarningMessage(e.Message);
             }
         }
 
