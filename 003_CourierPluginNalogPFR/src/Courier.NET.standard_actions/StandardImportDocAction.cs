@@ -56,7 +56,7 @@ namespace Courier.NET.standard_actions
 			IImportDocPlugin plugin = engine.PluginsManager.getImportDocPlugin(importDocType, importFormat, importFormatVersion);
             CourierAbonent localOrg = engine.LocalOrganization;
             String notAvailReason = "";
-            if (!plugin.isAvailableForAbonent(localOrg, ref notAvailReason))
+            if (!plugin.isAvailableForAbonent(localOrg, out notAvailReason))
             {
                 if (string.IsNullOrEmpty(notAvailReason)) notAvailReason = "Импорт данного типа (" + parameter + ") документов недоступен для выбранной организации-отправителя " + localOrg.type + " " + localOrg.code + " " + localOrg.Name;
                 ((CourierGUI)engine.getGUI()).showWarningMessage(notAvailReason);

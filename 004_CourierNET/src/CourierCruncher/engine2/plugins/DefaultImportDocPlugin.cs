@@ -155,6 +155,14 @@ namespace Courier.NET.engine
             return abons;
         }
 
+        /// <summary>печатная форма импортируемого файла: файл сохраняется во временный каталог и открывается в окне просмотра</summary>
+        public virtual void showPrintForm(string name, byte[] data)
+        {
+            string path = Path.Combine(Courier.NET.engine.CourierEngine.TempPath, Path.GetFileName(name));
+            File.WriteAllBytes(path, data);
+            Courier.NET.engine.CourierEngine.Instance.getGUI().openUrl(path);
+        }
+
         public virtual bool isAvailableForAbonent(CourierAbonent abn, out string errorMessage)
         {
             errorMessage = "";
