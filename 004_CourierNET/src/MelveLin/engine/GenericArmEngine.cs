@@ -73,7 +73,7 @@ namespace MelveLin.engine
         public bool checkCertChain = true, CheckCRL = true, CheckCRLOnline;
         public short warnCertExpirationPeriod = 14;
         public HashSet<string> expiredCertsIgnoredByUser = new HashSet<string>();
-        protected Dictionary<string, DateTime> checkedCertsCache = new Dictionary<string, DateTime>();
+        public Dictionary<string, DateTime> checkedCertsCache = new Dictionary<string, DateTime>();
 
         /// <summary>Версия БД, которую требует checklist.xml (атрибут DBVersion)</summary>
         public string CurrentDBVersionFromCheckList { get; protected set; }

@@ -77,6 +77,8 @@ namespace MelveLin.util
 
         public static string getSnils(Dictionary<string, string> dict) { return getCustomOidValue(dict, "SNILS"); }
         public static string getEmail(Dictionary<string, string> dict) { return getCustomOidValue(dict, "E"); }
+        /// <summary>Должность (T)</summary>
+        public static string getTitle(Dictionary<string, string> dict) { return getCustomOidValue(dict, "T"); }
         public static string getStreet(Dictionary<string, string> dict) { return getCustomOidValue(dict, "STREET"); }
 
         /// <summary>Составляющие имени в журнал</summary>

@@ -226,7 +226,7 @@ namespace CourierPluginMaintaince
         {
             if (!File.Exists(settingFilePath))
             {
-                CourierGUI.Instance.showErrorMessage("Не обнаружен файл настроек: " + settingFilePath, "Не найден файл");
+                CourierGUI.Instance.showErrorMessage("Не обнаружен файл настроек: " + settingFilePath);
                 this.Close();
             }
             readSettings(new XmlDocument());
@@ -254,7 +254,7 @@ namespace CourierPluginMaintaince
                 {
                     if (!string.IsNullOrWhiteSpace(CheckPFRPath.Text) && !File.Exists(CheckPFRPath.Text+"/CheckUfa.dll") && !isPOPDDir(CheckPFRPath.Text))
                     {
-                        CourierEngine.Instance.getGUI().showWarningMessage("По указанному Вами пути "+CheckPFRPath.Text+" не найдены файлы, характерные для данного ПО.\r\nCкорее всего, Вы указали неверный каталог!", "Ошибка");
+                        CourierEngine.Instance.getGUI().showWarningMessage("По указанному Вами пути "+CheckPFRPath.Text+" не найдены файлы, характерные для данного ПО.\r\nCкорее всего, Вы указали неверный каталог!");
                         e.Cancel = true;
                         return;
                     }
