@@ -1,10 +1,7 @@
 using System.Windows.Forms;
 using MelveLin.engine;
-using MelveLin.Settings;
 using MelveLin.GUI;
-using Courier.NET.cert;
 using Courier.NET.engine;
-using Courier.NET.Web;
 using Drawing = System.Drawing;
 
 namespace CourierPluginMaintaince
