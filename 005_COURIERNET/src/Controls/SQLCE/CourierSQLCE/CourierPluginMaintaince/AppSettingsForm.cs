@@ -35,7 +35,7 @@ namespace CourierPluginMaintaince
         private Label label4;
         private NumericUpDown WarnExireCertDays;
         private Label label3;
-        private string settingFilePath="config\\settings.xml";
+        private string settingFilePath="config/settings.xml";
         private Panel panel1;
         private Button cancelBtn;
         private Button okBtn;
