@@ -1,120 +1,235 @@
 using System;
+using System.Collections.Generic;
 using System.Data.Common;
+using System.IO;
 using System.Linq;
+using System.Security.Cryptography.X509Certificates;
+using System.Text;
 using Courier.NET.DB;
+using Courier.NET.engine;
 using MelveLin.DB;
 using MelveLin.util;
 using Xunit;
 
 namespace Courier.NET.Tests
 {
-    /// <summary>Запись заголовка документа в виде записи каркаса (как CourierDocHeaders программы)</summary>
-    public class Header : AGenericDBRecord
-    {
-        const string COLS = "HEADER_DOC_ID,HEADER_NAME,HEADER_VALUE";
-        public int DocId;
-        public string Name, Value;
-        public override string getTableName() { return "DOC_HEADERS"; }
-        public override string getPKName() { return "HEADER_ID"; }
-        public override string getInsertQuery() { return generateInsertStatement(COLS); }
-        public override string getUpdateQuery() { return generateUpdateStatement(COLS); }
-        protected override void fillInsertParameters(DbCommand cmd)
-        {
-            DBHelper.addWithValue(cmd, "HEADER_DOC_ID", DocId);
-            DBHelper.addWithValue(cmd, "HEADER_NAME", Name);
-            DBHelper.addWithValue(cmd, "HEADER_VALUE", Value);
-        }
-        public override void read(DbDataReader reader)
-        {
-            base.read(reader);
-            DocId = (int)getNullableIntValue(dbFields, "HEADER_DOC_ID");
-            Name = getNullableStrValue(dbFields, "HEADER_NAME");
-            Value = getNullableStrValue(dbFields, "HEADER_VALUE");
-        }
-    }
-
+    /// <summary>Записи БД программы (CourierAbonent, CourierUser, CourierDocument, хранилища файлов, SQLCEDBUtils) в запущенной программе</summary>
     [Collection("MNSXMLChecker")] // меняет текущий каталог процесса
-    public class DataLayerTests : IDisposable
+    public class DataLayerTests
     {
-        readonly ArmWorkDir work = new ArmWorkDir();
-        public void Dispose() { work.Dispose(); }
+        static CourierDocument newDoc(CourierEngine e, string filename)
+        {
+            CourierDocument doc = new CourierDocument(e.getDBConnection(), e);
+            doc.init("PLAINTEXT", "", "", filename, "Письмо", e.LocalOrganization.Id, e.LocalOrganization.Id, CourierDocument.DOCSTATE_DRAFT);
+            doc.insert();
+            return doc;
+        }
 
         [Fact]
-        public void RecordIsInsertedReadAndDeleted()
+        public void OrganizationsOfTwoTypesUserWithRoleAndGroupAndCertificateAreSavedAndLoaded()
         {
-            new TestEngine();
-            int id = new Header { DocId = 5, Name = "MailAttachmentName", Value = "a.zip" }.insert();
-            new Header { DocId = 5, Name = "ArjName", Value = "" }.insert();
-            Assert.True(id > 0);
-            Header h = AGenericDBRecord.getById<Header>(id);
-            Assert.Equal("a.zip", h.Value);
-            Assert.Equal(new[] { "ArjName", "MailAttachmentName" }, AGenericDBRecord.getAll<Header>("HEADER_DOC_ID=@param1", "HEADER_NAME", 5).Select(x => x.Name));
-            Assert.Equal(5, AGenericDBRecord.get<Header>("HEADER_NAME=@param1 AND HEADER_DOC_ID=@param2", "ArjName", 5).DocId);
-            Assert.Null(AGenericDBRecord.get<Header>("HEADER_NAME=@param1", "нет"));
-            Assert.True(h.delete());
-            Assert.Null(AGenericDBRecord.getById<Header>(id));
+            string dir = Path.Combine(Path.GetTempPath(), "dl" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            using (var run = new CourierRun())
+            {
+                DbConnection c = run.Engine.getDBConnection();
+                CourierAbonent local = run.Engine.LocalOrganization;
+                local.setExtInfoProperty("КодНО", "7707");
+                new CourierAbonent(c) { Name = "ИФНС 7707", email = "7707@test", code = "7707", type = "НО" }.insert();
+                new CourierAbonent(c) { Name = "УПФР", email = "pfr@test", code = "087001", type = CourierAbonent.ABN_TYPE_PFR }.insert();
+                var org = new CourierAbonentStrahovatel(c) { Name = "ООО Бета", email = "b@test", code = "087-001-000001", type = CourierAbonent.ABN_TYPE_PFR_CLIENT };
+                org.setExtInfoProperty("КодУчасткаПФР", "087001", false);
+                org.insert();
+                CourierAbonent np = CourierAbonent.createSpecialAbonent(AGenericDBRecord.getById<CourierAbonent>(local.Id));
+                Assert.Equal("ИФНС 7707", Assert.IsType<CourierAbonentNP>(np).getAvailableContragents(false).Single().Name);
+                CourierAbonent pfrOrg = CourierAbonent.createSpecialAbonent(AGenericDBRecord.getById<CourierAbonent>(org.Id));
+                Assert.Equal("УПФР", Assert.IsType<CourierAbonentStrahovatel>(pfrOrg).getAvailableContragents().Single().Name);
+
+                var role = new CourierUserRole(c) { Name = "Оператор", description = "", grantedActions = { "sign", "MAIL" } };
+                role.insert();
+                new CourierUser(c) { login = "ivanov", name = "Иванов И.И.", position = "бухгалтер", abnId = org.Id, userRoleId = role.Id }.insert();
+                new CourierUserGroup(c) { Name = "Отчеты ПФР", AbnType = org.type, AllowedGroupDocTypes = new List<string> { "ПФР 1", "ПФР 2 1.0" } }.insert();
+                CourierUser user = AGenericDBRecord.get<CourierUser>("USER_LOGIN=@param1", "ivanov");
+                Assert.True(user.getUserRole().isActionAllowed("Sign"));
+                Assert.False(user.isAdmin());
+                Assert.Equal("ООО Бета", user.getAbonent().Name);
+                int score;
+                Assert.True(user.getUserGroups().Single().isDocAllowedInGroup("ПФР", "2", "1.0", out score));
+                Assert.Equal(3, score);
+
+                X509Certificate2 x = ExchangeBaseTests.makeCert("Petrov", dir);
+                local.appendNewCert(x, true, 1);
+                CourierCert cert = run.Engine.User.getCryptCert();
+                Assert.Equal(x.RawData, cert.CertFile);
+                Assert.Equal("Petrov", cert.OwnerFIO);
+                Assert.Equal(cert.Id, np.getCertificateByThumbprint(x.Thumbprint).Id);
+            }
+            Directory.Delete(dir, true);
+        }
+
+        [Fact]
+        public void DocumentWithItsPartsIsSavedLoadedBlockedAndUnblocked()
+        {
+            using (var run = new CourierRun("MultiUser=\"true\""))
+            {
+                CourierEngine e = run.Engine;
+                CourierDocument doc = newDoc(e, "письмо.txt");
+                Assert.True(doc.insertDocContentXML("<Файл ИдФайл=\"1\"><Документ/></Файл>"));
+                doc.attachFile("акт.pdf", new byte[] { 1, 2, 3 }, CourierAttachment.DEFAULT_ATT_TYPE, true);
+                var sig = new CourierSignature(e.getDBConnection());
+                sig.init(doc.Id, null, null, new CourierCert { OwnerFIO = "Петров", Thumbprint = "AB01", SignRights = 1 }, new byte[] { 9, 8 });
+                sig.insert();
+                doc.setHeader(CourierDocument.MAIL_CONTAINER_NAME, "a.zip");
+                Assert.True(doc.addDocHistoryItem("INFO", "CREATE", "создан"));
+                Assert.True(doc.addDocHistoryItem("WARN", "CHECK", "ошибки ФЛК"));
+
+                CourierDocument back = new CourierDocument(e.getDBConnection(), e);
+                Assert.True(back.getById(doc.Id));
+                Assert.Equal("письмо.txt", back.filename);
+                Assert.Contains("ИдФайл=\"1\"", back.getDocContentXML());
+                Assert.True(back.hasAttachments);
+                Assert.Equal(new byte[] { 1, 2, 3 }, e.Filestore.readFile(doc.Id, back.getAttachments().Single().FileName));
+                Assert.Equal(new byte[] { 9, 8 }, back.getSignatures().Single().File);
+                Assert.Equal("a.zip", back.getHeader(CourierDocument.MAIL_CONTAINER_NAME));
+                Assert.Equal(new[] { "CREATE sa", "CHECK sa" }, back.getDocHistory().Select(h => h.type + " " + h.user.login));
+                Assert.InRange(back.getDocHistory()[0].date, DateTime.Now.AddMinutes(-1), DateTime.Now);
+
+                IGenericDocBlocking blk;
+                Assert.True(back.tryLockDocument("SIGN", out blk));
+                Assert.False(doc.tryLockDocument("EDIT", out blk));
+                blk = doc.queryLockState();
+                Assert.Equal("SIGN sa", blk.operation + " " + blk.userLogin);
+                Assert.True(back.unlockDocument(false));
+                Assert.Null(doc.queryLockState());
+            }
+        }
+
+        [Theory]
+        [InlineData("UseDBFileStore=\"true\"")] // таблица FILESTORE
+        [InlineData("UseDBFileStore=\"false\"")] // каталог Filestore
+        public void FileStoreGivesBackTheFileItWasGiven(string store)
+        {
+            using (var run = new CourierRun(store))
+            {
+                ICourierFilestore fs = run.Engine.getFileStore();
+                byte[] big = Encoding.UTF8.GetBytes(new string('Ж', 40000)), small = { 0, 1, 2 }; // большой файл хранится сжатым
+                const int docId = 48213; // каталог Filestore - в каталоге процесса, общем для всех тестов
+                fs.writeFile(docId, "отчет.xml", big);
+                fs.writeFile(docId, "a.bin", small);
+                Assert.Equal(big, fs.readFile(docId, "отчет.xml"));
+                Assert.Equal(small, fs.readFile(docId, "a.bin"));
+                Assert.Equal(new[] { "a.bin", "отчет.xml" }, fs.getAssociatedFilenames(docId).OrderBy(f => f));
+                Assert.True(fs.deleteFile(docId, "отчет.xml") && fs.deleteFile(docId, "a.bin"));
+                Assert.Null(fs.readFile(docId, "отчет.xml", false));
+            }
+        }
+
+        [Fact]
+        public void DatabaseIsVerifiedCompactedAndADamagedFileRepaired()
+        {
+            using (var run = new CourierRun { Yes = true })
+            {
+                CourierDocument doc = newDoc(run.Engine, "a.txt");
+                for (int i = 0; i < 40; i++)
+                    doc.addDocHistoryItem("INFO", "T", new string('x', 3000));
+                Assert.True(run.Engine.performAction("BACKUP VERIFY")); // меню "Обслуживание БД"
+                Assert.Contains("Ошибок не обнаружено", run.Boxes.Last());
+                Assert.True(run.Engine.performAction("BACKUP COMPACT"));
+                Assert.Contains("успешно оптимизирована", run.Boxes.Last());
+                string backup = Path.Combine(System.Windows.Forms.Application.StartupPath, "backup"); // каталог процесса
+                File.Delete(Assert.Single(Directory.GetFiles(backup, "courier6_*.sdf.zip")));
+
+                run.Engine.closeDBConnection(); // -checkdb проверяет файл до соединения с БД
+                byte[] b = File.ReadAllBytes("courier6.sdf");
+                for (int i = b.Length / 2; i < b.Length / 2 + 3000; i++)
+                    b[i] = 0x5A;
+                File.WriteAllBytes("courier6.sdf", b);
+                run.Boxes.Clear();
+                Assert.True(SQLCEDBUtils.checkDBSQLCE());
+                Assert.Contains("повреждена", run.Boxes[0]);
+                Assert.Contains("возможна незначительная потеря данных", run.Boxes.Last());
+                File.Delete(Assert.Single(Directory.GetFiles(backup, "corruptedBeforeRepair_*.zip")));
+                Assert.True(SQLCEDBUtils.verifyDB(true));
+                Assert.InRange(DBHelper.executeScalar<int>("SELECT COUNT(*) FROM DOC_HISTORY"), 1, 39);
+            }
         }
 
         [Fact]
         public void UpdateWritesOnlyTheFieldsChangedSinceReading()
         {
-            new TestEngine();
-            int id = new Header { DocId = 1, Name = "N", Value = "v1" }.insert();
-            Header h = AGenericDBRecord.getById<Header>(id);
-            DBHelper.execute("UPDATE DOC_HEADERS SET HEADER_NAME='другой' WHERE HEADER_ID=@param1", id); // изменение другим пользователем
-            h.Value = "v2";
-            Assert.True(h.update());
-            var row = DBHelper.executeQuery("SELECT * FROM DOC_HEADERS WHERE HEADER_ID=@param1", id).Single();
-            Assert.Equal("другой", row["HEADER_NAME"]);
-            Assert.Equal("v2", row["HEADER_VALUE"]);
-            DBHelper.execute("UPDATE DOC_HEADERS SET HEADER_VALUE='чужое' WHERE HEADER_ID=@param1", id);
-            Assert.True(h.update()); // ничего не изменено - ничего не пишется
-            Assert.Equal("чужое", DBHelper.executeScalar<string>("SELECT HEADER_VALUE FROM DOC_HEADERS WHERE HEADER_ID=@param1", id));
-            Assert.True(h.updateColumnValue("HEADER_VALUE", "v3"));
-            Assert.Equal("v3", AGenericDBRecord.getById<Header>(id).Value);
+            using (var run = new CourierRun())
+            {
+                int id = run.Engine.LocalOrganization.Id;
+                CourierAbonent abn = AGenericDBRecord.getById<CourierAbonent>(id);
+                DBHelper.execute("UPDATE ABONENTS SET ABN_NAME='другой' WHERE ABN_ID=@param1", id); // изменение другим пользователем
+                abn.email = "new@test";
+                Assert.True(abn.update());
+                var row = DBHelper.executeQuery("SELECT * FROM ABONENTS WHERE ABN_ID=@param1", id).Single();
+                Assert.Equal("другой", row["ABN_NAME"]);
+                Assert.Equal("new@test", row["ABN_EMAIL"]);
+                DBHelper.execute("UPDATE ABONENTS SET ABN_EMAIL='чужое' WHERE ABN_ID=@param1", id);
+                Assert.True(abn.update()); // ничего не изменено - ничего не пишется
+                Assert.Equal("чужое", DBHelper.executeScalar<string>("SELECT ABN_EMAIL FROM ABONENTS WHERE ABN_ID=@param1", id));
+                Assert.True(abn.updateColumnValue("ABN_EMAIL", "v3"));
+                Assert.Equal("v3", AGenericDBRecord.getById<CourierAbonent>(id).email);
+                Assert.Null(AGenericDBRecord.get<CourierAbonent>("ABN_NAME=@param1", "нет"));
+            }
         }
 
         [Fact]
         public void QueriesBindNumberedParametersAndReadNullsAsDefaults()
         {
-            new TestEngine();
-            Assert.Equal(0, DBHelper.executeScalar<int>("SELECT MAX(DOC_ID) AS m FROM DOCS"));
-            Assert.Null(DBHelper.executeScalar<string>("SELECT TOP 1 REF_VALUE FROM REFERENCE WHERE REF_CATEGORY='NOTES'"));
-            DBHelper.execute("INSERT INTO REFERENCE (REF_CATEGORY, REF_KEY, REF_VALUE) VALUES (@param1, @param2, @param1)", "NOTES", "O'Brien");
-            var rows = DBHelper.executeQuery("SELECT REF_KEY, REF_VAL2 FROM REFERENCE WHERE REF_CATEGORY=@param1 AND REF_VALUE=@param1", "NOTES");
-            Assert.Equal("O'Brien", rows.Single()["REF_KEY"]);
-            Assert.Equal(DBNull.Value, AGenericDBRecord.select<GenericDBRecord>("SELECT REF_VAL2 FROM REFERENCE WHERE REF_CATEGORY='NOTES'").Single().dbFields["REF_VAL2"]);
+            using (new CourierRun())
+            {
+                Assert.Equal(0, DBHelper.executeScalar<int>("SELECT MAX(DOC_ID) AS m FROM DOCS"));
+                Assert.Null(DBHelper.executeScalar<string>("SELECT TOP 1 REF_VALUE FROM REFERENCE WHERE REF_CATEGORY='NOTES'"));
+                DBHelper.execute("INSERT INTO REFERENCE (REF_CATEGORY, REF_KEY, REF_VALUE) VALUES (@param1, @param2, @param1)", "NOTES", "O'Brien");
+                var rows = DBHelper.executeQuery("SELECT REF_KEY, REF_VAL2 FROM REFERENCE WHERE REF_CATEGORY=@param1 AND REF_VALUE=@param1", "NOTES");
+                Assert.Equal("O'Brien", rows.Single()["REF_KEY"]);
+                Assert.Equal(DBNull.Value, AGenericDBRecord.select<GenericDBRecord>("SELECT REF_VAL2 FROM REFERENCE WHERE REF_CATEGORY='NOTES'").Single().dbFields["REF_VAL2"]);
+            }
         }
 
         [Fact]
-        public void DocumentBlockingIsExclusiveInMultiUserMode()
+        public void DocumentBlockingIsExclusiveInMultiUserModeAndAbsentOtherwise()
         {
-            new TestEngine().setSetting("DataBase", "MultiUser", "true");
-            TestEngine e = new TestEngine();
-            Assert.True(e.dbAdapter.isMultiUser);
-            const string lockSql = "INSERT INTO DOC_BLOCKINGS (BLK_DOC_ID, BLK_USER_ID, BLK_TIME, BLK_OPERATION) VALUES(@param1, @param2, getdate(), @param3)";
-            Assert.Equal(1, DBHelper.execute(lockSql, 7, 1, "EDIT"));
-            Assert.ThrowsAny<DbException>(() => DBHelper.execute(lockSql, 7, 2, "SIGN"));
-            Assert.Equal(1, DBHelper.execute(lockSql, 8, 2, "SIGN"));
-            Assert.Equal(1, DBHelper.execute("DELETE FROM DOC_BLOCKINGS WHERE BLK_DOC_ID=@param1 AND BLK_USER_ID=@param2", 7, 1));
-            Assert.Equal(1, DBHelper.execute(lockSql, 7, 2, "SIGN"));
+            using (var run = new CourierRun("MultiUser=\"true\""))
+            {
+                CourierDocument doc = newDoc(run.Engine, "a.txt");
+                IGenericDocBlocking blk;
+                DBHelper.execute("INSERT INTO DOC_BLOCKINGS (BLK_DOC_ID, BLK_USER_ID, BLK_TIME, BLK_OPERATION) VALUES(@param1, 99, getdate(), 'EDIT')", doc.Id);
+                Assert.False(doc.tryLockDocument("SIGN", out blk)); // документ заблокирован другим пользователем
+                Assert.False(doc.unlockDocument(false));
+                Assert.True(doc.unlockDocument(true));
+                Assert.True(doc.tryLockDocument("SIGN", out blk));
+                Assert.True(newDoc(run.Engine, "b.txt").tryLockDocument("SIGN", out blk));
+            }
+            using (var run = new CourierRun())
+            {
+                CourierDocument doc = newDoc(run.Engine, "a.txt");
+                IGenericDocBlocking blk;
+                Assert.True(doc.tryLockDocument("SIGN", out blk));
+                Assert.True(doc.tryLockDocument("SIGN", out blk));
+                Assert.Null(doc.queryLockState());
+            }
         }
 
         [Fact]
         public void DocHeadersJoinAsColumnsOfADocumentQuery()
         {
-            TestEngine e = new TestEngine();
-            DBHelper.execute("INSERT INTO DOCS (DOC_FILENAME, DOC_SENDER_ABN_ID, DOC_RECIPIENT_ABN_ID, DOC_TYPE_ID, DOC_STATE) VALUES ('a.xml', 1, 2, 1, 'SENT')");
-            new Header { DocId = 1, Name = "ArjName", Value = "ARHBG_1.ARJ" }.insert();
-            string sql = e.dbAdapter.joinDocHeadersToQuery(GenericArmFoldersQuery(), new[] { "ArjName", "Нет" });
-            var row = DBHelper.executeQuery("select * from (" + sql + ") as T WHERE [ArjName]=@param1", "ARHBG_1.ARJ").Single();
-            Assert.Equal("a.xml", row["DOC_FILENAME"]);
-            Assert.Equal(DBNull.Value, row["Нет"]);
+            using (var run = new CourierRun())
+            {
+                newDoc(run.Engine, "a.xml").setHeader("ArjName", "ARHBG_1.ARJ");
+                string sql = run.Engine.dbAdapter.joinDocHeadersToQuery(GenericArmFoldersQuery(), new[] { "ArjName", "Нет" });
+                var row = DBHelper.executeQuery("select * from (" + sql + ") as T WHERE [ArjName]=@param1", "ARHBG_1.ARJ").Single();
+                Assert.Equal("a.xml", row["DOC_FILENAME"]);
+                Assert.Equal(DBNull.Value, row["Нет"]);
+            }
         }
 
         static string GenericArmFoldersQuery()
         {
-            return MelveLin.engine.GenericArmFolders.resolveVariables("SELECT * FROM ${V_OUT_DOCS} WHERE DOC_STATE='SENT'");
+            return MelveLin.engine.GenericArmFolders.resolveVariables("SELECT * FROM ${V_OUT_DOCS} WHERE DOC_STATE='DRAFT'");
         }
     }
 }

@@ -87,6 +87,69 @@ namespace Courier.NET.Tests
         }
     }
 
+    /// <summary>
+    /// Программа, как ее запускает пользователь: главное окно создает CourierGUI, а тот - CourierEngine в каталоге
+    /// Courier.NET.exe, на новой БД с заполненной учетной записью (как после мастера). settings.xml после теста восстанавливается.
+    /// Окна сообщений запоминаются в Boxes и закрываются (Yes - нажатием первой кнопки: ОК/Да).
+    /// </summary>
+    public class CourierRun : IDisposable
+    {
+        public static readonly string Dir = Path.GetDirectoryName(typeof(CourierEngine).Assembly.Location);
+        public readonly string SettingsFile = Path.Combine(Dir, "config", "settings.xml");
+        public readonly List<string> Boxes = new List<string>();
+        public bool Yes;
+        public CourierNETMainForm Form;
+        readonly string cwd = Environment.CurrentDirectory, settings;
+        readonly System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 200 };
+
+        public CourierRun(string dbSettings = null)
+        {
+            settings = File.ReadAllText(SettingsFile);
+            File.WriteAllText(SettingsFile, settings.Replace("MultiUser=\"false\"", dbSettings ?? "MultiUser=\"false\""));
+            File.Delete(Path.Combine(Dir, "courier6.sdf"));
+            Environment.CurrentDirectory = Dir;
+            CourierSQLCEDBAdapter.createDatabase("Data Source=courier6.sdf");
+            using (var c = new System.Data.SqlServerCe.SqlCeConnection("Data Source=courier6.sdf"))
+            {
+                c.Open();
+                new System.Data.SqlServerCe.SqlCeCommand("UPDATE ABONENTS SET ABN_CODE='7707083893', ABN_NAME='ООО Ромашка'", c).ExecuteNonQuery();
+            }
+            timer.Tick += (s, e) =>
+            {
+                foreach (var f in System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
+                {
+                    Boxes.Add(f.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(f) as string);
+                    if (Yes) f.Controls.OfType<System.Windows.Forms.Button>().First().PerformClick(); else f.Close();
+                }
+            };
+            timer.Start();
+            start();
+        }
+
+        public CourierEngine Engine { get { return CourierEngine.Instance; } }
+
+        /// <summary>(новый) запуск программы в том же каталоге</summary>
+        public void start()
+        {
+            stop();
+            Form = new CourierNETMainForm();
+        }
+
+        void stop()
+        {
+            Form?.Dispose();
+            GenericArmEngine.Instance?.closeDBConnection();
+        }
+
+        public void Dispose()
+        {
+            timer.Stop();
+            stop();
+            File.WriteAllText(SettingsFile, settings);
+            Environment.CurrentDirectory = cwd;
+        }
+    }
+
     /// <summary>Документы выборки папки, прочитанные так же, как при заполнении списка (CourierDocListView.getDocument)</summary>
     public static class FolderDocs
     {

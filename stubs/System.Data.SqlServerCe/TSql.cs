@@ -29,6 +29,7 @@ namespace System.Data.SqlServerCe
             // IDENTITY - rowid SQLite; текстовые столбцы сравниваются без учёта регистра, как в SQL CE
             Rule(@"\bINT\s+IDENTITY\s*\(\s*\d+\s*,\s*\d+\s*\)(\s+NOT\s+NULL)?\s+PRIMARY\s+KEY", "INTEGER PRIMARY KEY AUTOINCREMENT"),
             Rule(@"\b(N?VARCHAR\s*\(\s*\d+\s*\)|N?CHAR\s*\(\s*\d+\s*\)|NTEXT)", "$1 COLLATE NOCASE"),
+            Rule(@"\bDEFAULT\s+GETDATE\s*\(\s*\)", "DEFAULT (julianday('now', 'localtime'))"), // дата хранится как в GETDATE()
         };
 
         static KeyValuePair<Regex, string> Rule(string pattern, string replacement)

@@ -85,7 +85,8 @@ namespace MelveLin.util
             return b.TryGetValue("User ID", out login) && !string.IsNullOrEmpty(login as string) ? (string)login : getUserName();
         }
         public virtual string getDBUserNameForLogin(string login) { return login; }
-        public virtual string getDBUserRole(string dbUser) { return null; }
+        /// <summary>Роль пользователя в БД; во встроенной БД каждый пользователь - ее владелец</summary>
+        public virtual string getDBUserRole(string dbUser) { return "db_owner"; }
         public virtual string getDBUserSchema(string dbUser) { return "dbo"; }
         public virtual void CreateDBLogin(string login, string password, string db) { }
         public virtual void AlterUserPassword(string login, string password, string db) { }
