@@ -1042,7 +1042,7 @@ namespace Courier.NET.engine {
             if (!authorizeAndSetUser(ref userLogin, ref password, true)) return false;
             warnAboutCertsExpiration();
 
-            if (ActionList.getAction("EXPORT_TO_RN").isAvailableInCurrentMode())
+            if (ActionList.getAction("EXPORT_TO_RN")?.isAvailableInCurrentMode() == true) // действия нет в actions.xml - нет и выгрузки
                 performAction("EXPORT_TO_RN CHECK");
 
             CryptUtils.LastChosenCertForDecrypt = "";

@@ -686,6 +686,7 @@ namespace Courier.NET
             this.сохранитьToolStripMenuItem1.Text = "Сохранить";
             this.миграцияНаMSSQLToolStripMenuItem.Text = "Миграция наMSSQL";
             this.ExperimentalMenuItem.Text = "Эксперименты";
+            this.ExperimentalMenuItem.Visible = this.fileExchangeToolStripMenuItem.Visible = false; // только в режиме разработчика (-devmode)
             this.launchTeamViewerQSStripMenuItem.Text = "Удаленный помощник";
             this.праваПользователяToolStripMenuItem.Text = "Права пользователя";
             this.transferToGP3MenuItem.Text = "Перенос в ГП-3";
