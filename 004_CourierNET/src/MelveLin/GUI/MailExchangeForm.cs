@@ -32,6 +32,7 @@ namespace MelveLin.GUI
             Button cancel = new Button { Text = "Прервать", Left = 440, Top = 330, Width = 100 };
             cancel.Click += delegate { isCancelPressed = true; };
             Controls.AddRange(new Control[] { StatusLabel, CurrentProggressBar, TotalProgressBar, LogList, cancel });
+            CreateHandle(); // журнал и ход обмена пишутся через BeginInvoke и тогда, когда окно не показано (проверка почты)
         }
     }
 }

@@ -507,7 +507,7 @@ namespace Courier.NET
         {
             using (RegistryKey rk = Microsoft.Win32.Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true))
             {
-                return rk.GetValue(getMailcheckAutorunKey()) != null;
+                return rk != null && rk.GetValue(getMailcheckAutorunKey()) != null;
             }
         }
 

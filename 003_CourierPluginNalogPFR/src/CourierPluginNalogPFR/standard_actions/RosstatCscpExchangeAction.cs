@@ -1,0 +1,17 @@
+using Courier.NET.DB;
+using MelveLin.engine;
+
+namespace CourierPluginNalogPFR.standard_actions
+{
+    /// <summary>
+    /// Обмен респондента с органами статистики через почтовый сервер СОЭД (CSCP): отправка по SMTP, прием и проверка ящика по POP3.
+    /// </summary>
+    [Plugin]
+    public class RosstatCscpExchangeAction : FNSEGRNExchangeAction
+    {
+        protected override string getLocalAbonentType()
+        {
+            return CourierAbonent.ABN_TYPE_RS_CLIENT;
+        }
+    }
+}

@@ -1,0 +1,139 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using System.Xml;
+using Courier.NET.DB;
+using Courier.NET.engine;
+using Courier.NET.GUI;
+using MelveLin.engine;
+using MelveLin.util;
+using StubServers;
+using Xunit;
+
+namespace Courier.NET.Tests
+{
+    /// <summary>
+    /// Обмен из главного окна: программа запускается, как в CourierStartTests (главное окно → CourierGUI → CourierEngine
+    /// в каталоге Courier.NET.exe), настройки MailServer указывают на заглушку СОЭД; окна сообщений закрываются таймером.
+    /// </summary>
+    [Collection("MNSXMLChecker")]
+    public class ExchangeTests : IDisposable
+    {
+        readonly string dir = Path.GetDirectoryName(typeof(CourierEngine).Assembly.Location), cwd = Environment.CurrentDirectory;
+        readonly string mail = Path.Combine(Path.GetTempPath(), "soed-" + Guid.NewGuid().ToString("N"));
+        readonly string settingsFile, settings;
+        readonly SoedServer soed;
+        readonly List<string> boxes = new List<string>();
+        readonly Timer timer = new Timer { Interval = 300 };
+        CourierNETMainForm form;
+
+        public ExchangeTests()
+        {
+            settingsFile = Path.Combine(dir, "config", "settings.xml");
+            settings = File.ReadAllText(settingsFile);
+            Directory.CreateDirectory(mail);
+            soed = new SoedServer(mail);
+            soed.Start(0, 0);
+            timer.Tick += (s, e) =>
+            {
+                foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
+                {
+                    boxes.Add(f.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(f) as string);
+                    f.Close();
+                }
+            };
+            timer.Start();
+        }
+
+        public void Dispose()
+        {
+            timer.Stop();
+            if (form != null) form.Dispose();
+            GenericArmEngine.Instance?.closeDBConnection();
+            CourierGUI.isShuttingDown = false;
+            File.WriteAllText(settingsFile, settings);
+            Environment.CurrentDirectory = cwd;
+            soed.Dispose();
+            Directory.Delete(mail, true);
+        }
+
+        /// <summary>Программа на новой БД с учетной записью данного типа и ящиком СОЭД (email; пароль - в ABN_EXT_INFO)</summary>
+        CourierEngine start(string type, string code, string email, string extInfo, params string[] settingsXml)
+        {
+            File.Delete(Path.Combine(dir, "courier6.sdf"));
+            Environment.CurrentDirectory = dir;
+            XmlDocument s = new XmlDocument();
+            s.Load(settingsFile);
+            XmlElement ms = (XmlElement)s.SelectSingleNode("/Settings/MailServer");
+            ms.SetAttribute("SMTPPort", soed.SmtpPort.ToString());
+            ms.SetAttribute("POP3Port", soed.Pop3Port.ToString());
+            foreach (string x in settingsXml)
+            {
+                XmlDocument n = new XmlDocument();
+                n.LoadXml(x.Replace("PORTAL", "http://127.0.0.1:" + soed.HttpPort));
+                s.DocumentElement.AppendChild(s.ImportNode(n.DocumentElement, true));
+            }
+            s.Save(settingsFile);
+            CourierSQLCEDBAdapter.createDatabase("Data Source=courier6.sdf");
+            using (var c = new System.Data.SqlServerCe.SqlCeConnection("Data Source=courier6.sdf"))
+            {
+                c.Open();
+                var cmd = new System.Data.SqlServerCe.SqlCeCommand("UPDATE ABONENTS SET ABN_CODE=@c, ABN_NAME='ООО Ромашка', ABN_TYPE=@t, ABN_EMAIL=@e, ABN_EXT_INFO=@x", c);
+                cmd.Parameters.AddWithValue("@c", code);
+                cmd.Parameters.AddWithValue("@t", type);
+                cmd.Parameters.AddWithValue("@e", email);
+                cmd.Parameters.AddWithValue("@x", "<extInfo>" + extInfo + "</extInfo>");
+                cmd.ExecuteNonQuery();
+            }
+            // программа читает типы локальных организаций из каталога запуска (в тестах - каталог тестового хоста)
+            Directory.CreateDirectory(Path.Combine(Application.StartupPath, "config"));
+            File.Copy(Path.Combine(dir, "config", "LocalAbnTypes.xml"), Path.Combine(Application.StartupPath, "config", "LocalAbnTypes.xml"), true);
+            form = new CourierNETMainForm();
+            return CourierEngine.Instance;
+        }
+
+        [Fact]
+        public void CheckMailCountsNewMailAndReportsRefusedLogin()
+        {
+            soed.Accounts["np@soed.test"] = "secret";
+            Directory.CreateDirectory(Path.Combine(mail, "np@soed.test"));
+            File.WriteAllText(Path.Combine(mail, "np@soed.test", "1.eml"), "Subject: x\r\n\r\nhello\r\n");
+            CourierEngine e = start("НП", "7707083893", "np@soed.test", "<ПарольСОЭД>secret</ПарольСОЭД>");
+            NotifyIcon tray = form.trayIcon;
+            Assert.True(e.performAction("MAIL CHECKMAIL"));
+            Assert.Equal("Проверьте почтовый ящик!", tray.BalloonTipTitle);
+            Assert.Contains("ООО Ромашка(НП):\r\nНеполученная почта: 1 сообщение", tray.BalloonTipText);
+
+            soed.Accounts["np@soed.test"] = "other";
+            Assert.False(e.performAction("MAIL CHECKMAIL"));
+            Assert.Equal("Ошибка проверки почты!", tray.BalloonTipTitle);
+            Assert.StartsWith("ООО Ромашка\r\nОшибка авторизации: -ERR inv", tray.BalloonTipText); // текст в трее - до 60 знаков
+            Assert.Single(soed.Messages("np@soed.test"));
+        }
+    
+        [Fact]
+        public void ClosingWritesMailCheckConfigWhichTheWatcherChecks()
+        {
+            soed.Accounts["np@soed.test"] = "secret";
+            soed.Accounts["pfr@soed.test"] = "pfrpwd";
+            Directory.CreateDirectory(Path.Combine(mail, "pfr@soed.test"));
+            File.WriteAllText(Path.Combine(mail, "pfr@soed.test", "1.eml"), "Subject: x\r\n\r\nhello\r\n");
+            start("НП", "7707083893", "np@soed.test", "<ПарольСОЭД>secret</ПарольСОЭД>", "<PFRParams HttpPortal='true' SOEDHTTPPortalURL='PORTAL'/>");
+            // вторая учетная запись пользователя - страхователь, ящик которого проверяется через портал
+            DBHelper.execute("INSERT INTO ABONENTS (ABN_NAME, ABN_EMAIL, ABN_CODE, ABN_TYPE, ABN_EXT_INFO) VALUES ('ООО Лютик', 'pfr@soed.test', '087-001-000001', 'Страхователь', '<extInfo><ПарольCSCP>pfrpwd</ПарольCSCP></extInfo>')");
+            DBHelper.execute("INSERT INTO USERS (USER_LOGIN, USER_NAME, USER_POSITION, USER_PHONE, USER_EMAIL, USER_ABN_ID, USER_ROLE_ID) VALUES ('sa', 'Администратор', '', '', '', 2, 1)");
+            form.Show();
+            form.Close();
+
+            XmlDocument cfg = new XmlDocument();
+            cfg.Load(Path.Combine(dir, "config", "AutoMailCheck.xml"));
+            Assert.Equal(new[] { "ООО Ромашка (НП)|" + soed.Pop3Port, "ООО Лютик (Страхователь)|" }, cfg.GetElementsByTagName("Account").Cast<XmlElement>().Select(a => a.GetAttribute("Name") + "|" + a.GetAttribute("Port")));
+            CourierMailboxWatcher.MailBoxChecker watcher = new CourierMailboxWatcher.MailBoxChecker(Path.Combine(dir, "config", "AutoMailCheck.xml"));
+            Assert.True(watcher.checkMailbox());
+            Assert.False(watcher.errorWas, watcher.resultMsg);
+            Assert.StartsWith("В ящике ООО Лютик (Страхователь):\r\n1 сообщение, размер ", watcher.resultMsg);
+        }
+    }
+}
