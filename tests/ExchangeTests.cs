@@ -7,6 +7,8 @@ using System.Xml;
 using Courier.NET.DB;
 using Courier.NET.engine;
 using Courier.NET.GUI;
+using System.Security.Cryptography.Pkcs;
+using System.Security.Cryptography.X509Certificates;
 using MelveLin.engine;
 using MelveLin.util;
 using StubServers;
@@ -69,6 +71,7 @@ namespace Courier.NET.Tests
             XmlElement ms = (XmlElement)s.SelectSingleNode("/Settings/MailServer");
             ms.SetAttribute("SMTPPort", soed.SmtpPort.ToString());
             ms.SetAttribute("POP3Port", soed.Pop3Port.ToString());
+            ((XmlElement)s.SelectSingleNode("/Settings/Cryptography")).SetAttribute("CheckCertChain", "false"); // сертификаты тестов - самоподписанные
             foreach (string x in settingsXml)
             {
                 XmlDocument n = new XmlDocument();
@@ -134,6 +137,57 @@ namespace Courier.NET.Tests
             Assert.True(watcher.checkMailbox());
             Assert.False(watcher.errorWas, watcher.resultMsg);
             Assert.StartsWith("В ящике ООО Лютик (Страхователь):\r\n1 сообщение, размер ", watcher.resultMsg);
+        }
+    
+        /// <summary>Орган (ПФР) - контрагент с ящиком СОЭД и зарегистрированным сертификатом; его ответы подписывает заглушка</summary>
+        CourierAbonent agency(string type, string email)
+        {
+            X509Certificate2 cert = ExchangeBaseTests.makeCert(mail, "agency");
+            soed.Agencies[email] = cert;
+            DBHelper.execute("INSERT INTO ABONENTS (ABN_NAME, ABN_EMAIL, ABN_CODE, ABN_TYPE, ABN_IDENTIFIER) VALUES ('Орган', @param1, '087001', @param2, '087001')", email, type);
+            int abn = DBHelper.executeScalar<int>("SELECT MAX(ABN_ID) FROM ABONENTS");
+            DBHelper.execute("INSERT INTO USERS (USER_LOGIN, USER_NAME, USER_POSITION, USER_PHONE, USER_EMAIL, USER_ABN_ID, USER_ROLE_ID) VALUES ('agency', 'Орган', '', '', '', @param1, 2)", abn);
+            DBHelper.execute("INSERT INTO CERTIFICATES (CERT_USER_ID, CERT_SIGN_STAMP, CERT_CRYPT_FLAG, CERT_SIGN_RIGHTS, CERT_SIGN_FIO, CERT_START_DATE, CERT_END_DATE, CERT_FILE) VALUES (@param1, @param2, 1, 255, 'agency', @param3, @param4, @param5)",
+                DBHelper.executeScalar<int>("SELECT MAX(USER_ID) FROM USERS"), cert.Thumbprint, cert.NotBefore, cert.NotAfter, cert.RawData);
+            return AGenericDBRecord.getById<CourierAbonent>(abn);
+        }
+
+        /// <summary>Подписанный документ организации органу, подготовленный к отправке (зашифрован в контейнер) плагином обмена программы</summary>
+        CourierDocument outgoing(CourierEngine e, CourierAbonent rcpt, string type)
+        {
+            CourierDocument doc = new CourierDocument(e.getDBConnection(), e);
+            doc.init(type, "ОТЧ", "1.0", "report.xml", "Отчет", e.LocalOrganization.Id, rcpt.Id, "SIGNED");
+            doc.insert();
+            doc.insertDocContentXML(doc.generateXmlHeaders().OuterXml);
+            byte[] content = System.Text.Encoding.UTF8.GetBytes("<Отчет Период='2026'/>");
+            e.Filestore.writeFile(doc.Id, doc.filename, content);
+            SignedCms cms;
+            CourierSignature sig = new CourierSignature(e.getDBConnection());
+            sig.init(doc.Id, null, null, ExchangeBaseTests.makeCert(mail, "own"), 8, CryptUtils.sign(content, ExchangeBaseTests.makeCert(mail, "own"), out cms, true));
+            sig.insert();
+            IExchangeDocPlugin edp = e.PluginsManager.getExchangeDocPlugin(doc);
+            Assert.True(edp.prepareToSend(edp.calcRecipientCerts(false)));
+            doc.updateDocState("CRYPTED");
+            return doc;
+        }
+
+        [Fact]
+        public void PfrDocumentIsSentAndItsReceiptAndProtocolComeBackLinked()
+        {
+            soed.Accounts["ins@soed.test"] = "cscp";
+            CourierEngine e = start("Страхователь", "087-001-000001", "ins@soed.test", "<ПарольCSCP>cscp</ПарольCSCP>");
+            DBHelper.execute("INSERT INTO ABONENTS (ABN_NAME, ABN_EMAIL, ABN_CODE, ABN_TYPE, ABN_IDENTIFIER) VALUES ('УДЦ', '', 'UDC', 'УДЦ', '2AE')"); // спецоператор ПФР
+            CourierDocument doc = outgoing(e, agency("ПФР", "upfr@soed.test"), "ПФР");
+
+            Assert.True(e.performAction("MAIL"));
+            Assert.Single(soed.Messages("upfr@soed.test"));
+            doc.getById(doc.Id);
+            Assert.Equal("SENT", doc.state);
+            Assert.Equal("ACCEPTED", doc.extState);
+            List<CourierDocument> answers = CourierDocument.getAll<CourierDocument>("DOC_REL_DOC_ID=@param1 AND DOC_ID<>@param1", "DOC_ID", doc.Id);
+            Assert.Equal(new[] { "подтверждениеПолучения", "протокол" }, answers.Select(a => a.Code));
+            Assert.All(answers, a => Assert.True(a.isIncoming));
+            Assert.Empty(soed.Messages("ins@soed.test"));
         }
     }
 }

@@ -194,3 +194,5 @@ INSERT INTO USER_ROLES (ROLE_NAME, ROLE_DESCRIPTION, ROLE_ACTIONS) VALUES ('Ад
 INSERT INTO USER_ROLES (ROLE_NAME, ROLE_DESCRIPTION, ROLE_ACTIONS) VALUES ('Без прав', 'Вход в программу запрещен', '');
 INSERT INTO ABONENTS (ABN_NAME, ABN_EMAIL, ABN_CODE, ABN_TYPE) VALUES ('Новая организация', '', '', 'НП');
 INSERT INTO USERS (USER_LOGIN, USER_NAME, USER_POSITION, USER_PHONE, USER_EMAIL, USER_ABN_ID, USER_ROLE_ID) VALUES ('sa', 'Администратор', '', '', '', 1, 1);
+-- общая группа доступа: в ней документ по умолчанию (CourierDocument, DOC_GROUP_ID=1) и ответы на него
+INSERT INTO GROUPS (GRP_NAME, GRP_ABN_TYPE, GRP_ALLOWED_DOCTYPES) VALUES ('Общая', '', '');

@@ -1,6 +1,6 @@
 // Stand-in for the SOED mail server's SMTP side on loopback: EHLO/HELO, AUTH LOGIN and CRAM-MD5 (RFC 2195) against
 // the accounts, MAIL FROM, RCPT TO, DATA (dot-unstuffed); each message is delivered as a file into <mailRoot>/<recipient>/,
-// where the POP3 side serves it.
+// where the POP3 side serves it; mail to an agency's mailbox is answered (SoedAgency.cs).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -50,8 +50,8 @@ namespace StubServers
                     string name = DateTime.UtcNow.Ticks + "_" + Interlocked.Increment(ref delivered) + ".eml";
                     foreach (string rcpt in rcpts)
                     {
-                        Directory.CreateDirectory(Path.Combine(MailRoot, rcpt));
-                        File.WriteAllText(Path.Combine(MailRoot, rcpt, name), sb.ToString(), cp1251);
+                        deliver(rcpt, name, sb.ToString());
+                        answer(rcpt, from, sb.ToString());
                     }
                     from = null;
                     rcpts.Clear();
@@ -60,6 +60,12 @@ namespace StubServers
                 else if (cmd == "MAIL" || cmd == "RCPT" || cmd == "DATA") w.WriteLine("503 Bad sequence of commands");
                 else w.WriteLine("500 Unknown command");
             }
+        }
+
+        void deliver(string rcpt, string name, string message)
+        {
+            Directory.CreateDirectory(Path.Combine(MailRoot, rcpt));
+            File.WriteAllText(Path.Combine(MailRoot, rcpt, name), message, cp1251);
         }
 
         static string address(string arg)

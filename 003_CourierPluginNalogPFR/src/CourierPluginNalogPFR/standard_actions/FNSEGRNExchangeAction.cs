@@ -186,6 +186,7 @@ namespace CourierPluginNalogPFR.standard_actions
                 filename = filename.Substring(0, filename.Length - 4);
             CourierDocument doc = initIncomingDocument(sender, filename);
             doc.insert();
+            createTextContentFromMsg(doc, "", subject);
             engine.Filestore.writeFile(doc.Id, doc.filename + ".zip", Convert.FromBase64String(Regex.Replace(body, @"\s", "")));
             receivedMsgSubjects.Add(subject);
             writeToLog("Принято сообщение " + filename + " от " + sender.Name + " <" + from + ">");

@@ -70,7 +70,7 @@ namespace MelveLin.util
         {
             object o = executeScalar(sql, prms);
             if (o == null || o is DBNull) return default(T);
-            return (T)Convert.ChangeType(o, typeof(T));
+            return (T)Convert.ChangeType(o, Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T)); // int? и т.п. - по их типу значения
         }
 
         public static List<Dictionary<string, object>> executeQuery(string sql, params object[] prms)
