@@ -62,7 +62,7 @@ namespace Courier.NET.Tests
         }
 
         /// <summary>Программа на новой БД с учетной записью данного типа и ящиком СОЭД (email; пароль - в ABN_EXT_INFO)</summary>
-        CourierEngine start(string type, string code, string email, string extInfo, params string[] settingsXml)
+        CourierEngine start(string type, string code, string email, string extInfo, string identifier = null, params string[] settingsXml)
         {
             File.Delete(Path.Combine(dir, "courier6.sdf"));
             Environment.CurrentDirectory = dir;
@@ -72,7 +72,7 @@ namespace Courier.NET.Tests
             ms.SetAttribute("SMTPPort", soed.SmtpPort.ToString());
             ms.SetAttribute("POP3Port", soed.Pop3Port.ToString());
             ((XmlElement)s.SelectSingleNode("/Settings/Cryptography")).SetAttribute("CheckCertChain", "false"); // сертификаты тестов - самоподписанные
-            foreach (string x in settingsXml)
+            foreach (string x in settingsXml.Where(x => x != ""))
             {
                 XmlDocument n = new XmlDocument();
                 n.LoadXml(x.Replace("PORTAL", "http://127.0.0.1:" + soed.HttpPort));
@@ -83,7 +83,8 @@ namespace Courier.NET.Tests
             using (var c = new System.Data.SqlServerCe.SqlCeConnection("Data Source=courier6.sdf"))
             {
                 c.Open();
-                var cmd = new System.Data.SqlServerCe.SqlCeCommand("UPDATE ABONENTS SET ABN_CODE=@c, ABN_NAME='ООО Ромашка', ABN_TYPE=@t, ABN_EMAIL=@e, ABN_EXT_INFO=@x", c);
+                var cmd = new System.Data.SqlServerCe.SqlCeCommand("UPDATE ABONENTS SET ABN_CODE=@c, ABN_NAME='ООО Ромашка', ABN_TYPE=@t, ABN_EMAIL=@e, ABN_EXT_INFO=@x, ABN_IDENTIFIER=@i", c);
+                cmd.Parameters.AddWithValue("@i", (object)identifier ?? DBNull.Value);
                 cmd.Parameters.AddWithValue("@c", code);
                 cmd.Parameters.AddWithValue("@t", type);
                 cmd.Parameters.AddWithValue("@e", email);
@@ -123,7 +124,7 @@ namespace Courier.NET.Tests
             soed.Accounts["pfr@soed.test"] = "pfrpwd";
             Directory.CreateDirectory(Path.Combine(mail, "pfr@soed.test"));
             File.WriteAllText(Path.Combine(mail, "pfr@soed.test", "1.eml"), "Subject: x\r\n\r\nhello\r\n");
-            start("НП", "7707083893", "np@soed.test", "<ПарольСОЭД>secret</ПарольСОЭД>", "<PFRParams HttpPortal='true' SOEDHTTPPortalURL='PORTAL'/>");
+            start("НП", "7707083893", "np@soed.test", "<ПарольСОЭД>secret</ПарольСОЭД>", null, "<PFRParams HttpPortal='true' SOEDHTTPPortalURL='PORTAL'/>");
             // вторая учетная запись пользователя - страхователь, ящик которого проверяется через портал
             DBHelper.execute("INSERT INTO ABONENTS (ABN_NAME, ABN_EMAIL, ABN_CODE, ABN_TYPE, ABN_EXT_INFO) VALUES ('ООО Лютик', 'pfr@soed.test', '087-001-000001', 'Страхователь', '<extInfo><ПарольCSCP>pfrpwd</ПарольCSCP></extInfo>')");
             DBHelper.execute("INSERT INTO USERS (USER_LOGIN, USER_NAME, USER_POSITION, USER_PHONE, USER_EMAIL, USER_ABN_ID, USER_ROLE_ID) VALUES ('sa', 'Администратор', '', '', '', 2, 1)");
@@ -171,23 +172,43 @@ namespace Courier.NET.Tests
             return doc;
         }
 
+        /// <summary>Обмен из главного окна (MAIL): документ уходит органу и становится SENT, квитанция и протокол приходят связанными с ним</summary>
+        void sendAndReceiveAnswers(CourierEngine e, CourierDocument doc, string agencyBox, string ownBox)
+        {
+            Assert.True(e.performAction("MAIL"));
+            Assert.Single(soed.Messages(agencyBox));
+            doc.getById(doc.Id);
+            Assert.Equal("SENT", doc.state);
+            Assert.Equal("ACCEPTED", doc.extState); // протокол положительный: документ пришел подписанным и зашифрованным
+            List<CourierDocument> answers = CourierDocument.getAll<CourierDocument>("DOC_REL_DOC_ID=@param1 AND DOC_ID<>@param1", "DOC_ID", doc.Id);
+            Assert.Equal(new[] { "подтверждениеПолучения", "протокол" }, answers.Select(a => a.Code));
+            Assert.All(answers, a => Assert.True(a.isIncoming && a.state.Contains("PROCESSED"), a.state));
+            Assert.Empty(soed.Messages(ownBox));
+        }
+
         [Fact]
         public void PfrDocumentIsSentAndItsReceiptAndProtocolComeBackLinked()
         {
             soed.Accounts["ins@soed.test"] = "cscp";
             CourierEngine e = start("Страхователь", "087-001-000001", "ins@soed.test", "<ПарольCSCP>cscp</ПарольCSCP>");
             DBHelper.execute("INSERT INTO ABONENTS (ABN_NAME, ABN_EMAIL, ABN_CODE, ABN_TYPE, ABN_IDENTIFIER) VALUES ('УДЦ', '', 'UDC', 'УДЦ', '2AE')"); // спецоператор ПФР
-            CourierDocument doc = outgoing(e, agency("ПФР", "upfr@soed.test"), "ПФР");
+            sendAndReceiveAnswers(e, outgoing(e, agency("ПФР", "upfr@soed.test"), "ПФР"), "upfr@soed.test", "ins@soed.test");
+        }
 
-            Assert.True(e.performAction("MAIL"));
-            Assert.Single(soed.Messages("upfr@soed.test"));
-            doc.getById(doc.Id);
-            Assert.Equal("SENT", doc.state);
-            Assert.Equal("ACCEPTED", doc.extState);
-            List<CourierDocument> answers = CourierDocument.getAll<CourierDocument>("DOC_REL_DOC_ID=@param1 AND DOC_ID<>@param1", "DOC_ID", doc.Id);
-            Assert.Equal(new[] { "подтверждениеПолучения", "протокол" }, answers.Select(a => a.Code));
-            Assert.All(answers, a => Assert.True(a.isIncoming));
-            Assert.Empty(soed.Messages("ins@soed.test"));
+        // НП (FNSEGRNExchangeAction), респондент через портал и через CSCP (RosstatHttpPortal-/RosstatCscpExchangeAction), клиент ФСС (FSSExchangeAction);
+        // server - транспортный сервер учетной записи (спецоператор контейнера), которого требует ее getMailServer
+        [Theory]
+        [InlineData("НП", "2AE-7707083893", "ПарольСОЭД", "", "НО", "СОЭД|2AE")]
+        [InlineData("Респондент", "CSCP.12345678", "ПарольРосстат", "<RSParams HttpPortal='true' SOEDHTTPPortalURL='PORTAL'/>", "ТОГС", "Сервер CSCP|CSCP")]
+        [InlineData("Респондент", "CSCP.12345678", "ПарольРосстат", "", "ТОГС", "Сервер CSCP|CSCP")]
+        [InlineData("КлиентФСС", "7701000001", "Пароль", "", "ФСС", "")]
+        public void DocumentOfOtherAccountTypesIsSentAndAnswered(string type, string identifier, string pwdTag, string settingsXml, string agencyType, string server)
+        {
+            soed.Accounts["org@soed.test"] = "pwd";
+            CourierEngine e = start(type, identifier, "org@soed.test", "<" + pwdTag + ">pwd</" + pwdTag + ">", identifier, settingsXml);
+            if (server != "")
+                DBHelper.execute("INSERT INTO ABONENTS (ABN_NAME, ABN_EMAIL, ABN_CODE, ABN_TYPE, ABN_IDENTIFIER) VALUES ('Сервер', 'postserver@soed.test', @param2, @param1, @param2)", server.Split('|'));
+            sendAndReceiveAnswers(e, outgoing(e, agency(agencyType, "agency@soed.test"), agencyType), "agency@soed.test", "org@soed.test");
         }
     }
 }
