@@ -116,6 +116,21 @@ namespace Courier.NET.Tests
             Assert.StartsWith("ООО Ромашка\r\nОшибка авторизации: -ERR inv", tray.BalloonTipText); // текст в трее - до 60 знаков
             Assert.Single(soed.Messages("np@soed.test"));
         }
+
+        // Автопроверка почты главного окна (AUTOCHECKMAIL): ящик страхователя при включенном HTTP-портале ПФР считается через портал
+        [Fact]
+        public void AutoCheckCountsPfrMailboxThroughThePortal()
+        {
+            soed.Accounts["ins@soed.test"] = "cscp";
+            Directory.CreateDirectory(Path.Combine(mail, "ins@soed.test"));
+            File.WriteAllText(Path.Combine(mail, "ins@soed.test", "1.eml"), "Subject: x\r\n\r\nhello\r\n");
+            CourierEngine e = start("Страхователь", "087-001-000001", "ins@soed.test", "<ПарольCSCP>cscp</ПарольCSCP>", null, "<PFRParams HttpPortal='true' SOEDHTTPPortalURL='PORTAL'/>");
+            soed.Dispose(); // POP3 и SMTP недоступны: ответ может дать только портал
+            soed.Start(0, soed.HttpPort);
+            Assert.True(e.performAction("AUTOCHECKMAIL"));
+            Assert.Equal("Проверьте почтовый ящик!", form.trayIcon.BalloonTipTitle);
+            Assert.Contains("ООО Ромашка(Страхователь):\r\nНеполученная почта: 1 сообщение", form.trayIcon.BalloonTipText);
+        }
     
         [Fact]
         public void ClosingWritesMailCheckConfigWhichTheWatcherChecks()
@@ -154,7 +169,7 @@ namespace Courier.NET.Tests
         }
 
         /// <summary>Подписанный документ организации органу, подготовленный к отправке (зашифрован в контейнер) плагином обмена программы</summary>
-        CourierDocument outgoing(CourierEngine e, CourierAbonent rcpt, string type)
+        CourierDocument outgoing(CourierEngine e, CourierAbonent rcpt, string type, bool signed = true)
         {
             CourierDocument doc = new CourierDocument(e.getDBConnection(), e);
             doc.init(type, "ОТЧ", "1.0", "report.xml", "Отчет", e.LocalOrganization.Id, rcpt.Id, "SIGNED");
@@ -165,7 +180,7 @@ namespace Courier.NET.Tests
             SignedCms cms;
             CourierSignature sig = new CourierSignature(e.getDBConnection());
             sig.init(doc.Id, null, null, ExchangeBaseTests.makeCert(mail, "own"), 8, CryptUtils.sign(content, ExchangeBaseTests.makeCert(mail, "own"), out cms, true));
-            sig.insert();
+            if (signed) sig.insert();
             IExchangeDocPlugin edp = e.PluginsManager.getExchangeDocPlugin(doc);
             Assert.True(edp.prepareToSend(edp.calcRecipientCerts(false)));
             doc.updateDocState("CRYPTED");
@@ -209,6 +224,56 @@ namespace Courier.NET.Tests
             if (server != "")
                 DBHelper.execute("INSERT INTO ABONENTS (ABN_NAME, ABN_EMAIL, ABN_CODE, ABN_TYPE, ABN_IDENTIFIER) VALUES ('Сервер', 'postserver@soed.test', @param2, @param1, @param2)", server.Split('|'));
             sendAndReceiveAnswers(e, outgoing(e, agency(agencyType, "agency@soed.test"), agencyType), "agency@soed.test", "org@soed.test");
+        }
+    
+        CourierEngine startNP()
+        {
+            soed.Accounts["org@soed.test"] = "pwd";
+            CourierEngine e = start("НП", "2AE-7707083893", "org@soed.test", "<ПарольСОЭД>pwd</ПарольСОЭД>", "2AE-7707083893");
+            DBHelper.execute("INSERT INTO ABONENTS (ABN_NAME, ABN_EMAIL, ABN_CODE, ABN_TYPE, ABN_IDENTIFIER) VALUES ('Сервер', 'postserver@soed.test', '2AE', 'СОЭД', '2AE')");
+            return e;
+        }
+
+        // Отправляются только подготовленные (CRYPTED) документы текущей учетной записи; получатель без адреса - ошибка, документ остается в очереди;
+        // итог сеанса перечисляет темы отправленных и принятых писем
+        [Fact]
+        public void OnlyCryptedDocumentsOfTheCurrentAccountAreSent()
+        {
+            CourierEngine e = startNP();
+            CourierAbonent ifns = agency("НО", "ifns@soed.test");
+            CourierDocument sent = outgoing(e, ifns, "ФНС"), signedOnly = outgoing(e, ifns, "ФНС"), otherAccount = outgoing(e, ifns, "ФНС");
+            signedOnly.updateDocState("SIGNED");
+            DBHelper.execute("UPDATE DOCS SET DOC_SENDER_ABN_ID=99 WHERE DOC_ID=@param1", otherAccount.Id);
+            DBHelper.execute("INSERT INTO ABONENTS (ABN_NAME, ABN_EMAIL, ABN_CODE, ABN_TYPE, ABN_IDENTIFIER) VALUES ('Без адреса', '', '0000', 'НО', '0000')");
+            CourierDocument noAddress = outgoing(e, ifns, "ФНС");
+            DBHelper.execute("UPDATE DOCS SET DOC_RECIPIENT_ABN_ID=(SELECT MAX(ABN_ID) FROM ABONENTS) WHERE DOC_ID=@param1", noAddress.Id);
+
+            e.performAction("MAIL");
+            Assert.Equal(new[] { "SENT", "SIGNED", "CRYPTED", "CRYPTED" }, new[] { sent, signedOnly, otherAccount, noAddress }.Select(d => { d.getById(d.Id); return d.state; }));
+            Assert.Single(soed.Messages("ifns@soed.test"));
+            Assert.Contains(boxes, b => b.Contains("Ошибка отправки report.xml получателю Без адреса <>"));
+            Assert.Contains(boxes, b => b.Contains("Получены сообщения:\r\nподтверждениеПолучения\r\nпротокол\r\n\r\nОтправлены сообщения:\r\nФНС: report.xml"));
+        }
+
+        // Входящие: ответ на неподписанный документ - отрицательный протокол (REJECTED); письмо неизвестного отправителя остается на сервере;
+        // вложение, которое не является контейнером, - ошибка обработки
+        [Fact]
+        public void IncomingMailIsLinkedOrRejectedOrLeftOnTheServer()
+        {
+            CourierEngine e = startNP();
+            CourierDocument doc = outgoing(e, agency("НО", "ifns@soed.test"), "ФНС", false);
+            Directory.CreateDirectory(Path.Combine(mail, "org@soed.test"));
+            File.WriteAllText(Path.Combine(mail, "org@soed.test", "0.eml"), "From: <spam@soed.test>\r\nSubject: x\r\n\r\nhello\r\n");
+            File.WriteAllBytes(Path.Combine(mail, "org@soed.test", "1.eml"),
+                CourierPluginNalogPFR.standard_actions.FNSEGRNExchangeAction.createMessage("ifns@soed.test", "org@soed.test", "Письмо", "note.txt", new byte[] { 65 }));
+
+            e.performAction("MAIL");
+            doc.getById(doc.Id);
+            Assert.Equal("REJECTED", doc.extState);
+            Assert.Equal("0.eml", Assert.Single(soed.Messages("org@soed.test")).Name);
+            CourierDocument note = CourierDocument.get<CourierDocument>("DOC_FILENAME='note.txt'");
+            Assert.Equal("PROCESSING_ERROR", note.state);
+            Assert.Equal(e.LocalOrganization.Id, note.receiverAbnId);
         }
     }
 }

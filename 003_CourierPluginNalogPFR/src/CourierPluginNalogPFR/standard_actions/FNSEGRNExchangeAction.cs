@@ -105,6 +105,8 @@ namespace CourierPluginNalogPFR.standard_actions
 
         protected override bool openExchangeSession()
         {
+            if (checkMailboxOnly && getPortalUrl() != "")
+                return true; // ящик проверяется через портал (receiveMail)
             pop3 = new POP3Client(new TcpClient());
             pop3.UserName = currentAccount.email;
             pop3.Password = currentAccount.getPassword();
