@@ -19,11 +19,9 @@ namespace Courier.NET.Tests
     [Collection("MNSXMLChecker")]
     public class CourierStartTests
     {
-        [Fact]
-        public void StartOnANewDatabaseOpensTheMainWindowOfItsAccount()
+        /// <summary>Новая БД courier6.sdf с заполненной учетной записью в каталоге dir, он же текущий</summary>
+        internal static void NewDatabase(string dir)
         {
-            string dir = Path.GetDirectoryName(typeof(CourierEngine).Assembly.Location), cwd = Environment.CurrentDirectory;
-            string settingsFile = Path.Combine(dir, "config", "settings.xml"), settings = File.ReadAllText(settingsFile);
             File.Delete(Path.Combine(dir, "courier6.sdf"));
             Environment.CurrentDirectory = dir;
             CourierSQLCEDBAdapter.createDatabase("Data Source=courier6.sdf");
@@ -32,6 +30,14 @@ namespace Courier.NET.Tests
                 c.Open();
                 new System.Data.SqlServerCe.SqlCeCommand("UPDATE ABONENTS SET ABN_CODE='7707083893', ABN_NAME='ООО Ромашка'", c).ExecuteNonQuery();
             }
+        }
+
+        [Fact]
+        public void StartOnANewDatabaseOpensTheMainWindowOfItsAccount()
+        {
+            string dir = Path.GetDirectoryName(typeof(CourierEngine).Assembly.Location), cwd = Environment.CurrentDirectory;
+            string settingsFile = Path.Combine(dir, "config", "settings.xml"), settings = File.ReadAllText(settingsFile);
+            NewDatabase(dir);
             var boxes = new List<string>();
             var timer = new Timer { Interval = 300 };
             timer.Tick += (s, e) =>

@@ -19,6 +19,8 @@ namespace StubServers
             Console.WriteLine("SOED stand-in: POP3 127.0.0.1:" + soed.Pop3Port + ", SMTP 127.0.0.1:" + soed.SmtpPort + ", portal http://127.0.0.1:" + soed.HttpPort);
             new LicenseServer().Start(18090);
             Console.WriteLine("Licence server stand-in: http://127.0.0.1:18090/licenses/");
+            new UpdateServer(System.IO.Path.Combine(args[0], "updates")).Start(18091); // <mailRoot>/updates: OnlineService/UpdatesURL
+            new ReissuePortal().Start(18092); // OnlineService/ReissueCertServiceURL
             Thread.Sleep(Timeout.Infinite);
         }
     }
