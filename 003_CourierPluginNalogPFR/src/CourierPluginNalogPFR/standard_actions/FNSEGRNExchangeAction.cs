@@ -19,7 +19,9 @@ namespace CourierPluginNalogPFR.standard_actions
 {
     /// <summary>
     /// Обмен налогоплательщика (НП) с почтовым сервером СОЭД: POP3 (прием, проверка ящика) и SMTP (отправка)
-    /// по настройкам MailServer (Host, SMTPPort, POP3Port); логин - email учетной записи, пароль - ее свойство "Пароль".
+    /// по настройкам MailServer (Host, SMTPPort, POP3Port); логин - email учетной записи, пароль - ее getPassword().
+    /// Документ уходит письмом с его транспортным контейнером во вложении; письмо с вложением от известного абонента становится
+    /// входящим документом. На этом же обмене - страхователь, респондент и клиент ФСС (подклассы).
     /// Режим GENERATEAUTOCHECKXML пишет config/AutoMailCheck.xml для утилиты мониторинга (CourierMailboxWatcher.MailBoxChecker).
     /// </summary>
     [Plugin]

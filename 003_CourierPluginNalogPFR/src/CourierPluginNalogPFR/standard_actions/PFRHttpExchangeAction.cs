@@ -1,4 +1,3 @@
-using Courier.NET.DB;
 using MelveLin.engine;
 
 namespace CourierPluginNalogPFR.standard_actions
