@@ -255,6 +255,20 @@ namespace Courier.NET.Tests
             Assert.Contains(boxes, b => b.Contains("Получены сообщения:\r\nподтверждениеПолучения\r\nпротокол\r\n\r\nОтправлены сообщения:\r\nФНС: report.xml"));
         }
 
+        // Отказ сервера отправки в авторизации: ошибка обмена программы, документ остается в очереди на отправку
+        [Fact]
+        public void RefusedSmtpLoginLeavesTheDocumentQueued()
+        {
+            CourierEngine e = startNP();
+            CourierDocument doc = outgoing(e, agency("НО", "ifns@soed.test"), "ФНС");
+            soed.Accounts["org@soed.test"] = "changed";
+            Assert.False(e.performAction("MAIL"));
+            doc.getById(doc.Id);
+            Assert.Equal("CRYPTED", doc.state);
+            Assert.Contains(boxes, b => b.StartsWith("Ошибка обмена с сервером Сервер СОЭД 127.0.0.1\r\nОшибка авторизации на сервере отправки: 535"));
+            Assert.Empty(soed.Messages("ifns@soed.test"));
+        }
+
         // Входящие: ответ на неподписанный документ - отрицательный протокол (REJECTED); письмо неизвестного отправителя остается на сервере;
         // вложение, которое не является контейнером, - ошибка обработки
         [Fact]
