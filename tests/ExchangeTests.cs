@@ -25,7 +25,7 @@ namespace Courier.NET.Tests
     {
         readonly string dir = Path.GetDirectoryName(typeof(CourierEngine).Assembly.Location), cwd = Environment.CurrentDirectory;
         readonly string mail = Path.Combine(Path.GetTempPath(), "soed-" + Guid.NewGuid().ToString("N"));
-        readonly string settingsFile, settings;
+        readonly string settingsFile, settings, mailCheckFile, mailCheck;
         readonly SoedServer soed;
         readonly List<string> boxes = new List<string>();
         readonly Timer timer = new Timer { Interval = 300 };
@@ -35,6 +35,8 @@ namespace Courier.NET.Tests
         {
             settingsFile = Path.Combine(dir, "config", "settings.xml");
             settings = File.ReadAllText(settingsFile);
+            mailCheckFile = Path.Combine(dir, "config", "AutoMailCheck.xml");
+            mailCheck = File.ReadAllText(mailCheckFile);
             Directory.CreateDirectory(mail);
             soed = new SoedServer(mail);
             soed.Start(0, 0);
@@ -56,6 +58,7 @@ namespace Courier.NET.Tests
             GenericArmEngine.Instance?.closeDBConnection();
             CourierGUI.isShuttingDown = false;
             File.WriteAllText(settingsFile, settings);
+            File.WriteAllText(mailCheckFile, mailCheck); // программа переписывает его при закрытии
             Environment.CurrentDirectory = cwd;
             soed.Dispose();
             Directory.Delete(mail, true);
@@ -147,9 +150,9 @@ namespace Courier.NET.Tests
             form.Close();
 
             XmlDocument cfg = new XmlDocument();
-            cfg.Load(Path.Combine(dir, "config", "AutoMailCheck.xml"));
+            cfg.Load(mailCheckFile);
             Assert.Equal(new[] { "ООО Ромашка (НП)|" + soed.Pop3Port, "ООО Лютик (Страхователь)|" }, cfg.GetElementsByTagName("Account").Cast<XmlElement>().Select(a => a.GetAttribute("Name") + "|" + a.GetAttribute("Port")));
-            CourierMailboxWatcher.MailBoxChecker watcher = new CourierMailboxWatcher.MailBoxChecker(Path.Combine(dir, "config", "AutoMailCheck.xml"));
+            CourierMailboxWatcher.MailBoxChecker watcher = new CourierMailboxWatcher.MailBoxChecker(mailCheckFile);
             Assert.True(watcher.checkMailbox());
             Assert.False(watcher.errorWas, watcher.resultMsg);
             Assert.StartsWith("В ящике ООО Лютик (Страхователь):\r\n1 сообщение, размер ", watcher.resultMsg);
