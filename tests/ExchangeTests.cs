@@ -25,7 +25,7 @@ namespace Courier.NET.Tests
     {
         readonly string dir = Path.GetDirectoryName(typeof(CourierEngine).Assembly.Location), cwd = Environment.CurrentDirectory;
         readonly string mail = Path.Combine(Path.GetTempPath(), "soed-" + Guid.NewGuid().ToString("N"));
-        readonly string settingsFile, settings;
+        readonly string settingsFile, settings, mailCheckFile, mailCheck;
         readonly SoedServer soed;
         readonly List<string> boxes = new List<string>();
         readonly Timer timer = new Timer { Interval = 300 };
@@ -35,6 +35,8 @@ namespace Courier.NET.Tests
         {
             settingsFile = Path.Combine(dir, "config", "settings.xml");
             settings = File.ReadAllText(settingsFile);
+            mailCheckFile = Path.Combine(dir, "config", "AutoMailCheck.xml");
+            mailCheck = File.ReadAllText(mailCheckFile);
             Directory.CreateDirectory(mail);
             soed = new SoedServer(mail);
             soed.Start(0, 0);
@@ -56,6 +58,7 @@ namespace Courier.NET.Tests
             GenericArmEngine.Instance?.closeDBConnection();
             CourierGUI.isShuttingDown = false;
             File.WriteAllText(settingsFile, settings);
+            File.WriteAllText(mailCheckFile, mailCheck); // программа переписывает его при закрытии
             Environment.CurrentDirectory = cwd;
             soed.Dispose();
             Directory.Delete(mail, true);
@@ -147,9 +150,9 @@ namespace Courier.NET.Tests
             form.Close();
 
             XmlDocument cfg = new XmlDocument();
-            cfg.Load(Path.Combine(dir, "config", "AutoMailCheck.xml"));
+            cfg.Load(mailCheckFile);
             Assert.Equal(new[] { "ООО Ромашка (НП)|" + soed.Pop3Port, "ООО Лютик (Страхователь)|" }, cfg.GetElementsByTagName("Account").Cast<XmlElement>().Select(a => a.GetAttribute("Name") + "|" + a.GetAttribute("Port")));
-            CourierMailboxWatcher.MailBoxChecker watcher = new CourierMailboxWatcher.MailBoxChecker(Path.Combine(dir, "config", "AutoMailCheck.xml"));
+            CourierMailboxWatcher.MailBoxChecker watcher = new CourierMailboxWatcher.MailBoxChecker(mailCheckFile);
             Assert.True(watcher.checkMailbox());
             Assert.False(watcher.errorWas, watcher.resultMsg);
             Assert.StartsWith("В ящике ООО Лютик (Страхователь):\r\n1 сообщение, размер ", watcher.resultMsg);
@@ -253,6 +256,20 @@ namespace Courier.NET.Tests
             Assert.Single(soed.Messages("ifns@soed.test"));
             Assert.Contains(boxes, b => b.Contains("Ошибка отправки report.xml получателю Без адреса <>"));
             Assert.Contains(boxes, b => b.Contains("Получены сообщения:\r\nподтверждениеПолучения\r\nпротокол\r\n\r\nОтправлены сообщения:\r\nФНС: report.xml"));
+        }
+
+        // Отказ сервера отправки в авторизации: ошибка обмена программы, документ остается в очереди на отправку
+        [Fact]
+        public void RefusedSmtpLoginLeavesTheDocumentQueued()
+        {
+            CourierEngine e = startNP();
+            CourierDocument doc = outgoing(e, agency("НО", "ifns@soed.test"), "ФНС");
+            soed.Accounts["org@soed.test"] = "changed";
+            Assert.False(e.performAction("MAIL"));
+            doc.getById(doc.Id);
+            Assert.Equal("CRYPTED", doc.state);
+            Assert.Contains(boxes, b => b.StartsWith("Ошибка обмена с сервером Сервер СОЭД 127.0.0.1\r\nОшибка авторизации на сервере отправки: 535"));
+            Assert.Empty(soed.Messages("ifns@soed.test"));
         }
 
         // Входящие: ответ на неподписанный документ - отрицательный протокол (REJECTED); письмо неизвестного отправителя остается на сервере;
