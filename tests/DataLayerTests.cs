@@ -17,10 +17,13 @@ namespace Courier.NET.Tests
     [Collection("MNSXMLChecker")] // меняет текущий каталог процесса
     public class DataLayerTests
     {
-        static CourierDocument newDoc(CourierEngine e, string filename)
+        /// <summary>Новый исходящий документ текущей организации, как его создает программа</summary>
+        internal static CourierDocument newDoc(string filename, string state = CourierDocument.DOCSTATE_DRAFT, DateTime? created = null)
         {
+            CourierEngine e = CourierEngine.Instance;
             CourierDocument doc = new CourierDocument(e.getDBConnection(), e);
-            doc.init("PLAINTEXT", "", "", filename, "Письмо", e.LocalOrganization.Id, e.LocalOrganization.Id, CourierDocument.DOCSTATE_DRAFT);
+            doc.init("PLAINTEXT", "", "", filename, "Письмо", e.LocalOrganization.Id, e.LocalOrganization.Id, state);
+            doc.createDate = created ?? doc.createDate;
             doc.insert();
             return doc;
         }
@@ -73,7 +76,7 @@ namespace Courier.NET.Tests
             using (var run = new CourierRun("MultiUser=\"true\""))
             {
                 CourierEngine e = run.Engine;
-                CourierDocument doc = newDoc(e, "письмо.txt");
+                CourierDocument doc = newDoc("письмо.txt");
                 Assert.True(doc.insertDocContentXML("<Файл ИдФайл=\"1\"><Документ/></Файл>"));
                 doc.attachFile("акт.pdf", new byte[] { 1, 2, 3 }, CourierAttachment.DEFAULT_ATT_TYPE, true);
                 var sig = new CourierSignature(e.getDBConnection());
@@ -129,7 +132,7 @@ namespace Courier.NET.Tests
         {
             using (var run = new CourierRun { Yes = true })
             {
-                CourierDocument doc = newDoc(run.Engine, "a.txt");
+                CourierDocument doc = newDoc("a.txt");
                 for (int i = 0; i < 40; i++)
                     doc.addDocHistoryItem("INFO", "T", new string('x', 3000));
                 Assert.True(run.Engine.performAction("BACKUP VERIFY")); // меню "Обслуживание БД"
@@ -195,18 +198,18 @@ namespace Courier.NET.Tests
         {
             using (var run = new CourierRun("MultiUser=\"true\""))
             {
-                CourierDocument doc = newDoc(run.Engine, "a.txt");
+                CourierDocument doc = newDoc("a.txt");
                 IGenericDocBlocking blk;
                 DBHelper.execute("INSERT INTO DOC_BLOCKINGS (BLK_DOC_ID, BLK_USER_ID, BLK_TIME, BLK_OPERATION) VALUES(@param1, 99, getdate(), 'EDIT')", doc.Id);
                 Assert.False(doc.tryLockDocument("SIGN", out blk)); // документ заблокирован другим пользователем
                 Assert.False(doc.unlockDocument(false));
                 Assert.True(doc.unlockDocument(true));
                 Assert.True(doc.tryLockDocument("SIGN", out blk));
-                Assert.True(newDoc(run.Engine, "b.txt").tryLockDocument("SIGN", out blk));
+                Assert.True(newDoc("b.txt").tryLockDocument("SIGN", out blk));
             }
             using (var run = new CourierRun())
             {
-                CourierDocument doc = newDoc(run.Engine, "a.txt");
+                CourierDocument doc = newDoc("a.txt");
                 IGenericDocBlocking blk;
                 Assert.True(doc.tryLockDocument("SIGN", out blk));
                 Assert.True(doc.tryLockDocument("SIGN", out blk));
@@ -219,7 +222,7 @@ namespace Courier.NET.Tests
         {
             using (var run = new CourierRun())
             {
-                newDoc(run.Engine, "a.xml").setHeader("ArjName", "ARHBG_1.ARJ");
+                newDoc("a.xml").setHeader("ArjName", "ARHBG_1.ARJ");
                 string sql = run.Engine.dbAdapter.joinDocHeadersToQuery(GenericArmFoldersQuery(), new[] { "ArjName", "Нет" });
                 var row = DBHelper.executeQuery("select * from (" + sql + ") as T WHERE [ArjName]=@param1", "ARHBG_1.ARJ").Single();
                 Assert.Equal("a.xml", row["DOC_FILENAME"]);

@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using System.Xml;
+using Courier.NET.GUI;
 using Courier.NET.DB;
 using Courier.NET.engine;
 using MelveLin.engine;
@@ -173,129 +175,152 @@ namespace Courier.NET.Tests
         public override void showWarningMessage(string msg, Exception ex = null) { Warnings.Add(msg); }
     }
 
+    /// <summary>CourierEngine, как его создает программа (CourierRun)</summary>
     [Collection("MNSXMLChecker")] // меняет текущий каталог процесса, как и тесты проверщика
-    public class EngineTests : IDisposable
+    public class EngineTests
     {
-        readonly ArmWorkDir work = new ArmWorkDir();
-        public void Dispose() { work.Dispose(); }
-
         [Fact]
-        public void EngineStartsOnConfigAndFreshDatabase()
+        public void EngineStartsOnConfigAndAFreshDatabase()
         {
-            TestEngine e = new TestEngine();
-            Assert.True(File.Exists(Path.Combine(work.Dir, "courier6.sdf")));
-            Assert.Equal(0, DBHelper.executeScalar<int>("SELECT COUNT(*) FROM DOCS"));
-            Assert.Equal("SQLCE", e.dbAdapter.getDBType());
-            Assert.False(e.dbAdapter.isMultiUser);
-            Assert.False(e.useDBFileStore);
-            Assert.Equal("CourierPluginNalogPFR.standard_actions.ExchangeActionPlugin", GenericArmEngine.ActionList.getAction("MAIL").pluginClassName);
-            Assert.NotNull(GenericArmEngine.ListViews.getListView("OUT"));
-            Assert.Equal("Черновики", GenericArmEngine.Folders.getFolder("DRAFTS").title);
+            using (var run = new CourierRun())
+            {
+                CourierEngine e = run.Engine;
+                Assert.Equal("SQLCE", e.dbAdapter.getDBType());
+                Assert.False(e.dbAdapter.isMultiUser);
+                Assert.False(e.useDBFileStore);
+                Assert.Equal("Courier.NET 6.1.0", GenericArmEngine.ProductName + " " + GenericArmEngine.ProductVersion); // версия - из checklist.xml
+                Assert.Equal("CourierPluginNalogPFR.standard_actions.ExchangeActionPlugin", GenericArmEngine.ActionList.getAction("MAIL").pluginClassName);
+                Assert.IsType<CourierPluginMaintaince.SqlCeDBMaintaincePlugin>(e.PluginsManager.getActionPlugin(GenericArmEngine.ActionList.getAction("BACKUP").pluginClassName));
+                Assert.NotNull(e.ReferenceCategories.getCategory("RECIPIENTS"));
+                Assert.Equal("Черновики", GenericArmEngine.Folders.getFolder("DRAFTS").title);
+                Assert.NotNull(GenericArmEngine.ListViews.getListView("OUT"));
+            }
         }
 
         [Fact]
         public void PerformActionRunsThePluginOfItsCodeAndAnswersUnknownCodes()
         {
-            TestEngine e = new TestEngine();
-            TestGui gui = new TestGui();
-            Assert.True(e.performAction("TWEAK_GUI Синяя тема"));
-            Assert.False(e.performAction("NO_SUCH_ACTION x"));
-            Assert.Contains("NO_SUCH_ACTION", gui.Warnings.Single());
+            using (var run = new CourierRun("MultiUser=\"true\"") { Yes = true })
+            {
+                CourierGUI.Instance.selectFolder("DRAFTS");
+                DataLayerTests.newDoc("new.xml", "DRAFT", DateTime.Now);
+                Assert.Equal(0, run.Form.DocList.Items.Count);
+                Assert.True(run.Engine.performAction("REFRESH"));
+                Assert.Equal(1, run.Form.DocList.Items.Count);
+                Assert.True(run.Engine.performAction("BACKUP BACKUP"));
+                Assert.StartsWith("Создана резервная копия БД с именем courier6_", run.Boxes.Last());
+                File.Delete(Path.Combine(Application.StartupPath, "backup", run.Boxes.Last().Split(' ').Last() + ".zip"));
+                Assert.False(run.Engine.performAction("NO_SUCH_ACTION x"));
+                Assert.Equal("Действие NO_SUCH_ACTION не описано в списке действий программы!", run.Boxes.Last());
+            }
         }
 
         [Fact]
-        public void ActionAvailabilityFollowsRoleAndSelection()
+        public void SelectedFolderShowsItsDocumentsInTheColumnsOfItsListView()
         {
-            TestEngine e = new TestEngine();
-            new TestGui();
-            GenericArmAction tweak = GenericArmEngine.ActionList.getAction("TWEAK_GUI"), sign = GenericArmEngine.ActionList.getAction("SIGN");
-            e.grant("MAIL");
-            Assert.False(e.performAction("TWEAK_GUI"));
-            Assert.False(tweak.ActionVisible);
-            e.grant("ADMIN");
-            e.calcActionState(tweak, new List<IGenericArmDocument>());
-            Assert.True(tweak.ActionEnabled);
-            e.calcActionState(sign, new List<IGenericArmDocument>());
-            Assert.True(sign.ActionVisible);
-            Assert.False(sign.ActionEnabled); // действие над документами без выбранных документов
-        }
-
-        [Fact]
-        public void PluginsAreFoundByAttributeUnderFullAndShortName()
-        {
-            TestEngine e = new TestEngine();
-            Assert.IsType<DefaultTweakGUIAction>(e.pluginsManager.getActionPlugin("Courier.NET.engine.DefaultTweakGUIAction"));
-            Assert.IsType<DefaultTweakGUIAction>(e.pluginsManager.getActionPlugin("DefaultTweakGUIAction"));
-            Assert.Null(e.pluginsManager.getActionPlugin("GenericVerboseDocStatePlugin")); // столбец, не действие
-            ITreeFolderPlugin dev = e.pluginsManager.getTreeFolderPlugin("DevModeTreeFolderPlugin");
-            GenericArmEngine.devMode = false;
-            Assert.False(dev.isVisibleInCurrentMode());
-            Assert.True(e.pluginsManager.getTreeFolderPlugin("DefaultTreeFolderPlugin").isVisibleInCurrentMode());
-        }
-
-        [Fact]
-        public void FolderGivesItsDocumentsInTheColumnsOfItsListView()
-        {
-            new TestEngine();
-            DBHelper.execute("INSERT INTO DOC_TYPES (DT_TYPE, DT_CODE, DT_VERSION) VALUES ('UT229', '1110009', '5.03')");
-            DateTime created = new DateTime(2024, 3, 5, 14, 30, 0);
-            foreach (string st in new[] { "DRAFT", "SENT" })
-                DBHelper.execute("INSERT INTO DOCS (DOC_FILENAME, DOC_CREATE_DATE, DOC_SENDER_ABN_ID, DOC_RECIPIENT_ABN_ID, DOC_TYPE_ID, DOC_STATE) VALUES (@param1, @param2, 1, 2, 1, @param3)",
-                    st + ".xml", created, st);
-            GenericArmFolder drafts = GenericArmEngine.Folders.getFolder("DRAFTS");
-            Assert.DoesNotContain("${", drafts.sqlQuery + drafts.sqlQueryHotCount);
-            var rows = DBHelper.executeQuery(drafts.sqlQuery);
-            Assert.Equal("DRAFT.xml", rows.Single()["DOC_FILENAME"]);
-            Assert.Equal(1, DBHelper.executeScalar<int>(drafts.sqlQueryHotCount));
-            GenericArmDocListView view = GenericArmEngine.ListViews.getListView(drafts.listViewType);
-            var cells = view.getRowData(FolderDocs.read(drafts.sqlQuery).Single());
-            Assert.Equal(view.Columns.Select(c => c.title), new[] { "", "Статус", "Доп. статус", "Файл", "Описание", "Создан" });
-            Assert.Equal("Черновик (не прошел ФЛК)", cells[1].text);
-            Assert.Equal("DRAFT.xml", cells[3].text);
-            Assert.Equal("05.03.2024 14:30", cells[5].text);
-            Assert.Equal("20240305143000", cells[5].sortTag);
-        }
-
-        [Fact]
-        public void FolderVariablesAreResolvedInsideOtherVariablesAndLeftAsIsWhenUnknown()
-        {
-            new TestEngine();
-            Assert.Equal("SELECT * FROM (SELECT D.*, T.DT_TYPE, T.DT_CODE, T.DT_VERSION FROM DOCS D LEFT JOIN DOC_TYPES T ON D.DOC_TYPE_ID=T.DT_ID WHERE D.DOC_INCOMING=0) AS VOD WHERE DOC_PURGED=0 AND DOC_ARCHIVED=0 AND DOC_STATE<>'DELETED' ${NOPE}",
-                GenericArmFolders.resolveVariables("SELECT * FROM ${V_OUT_DOCS} WHERE ${ACTIVE} ${NOPE}"));
+            using (var run = new CourierRun())
+            {
+                DataLayerTests.newDoc("DRAFT.xml", "DRAFT", new DateTime(2024, 3, 5, 14, 30, 0));
+                DataLayerTests.newDoc("SENT.xml", "SENT", DateTime.Now);
+                CourierGUI.Instance.selectFolder("DRAFTS");
+                Assert.Equal(new[] { "", "Статус", "Доп. статус", "Файл", "Описание", "Создан" }, run.Form.DocList.Columns.Cast<ColumnHeader>().Select(c => c.Text));
+                ListViewItem item = run.Form.DocList.Items.Cast<ListViewItem>().Single();
+                Assert.Equal("Черновик (не прошел ФЛК)", item.SubItems[1].Text);
+                Assert.Equal("DRAFT.xml", item.SubItems[3].Text);
+                Assert.Equal("05.03.2024 14:30", item.SubItems[5].Text);
+            }
         }
 
         [Fact]
         public void SettingIsSavedToSettingsXmlAndReadOnTheNextStart()
         {
-            TestEngine e = new TestEngine();
-            e.setSetting("Cryptography", "AutoCryptSigned", "true");
-            e.setSetting("NewSection", "Limit", "42");
-            e.closeDBConnection();
-            TestEngine next = new TestEngine();
-            Assert.True(next.getBoolSetting("Cryptography", "AutoCryptSigned", false));
-            Assert.Equal(42, next.getIntSetting("NewSection", "Limit", 0));
-            Assert.Equal("Courier.NET", next.getSetting("ProductInfo", "codename"));
-            Assert.Equal("dflt", next.getSetting("NoSection", "Key", "dflt"));
-            Assert.Equal("", next.getSetting("GP3", "NoKey"));
-            Assert.Equal(7, next.getIntSetting("Cryptography", "CheckCertChain", 7)); // не число
-            Assert.True(next.getBoolSetting("GUI", "NoKey", true));
-            File.WriteAllText("updateSettings.xml", "<Settings><GUI WizardMode='false' /></Settings>");
-            next.updateSettings("updateSettings.xml");
-            Assert.False(File.Exists("updateSettings.xml"));
-            Assert.False(new TestEngine().getBoolSetting("GUI", "WizardMode", true));
+            using (var run = new CourierRun())
+            {
+                run.Engine.setSetting("Cryptography", "AutoCryptSigned", "true");
+                run.Engine.setSetting("NewSection", "Limit", "42");
+                File.WriteAllText("updateSettings.xml", "<Settings><GUI WizardMode='false' /></Settings>"); // принимается при запуске
+                run.start();
+                CourierEngine next = run.Engine;
+                Assert.True(next.getBoolSetting("Cryptography", "AutoCryptSigned", false));
+                Assert.Equal(42, next.getIntSetting("NewSection", "Limit", 0));
+                Assert.False(next.getBoolSetting("GUI", "WizardMode", true));
+                Assert.False(File.Exists("updateSettings.xml"));
+                Assert.Equal("dflt", next.getSetting("NoSection", "Key", "dflt"));
+                Assert.Equal("", next.getSetting("GP3", "NoKey"));
+                Assert.Equal(7, next.getIntSetting("Cryptography", "CheckCertChain", 7)); // не число
+                Assert.True(next.getBoolSetting("GUI", "NoKey", true));
+            }
+        }
+
+        [Fact]
+        public void ActionsAreAvailableByRoleAccountTypeModeAndSelection()
+        {
+            using (var run = new CourierRun())
+            {
+                CourierEngine e = run.Engine;
+                GenericArmAction tweak = GenericArmEngine.ActionList.getAction("TWEAK_GUI"), sign = GenericArmEngine.ActionList.getAction("SIGN");
+                Assert.False(e.performAction("REFRESH")); // только в многопользовательском режиме
+                e.calcActionState(sign, new List<IGenericArmDocument>());
+                Assert.True(sign.ActionVisible);
+                Assert.False(sign.ActionEnabled); // действие над документами без выбранных документов
+                tweak.abnType = "Страхователь";
+                e.calcActionState(tweak, new List<IGenericArmDocument>());
+                Assert.False(tweak.ActionVisible);
+                tweak.abnType = "";
+                GenericArmAction utils = GenericArmEngine.ActionList.getAction("UTILS");
+                e.calcActionState(utils, null);
+                Assert.True(utils.ActionEnabled); // роль ADMIN
+                DBHelper.execute("UPDATE USER_ROLES SET ROLE_ACTIONS='MAIL' WHERE ROLE_ID=@param1", e.User.userRoleId);
+                e.User.getUserRole(true);
+                Assert.True(e.performAction("TWEAK_GUI")); // доступно всем ролям
+                e.calcActionState(utils, null);
+                Assert.False(utils.ActionVisible);
+            }
+        }
+
+        [Fact]
+        public void PluginsAreFoundByAttributeUnderFullAndShortName()
+        {
+            using (var run = new CourierRun())
+            {
+                GenericPluginsManager pm = run.Engine.PluginsManager;
+                Assert.IsType<DefaultTweakGUIAction>(pm.getActionPlugin("Courier.NET.engine.DefaultTweakGUIAction"));
+                Assert.IsType<DefaultTweakGUIAction>(pm.getActionPlugin("DefaultTweakGUIAction"));
+                Assert.Null(pm.getActionPlugin("GenericVerboseDocStatePlugin")); // столбец, не действие
+                ITreeFolderPlugin dev = pm.getTreeFolderPlugin("DevModeTreeFolderPlugin");
+                bool devMode = GenericArmEngine.devMode;
+                GenericArmEngine.devMode = false;
+                Assert.False(dev.isVisibleInCurrentMode());
+                GenericArmEngine.devMode = devMode;
+                Assert.True(pm.getTreeFolderPlugin("DefaultTreeFolderPlugin").isVisibleInCurrentMode());
+            }
+        }
+
+        [Fact]
+        public void FolderVariablesAreResolvedInsideOtherVariablesAndLeftAsIsWhenUnknown()
+        {
+            using (new CourierRun())
+                Assert.Equal("SELECT * FROM (SELECT D.*, T.DT_TYPE, T.DT_CODE, T.DT_VERSION FROM DOCS D LEFT JOIN DOC_TYPES T ON D.DOC_TYPE_ID=T.DT_ID WHERE D.DOC_INCOMING=0) AS VOD WHERE DOC_PURGED=0 AND DOC_ARCHIVED=0 AND DOC_STATE<>'DELETED' ${NOPE}",
+                    GenericArmFolders.resolveVariables("SELECT * FROM ${V_OUT_DOCS} WHERE ${ACTIVE} ${NOPE}"));
         }
 
         [Fact]
         public void FileVersionsAreCheckedAgainstTheChecklist()
         {
-            TestEngine e = new TestEngine();
-            File.Copy(typeof(XmlUtil).Assembly.Location, "MelveLin.util.dll");
-            File.WriteAllText("checklist.xml", "<CheckList Version='6.1.0' DBVersion='12'><File Name='MelveLin.util.dll' /><File Name='a.txt' /></CheckList>");
-            Assert.True(e.checkFileVersions(true));
-            Assert.Equal("12", e.CurrentDBVersionFromCheckList);
-            Assert.False(e.checkFileVersions(false)); // a.txt нет
-            File.WriteAllText("checklist.xml", "<CheckList><File Name='MelveLin.util.dll' Version='999.0' /></CheckList>");
-            Assert.False(e.checkFileVersions(true));
+            using (var run = new CourierRun())
+            {
+                string checklist = File.ReadAllText("checklist.xml");
+                try
+                {
+                    File.WriteAllText("checklist.xml", "<CheckList Version='6.1.0' DBVersion='12'><File Name='MelveLin.util.dll' /><File Name='no.txt' /></CheckList>");
+                    Assert.True(run.Engine.checkFileVersions(true));
+                    Assert.Equal("12", run.Engine.CurrentDBVersionFromCheckList);
+                    Assert.False(run.Engine.checkFileVersions(false)); // no.txt нет
+                    File.WriteAllText("checklist.xml", "<CheckList><File Name='MelveLin.util.dll' Version='999.0' /></CheckList>");
+                    Assert.False(run.Engine.checkFileVersions(true));
+                }
+                finally { File.WriteAllText("checklist.xml", checklist); }
+            }
         }
     }
 }
