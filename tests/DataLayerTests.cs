@@ -60,7 +60,7 @@ namespace Courier.NET.Tests
                 Assert.True(user.getUserGroups().Single().isDocAllowedInGroup("ПФР", "2", "1.0", out score));
                 Assert.Equal(3, score);
 
-                X509Certificate2 x = ExchangeBaseTests.makeCert("Petrov", dir);
+                X509Certificate2 x = ExchangeBaseTests.makeCert(dir, "Petrov");
                 local.appendNewCert(x, true, 1);
                 CourierCert cert = run.Engine.User.getCryptCert();
                 Assert.Equal(x.RawData, cert.CertFile);
