@@ -93,6 +93,7 @@ namespace Courier.NET.Tests
     /// Программа, как ее запускает пользователь: главное окно создает CourierGUI, а тот - CourierEngine в каталоге
     /// Courier.NET.exe, на новой БД с заполненной учетной записью (как после мастера). settings.xml после теста восстанавливается.
     /// Окна сообщений запоминаются в Boxes и закрываются (Yes - нажатием первой кнопки: ОК/Да).
+    /// dbSettings - атрибуты узла DataBase в settings.xml вместо MultiUser="false".
     /// </summary>
     public class CourierRun : IDisposable
     {
@@ -102,7 +103,7 @@ namespace Courier.NET.Tests
         public bool Yes;
         public CourierNETMainForm Form;
         readonly string cwd = Environment.CurrentDirectory, settings;
-        readonly System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 200 };
+        readonly Timer timer = new Timer { Interval = 200 };
 
         public CourierRun(string dbSettings = null)
         {
@@ -118,14 +119,15 @@ namespace Courier.NET.Tests
             }
             timer.Tick += (s, e) =>
             {
-                foreach (var f in System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
+                foreach (var f in Application.OpenForms.Cast<System.Windows.Forms.Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
                 {
                     Boxes.Add(f.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(f) as string);
-                    if (Yes) f.Controls.OfType<System.Windows.Forms.Button>().First().PerformClick(); else f.Close();
+                    if (Yes) f.Controls.OfType<Button>().First().PerformClick(); else f.Close();
                 }
             };
             timer.Start();
-            start();
+            try { start(); }
+            catch { Dispose(); throw; }
         }
 
         public CourierEngine Engine { get { return CourierEngine.Instance; } }
