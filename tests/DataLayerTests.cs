@@ -139,8 +139,9 @@ namespace Courier.NET.Tests
                 Assert.Contains("Ошибок не обнаружено", run.Boxes.Last());
                 Assert.True(run.Engine.performAction("BACKUP COMPACT"));
                 Assert.Contains("успешно оптимизирована", run.Boxes.Last());
-                string backup = Path.Combine(System.Windows.Forms.Application.StartupPath, "backup"); // каталог процесса
-                File.Delete(Assert.Single(Directory.GetFiles(backup, "courier6_*.sdf.zip")));
+                string backup = Path.Combine(System.Windows.Forms.Application.StartupPath, "backup"); // каталог процесса, общий для тестов
+                string copy = run.Boxes.Single(m => m.StartsWith("Создана резервная копия БД с именем ")).Split(' ').Last();
+                File.Delete(Path.Combine(backup, copy + ".zip"));
 
                 run.Engine.closeDBConnection(); // -checkdb проверяет файл до соединения с БД
                 byte[] b = File.ReadAllBytes("courier6.sdf");
@@ -148,10 +149,11 @@ namespace Courier.NET.Tests
                     b[i] = 0x5A;
                 File.WriteAllBytes("courier6.sdf", b);
                 run.Boxes.Clear();
+                string[] before = Directory.GetFiles(backup, "corruptedBeforeRepair_*");
                 Assert.True(SQLCEDBUtils.checkDBSQLCE());
                 Assert.Contains("повреждена", run.Boxes[0]);
                 Assert.Contains("возможна незначительная потеря данных", run.Boxes.Last());
-                File.Delete(Assert.Single(Directory.GetFiles(backup, "corruptedBeforeRepair_*.zip")));
+                File.Delete(Directory.GetFiles(backup, "corruptedBeforeRepair_*").Except(before).Single());
                 Assert.True(SQLCEDBUtils.verifyDB(true));
                 Assert.InRange(DBHelper.executeScalar<int>("SELECT COUNT(*) FROM DOC_HISTORY"), 1, 39);
             }

@@ -102,13 +102,14 @@ namespace Courier.NET.Tests
         public readonly List<string> Boxes = new List<string>();
         public bool Yes;
         public CourierNETMainForm Form;
-        readonly string cwd = Environment.CurrentDirectory, settings;
+        readonly string cwd = Environment.CurrentDirectory;
         readonly Timer timer = new Timer { Interval = 200 };
 
         public CourierRun(string dbSettings = null)
         {
-            settings = File.ReadAllText(SettingsFile);
-            File.WriteAllText(SettingsFile, settings.Replace("MultiUser=\"false\"", dbSettings ?? "MultiUser=\"false\""));
+            if (!File.Exists(SettingsFile + ".orig")) // копия остается и после прерванного теста
+                File.Copy(SettingsFile, SettingsFile + ".orig");
+            File.WriteAllText(SettingsFile, File.ReadAllText(SettingsFile + ".orig").Replace("MultiUser=\"false\"", dbSettings ?? "MultiUser=\"false\""));
             File.Delete(Path.Combine(Dir, "courier6.sdf"));
             Environment.CurrentDirectory = Dir;
             CourierSQLCEDBAdapter.createDatabase("Data Source=courier6.sdf");
@@ -149,7 +150,8 @@ namespace Courier.NET.Tests
         {
             timer.Stop();
             stop();
-            File.WriteAllText(SettingsFile, settings);
+            File.Copy(SettingsFile + ".orig", SettingsFile, true);
+            File.Delete(SettingsFile + ".orig");
             Environment.CurrentDirectory = cwd;
         }
     }

@@ -136,34 +136,10 @@ namespace Courier.NET.Tests
         }
 
         [Fact]
-        public void VerifiesRepairsAndCompactsGoodAndDamagedFiles()
+        public void AFileThatIsNoDatabaseIsReportedCorrupted() // как его распознает обработчик ошибок соединения CourierEngine
         {
-            string path = Path.Combine(dir, "courier6.sdf");
-            using (SqlCeConnection c = NewDb())
-                for (int i = 0; i < 300; i++)
-                    Exec(c, "INSERT INTO DOC_HISTORY (DH_DOC_ID, DH_DATE, DH_TYPE, DH_COMMENT, DH_ALERT_LEVEL, DH_USER_ID) VALUES (1, getdate(), 'T', @param1, 'INFO', 1)", new string('x', 200));
-            SqlCeEngine en = new SqlCeEngine(cs);
-            Assert.True(en.Verify(VerifyOption.Enhanced));
-            en.Compact(cs);
-            en.Repair(cs, RepairOption.RecoverAllOrFail);
-            Assert.True(en.Verify(VerifyOption.Enhanced));
-
-            byte[] b = File.ReadAllBytes(path);
-            for (int i = b.Length / 2; i < b.Length / 2 + 3000; i++)
-                b[i] = 0x5A;
-            File.WriteAllBytes(path, b);
-            Assert.False(en.Verify(VerifyOption.Enhanced));
-            Assert.Throws<SqlCeException>(() => en.Repair(null, RepairOption.RecoverAllOrFail));
-            en.Repair(null, RepairOption.RecoverAllPossibleRows);
-            Assert.True(en.Verify(VerifyOption.Enhanced));
-            using (SqlCeConnection c = new SqlCeConnection(cs))
-            {
-                c.Open();
-                Assert.InRange((int)Exec(c, "SELECT COUNT(*) FROM DOC_HISTORY"), 1, 299);
-            }
-
-            File.WriteAllBytes(path, new byte[4096]);
-            Assert.Throws<SqlCeException>(() => en.Verify(VerifyOption.Enhanced));
+            File.WriteAllBytes(Path.Combine(dir, "courier6.sdf"), new byte[4096]);
+            Assert.Throws<SqlCeException>(() => new SqlCeEngine(cs).Verify(VerifyOption.Enhanced));
             Assert.Contains("corrupted", Assert.Throws<SqlCeException>(() => new SqlCeConnection(cs).Open()).Message);
         }
 
