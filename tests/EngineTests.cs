@@ -16,7 +16,7 @@ namespace Courier.NET.Tests
 {
     /// <summary>
     /// Рабочий каталог программы во временной папке: config/ и courier6.sql из 004_CourierNET/app, свежая БД.
-    /// Движок собирается из частей GenericArmEngine так же, как в конструкторе CourierEngine (его самого пока нет в сборке).
+    /// TestEngine собирает движок из частей GenericArmEngine, как конструктор CourierEngine (для тестов, еще не перешедших на CourierRun).
     /// </summary>
     public class ArmWorkDir : IDisposable
     {
