@@ -30,7 +30,7 @@ namespace Courier.NET.Tests
         public void Dispose() { Environment.CurrentDirectory = cwd; }
 
         // Гарантия в том виде, как ее пишет BankGarantXmlGenerator (бенефициар уже перенесен за принципала)
-        static byte[] garant(string ns, string srokDeist, bool beneficiarFirst = false)
+        internal static byte[] garant(string ns, string srokDeist, bool beneficiarFirst = false)
         {
             string benef = "<СведенияБенефициар КодТО=\"10000000\" НаимТО=\"ФТС России\"/>";
             string princ = "<СведенияПринципал НаимПринципал=\"ООО Импортер\" КодЯзыка=\"RU\" ПризнакРез=\"1\" ТипПринципал=\"1\">" +

@@ -95,7 +95,7 @@ namespace MelveLin.engine
             foreach (string key in new[] { docType + "_" + code + "_" + version, docType + "_" + code, docType })
             {
                 Type t;
-                if (plugins.TryGetValue(key, out t)) return (IGenericDocPlugin)Activator.CreateInstance(t);
+                if (key != null && plugins.TryGetValue(key, out t)) return (IGenericDocPlugin)Activator.CreateInstance(t); // тип еще не задан - плагин по умолчанию
             }
             return null;
         }
