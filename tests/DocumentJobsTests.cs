@@ -2,9 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Security.Cryptography.X509Certificates;
 using System.Windows.Forms;
 using Courier.NET.DB;
 using Courier.NET.engine;
+using Courier.NET.GUI;
 using MelveLin.engine;
 using MelveLin.GUI;
 using MelveLin.util;
@@ -88,22 +90,26 @@ namespace Courier.NET.Tests
 
         bool act(string action, CourierDocument doc) => engine.performAction(action, new List<IGenericArmDocument> { doc });
 
-        // 1. Создание: CREATEDOC ФТСБГ Гарантия открывает форму гарантии, частично заполненная сохраняется черновиком
-        [Fact]
-        public void CreatedDocumentStandsInDraftsAsDraft()
+        // Создание из действия CREATEDOC: форма гарантии с номером num, ОК; неполная форма сохраняется черновиком
+        CourierDocument create(string num)
         {
-            onForm = f =>
-            {
-                if (!(f is CourierPluginBank.forms.FTSBGForm)) return false;
-                ((CourierPluginBank.forms.FTSBGForm)f).GarantNumEdit.Text = "БГ-17";
-                click(f, "OK");
-                return true;
-            };
+            onForm = f => f is CourierPluginBank.forms.FTSBGForm && (((CourierPluginBank.forms.FTSBGForm)f).GarantNumEdit.Text = num) != null && click(f, "OK");
             Assert.True(engine.performAction("CREATEDOC ФТСБГ Гарантия"), string.Join("\n", boxes));
-            CourierDocument d = docs().Single();
-            Assert.Equal("DRAFT", d.state);
+            return docs().Last();
         }
-    
+
+        // Импорт из действия IMPORT: файл выбирается в окне выбора файла, форма импорта - ОК, ошибки проверки - "Продолжить"
+        CourierDocument import(byte[] content, string name = "bg.xml")
+        {
+            string file = Path.Combine(tmp, name);
+            File.WriteAllBytes(file, content);
+            onForm = f => openFile(f, file) || (f is Courier.NET.standard_plugins.DefaultImportDocForm && click(f, "OK")) || (f is CheckResultForm1 && click(f, "Продолжить"));
+            engine.performAction("IMPORT ФТСБГ Гарантия");
+            return docs().LastOrDefault();
+        }
+
+        static byte[] garant(bool good = true) => BankGarantTests.garant("urn:cbr-garant:gar3:v0.3..3", "2026-08-31", !good);
+
         // Mono: окно выбора файла - CommonDialog.DialogForm с полем имени и кнопкой "Open"
         bool openFile(Form f, string path)
         {
@@ -113,21 +119,111 @@ namespace Courier.NET.Tests
             return true;
         }
 
+        // 1. Создание: CREATEDOC ФТСБГ Гарантия открывает форму гарантии, частично заполненная сохраняется черновиком
+        [Fact]
+        public void CreatedDocumentStandsInDraftsAsDraft()
+        {
+            CourierDocument d = create("БГ-17");
+            Assert.Equal("ФТСБГ Гарантия DRAFT", d.docType + " " + d.Code + " " + d.state);
+            Assert.Contains(boxes, b => b.Contains("Сохранить документ как черновик?"));
+        }
+
         // 2. Импорт через окно выбора файла: гарантия становится документом ФТСБГ Гарантия; пустой файл отвергается сообщением программы
         [Fact]
         public void ImportedGuaranteeBecomesDocumentEmptyFileIsRefused()
         {
-            string file = Path.Combine(tmp, "bg.xml"), empty = Path.Combine(tmp, "empty.xml");
-            File.WriteAllBytes(file, BankGarantTests.garant("urn:cbr-garant:gar3:v0.3..3", "2026-08-31"));
-            File.WriteAllText(empty, "");
-            onForm = f => openFile(f, file) || (f is Courier.NET.standard_plugins.DefaultImportDocForm && click(f, "OK"));
-            Assert.True(engine.performAction("IMPORT ФТСБГ Гарантия"), string.Join("\n", boxes));
-            CourierDocument d = docs().Single();
-            Assert.Equal("ФТСБГ Гарантия CHECKED", d.docType + " " + d.Code + " " + d.state);
-            onForm = f => openFile(f, empty);
-            Assert.False(engine.performAction("IMPORT ФТСБГ Гарантия"));
-            Assert.Contains(boxes, b => b.Contains("нулевой длины"));
+            CourierDocument d = import(garant());
+            Assert.Equal("ФТСБГ Гарантия CHECKED Банковская гарантия БГ-17", d.docType + " " + d.Code + " " + d.state + " " + d.description);
+            import(new byte[0], "empty.xml");
             Assert.Single(docs());
+            Assert.Contains(boxes, b => b.Contains("нулевой длины"));
         }
+
+        // 3. Проверка: ошибки схемы показываются списком, документ остается черновиком; верный черновик становится CHECKED
+        [Fact]
+        public void CheckListsErrorsOrMakesChecked()
+        {
+            CourierDocument bad = import(garant(false)), good = import(garant());
+            Assert.Equal("DRAFT", bad.state);
+            var errors = new List<string>();
+            onForm = f =>
+            {
+                if (!(f is CheckResultForm1)) return false;
+                errors.AddRange(all(f).OfType<ListView>().Single().Items.Cast<ListViewItem>().Select(i => i.SubItems[3].Text));
+                return click(f, "Продолжить");
+            };
+            Assert.False(act("CHECK", bad));
+            Assert.NotEmpty(errors);
+            Assert.Equal("DRAFT", reload(bad).state);
+            sql("UPDATE DOCS SET DOC_STATE='DRAFT' WHERE DOC_ID=" + good.Id);
+            Assert.True(act("CHECK", reload(good)));
+            Assert.Equal("CHECKED", reload(good).state);
+            Assert.Contains(boxes, b => b.Contains("Ошибок не обнаружено"));
+        }
+
+        // 4. Редактирование: форма открывается с сохраненными полями, изменение записывается в документ и его файл
+        [Fact]
+        public void EditedDocumentKeepsTheChange()
+        {
+            CourierDocument d = create("БГ-17");
+            string loaded = null;
+            onForm = f =>
+            {
+                var bg = f as CourierPluginBank.forms.FTSBGForm;
+                if (bg != null) { loaded = bg.GarantNumEdit.Text; bg.GarantNumEdit.Text = "БГ-18"; return click(f, "OK"); }
+                return f is CheckResultForm1 && click(f, "Продолжить");
+            };
+            Assert.True(act("EDIT", d), string.Join("\n", boxes));
+            Assert.Equal("БГ-17", loaded);
+            d = reload(d);
+            Assert.Contains("№БГ-18", d.description);
+            Assert.Contains("НомерГарант=\"БГ-18\"", System.Text.Encoding.UTF8.GetString(d.getDocContent()));
+        }
+
+        // 5. Подпись сертификатом из хранилища (certmgr): SIGNED; проверка подписей - верна, после изменения содержимого - ошибка
+        [Fact]
+        public void SignedDocumentSignatureIsValidUntilContentChanges()
+        {
+            X509Certificate2 cert = storeCert("signer");
+            try
+            {
+                engine.setSetting("Cryptography", "CheckCertChain", "false"); // самоподписанный тестовый сертификат
+                engine.LocalOrganization.appendNewCert(new X509Certificate2(cert.RawData), true, 7);
+                CourierDocument d = import(garant());
+                Assert.True(act("SIGN", d), string.Join("\n", boxes));
+                Assert.Equal("SIGNED", reload(d).state);
+                Assert.Equal(cert.Thumbprint, d.getSignatures().Single().CertThumbprint, StringComparer.OrdinalIgnoreCase);
+                Assert.StartsWith("Подпись верна", checkSignatures(d));
+                engine.Filestore.writeFile(d.Id, d.filename, garant(false));
+                Assert.StartsWith("Ошибка", checkSignatures(d));
+            }
+            finally { ExchangeBaseTests.run("certmgr", "-del -c My " + cert.Thumbprint); }
+        }
+
+        // Сертификат с ключом - в хранилище "Личные" Mono, как в README (certmgr -add -c -p)
+        X509Certificate2 storeCert(string cn)
+        {
+            X509Certificate2 cert = ExchangeBaseTests.makeCert(cn, tmp);
+            ExchangeBaseTests.run("certmgr", "-add -c -p 1 My " + Path.Combine(tmp, cn + ".pfx"));
+            return cert;
+        }
+
+        // Проверка ЭП из главного окна: документ выбран в папке, действие CHECK_SIGNATURES показывает результат по подписи
+        string checkSignatures(CourierDocument d)
+        {
+            string result = null;
+            onForm = f =>
+            {
+                if (!(f is CheckSignaturesForm)) return false;
+                result = all(f).OfType<ListView>().Single().Items[0].SubItems[2].Text;
+                f.Close();
+                return true;
+            };
+            engine.getGUI().selectGUIFolder("SIGNED", d.Id);
+            engine.performAction("CHECK_SIGNATURES");
+            return result;
+        }
+
+        CourierDocument reload(CourierDocument d) => CourierDocument.getAll<CourierDocument>("DOC_ID=@param1", null, d.Id).Single();
     }
 }
