@@ -187,24 +187,76 @@ namespace Courier.NET.Tests
             X509Certificate2 cert = storeCert("signer");
             try
             {
-                engine.setSetting("Cryptography", "CheckCertChain", "false"); // самоподписанный тестовый сертификат
                 engine.LocalOrganization.appendNewCert(new X509Certificate2(cert.RawData), true, 7);
                 CourierDocument d = import(garant());
                 Assert.True(act("SIGN", d), string.Join("\n", boxes));
                 Assert.Equal("SIGNED", reload(d).state);
                 Assert.Equal(cert.Thumbprint, d.getSignatures().Single().CertThumbprint, StringComparer.OrdinalIgnoreCase);
-                Assert.StartsWith("Подпись верна", checkSignatures(d));
+                string r = checkSignatures(d);
+                Assert.True(r.StartsWith("Подпись верна"), r);
                 engine.Filestore.writeFile(d.Id, d.filename, garant(false));
                 Assert.StartsWith("Ошибка", checkSignatures(d));
             }
-            finally { ExchangeBaseTests.run("certmgr", "-del -c My " + cert.Thumbprint); }
+            finally
+            {
+                ExchangeBaseTests.run("certmgr", "-del -c My " + cert.Thumbprint);
+                ExchangeBaseTests.run("certmgr", "-del -c Trust " + cert.Thumbprint);
+            }
         }
 
-        // Сертификат с ключом - в хранилище "Личные" Mono, как в README (certmgr -add -c -p)
+        // 7. Экспорт (Сохранить как - окно сохранения файла) и просмотр через XSLT гарантии в HTML
+        [Fact]
+        public void ExportedFileEqualsDocumentAndViewIsHtml()
+        {
+            CourierDocument d = import(garant());
+            string file = Path.Combine(tmp, "out.xml");
+            onForm = f => f.GetType().Name == "DialogForm" && (all(f).OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = file) != null && click(f, "Save");
+            Assert.True(act("SAVEAS", d));
+            Assert.Equal(garant(), File.ReadAllBytes(file));
+            Assert.True(act("VIEW", d));
+            string html = File.ReadAllText(Path.Combine(GenericArmEngine.TempPath, "doc" + d.Id + ".htm"));
+            Assert.Contains("<html", html);
+            Assert.Contains("БГ-17", html);
+        }
+
+        // 8. Лицензия: зарегистрированному НП (с идентификатором абонента) создание и импорт без лицензии недоступны,
+        // сервер лицензий (заглушка) отказывает; Помощь - LICENSE сообщает об отсутствии лицензии.
+        // Страхователю вне корпоративного режима лицензия не нужна, НП без идентификатора - тоже (задания 1-7)
+        [Fact]
+        public void LicenceGateRefusesRegisteredTaxpayer()
+        {
+            Assert.True(engine.checkCurrentLicense());
+            engine.LocalOrganization.subjectIdentifier = "2AE-7707083893";
+            Assert.False(engine.checkCurrentLicense());
+            Assert.False(engine.performAction("CREATEDOC ФТСБГ Гарантия"));
+            Assert.False(engine.performAction("IMPORT ФТСБГ Гарантия"));
+            Assert.Empty(docs());
+            engine.performAction("HELP LICENSE");
+            Assert.Contains(boxes, b => b.Contains("Лицензии не обнаружено"));
+            var strah = CourierAbonent.createSpecialAbonent(new CourierAbonent(engine.getDBConnection()) { type = "Страхователь", code = "087-001-000001", subjectIdentifier = "SUBJ-1" });
+            Assert.False(strah.isLicenseCheckNeeded());
+
+            var l = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            l.Start();
+            int port = ((System.Net.IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            using (var server = new StubServers.LicenseServer())
+            {
+                server.Start(port);
+                engine.setSetting("OnlineService", "LicenseServerURL", "http://127.0.0.1:" + port + "/licenses/");
+                string error;
+                Assert.False(new CourierNETLib.Utils.OnlineLicenseLoader { LicensesDir = tmp }.loadLicenseArchive(engine.LocalOrganization, out error));
+                Assert.Contains("лицензий не найдено", error);
+            }
+        }
+
+        // Сертификат с ключом - в хранилище "Личные" Mono, как в README (certmgr -add -c -p); самоподписанный - и в доверенные корневые
         X509Certificate2 storeCert(string cn)
         {
             X509Certificate2 cert = ExchangeBaseTests.makeCert(cn, tmp);
             ExchangeBaseTests.run("certmgr", "-add -c -p 1 My " + Path.Combine(tmp, cn + ".pfx"));
+            File.WriteAllBytes(Path.Combine(tmp, cn + ".cer"), cert.RawData);
+            ExchangeBaseTests.run("certmgr", "-add -c Trust " + Path.Combine(tmp, cn + ".cer"));
             return cert;
         }
 
