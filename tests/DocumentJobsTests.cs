@@ -194,14 +194,14 @@ namespace Courier.NET.Tests
                 Assert.Equal(cert.Thumbprint, d.getSignatures().Single().CertThumbprint, StringComparer.OrdinalIgnoreCase);
                 string r = checkSignatures(d);
                 Assert.True(r.StartsWith("Подпись верна"), r);
+                Assert.False(act("EDIT", d)); // подписанный не редактируется
                 engine.Filestore.writeFile(d.Id, d.filename, garant(false));
                 Assert.StartsWith("Ошибка", checkSignatures(d));
+                // 6. Подготовка к отправке: гарантия уходит в ФТС без шифрования (ExchangeFTSBGDocPlugin) - CRYPTED
+                Assert.True(act("CRYPT", d), string.Join("\n", boxes));
+                Assert.Equal("CRYPTED", reload(d).state);
             }
-            finally
-            {
-                ExchangeBaseTests.run("certmgr", "-del -c My " + cert.Thumbprint);
-                ExchangeBaseTests.run("certmgr", "-del -c Trust " + cert.Thumbprint);
-            }
+            finally { unstore("CN=signer"); }
         }
 
         // 7. Экспорт (Сохранить как - окно сохранения файла) и просмотр через XSLT гарантии в HTML
@@ -250,6 +250,47 @@ namespace Courier.NET.Tests
             }
         }
 
+        // Плагины шагов - по типу документа, для типов без своего плагина - плагины по умолчанию
+        [Fact]
+        public void PluginsFallBackToDefaultsByDocType()
+        {
+            CourierPluginsManager pm = engine.PluginsManager;
+            Assert.IsType<CourierPluginBank.plugins.ImportFTSBGDocPlugin>(pm.getImportDocPlugin("ФТСБГ", "Гарантия", ""));
+            Assert.IsType<DefaultImportDocPlugin>(pm.getImportDocPlugin("Письмо", "", ""));
+            Assert.IsType<DefaultCreateDocPlugin>(pm.getCreateDocPlugin("ФТСБГ", "Гарантия", ""));
+            var doc = new CourierDocument(engine.getDBConnection(), engine) { docType = "ФТСБГ", Code = "Гарантия" };
+            Assert.IsType<CourierPluginBank.plugins.CheckFTSBGDocPlugin>(pm.getCheckDocPlugin(doc));
+            Assert.IsType<CourierPluginBank.plugins.ExchangeFTSBGDocPlugin>(pm.getExchangeDocPlugin(doc));
+            doc.docType = "Письмо";
+            Assert.IsType<DefaultCheckDocPlugin>(pm.getCheckDocPlugin(doc));
+            Assert.IsType<DefaultExchangeDocPlugin>(pm.getExchangeDocPlugin(doc));
+        }
+
+        // Транспортный контейнер: сжатый, зашифрованный на получателя и подписанный документ разбирается и расшифровывается
+        // ключом получателя; чужой ключ его не расшифровывает
+        [Fact]
+        public void ContainerRoundTripDecryptsOnlyForRecipient()
+        {
+            X509Certificate2 rcpt = ExchangeBaseTests.makeCert("rcpt", tmp), other = ExchangeBaseTests.makeCert("other", tmp);
+            var uni = new MelveLin.mns.Format534.UniFormDocument { DocFileName = "1.bin", OriginalDocFileName = "bg.xml", DocType = "ФТСБГ", DocContent = garant() };
+            System.Security.Cryptography.Pkcs.SignedCms cms;
+            uni.appendSignature(CryptUtils.sign(garant(), rcpt, out cms, true), "");
+            uni.compress();
+            uni.encrypt(new X509Certificate2Collection(rcpt));
+            var c = new MelveLin.transport.UniFormatContainer(new MelveLin.mns.Format534.UniFormatAbonent("2AE-1", ""), new MelveLin.mns.Format534.UniFormatAbonent("2AE-2", ""), "EX-1", "", "");
+            c.addDocument(uni);
+            byte[] zip = c.createContainer(rcpt);
+
+            var got = new MelveLin.transport.UniFormatContainer("c.zip", zip);
+            Assert.Equal("EX-1 2AE-1", got.ExchangeId + " " + got.Sender.subjectIdentifier);
+            MelveLin.mns.Format534.UniFormDocument doc = got.Docs.Single();
+            Assert.ThrowsAny<Exception>(() => doc.decrypt(new X509Certificate2Collection(other)));
+            doc.decrypt(new X509Certificate2Collection(rcpt));
+            doc.decompress();
+            Assert.Equal(garant(), doc.DocContent);
+            CryptUtils.checkDetachedSignStream(new MemoryStream(doc.DocContent), doc.SignList.Single().SignData);
+        }
+
         // Сертификат с ключом - в хранилище "Личные" Mono, как в README (certmgr -add -c -p); самоподписанный - и в доверенные корневые
         X509Certificate2 storeCert(string cn)
         {
@@ -258,6 +299,16 @@ namespace Courier.NET.Tests
             File.WriteAllBytes(Path.Combine(tmp, cn + ".cer"), cert.RawData);
             ExchangeBaseTests.run("certmgr", "-add -c Trust " + Path.Combine(tmp, cn + ".cer"));
             return cert;
+        }
+
+        static void unstore(string subject)
+        {
+            foreach (StoreName name in new[] { StoreName.My, StoreName.Root })
+                using (var store = new X509Store(name, StoreLocation.CurrentUser))
+                {
+                    store.Open(OpenFlags.ReadWrite);
+                    foreach (X509Certificate2 c in store.Certificates.Find(X509FindType.FindBySubjectDistinguishedName, subject, false)) store.Remove(c);
+                }
         }
 
         // Проверка ЭП из главного окна: документ выбран в папке, действие CHECK_SIGNATURES показывает результат по подписи
