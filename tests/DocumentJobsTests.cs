@@ -134,6 +134,7 @@ namespace Courier.NET.Tests
         {
             CourierDocument d = import(garant());
             Assert.Equal("ФТСБГ Гарантия CHECKED Банковская гарантия БГ-17", d.docType + " " + d.Code + " " + d.state + " " + d.description);
+            Assert.DoesNotContain(boxes, b => b.Contains("Ошибка")); // запись журнала о документе - с датой по умолчанию
             import(new byte[0], "empty.xml");
             Assert.Single(docs());
             Assert.Contains(boxes, b => b.Contains("нулевой длины"));
