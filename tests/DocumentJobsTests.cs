@@ -54,7 +54,6 @@ namespace Courier.NET.Tests
                     }));
             };
             timer.Start();
-            AppDomain.CurrentDomain.FirstChanceException += (o, e) => { if (e.Exception.Message.Contains("key")) boxes.Add("DBG " + e.Exception.GetType() + Environment.StackTrace); };
             form = new CourierNETMainForm();
             engine = CourierEngine.Instance;
         }
