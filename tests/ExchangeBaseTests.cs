@@ -122,9 +122,11 @@ namespace Courier.NET.Tests
             return new X509Certificate2(pfx, "1");
         }
 
-        static void openssl(string args)
+        static void openssl(string args) { run("openssl", args); }
+
+        internal static void run(string exe, string args)
         {
-            Process p = Process.Start(new ProcessStartInfo("openssl", args) { UseShellExecute = false, RedirectStandardError = true });
+            Process p = Process.Start(new ProcessStartInfo(exe, args) { UseShellExecute = false, RedirectStandardError = true });
             p.StandardError.ReadToEnd();
             p.WaitForExit();
         }

@@ -161,7 +161,7 @@ namespace Courier.NET.Tests
         /// <summary>Орган (ПФР) - контрагент с ящиком СОЭД и зарегистрированным сертификатом; его ответы подписывает заглушка</summary>
         CourierAbonent agency(string type, string email)
         {
-            X509Certificate2 cert = ExchangeBaseTests.makeCert("agency", mail);
+            X509Certificate2 cert = ExchangeBaseTests.makeCert(mail, "agency");
             soed.Agencies[email] = cert;
             DBHelper.execute("INSERT INTO ABONENTS (ABN_NAME, ABN_EMAIL, ABN_CODE, ABN_TYPE, ABN_IDENTIFIER) VALUES ('Орган', @param1, '087001', @param2, '087001')", email, type);
             int abn = DBHelper.executeScalar<int>("SELECT MAX(ABN_ID) FROM ABONENTS");
@@ -182,7 +182,7 @@ namespace Courier.NET.Tests
             e.Filestore.writeFile(doc.Id, doc.filename, content);
             SignedCms cms;
             CourierSignature sig = new CourierSignature(e.getDBConnection());
-            sig.init(doc.Id, null, null, ExchangeBaseTests.makeCert("own", mail), 8, CryptUtils.sign(content, ExchangeBaseTests.makeCert("own", mail), out cms, true));
+            sig.init(doc.Id, null, null, ExchangeBaseTests.makeCert(mail, "own"), 8, CryptUtils.sign(content, ExchangeBaseTests.makeCert(mail, "own"), out cms, true));
             if (signed) sig.insert();
             IExchangeDocPlugin edp = e.PluginsManager.getExchangeDocPlugin(doc);
             Assert.True(edp.prepareToSend(edp.calcRecipientCerts(false)));

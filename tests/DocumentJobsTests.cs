@@ -1,0 +1,332 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Security.Cryptography.X509Certificates;
+using System.Windows.Forms;
+using Courier.NET.DB;
+using Courier.NET.engine;
+using Courier.NET.GUI;
+using MelveLin.engine;
+using MelveLin.GUI;
+using MelveLin.util;
+using Xunit;
+
+namespace Courier.NET.Tests
+{
+    /// <summary>
+    /// Работа с документами из главного окна (как в CourierStartTests: CourierNETMainForm → CourierGUI → CourierEngine
+    /// в каталоге программы). Учетная запись - НП без идентификатора абонента: лицензия для нее не нужна (isLicenseCheckNeeded).
+    /// Окна программы обрабатывает таймер: onForm решает, что с окном сделать; сообщения подтверждаются первой кнопкой.
+    /// </summary>
+    [Collection("MNSXMLChecker")]
+    public class DocumentJobsTests : IDisposable
+    {
+        readonly string dir = Path.GetDirectoryName(typeof(CourierEngine).Assembly.Location), cwd = Environment.CurrentDirectory, settings;
+        readonly List<string> boxes = new List<string>();
+        readonly Timer timer = new Timer { Interval = 200 };
+        readonly CourierNETMainForm form;
+        readonly CourierEngine engine;
+        Func<Form, bool> onForm = f => false;
+        readonly string tmp = Path.Combine(Path.GetTempPath(), "docjobs-" + Guid.NewGuid().ToString("N"));
+
+        public DocumentJobsTests()
+        {
+            Directory.CreateDirectory(tmp);
+            settings = File.ReadAllText(Path.Combine(dir, "config", "settings.xml"));
+            File.Delete(Path.Combine(dir, "courier6.sdf"));
+            Environment.CurrentDirectory = dir;
+            CourierSQLCEDBAdapter.createDatabase("Data Source=courier6.sdf");
+            sql("UPDATE ABONENTS SET ABN_CODE='7707083893', ABN_NAME='ООО Ромашка'");
+            var seen = new HashSet<Form>();
+            timer.Tick += (s, e) =>
+            {
+                foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Visible && seen.Add(f)).ToList())
+                    f.BeginInvoke((Action)(() =>
+                    {
+                        try { if (onForm(f) || f.GetType().Name != "MessageBoxForm") return; }
+                        catch (Exception ex) { boxes.Add(f.GetType().Name + ": " + ex.Message); return; }
+                        string text = string.Join(" ", f.GetType().GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                            .Where(x => x.FieldType == typeof(string)).Select(x => x.GetValue(f))); // текст сообщения - в полях MessageBoxForm
+                        boxes.Add(text);
+                        var buttons = f.Controls.OfType<Button>().OrderBy(b => b.Left);
+                        (text.Contains("Запустить Мастер") ? buttons.Last() : buttons.First()).PerformClick(); // Мастер отправки не запускаем
+                    }));
+            };
+            timer.Start();
+            form = new CourierNETMainForm();
+            engine = CourierEngine.Instance;
+        }
+
+        public void Dispose()
+        {
+            timer.Stop();
+            form.Dispose();
+            GenericArmEngine.Instance?.closeDBConnection();
+            File.WriteAllText(Path.Combine(dir, "config", "settings.xml"), settings);
+            Environment.CurrentDirectory = cwd;
+            Directory.Delete(tmp, true);
+        }
+
+        static void sql(string cmd)
+        {
+            using (var c = new System.Data.SqlServerCe.SqlCeConnection("Data Source=courier6.sdf"))
+            {
+                c.Open();
+                new System.Data.SqlServerCe.SqlCeCommand(cmd, c).ExecuteNonQuery();
+            }
+        }
+
+        List<CourierDocument> docs(string where = "1=1") => CourierDocument.getAll<CourierDocument>(where, "DOC_ID");
+
+        static IEnumerable<Control> all(Control c) => c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(all(x)));
+
+        static bool click(Control c, string text)
+        {
+            all(c).OfType<Button>().First(b => b.Text == text).PerformClick();
+            return true;
+        }
+
+        bool act(string action, CourierDocument doc) => engine.performAction(action, new List<IGenericArmDocument> { doc });
+
+        // Создание из действия CREATEDOC: форма гарантии с номером num, ОК; неполная форма сохраняется черновиком
+        CourierDocument create(string num)
+        {
+            onForm = f => f is CourierPluginBank.forms.FTSBGForm && (((CourierPluginBank.forms.FTSBGForm)f).GarantNumEdit.Text = num) != null && click(f, "OK");
+            Assert.True(engine.performAction("CREATEDOC ФТСБГ Гарантия"), string.Join("\n", boxes));
+            return docs().Last();
+        }
+
+        // Импорт из действия IMPORT: файл выбирается в окне выбора файла, форма импорта - ОК, ошибки проверки - "Продолжить"
+        CourierDocument import(byte[] content, string name = "bg.xml")
+        {
+            string file = Path.Combine(tmp, name);
+            File.WriteAllBytes(file, content);
+            onForm = f => openFile(f, file) || (f is Courier.NET.standard_plugins.DefaultImportDocForm && click(f, "OK")) || (f is CheckResultForm1 && click(f, "Продолжить"));
+            engine.performAction("IMPORT ФТСБГ Гарантия");
+            return docs().LastOrDefault();
+        }
+
+        static byte[] garant(bool good = true) => BankGarantTests.garant("urn:cbr-garant:gar3:v0.3..3", "2026-08-31", !good);
+
+        // Mono: окно выбора файла - CommonDialog.DialogForm с полем имени и кнопкой "Open"
+        bool openFile(Form f, string path)
+        {
+            if (f.GetType().Name != "DialogForm") return false;
+            all(f).OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
+            all(f).OfType<Button>().First(b => b.Text.Contains("Open")).PerformClick();
+            return true;
+        }
+
+        // 1. Создание: CREATEDOC ФТСБГ Гарантия открывает форму гарантии, частично заполненная сохраняется черновиком
+        [Fact]
+        public void CreatedDocumentStandsInDraftsAsDraft()
+        {
+            CourierDocument d = create("БГ-17");
+            Assert.Equal("ФТСБГ Гарантия DRAFT", d.docType + " " + d.Code + " " + d.state);
+            Assert.Contains(boxes, b => b.Contains("Сохранить документ как черновик?"));
+        }
+
+        // 2. Импорт через окно выбора файла: гарантия становится документом ФТСБГ Гарантия; пустой файл отвергается сообщением программы
+        [Fact]
+        public void ImportedGuaranteeBecomesDocumentEmptyFileIsRefused()
+        {
+            CourierDocument d = import(garant());
+            Assert.Equal("ФТСБГ Гарантия CHECKED Банковская гарантия БГ-17", d.docType + " " + d.Code + " " + d.state + " " + d.description);
+            Assert.DoesNotContain(boxes, b => b.Contains("Ошибка")); // запись журнала о документе - с датой по умолчанию
+            import(new byte[0], "empty.xml");
+            Assert.Single(docs());
+            Assert.Contains(boxes, b => b.Contains("нулевой длины"));
+        }
+
+        // 3. Проверка: ошибки схемы показываются списком, документ остается черновиком; верный черновик становится CHECKED
+        [Fact]
+        public void CheckListsErrorsOrMakesChecked()
+        {
+            CourierDocument bad = import(garant(false)), good = import(garant());
+            Assert.Equal("DRAFT", bad.state);
+            var errors = new List<string>();
+            onForm = f =>
+            {
+                if (!(f is CheckResultForm1)) return false;
+                errors.AddRange(all(f).OfType<ListView>().Single().Items.Cast<ListViewItem>().Select(i => i.SubItems[3].Text));
+                return click(f, "Продолжить");
+            };
+            Assert.False(act("CHECK", bad));
+            Assert.NotEmpty(errors);
+            Assert.Equal("DRAFT", reload(bad).state);
+            sql("UPDATE DOCS SET DOC_STATE='DRAFT' WHERE DOC_ID=" + good.Id);
+            Assert.True(act("CHECK", reload(good)));
+            Assert.Equal("CHECKED", reload(good).state);
+            Assert.Contains(boxes, b => b.Contains("Ошибок не обнаружено"));
+        }
+
+        // 4. Редактирование: форма открывается с сохраненными полями, изменение записывается в документ и его файл
+        [Fact]
+        public void EditedDocumentKeepsTheChange()
+        {
+            CourierDocument d = create("БГ-17");
+            string loaded = null;
+            onForm = f =>
+            {
+                var bg = f as CourierPluginBank.forms.FTSBGForm;
+                if (bg != null) { loaded = bg.GarantNumEdit.Text; bg.GarantNumEdit.Text = "БГ-18"; return click(f, "OK"); }
+                return f is CheckResultForm1 && click(f, "Продолжить");
+            };
+            Assert.True(act("EDIT", d), string.Join("\n", boxes));
+            Assert.Equal("БГ-17", loaded);
+            d = reload(d);
+            Assert.Contains("№БГ-18", d.description);
+            Assert.Contains("НомерГарант=\"БГ-18\"", System.Text.Encoding.UTF8.GetString(d.getDocContent()));
+        }
+
+        // 5. Подпись сертификатом из хранилища (certmgr): SIGNED; проверка подписей - верна, после изменения содержимого - ошибка
+        [Fact]
+        public void SignedDocumentSignatureIsValidUntilContentChanges()
+        {
+            X509Certificate2 cert = storeCert("signer");
+            try
+            {
+                engine.LocalOrganization.appendNewCert(new X509Certificate2(cert.RawData), true, 7);
+                CourierDocument d = import(garant());
+                Assert.True(act("SIGN", d), string.Join("\n", boxes));
+                Assert.Equal("SIGNED", reload(d).state);
+                Assert.Equal(cert.Thumbprint, d.getSignatures().Single().CertThumbprint, StringComparer.OrdinalIgnoreCase);
+                string r = checkSignatures(d);
+                Assert.True(r.StartsWith("Подпись верна"), r);
+                Assert.False(act("EDIT", d)); // подписанный не редактируется
+                engine.Filestore.writeFile(d.Id, d.filename, garant(false));
+                Assert.StartsWith("Ошибка", checkSignatures(d));
+                // 6. Подготовка к отправке: гарантия уходит в ФТС без шифрования (ExchangeFTSBGDocPlugin) - CRYPTED
+                Assert.True(act("CRYPT", d), string.Join("\n", boxes));
+                Assert.Equal("CRYPTED", reload(d).state);
+            }
+            finally { unstore("CN=signer"); }
+        }
+
+        // 7. Экспорт (Сохранить как - окно сохранения файла) и просмотр через XSLT гарантии в HTML
+        [Fact]
+        public void ExportedFileEqualsDocumentAndViewIsHtml()
+        {
+            CourierDocument d = import(garant());
+            string file = Path.Combine(tmp, "out.xml");
+            onForm = f => f.GetType().Name == "DialogForm" && (all(f).OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = file) != null && click(f, "Save");
+            Assert.True(act("SAVEAS", d));
+            Assert.Equal(garant(), File.ReadAllBytes(file));
+            Assert.True(act("VIEW", d));
+            string html = File.ReadAllText(Path.Combine(GenericArmEngine.TempPath, "doc" + d.Id + ".htm"));
+            Assert.Contains("<html", html);
+            Assert.Contains("БГ-17", html);
+        }
+
+        // 8. Лицензия: зарегистрированному НП (с идентификатором абонента) создание и импорт без лицензии недоступны,
+        // сервер лицензий (заглушка) отказывает; Помощь - LICENSE сообщает об отсутствии лицензии.
+        // Страхователю вне корпоративного режима лицензия не нужна, НП без идентификатора - тоже (задания 1-7)
+        [Fact]
+        public void LicenceGateRefusesRegisteredTaxpayer()
+        {
+            Assert.True(engine.checkCurrentLicense());
+            engine.LocalOrganization.subjectIdentifier = "2AE-7707083893";
+            Assert.False(engine.checkCurrentLicense());
+            Assert.False(engine.performAction("CREATEDOC ФТСБГ Гарантия"));
+            Assert.False(engine.performAction("IMPORT ФТСБГ Гарантия"));
+            Assert.Empty(docs());
+            engine.performAction("HELP LICENSE");
+            Assert.Contains(boxes, b => b.Contains("Лицензии не обнаружено"));
+            var strah = CourierAbonent.createSpecialAbonent(new CourierAbonent(engine.getDBConnection()) { type = "Страхователь", code = "087-001-000001", subjectIdentifier = "SUBJ-1" });
+            Assert.False(strah.isLicenseCheckNeeded());
+
+            var l = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            l.Start();
+            int port = ((System.Net.IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            using (var server = new StubServers.LicenseServer())
+            {
+                server.Start(port);
+                engine.setSetting("OnlineService", "LicenseServerURL", "http://127.0.0.1:" + port + "/licenses/");
+                string error;
+                Assert.False(new CourierNETLib.Utils.OnlineLicenseLoader { LicensesDir = tmp }.loadLicenseArchive(engine.LocalOrganization, out error));
+                Assert.Contains("лицензий не найдено", error);
+            }
+        }
+
+        // Плагины шагов - по типу документа, для типов без своего плагина - плагины по умолчанию
+        [Fact]
+        public void PluginsFallBackToDefaultsByDocType()
+        {
+            CourierPluginsManager pm = engine.PluginsManager;
+            Assert.IsType<CourierPluginBank.plugins.ImportFTSBGDocPlugin>(pm.getImportDocPlugin("ФТСБГ", "Гарантия", ""));
+            Assert.IsType<DefaultImportDocPlugin>(pm.getImportDocPlugin("Письмо", "", ""));
+            Assert.IsType<DefaultCreateDocPlugin>(pm.getCreateDocPlugin("ФТСБГ", "Гарантия", ""));
+            var doc = new CourierDocument(engine.getDBConnection(), engine) { docType = "ФТСБГ", Code = "Гарантия" };
+            Assert.IsType<CourierPluginBank.plugins.CheckFTSBGDocPlugin>(pm.getCheckDocPlugin(doc));
+            Assert.IsType<CourierPluginBank.plugins.ExchangeFTSBGDocPlugin>(pm.getExchangeDocPlugin(doc));
+            doc.docType = "Письмо";
+            Assert.IsType<DefaultCheckDocPlugin>(pm.getCheckDocPlugin(doc));
+            Assert.IsType<DefaultExchangeDocPlugin>(pm.getExchangeDocPlugin(doc));
+        }
+
+        // Транспортный контейнер: сжатый, зашифрованный на получателя и подписанный документ разбирается и расшифровывается
+        // ключом получателя; чужой ключ его не расшифровывает
+        [Fact]
+        public void ContainerRoundTripDecryptsOnlyForRecipient()
+        {
+            X509Certificate2 rcpt = ExchangeBaseTests.makeCert(tmp, "rcpt"), other = ExchangeBaseTests.makeCert(tmp, "other");
+            var uni = new MelveLin.mns.Format534.UniFormDocument { DocFileName = "1.bin", OriginalDocFileName = "bg.xml", DocType = "ФТСБГ", DocContent = garant() };
+            System.Security.Cryptography.Pkcs.SignedCms cms;
+            uni.appendSignature(CryptUtils.sign(garant(), rcpt, out cms, true), "");
+            uni.compress();
+            uni.encrypt(new X509Certificate2Collection(rcpt));
+            var c = new MelveLin.transport.UniFormatContainer(new MelveLin.mns.Format534.UniFormatAbonent("2AE-1", ""), new MelveLin.mns.Format534.UniFormatAbonent("2AE-2", ""), "EX-1", "", "");
+            c.addDocument(uni);
+            byte[] zip = c.createContainer(rcpt);
+
+            var got = new MelveLin.transport.UniFormatContainer("c.zip", zip);
+            Assert.Equal("EX-1 2AE-1", got.ExchangeId + " " + got.Sender.subjectIdentifier);
+            MelveLin.mns.Format534.UniFormDocument doc = got.Docs.Single();
+            Assert.ThrowsAny<Exception>(() => doc.decrypt(new X509Certificate2Collection(other)));
+            doc.decrypt(new X509Certificate2Collection(rcpt));
+            doc.decompress();
+            Assert.Equal(garant(), doc.DocContent);
+            CryptUtils.checkDetachedSignStream(new MemoryStream(doc.DocContent), doc.SignList.Single().SignData);
+        }
+
+        // Сертификат с ключом - в хранилище "Личные" Mono, как в README (certmgr -add -c -p); самоподписанный - и в доверенные корневые
+        X509Certificate2 storeCert(string cn)
+        {
+            X509Certificate2 cert = ExchangeBaseTests.makeCert(tmp, cn);
+            ExchangeBaseTests.run("certmgr", "-add -c -p 1 My " + Path.Combine(tmp, cn + ".pfx"));
+            File.WriteAllBytes(Path.Combine(tmp, cn + ".cer"), cert.RawData);
+            ExchangeBaseTests.run("certmgr", "-add -c Trust " + Path.Combine(tmp, cn + ".cer"));
+            return cert;
+        }
+
+        static void unstore(string subject)
+        {
+            foreach (StoreName name in new[] { StoreName.My, StoreName.Root })
+                using (var store = new X509Store(name, StoreLocation.CurrentUser))
+                {
+                    store.Open(OpenFlags.ReadWrite);
+                    foreach (X509Certificate2 c in store.Certificates.Find(X509FindType.FindBySubjectDistinguishedName, subject, false)) store.Remove(c);
+                }
+        }
+
+        // Проверка ЭП из главного окна: документ выбран в папке, действие CHECK_SIGNATURES показывает результат по подписи
+        string checkSignatures(CourierDocument d)
+        {
+            string result = null;
+            onForm = f =>
+            {
+                if (!(f is CheckSignaturesForm)) return false;
+                result = all(f).OfType<ListView>().Single().Items[0].SubItems[2].Text;
+                f.Close();
+                return true;
+            };
+            engine.getGUI().selectGUIFolder("SIGNED", d.Id);
+            engine.performAction("CHECK_SIGNATURES");
+            return result;
+        }
+
+        CourierDocument reload(CourierDocument d) => CourierDocument.getAll<CourierDocument>("DOC_ID=@param1", null, d.Id).Single();
+    }
+}
