@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using System.Xml;
 using Courier.NET.DB;
 using Courier.NET.engine;
 using MelveLin.engine;
@@ -27,6 +28,7 @@ namespace Courier.NET.Tests
         readonly List<string> boxes = new List<string>();
         readonly Timer timer = new Timer { Interval = 200 };
         CourierNETMainForm main;
+        bool answerYes; // вопросы: true - "OK"/"Да", false - закрыть окно
 
         public UpdatesTests()
         {
@@ -37,7 +39,8 @@ namespace Courier.NET.Tests
                 foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
                 {
                     boxes.Add(f.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(f) as string);
-                    f.Close();
+                    Button ok = f.Controls.OfType<Button>().OrderBy(b => b.Left).FirstOrDefault(); // "OK" или "Да"
+                    if (answerYes && ok != null) ok.PerformClick(); else f.Close();
                 }
             };
             timer.Start();
@@ -71,6 +74,11 @@ namespace Courier.NET.Tests
             }
         }
 
+        static T field<T>(object form, string name)
+        {
+            return (T)form.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+        }
+
         static void click(object form, string handler)
         {
             form.GetType().GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { null, EventArgs.Empty });
@@ -79,7 +87,7 @@ namespace Courier.NET.Tests
         void waitFor(string message)
         {
             for (int i = 0; i < 300 && !boxes.Any(b => b.Contains(message)); i++) { Application.DoEvents(); System.Threading.Thread.Sleep(50); }
-            Assert.Contains(boxes, b => b.Contains(message));
+            Assert.True(boxes.Any(b => b.Contains(message)), string.Join("\n", boxes));
         }
 
         // Обновление 6.1.1 в папке сервера: архив с новым checklist.xml и файлом программы
@@ -129,6 +137,57 @@ namespace Courier.NET.Tests
             run("mono", "CourierUpdater.exe -auto -norestart", app);
             Assert.Contains("Version=\"6.1.1.0\"", File.ReadAllText(Path.Combine(app, "checklist.xml")));
             Assert.True(File.Exists(Path.Combine(app, "news_6.1.1.0.txt")));
+        }
+
+        [Fact]
+        public void CertificateReissueRequestIsMadeSignedAndSentToThePortal()
+        {
+            // перевыпускаемый сертификат с закрытым ключом - в хранилище "Личные" (Mono: XDG_CONFIG_HOME/.mono) этого теста
+            string key = Path.Combine(tmp, "old.key"), pem = Path.Combine(tmp, "old.pem"), pfx = Path.Combine(tmp, "old.pfx");
+            run("openssl", "req -x509 -newkey rsa:2048 -nodes -days 30 -utf8 -subj \"/CN=Иванов Иван Иванович/1.2.643.3.131.1.1=007707083893/1.2.643.100.3=11223344595\" -keyout " + key + " -out " + pem, tmp);
+            run("openssl", "pkcs12 -export -inkey " + key + " -in " + pem + " -out " + pfx + " -passout pass:1 -keypbe PBE-SHA1-3DES -certpbe PBE-SHA1-3DES -macalg sha1", tmp);
+            string xdg = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME"), util = Path.Combine(Application.StartupPath, CertRequestForm.UTILNAME);
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", tmp);
+            File.WriteAllText(util, "#!/bin/sh\nexec mono \"" + Path.Combine(dir, CertRequestForm.UTILNAME) + "\" \"$@\"\n"); // утилита рядом с процессом
+            run("chmod", "+x " + util, tmp);
+            try
+            {
+                run("certmgr", "-add -c -p 1 My " + pfx, tmp);
+                var x509 = new System.Security.Cryptography.X509Certificates.X509Certificate2(pfx, "1");
+                CertRequestForm.CertRequestDir = Path.Combine(tmp, CertRequestForm.CERT_REQ_SUBDIR);
+                Courier.NET.Services.CertRequestStore.settingsFileName = Path.Combine(CertRequestForm.CertRequestDir, "cerStorage.xml");
+                using (ReissuePortal portal = new ReissuePortal())
+                {
+                    portal.Start(0);
+                    CourierEngine e = start();
+                    e.setSetting("OnlineService", "ReissueCertServiceURL", "http://127.0.0.1:" + portal.Port + "/reissuecert");
+                    answerYes = true;
+                    using (CertRequestForm form = new CertRequestForm())
+                    {
+                        form.setCertToReissue(new CourierCert { CertFile = x509.RawData, Thumbprint = x509.Thumbprint, EndDate = x509.NotAfter });
+                        field<Courier.NET.VisualComponents.CourierLabeledEdit>(form, "CdFioField").textBox.Text = "Петров Петр";
+                        field<Courier.NET.VisualComponents.CourierLabeledEdit>(form, "CdPhone").textBox.Text = "+7 495 000-00-00";
+                        field<Courier.NET.VisualComponents.CourierLabeledEdit>(form, "CdEmail").textBox.Text = "petrov@example.org";
+                        field<CheckBox>(form, "AgreementCheckBox").Checked = true;
+                        click(form, "addCer_Click"); // запрос, ключ, подпись, обмен с порталом
+                        waitFor("отправлен в Удостоверяющий Центр");
+                        string guid = portal.Requests.Keys.Single();
+                        XmlDocument sent = portal.Requests[guid];
+                        Assert.Equal("007707083893", sent.DocumentElement["inn"].InnerText);
+                        Assert.Equal("11223344595", sent.DocumentElement["snils"].InnerText);
+                        Assert.Equal("Петров Петр", sent.DocumentElement["contactFio"].InnerText);
+                        Assert.True(File.Exists(Path.Combine(CertRequestForm.CertRequestDir, "key_" + x509.Thumbprint + ".pem")));
+                        click(form, "exhangeButton_Click"); // ответ УЦ: сертификат еще не изготовлен
+                        waitFor("еще не обработан Удостоверяющим Центром");
+                        Assert.Equal(guid, field<ListView>(form, "listView1").Items[0].SubItems[4].Text);
+                    }
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", xdg);
+                File.Delete(util);
+            }
         }
     }
 }

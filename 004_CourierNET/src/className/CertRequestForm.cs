@@ -33,7 +33,7 @@ namespace Courier.NET
         public Button chooseCert;
         public Panel panel2;
 
-        public static string CertRequestDir = Application.StartupPath + @"\" + CERT_REQ_SUBDIR;
+        public static string CertRequestDir = Path.Combine(Application.StartupPath, CERT_REQ_SUBDIR);
 
         public const string CERT_REQ_SUBDIR = "CertIssueRequests";
 
@@ -277,7 +277,7 @@ namespace Courier.NET
             certificate.InnerText = getCertBase64String(oldCert.CertFile);
             root.AppendChild(certificate);
 
-            string filename = CertRequestDir + @"\cer_" + oldCert.Thumbprint + ".xml";
+            string filename = CertRequestDir + "/cer_" + oldCert.Thumbprint + ".xml";
 
             xmlDoc.Save(filename);
 
@@ -458,9 +458,9 @@ namespace Courier.NET
                 "Также, необходимо наличие носителя с тем сертификатом, который подлежит перевыпуску (это могут быть как один и тот же, так и разные носители).");
 
             var procInfo = new ProcessStartInfo();
-            File.Delete(CertRequestDir + "\\" + filenameout);
-            procInfo.FileName = Application.StartupPath + "\\" + UTILNAME;
-            procInfo.Arguments = " \"" + CertRequestDir + "\\" + filenamein + "\" \"" + CertRequestDir + "\\" + filenameout + "\"";
+            File.Delete(CertRequestDir + "/" + filenameout);
+            procInfo.FileName = Application.StartupPath + "/" + UTILNAME;
+            procInfo.Arguments = " \"" + CertRequestDir + "/" + filenamein + "\" \"" + CertRequestDir + "/" + filenameout + "\"";
             if (CourierEngine.Instance.getBoolSetting("Cryptography", "offccfat", false))
                 procInfo.Arguments += " -offccfat";
             else if (CourierEngine.Instance.getBoolSetting("Cryptography", "offcc", false))
@@ -485,10 +485,10 @@ namespace Courier.NET
                     {
                         try
                         {
-                            if (File.Exists(CertRequestDir + "\\" + filenameout))
+                            if (File.Exists(CertRequestDir + "/" + filenameout))
                             {
                                 System.Xml.XmlDocument xml = new System.Xml.XmlDocument();
-                                xml.Load(CertRequestDir + "\\" + filenameout);
+                                xml.Load(CertRequestDir + "/" + filenameout);
                                 string text = "[Неизвестная ошибка]";
                                 var lst = xml.GetElementsByTagName("errorMessage");
                                 if (lst.Count > 0)
@@ -502,7 +502,7 @@ namespace Courier.NET
                         throw (new Exception("Утилита генерации запроса вернула код ошибки: " + process.ExitCode.ToString()));
                     }
 
-                    if (!System.IO.File.Exists(CertRequestDir + "\\" + filenameout))
+                    if (!System.IO.File.Exists(CertRequestDir + "/" + filenameout))
                     {
                         throw (new Exception("Утилита генерации запроса не создала выходной файл (попробуйте еще раз)!"));
                     }

@@ -11,7 +11,7 @@ namespace Courier.NET.Services
 {
     public class CertRequestStore
     {
-        public static string settingsFileName = CertRequestForm.CertRequestDir + "\\cerStorage.xml";
+        public static string settingsFileName = CertRequestForm.CertRequestDir + "/cerStorage.xml";
 
         public static readonly List<string> BAD_STATES = new List<string>() 
         { 
