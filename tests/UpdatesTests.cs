@@ -28,6 +28,7 @@ namespace Courier.NET.Tests
         readonly List<string> boxes = new List<string>();
         readonly Timer timer = new Timer { Interval = 200 };
         CourierNETMainForm main;
+        readonly Queue<string> files = new Queue<string>(); // ответы на диалоги выбора файлов
         bool answerYes; // вопросы: true - "OK"/"Да", false - закрыть окно
 
         public UpdatesTests()
@@ -36,6 +37,13 @@ namespace Courier.NET.Tests
             Directory.CreateDirectory(tmp);
             timer.Tick += (s, e) =>
             {
+                foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "DialogForm").ToList())
+                {
+                    var dlg = f.GetType().GetField("owner", BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(f) as FileDialog;
+                    if (dlg == null) continue;
+                    field<ComboBox>(dlg, "fileNameComboBox", typeof(FileDialog)).Text = files.Dequeue(); // ответ на диалог выбора файла
+                    field<Button>(dlg, "openSaveButton", typeof(FileDialog)).PerformClick();
+                }
                 foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
                 {
                     boxes.Add(f.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(f) as string);
@@ -74,9 +82,9 @@ namespace Courier.NET.Tests
             }
         }
 
-        static T field<T>(object form, string name)
+        static T field<T>(object form, string name, Type type = null)
         {
-            return (T)form.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+            return (T)(type ?? form.GetType()).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
         }
 
         static void click(object form, string handler)
@@ -188,6 +196,36 @@ namespace Courier.NET.Tests
                 Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", xdg);
                 File.Delete(util);
             }
+        }
+
+        [Fact]
+        public void DiagnosticsMenuItemsRunTheirUtilities()
+        {
+            string key = Path.Combine(tmp, "s.key"), cer = Path.Combine(tmp, "s.cer"), data = Path.Combine(tmp, "data.xml"), sgn = Path.Combine(tmp, "data.xml.sgn");
+            run("openssl", "req -x509 -newkey rsa:2048 -nodes -days 2 -subj /CN=Signer -keyout " + key + " -outform DER -out " + cer, tmp);
+            File.WriteAllText(data, "<Файл ИдФайл=\"1\"/>");
+            run("openssl", "cms -sign -nodetach -binary -signer " + cer + " -inkey " + key + " -in " + data + " -outform DER -out " + sgn, tmp);
+            File.WriteAllText(Path.Combine(tmp, "f.xsd"), "<xs:schema xmlns:xs='http://www.w3.org/2001/XMLSchema'><xs:element name='Файл'><xs:complexType>"
+                + "<xs:attribute name='ИдФайл' use='required'/></xs:complexType></xs:element></xs:schema>");
+            File.WriteAllText(Path.Combine(tmp, "f.xsl"), "<xsl:stylesheet version='1.0' xmlns:xsl='http://www.w3.org/1999/XSL/Transform'><xsl:output method='text'/>"
+                + "<xsl:template match='/'>Файл <xsl:value-of select='Файл/@ИдФайл'/></xsl:template></xsl:stylesheet>");
+            start();
+            Action<string, string[]> menu = (item, answers) =>
+            {
+                foreach (string a in answers) files.Enqueue(a);
+                field<ToolStripMenuItem>(main, item).PerformClick();
+            };
+            menu("проверитьПрисоединеннуюПодписьToolStripMenuItem", new[] { sgn });
+            Assert.True(boxes.Last().Contains("CN=Signer") && !boxes.Last().Contains("ОШИБКА"), boxes.Last());
+            menu("извлечьСертификатИзЭЦПToolStripMenuItem", new[] { sgn });
+            string thumb = new System.Security.Cryptography.X509Certificates.X509Certificate2(cer).Thumbprint;
+            Assert.Equal(File.ReadAllBytes(cer), File.ReadAllBytes(Path.Combine(tmp, thumb + ".cer")));
+            menu("выдачаЦепочкиСертификатаToolStripMenuItem", new[] { cer });
+            Assert.Contains(boxes, b => b.StartsWith("Участники цепочки") && b.Contains("CN=Signer"));
+            menu("проверкаXMLПоXSDсхемеToolStripMenuItem", new[] { data, Path.Combine(tmp, "f.xsd") });
+            Assert.Equal("Ошибок не найдено!", boxes.Last());
+            menu("xsltпреобразованиеToolStripMenuItem", new[] { data, Path.Combine(tmp, "f.xsl"), Path.Combine(tmp, "out.txt") });
+            Assert.Equal("Файл 1", File.ReadAllText(Path.Combine(tmp, "out.txt")));
         }
     }
 }

@@ -4,13 +4,13 @@
 // ключевой носитель) и запрос PKCS#10 с именем владельца перевыпускаемого сертификата (openssl x509 -x509toreq), подписывает
 // запрос сертификатом, который перевыпускается (его закрытый ключ - в хранилище "Личные"), и пишет reissueRequest: name, extName
 // (носитель нового ключа) и signedRequest (CMS в base64). При ошибке - код возврата 1 и errorMessage в выходном файле.
+using MelveLin.util;
 using System;
 using System.Diagnostics;
 using System.IO;
 using System.Security.Cryptography.Pkcs;
 using System.Security.Cryptography.X509Certificates;
 using System.Xml;
-using MelveLin.util;
 
 namespace GenReissueRequest
 {
