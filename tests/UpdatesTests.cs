@@ -148,6 +148,39 @@ namespace Courier.NET.Tests
         }
 
         [Fact]
+        public void UpdateVersionsCompareAsVersionsAndADownloadFailingItsChecksumIsDropped()
+        {
+            string srv = Path.Combine(tmp, "srv");
+            Directory.CreateDirectory(srv);
+            foreach (string v in new[] { "6.0.9.0", "6.1.1.0", "10.0.0.0" }) makeUpdate(srv, v);
+            Directory.CreateDirectory(updates);
+            File.WriteAllText(Path.Combine(updates, "update_Courier.NET_6.0.9.0.7z"), "старое");
+            File.WriteAllText(Path.Combine(updates, "update_Courier.NET_10.0.0.0.7z"), "загружено ранее");
+            string part = Path.Combine(updates, "update_Courier.NET_6.1.1.0.7z.part"); // докачанный файл нужного размера, но испорченный
+            File.WriteAllBytes(part, new byte[new FileInfo(Path.Combine(srv, "update_Courier.NET_6.1.1.0.7z")).Length]);
+            using (UpdateServer server = new UpdateServer(srv))
+            {
+                server.Start(0);
+                CourierEngine e = start(); // при запуске удаляются обновления не новее версии программы (6.1.0), 10.0 - новее
+                Assert.Equal(new[] { "update_Courier.NET_10.0.0.0.7z", "update_Courier.NET_6.1.1.0.7z.part" }, Directory.GetFiles(updates).Select(Path.GetFileName).OrderBy(f => f));
+                e.UpdatesURL = "http://127.0.0.1:" + server.Port + "/updates/";
+                using (OnlineUpdateForm form = new OnlineUpdateForm())
+                {
+                    form.Show();
+                    click(form, "loadUpdates_Click");
+                    waitFor("Было загружено (ранее) 2 обновления");
+                    Assert.Contains(boxes, b => b.Contains("update_Courier.NET_6.1.1.0.7z\r\nявляется некорректным"));
+                    Assert.Equal(new[] { "10.0.0.0", "6.1.1.0" }, form.updatesListView.Items.Cast<ListViewItem>().Select(i => i.Text));
+                    Assert.Equal(new[] { "update_Courier.NET_10.0.0.0.7z" }, Directory.GetFiles(updates).Select(Path.GetFileName));
+                    boxes.Clear();
+                    click(form, "loadUpdates_Click"); // повторно: загружается заново
+                    waitFor("Было загружено 1 обновление");
+                    Assert.Equal(File.ReadAllBytes(Path.Combine(srv, "update_Courier.NET_6.1.1.0.7z")), File.ReadAllBytes(Path.Combine(updates, "update_Courier.NET_6.1.1.0.7z")));
+                }
+            }
+        }
+
+        [Fact]
         public void CertificateReissueRequestIsMadeSignedAndSentToThePortal()
         {
             // перевыпускаемый сертификат с закрытым ключом - в хранилище "Личные" (Mono: XDG_CONFIG_HOME/.mono) этого теста

@@ -474,9 +474,9 @@ namespace Courier.NET.engine {
 
             DirectoryInfo di = new DirectoryInfo(updateDir);
             foreach(FileInfo fi in di.GetFiles("update_*.7z")) {
-                string[] fnameSep = fi.Name.Split('_');
+                string[] fnameSep = Path.GetFileNameWithoutExtension(fi.Name).Split('_');
                 string recordedVersion = fnameSep[2];//имя файла в формате - update_CourierNET.exe_10.1.3.0.7z
-                if (recordedVersion.CompareTo(ProductVersion) < 0)
+                if (new Version(recordedVersion).CompareTo(new Version(ProductVersion)) < 0)
                 {
                     RennefenLogger.infoDevMode("Удаляем старое обновление " + fi.Name);
                     File.Delete(fi.FullName);
