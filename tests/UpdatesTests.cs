@@ -4,10 +4,12 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Security.Cryptography.X509Certificates;
 using System.Windows.Forms;
 using System.Xml;
 using Courier.NET.DB;
 using Courier.NET.engine;
+using Courier.NET.VisualComponents;
 using MelveLin.engine;
 using MelveLin.util;
 using StubServers;
@@ -180,10 +182,12 @@ namespace Courier.NET.Tests
             }
         }
 
-        [Fact]
-        public void CertificateReissueRequestIsMadeSignedAndSentToThePortal()
+        /// <summary>
+        /// Форма запроса на перевыпуск с выбранным сертификатом ИНН 007707083893 (inStore - он с закрытым ключом в хранилище
+        /// "Личные" этого теста, Mono: XDG_CONFIG_HOME/.mono) и заполненными контактами; портал - стенд, на вопросы - "OK".
+        /// </summary>
+        void reissue(bool inStore, Action<CertRequestForm, X509Certificate2, ReissuePortal> steps)
         {
-            // перевыпускаемый сертификат с закрытым ключом - в хранилище "Личные" (Mono: XDG_CONFIG_HOME/.mono) этого теста
             string key = Path.Combine(tmp, "old.key"), pem = Path.Combine(tmp, "old.pem"), pfx = Path.Combine(tmp, "old.pfx");
             run("openssl", "req -x509 -newkey rsa:2048 -nodes -days 30 -utf8 -subj \"/CN=Иванов Иван Иванович/1.2.643.3.131.1.1=007707083893/1.2.643.100.3=11223344595\" -keyout " + key + " -out " + pem, tmp);
             run("openssl", "pkcs12 -export -inkey " + key + " -in " + pem + " -out " + pfx + " -passout pass:1 -keypbe PBE-SHA1-3DES -certpbe PBE-SHA1-3DES -macalg sha1", tmp);
@@ -193,10 +197,11 @@ namespace Courier.NET.Tests
             run("chmod", "+x " + util, tmp);
             try
             {
-                run("certmgr", "-add -c -p 1 My " + pfx, tmp);
-                var x509 = new System.Security.Cryptography.X509Certificates.X509Certificate2(pfx, "1");
+                if (inStore) run("certmgr", "-add -c -p 1 My " + pfx, tmp);
+                var x509 = new X509Certificate2(pfx, "1");
                 CertRequestForm.CertRequestDir = Path.Combine(tmp, CertRequestForm.CERT_REQ_SUBDIR);
                 Courier.NET.Services.CertRequestStore.settingsFileName = Path.Combine(CertRequestForm.CertRequestDir, "cerStorage.xml");
+                typeof(Courier.NET.Services.CertRequestStore).GetField("xml", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null); // новое хранилище запросов
                 using (ReissuePortal portal = new ReissuePortal())
                 {
                     portal.Start(0);
@@ -206,21 +211,11 @@ namespace Courier.NET.Tests
                     using (CertRequestForm form = new CertRequestForm())
                     {
                         form.setCertToReissue(new CourierCert { CertFile = x509.RawData, Thumbprint = x509.Thumbprint, EndDate = x509.NotAfter });
-                        field<Courier.NET.VisualComponents.CourierLabeledEdit>(form, "CdFioField").textBox.Text = "Петров Петр";
-                        field<Courier.NET.VisualComponents.CourierLabeledEdit>(form, "CdPhone").textBox.Text = "+7 495 000-00-00";
-                        field<Courier.NET.VisualComponents.CourierLabeledEdit>(form, "CdEmail").textBox.Text = "petrov@example.org";
+                        field<CourierLabeledEdit>(form, "CdFioField").textBox.Text = "Петров Петр";
+                        field<CourierLabeledEdit>(form, "CdPhone").textBox.Text = "+7 495 000-00-00";
+                        field<CourierLabeledEdit>(form, "CdEmail").textBox.Text = "petrov@example.org";
                         field<CheckBox>(form, "AgreementCheckBox").Checked = true;
-                        click(form, "addCer_Click"); // запрос, ключ, подпись, обмен с порталом
-                        waitFor("отправлен в Удостоверяющий Центр");
-                        string guid = portal.Requests.Keys.Single();
-                        XmlDocument sent = portal.Requests[guid];
-                        Assert.Equal("007707083893", sent.DocumentElement["inn"].InnerText);
-                        Assert.Equal("11223344595", sent.DocumentElement["snils"].InnerText);
-                        Assert.Equal("Петров Петр", sent.DocumentElement["contactFio"].InnerText);
-                        Assert.True(File.Exists(Path.Combine(CertRequestForm.CertRequestDir, "key_" + x509.Thumbprint + ".pem")));
-                        click(form, "exhangeButton_Click"); // ответ УЦ: сертификат еще не изготовлен
-                        waitFor("еще не обработан Удостоверяющим Центром");
-                        Assert.Equal(guid, field<ListView>(form, "listView1").Items[0].SubItems[4].Text);
+                        steps(form, x509, portal);
                     }
                 }
             }
@@ -229,6 +224,48 @@ namespace Courier.NET.Tests
                 Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", xdg);
                 File.Delete(util);
             }
+        }
+
+        [Fact]
+        public void CertificateReissueRequestIsMadeSignedAndSentToThePortal()
+        {
+            reissue(true, (form, x509, portal) =>
+            {
+                click(form, "addCer_Click"); // запрос, ключ, подпись, обмен с порталом
+                waitFor("отправлен в Удостоверяющий Центр");
+                string guid = portal.Requests.Keys.Single();
+                XmlDocument sent = portal.Requests[guid];
+                Assert.Equal("007707083893", sent.DocumentElement["inn"].InnerText);
+                Assert.Equal("11223344595", sent.DocumentElement["snils"].InnerText);
+                Assert.Equal("Петров Петр", sent.DocumentElement["contactFio"].InnerText);
+                Assert.True(File.Exists(Path.Combine(CertRequestForm.CertRequestDir, "key_" + x509.Thumbprint + ".pem")));
+                click(form, "exhangeButton_Click"); // ответ УЦ: сертификат еще не изготовлен
+                waitFor("еще не обработан Удостоверяющим Центром");
+                Assert.Equal(guid, field<ListView>(form, "listView1").Items[0].SubItems[4].Text);
+            });
+        }
+
+        [Fact]
+        public void ReissueRequestCarriesTheChangedDataAndStopsWithoutTheOldKey()
+        {
+            reissue(false, (form, x509, portal) =>
+            {
+                field<CheckBox>(form, "chkChangeCertData").Checked = true;
+                field<TextBox>(form, "StreetEdit").Text = new string('у', 130);
+                click(form, "addCer_Click");
+                Assert.Contains("превышает допустимый лимит 128 символов", boxes.Last());
+                field<TextBox>(form, "StreetEdit").Text = "ул. Ленина";
+                field<TextBox>(form, "HouseEdit").Text = "1";
+                field<CourierLabeledEdit>(form, "EmailInCertEdit").textBox.Text = "new@example.org";
+                click(form, "addCer_Click");
+                XmlDocument cer = new XmlDocument();
+                cer.Load(Path.Combine(CertRequestForm.CertRequestDir, "cer_" + x509.Thumbprint + ".xml"));
+                Assert.Equal(new[] { "007707083893", "ул. Ленина, 1", "new@example.org" }, new[] { "inn", "address", "email" }.Select(n => cer.DocumentElement[n].InnerText));
+                Assert.DoesNotContain(boxes, b => b.Contains("не совпадает с ИНН")); // ИНН организации 7707083893 = 00 + ИНН
+                Assert.Contains("не найден в хранилище", boxes.Last()); // без закрытого ключа перевыпускаемого запрос не подписать
+                Assert.Equal("Создан", field<ListView>(form, "listView1").Items[0].SubItems[2].Text);
+                Assert.Empty(portal.Requests);
+            });
         }
 
         [Fact]
@@ -251,7 +288,7 @@ namespace Courier.NET.Tests
             menu("проверитьПрисоединеннуюПодписьToolStripMenuItem", new[] { sgn });
             Assert.True(boxes.Last().Contains("CN=Signer") && !boxes.Last().Contains("ОШИБКА"), boxes.Last());
             menu("извлечьСертификатИзЭЦПToolStripMenuItem", new[] { sgn });
-            string thumb = new System.Security.Cryptography.X509Certificates.X509Certificate2(cer).Thumbprint;
+            string thumb = new X509Certificate2(cer).Thumbprint;
             Assert.Equal(File.ReadAllBytes(cer), File.ReadAllBytes(Path.Combine(tmp, thumb + ".cer")));
             menu("выдачаЦепочкиСертификатаToolStripMenuItem", new[] { cer });
             Assert.Contains(boxes, b => b.StartsWith("Участники цепочки") && b.Contains("CN=Signer"));
