@@ -77,6 +77,7 @@ namespace Courier.NET.standard_actions
             using (OnlineUpdateForm dlg = new OnlineUpdateForm()) {
                 dlg.ShowDialog();
             }
+            if (CourierGUI.isRestartingForUpdateApp && Application.OpenForms.Count > 0) Application.OpenForms[0].Close(); // Mono: главное окно не закрывается, пока открыто окно обновлений
             
             return true;
         }

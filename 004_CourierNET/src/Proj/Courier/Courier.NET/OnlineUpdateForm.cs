@@ -130,6 +130,7 @@ namespace Courier.NET
             }
 
             CourierEngine.Instance.runUpdater();
+            Close(); // окно обновлений закрывается, за ним - главное окно (UpdateAction)
         }
 
         private void checkFilesButton_Click(object sender, EventArgs e)
