@@ -68,6 +68,8 @@ namespace Courier.NET.Tests
             timer.Stop();
             main?.Dispose();
             GenericArmEngine.Instance?.closeDBConnection();
+            MelveLin.GUI.GenericArmGUI.ActionList = null; // действия и главное окно программы не переходят к следующим тестам
+            MelveLin.GUI.GenericArmGUI.mainForm = null;
             File.WriteAllText(Path.Combine(dir, "config", "settings.xml"), settings);
             Environment.CurrentDirectory = cwd;
             if (Directory.Exists(updates)) Directory.Delete(updates, true);
@@ -183,8 +185,9 @@ namespace Courier.NET.Tests
         }
 
         /// <summary>
-        /// Форма запроса на перевыпуск с выбранным сертификатом ИНН 007707083893 (inStore - он с закрытым ключом в хранилище
-        /// "Личные" этого теста, Mono: XDG_CONFIG_HOME/.mono) и заполненными контактами; портал - стенд, на вопросы - "OK".
+        /// Окно запроса на перевыпуск, открытое программой по ссылке (после онлайн-сверки версии со списком стенда обновлений),
+        /// с выбранным сертификатом ИНН 007707083893 (inStore - он с закрытым ключом в хранилище "Личные" этого теста,
+        /// Mono: XDG_CONFIG_HOME/.mono) и заполненными контактами; портал - стенд, на вопросы - "OK".
         /// </summary>
         void reissue(bool inStore, Action<CertRequestForm, X509Certificate2, ReissuePortal> steps)
         {
@@ -202,21 +205,41 @@ namespace Courier.NET.Tests
                 CertRequestForm.CertRequestDir = Path.Combine(tmp, CertRequestForm.CERT_REQ_SUBDIR);
                 Courier.NET.Services.CertRequestStore.settingsFileName = Path.Combine(CertRequestForm.CertRequestDir, "cerStorage.xml");
                 typeof(Courier.NET.Services.CertRequestStore).GetField("xml", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null); // новое хранилище запросов
+                string srv = Path.Combine(tmp, "srv"); // эталонный список файлов для онлайн-сверки версии перед запросом
+                Directory.CreateDirectory(srv);
+                File.WriteAllText(Path.Combine(srv, "checklist.xml"), "<CheckList Version=\"6.1.0\"><File Name=\"MelveLin.util.dll\" /></CheckList>");
+                using (UpdateServer updates = new UpdateServer(srv))
                 using (ReissuePortal portal = new ReissuePortal())
                 {
+                    updates.Start(0);
                     portal.Start(0);
                     CourierEngine e = start();
+                    e.UpdatesURL = "http://127.0.0.1:" + updates.Port + "/updates/";
                     e.setSetting("OnlineService", "ReissueCertServiceURL", "http://127.0.0.1:" + portal.Port + "/reissuecert");
                     answerYes = true;
-                    using (CertRequestForm form = new CertRequestForm())
+                    Exception failed = null;
+                    var formTimer = new Timer { Interval = 200 }; // свой таймер: окна сообщений закрывает таймер теста, пока этот ждет в них
+                    formTimer.Tick += (o, a) =>
                     {
-                        form.setCertToReissue(new CourierCert { CertFile = x509.RawData, Thumbprint = x509.Thumbprint, EndDate = x509.NotAfter });
-                        field<CourierLabeledEdit>(form, "CdFioField").textBox.Text = "Петров Петр";
-                        field<CourierLabeledEdit>(form, "CdPhone").textBox.Text = "+7 495 000-00-00";
-                        field<CourierLabeledEdit>(form, "CdEmail").textBox.Text = "petrov@example.org";
-                        field<CheckBox>(form, "AgreementCheckBox").Checked = true;
-                        steps(form, x509, portal);
-                    }
+                        CertRequestForm form = Application.OpenForms.OfType<CertRequestForm>().FirstOrDefault(f => f.Visible);
+                        if (form == null) return;
+                        formTimer.Stop();
+                        try
+                        {
+                            form.setCertToReissue(new CourierCert { CertFile = x509.RawData, Thumbprint = x509.Thumbprint, EndDate = x509.NotAfter });
+                            field<CourierLabeledEdit>(form, "CdFioField").textBox.Text = "Петров Петр";
+                            field<CourierLabeledEdit>(form, "CdPhone").textBox.Text = "+7 495 000-00-00";
+                            field<CourierLabeledEdit>(form, "CdEmail").textBox.Text = "petrov@example.org";
+                            field<CheckBox>(form, "AgreementCheckBox").Checked = true;
+                            steps(form, x509, portal);
+                        }
+                        catch (Exception ex) { failed = ex; }
+                        form.Close();
+                    };
+                    formTimer.Start();
+                    Assert.True(e.performWebAction("#cc_request_cert")); // ссылка "Перевыпуск сертификата" страницы Online-сервисов
+                    formTimer.Dispose();
+                    if (failed != null) throw failed;
                 }
             }
             finally
