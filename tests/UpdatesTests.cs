@@ -102,7 +102,7 @@ namespace Courier.NET.Tests
             Assert.True(boxes.Any(b => b.Contains(message)), string.Join("\n", boxes));
         }
 
-        // Обновление 6.1.1 в папке сервера: архив с новым checklist.xml и файлом программы
+        // Обновление version в папке сервера: архив с новым checklist.xml и файлом программы
         string makeUpdate(string srv, string version)
         {
             string content = Path.Combine(tmp, "content" + version);

@@ -1,5 +1,5 @@
 // Утилита формирования запроса на перевыпуск сертификата (её вызывает CertRequestForm.startCerGenUtil):
-//   GenReissueRequest.exe <cer_<отпечаток>.xml> <request_<отпечаток>.xml> [-offcc|-offccfat] [-setbin]
+//   GenReissueRequest.exe <cer_<отпечаток>.xml> <request_<отпечаток>.xml> [-offcc|-offccfat] [-setbin]  (ключи - режимы КриптоПро, здесь без действия)
 // По файлу generateReissueRequest (thumb, certificate) создаёт новый закрытый ключ (key_<отпечаток>.pem рядом с выходным файлом -
 // ключевой носитель) и запрос PKCS#10 с именем владельца перевыпускаемого сертификата (openssl x509 -x509toreq), подписывает
 // запрос сертификатом, который перевыпускается (его закрытый ключ - в хранилище "Личные"), и пишет reissueRequest: name, extName
