@@ -10,8 +10,10 @@ using System.Windows.Forms;
 using Courier.NET.DB;
 using Courier.NET.engine;
 using Courier.NET.GUI;
+using Courier.NET.VisualComponents;
 using CourierNETLib;
 using MelveLin.engine;
+using MelveLin.GUI;
 using MelveLin.util;
 using Xunit;
 using Settings = CourierNETLib.Properties.Settings;
@@ -30,6 +32,7 @@ namespace Courier.NET.Tests
         readonly List<string> boxes = new List<string>();
         readonly Dictionary<string, Action<Form>> answers = new Dictionary<string, Action<Form>>();
         readonly Timer timer = new Timer { Interval = 200 };
+        readonly HashSet<Form> shown = new HashSet<Form>(); // отвечаем окну, уже показанному к прошлому тику
 
         public StartJobsTests()
         {
@@ -37,7 +40,7 @@ namespace Courier.NET.Tests
             Environment.CurrentDirectory = dir;
             File.Delete("courier6.sdf");
             CourierSQLCEDBAdapter.createDatabase("Data Source=courier6.sdf");
-            Settings.Default.UserDBLogin = "sa"; Settings.Default.lastAbnId = 0; Settings.Default.FormState = "";
+            Settings.Default.UserDBLogin = "sa"; Settings.Default.lastAbnId = 0; Settings.Default.FormState = Settings.Default.ListViewsState = "";
             timer.Tick += (s, e) =>
             {
                 foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
@@ -48,7 +51,7 @@ namespace Courier.NET.Tests
                         boxes.Add((string)f.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(f));
                         f.Close();
                     }
-                    else if (f.Visible && answers.TryGetValue(f.GetType().Name, out answer))
+                    else if (f.Visible && f.IsHandleCreated && !shown.Add(f) && answers.TryGetValue(f.GetType().Name, out answer))
                     {
                         answers.Remove(f.GetType().Name);
                         answer(f);
@@ -61,9 +64,10 @@ namespace Courier.NET.Tests
         public void Dispose()
         {
             timer.Stop();
+            CourierGUI.isShuttingDown = false; GenericArmGUI.ActionList = null; // закрытое окно завершило бы процесс программы
             GenericArmEngine.Instance?.closeDBConnection();
             File.WriteAllText(Path.Combine(dir, "config", "settings.xml"), settings);
-            Settings.Default.UserDBLogin = "sa"; Settings.Default.lastAbnId = 0; Settings.Default.FormState = "";
+            Settings.Default.UserDBLogin = "sa"; Settings.Default.lastAbnId = 0; Settings.Default.FormState = Settings.Default.ListViewsState = "";
             Settings.Default.Save();
             Environment.CurrentDirectory = cwd;
         }
@@ -115,7 +119,6 @@ namespace Courier.NET.Tests
                 Assert.NotEmpty(form.MainTreeView.Nodes);
                 Assert.Contains(form.MainToolBar.Items.Cast<ToolStripItem>(), i => "CREATEDOC".Equals(i.Tag));
                 Assert.NotEmpty(form.statusStrip1.Items);
-                Assert.NotEmpty(form.DocList.Columns);
             }
         }
 
@@ -128,7 +131,7 @@ namespace Courier.NET.Tests
             sql("INSERT INTO USERS (USER_LOGIN, USER_NAME, USER_POSITION, USER_PHONE, USER_EMAIL, USER_ABN_ID, USER_ROLE_ID) VALUES ('petrov', 'Петров', '', '', '', 2, 2)");
             sql("INSERT INTO USERS (USER_LOGIN, USER_NAME, USER_POSITION, USER_PHONE, USER_EMAIL, USER_ABN_ID, USER_ROLE_ID, USER_DELETED) VALUES ('sidorov', 'Сидоров', '', '', '', 2, 1, 1)");
             sql("INSERT INTO USERS (USER_LOGIN, USER_NAME, USER_POSITION, USER_PHONE, USER_EMAIL, USER_ABN_ID, USER_ROLE_ID) VALUES ('ivanov', 'Иванов', '', '', '', 3, 1)");
-            Settings.Default.UserDBLogin = "ivanov"; Settings.Default.lastAbnId = 2; Settings.Default.Save();
+            Settings.Default.UserDBLogin = "ivanov"; Settings.Default.lastAbnId = 2; // как сохранил прошлый сеанс
             List<string> pairs = null;
             answers["ChooseOrgLoginForm"] = f =>
             {
@@ -152,6 +155,75 @@ namespace Courier.NET.Tests
                 Assert.Equal("Данный пользователь не имеет права входить в систему!", Assert.Throws<Exception>(() => e.setUser("petrov", null)).InnerException.Message);
                 Assert.Contains("Не обнаружено активного пользователя с логином sidorov", Assert.Throws<Exception>(() => e.setUser("sidorov", null)).Message);
                 Assert.Equal("sa", Settings.Default.UserDBLogin); // следующий запуск - под администратором
+                e.setUser("sa", null);
+            }
+        }
+
+        [Fact]
+        public void FolderDocumentsAreListedSortedAndTheWindowStateIsKeptAcrossRestart()
+        {
+            sql("INSERT INTO DOC_TYPES (DT_TYPE, DT_CODE, DT_VERSION) VALUES ('UT229', '1110009', '5.03')");
+            foreach (var d in new[] { new DateTime(2024, 3, 5), new DateTime(2023, 10, 1), new DateTime(2023, 12, 31) })
+                sql("INSERT INTO DOCS (DOC_FILENAME, DOC_CREATE_DATE, DOC_SENDER_ABN_ID, DOC_RECIPIENT_ABN_ID, DOC_TYPE_ID, DOC_STATE, DOC_EXT_STATE) VALUES ('f.xml', @p1, 1, 2, 1, 'DRAFT', '')", d);
+            Func<ListView, string> order = l => string.Join(",", l.Items.Cast<ListViewItem>().Select(i => ((CourierDocument)i.Tag).Id));
+            using (CourierNETMainForm form = new CourierNETMainForm())
+            {
+                form.Show();
+                CourierGUI gui = CourierGUI.Instance;
+                form.MainTreeView.SelectedNode = FoldersTreeView.findNodeByTag(form.MainTreeView.Nodes, "DRAFTS", false);
+                waitFor(() => form.DocList.Items.Count == 3);
+                Assert.Equal("1,3,2", order(form.DocList)); // по дате создания, по убыванию
+                Assert.False(form.splitContainer2.Panel1Collapsed);
+                gui.onDocListColumnClick(gui.currentListView.Columns.FindIndex(c => c.name == "DOC_CREATE_DATE"));
+                Assert.Equal("2,3,1", order(form.DocList));
+                form.MainTreeView.SelectedNode = FoldersTreeView.findNodeByTag(form.MainTreeView.Nodes, "SETTINGS", false);
+                waitFor(() => form.splitContainer2.Panel1Collapsed);
+                Assert.True(form.splitContainer2.Panel1Collapsed); // страница папки - без списка
+                form.Bounds = new Rectangle(40, 50, 1000, 700);
+                form.Close();
+            }
+            Assert.StartsWith("Normal;40;50;1000;700", Settings.Default.FormState);
+            using (CourierNETMainForm form = new CourierNETMainForm())
+            {
+                form.Show();
+                Assert.Equal(new Rectangle(40, 50, 1000, 700), form.Bounds);
+                Assert.True(GenericArmEngine.ListViews.getListView("OUT").SortOrderAsc); // сортировка списка сохранена
+                form.Close();
+            }
+        }
+
+        [Fact]
+        public void CurrentUserAndOrganizationsAreEditedInTheirFormsAndSaved()
+        {
+            sql("INSERT INTO ABONENTS (ABN_NAME, ABN_EMAIL, ABN_CODE, ABN_TYPE) VALUES ('Инспекция № 1', 'no@x.ru', '7701', 'НО')");
+            answers["EditUserForm"] = f =>
+            {
+                find<TextBox>(f, "nameTextBox").Text = "Иванов Иван";
+                find<TextBox>(f, "positionTextBox").Text = "Бухгалтер";
+                find<Button>(f, "okButton").PerformClick();
+            };
+            List<string> tabs = null, rows = null;
+            answers["AbonentsForm"] = f =>
+            {
+                TabControl types = find<TabControl>(f, "AbnTypeTabs");
+                tabs = types.TabPages.Cast<TabPage>().Select(t => t.Text).ToList(); // тип учетной записи и типы его контрагентов
+                types.SelectedTab = types.TabPages.Cast<TabPage>().First(t => "НО".Equals(t.Tag));
+                ListView list = find<ListView>(f, "abonentsListView");
+                rows = list.Items.Cast<ListViewItem>().Select(i => i.Text + " " + i.SubItems[1].Text).ToList();
+                answers["EditAbonentForm"] = g => { ((EditAbonentForm)g).nameTextBox.Text = "ИФНС России № 1"; ((EditAbonentForm)g).okButton.PerformClick(); };
+                f.BeginInvoke((Action)(() => { find<ToolStrip>(f, "toolStrip1").Items["editAbonentButton"].PerformClick(); f.Close(); }));
+            };
+            using (CourierNETMainForm form = new CourierNETMainForm())
+            {
+                CourierEngine e = CourierEngine.Instance;
+                string url = new Uri(Path.Combine(Application.StartupPath, "tmp", "page.htm")).AbsoluteUri;
+                Assert.True(e.performWebAction(url + "#cc_edit_user"));
+                Assert.Equal("Иванов Иван", DBHelper.executeScalar<string>("SELECT USER_NAME FROM USERS WHERE USER_LOGIN='sa'"));
+                Assert.Equal("Бухгалтер", e.User.position);
+                Assert.True(e.performWebAction(url + "#cc_edit_abonents"));
+                Assert.Equal(new[] { "Налоговый орган", "Налогоплательщик", "Спецоператор" }, tabs);
+                Assert.Equal(new[] { "Инспекция № 1 7701" }, rows);
+                Assert.Equal("ИФНС России № 1", DBHelper.executeScalar<string>("SELECT ABN_NAME FROM ABONENTS WHERE ABN_CODE='7701'"));
             }
         }
     }

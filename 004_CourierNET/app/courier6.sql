@@ -172,6 +172,18 @@ CREATE TABLE UPDATES (
 CREATE UNIQUE INDEX UX_DOC_BLOCKINGS ON DOC_BLOCKINGS (BLK_DOC_ID);
 CREATE UNIQUE INDEX UX_ABN_BLOCKINGS ON ABN_BLOCKINGS (ABLK_ABN_ID, ABLK_OPERATION);
 
+-- Типы абонентов: наименование, категория, название поля кода (категория ABN_TYPE в config/references.xml)
+INSERT INTO REFERENCE (REF_CATEGORY, REF_KEY, REF_VALUE, REF_VAL2, REF_VAL3) VALUES ('ABN_TYPE', 'НП', 'Налогоплательщик', 'ФНС', 'ИНН');
+INSERT INTO REFERENCE (REF_CATEGORY, REF_KEY, REF_VALUE, REF_VAL2, REF_VAL3) VALUES ('ABN_TYPE', 'НО', 'Налоговый орган', 'ФНС', 'Код НО');
+INSERT INTO REFERENCE (REF_CATEGORY, REF_KEY, REF_VALUE, REF_VAL2, REF_VAL3) VALUES ('ABN_TYPE', 'СОЭД', 'Спецоператор', 'СОЭД', 'Код');
+INSERT INTO REFERENCE (REF_CATEGORY, REF_KEY, REF_VALUE, REF_VAL2, REF_VAL3) VALUES ('ABN_TYPE', 'Страхователь', 'Страхователь', 'ПФР', 'Рег. номер');
+INSERT INTO REFERENCE (REF_CATEGORY, REF_KEY, REF_VALUE, REF_VAL2, REF_VAL3) VALUES ('ABN_TYPE', 'ПФР', 'Отделение СФР (ПФР)', 'ПФР', 'Код');
+INSERT INTO REFERENCE (REF_CATEGORY, REF_KEY, REF_VALUE, REF_VAL2, REF_VAL3) VALUES ('ABN_TYPE', 'Респондент', 'Респондент', 'Росстат', 'ОКПО');
+INSERT INTO REFERENCE (REF_CATEGORY, REF_KEY, REF_VALUE, REF_VAL2, REF_VAL3) VALUES ('ABN_TYPE', 'ТОГС', 'Орган статистики', 'Росстат', 'Код');
+INSERT INTO REFERENCE (REF_CATEGORY, REF_KEY, REF_VALUE, REF_VAL2, REF_VAL3) VALUES ('ABN_TYPE', 'КлиентФСС', 'Страхователь ФСС', 'ФСС', 'Рег. номер');
+INSERT INTO REFERENCE (REF_CATEGORY, REF_KEY, REF_VALUE, REF_VAL2, REF_VAL3) VALUES ('ABN_TYPE', 'ФСС', 'Отделение СФР (ФСС)', 'ФСС', 'Код');
+INSERT INTO REFERENCE (REF_CATEGORY, REF_KEY, REF_VALUE, REF_VAL2, REF_VAL3) VALUES ('ABN_TYPE', 'ФТСКлиент', 'Банк (ФТС)', 'ФТС', 'ИНН');
+INSERT INTO REFERENCE (REF_CATEGORY, REF_KEY, REF_VALUE, REF_VAL2, REF_VAL3) VALUES ('ABN_TYPE', 'ФТС', 'Таможенный орган', 'ФТС', 'Код');
 -- Справочники формы банковской гарантии (категории в config/references.xml)
 INSERT INTO REFERENCE (REF_CATEGORY, REF_KEY, REF_VALUE, REF_VAL2) VALUES ('ТаможенныеОрганы', '10000000', 'ФТС России', NULL);
 INSERT INTO REFERENCE (REF_CATEGORY, REF_KEY, REF_VALUE, REF_VAL2) VALUES ('ТаможенныеОрганы', '10100000', 'Центральное таможенное управление', NULL);

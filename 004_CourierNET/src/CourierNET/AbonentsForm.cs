@@ -123,8 +123,7 @@ namespace Courier.NET
             {
                 if(!AllTypesBtn.Checked && !contragentTypes.Contains(e.Key))
                     continue;
-                AbnTypeTabs.TabPages.Add(e.Value);
-                AbnTypeTabs.TabPages[AbnTypeTabs.TabPages.Count - 1].Tag = e.Key;
+                AbnTypeTabs.TabPages.Add(new TabPage(e.Value) { Tag = e.Key }); // Mono выбирает первую вкладку уже при добавлении
             }
         }
 
