@@ -226,5 +226,44 @@ namespace Courier.NET.Tests
                 Assert.Equal("ИФНС России № 1", DBHelper.executeScalar<string>("SELECT ABN_NAME FROM ABONENTS WHERE ABN_CODE='7701'"));
             }
         }
+
+        [Fact]
+        public void SecondCopyIsRefusedWhileTheFirstRunsAndDevModeShowsDeveloperMenus()
+        {
+            ManualResetEvent held = new ManualResetEvent(false), release = new ManualResetEvent(false);
+            Thread first = new Thread(() => { using (Mutex m = new Mutex(true, CourierLauncher.getMainAppCodeName())) { held.Set(); release.WaitOne(); m.ReleaseMutex(); } });
+            first.Start();
+            held.WaitOne();
+            try { CourierLauncher.start(); } // без -nomutex: мьютекс занят первой копией
+            finally { release.Set(); first.Join(); }
+            Assert.Equal(new[] { "Приложение уже запущено! Данный экземпляр будет закрыт." }, boxes);
+            using (CourierNETMainForm form = new CourierNETMainForm())
+                Assert.False(form.ExperimentalMenuItem.Available);
+            GenericArmEngine.devMode = true; // так CourierLauncher.start() понимает -devmode
+            try
+            {
+                using (CourierNETMainForm form = new CourierNETMainForm())
+                    Assert.True(form.ExperimentalMenuItem.Available);
+            }
+            finally { GenericArmEngine.devMode = false; }
+        }
+
+        [Fact]
+        public void UpdateAndRestartTakesTheUpdatedSettingsAndLeavesWithoutTheMainWindow()
+        {
+            string work = Path.Combine(Path.GetTempPath(), "upd" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(work, "config"));
+            File.WriteAllText(Path.Combine(work, "config", "settings.xml"), settings);
+            File.WriteAllText(Path.Combine(work, "updateSettings.xml"), "<Settings><GUI AbnLogoSize=\"48\" /></Settings>");
+            try
+            {
+                Process p = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(dir, "Courier.NET.exe") + "\" -updateandrestart")
+                    { WorkingDirectory = work, UseShellExecute = false, RedirectStandardError = true });
+                Assert.True(p.WaitForExit(60000)); // главное окно не открывается: дальше работает CourierUpdater.exe
+                Assert.Contains("AbnLogoSize=\"48\"", File.ReadAllText(Path.Combine(work, "config", "settings.xml")));
+                Assert.False(File.Exists(Path.Combine(work, "updateSettings.xml")));
+            }
+            finally { Directory.Delete(work, true); }
+        }
     }
 }
