@@ -28,7 +28,8 @@ namespace Courier.NET.Tests
     [Collection("MNSXMLChecker")]
     public class StartJobsTests : IDisposable
     {
-        readonly string dir = Path.GetDirectoryName(typeof(CourierEngine).Assembly.Location), cwd = Environment.CurrentDirectory, settings;
+        readonly string dir = Path.GetDirectoryName(typeof(CourierEngine).Assembly.Location), cwd = Environment.CurrentDirectory, settings,
+            db = "start" + Guid.NewGuid().ToString("N") + ".sdf";
         readonly List<string> boxes = new List<string>();
         readonly Dictionary<string, Action<Form>> answers = new Dictionary<string, Action<Form>>();
         readonly Timer timer = new Timer { Interval = 200 };
@@ -37,9 +38,9 @@ namespace Courier.NET.Tests
         public StartJobsTests()
         {
             settings = File.ReadAllText(Path.Combine(dir, "config", "settings.xml"));
-            Environment.CurrentDirectory = dir;
-            File.Delete("courier6.sdf");
-            CourierSQLCEDBAdapter.createDatabase("Data Source=courier6.sdf");
+            Environment.CurrentDirectory = dir; // программа работает в своем каталоге, БД - своя у каждого теста
+            File.WriteAllText(Path.Combine(dir, "config", "settings.xml"), settings.Replace("Data Source=courier6.sdf", "Data Source=" + db));
+            CourierSQLCEDBAdapter.createDatabase("Data Source=" + db);
             Settings.Default.UserDBLogin = "sa"; Settings.Default.lastAbnId = 0; Settings.Default.FormState = Settings.Default.ListViewsState = "";
             timer.Tick += (s, e) =>
             {
@@ -64,17 +65,20 @@ namespace Courier.NET.Tests
         public void Dispose()
         {
             timer.Stop();
-            CourierGUI.isShuttingDown = false; GenericArmGUI.ActionList = null; // закрытое окно завершило бы процесс программы
+            // закрытое окно завершило бы процесс программы: его GUI не остается другим тестам
+            CourierGUI.isShuttingDown = false; GenericArmGUI.ActionList = null; GenericArmGUI.mainForm = null; GenericArmGUI.iArmMainForm = null;
+            typeof(GenericArmGUI).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
             GenericArmEngine.Instance?.closeDBConnection();
-            File.WriteAllText(Path.Combine(dir, "config", "settings.xml"), settings);
             Settings.Default.UserDBLogin = "sa"; Settings.Default.lastAbnId = 0; Settings.Default.FormState = Settings.Default.ListViewsState = "";
             Settings.Default.Save();
+            File.WriteAllText(Path.Combine(dir, "config", "settings.xml"), settings);
+            File.Delete(Path.Combine(dir, db));
             Environment.CurrentDirectory = cwd;
         }
 
-        static void sql(string text, params object[] prms)
+        void sql(string text, params object[] prms)
         {
-            using (var c = new System.Data.SqlServerCe.SqlCeConnection("Data Source=courier6.sdf"))
+            using (var c = new System.Data.SqlServerCe.SqlCeConnection("Data Source=" + db))
             {
                 c.Open();
                 var cmd = new System.Data.SqlServerCe.SqlCeCommand(text, c);
@@ -108,7 +112,9 @@ namespace Courier.NET.Tests
                 CourierEngine e = CourierEngine.Instance;
                 string page = Path.Combine(Application.StartupPath, "tmp", "page.htm"), url = new Uri(page).AbsoluteUri;
                 Func<string> shown = () => File.ReadAllText(page, Encoding.GetEncoding(1251));
-                Assert.Contains("вновь созданной учетной записью", shown()); // мастер WELCOME_WIZARD на новой БД
+                Assert.EndsWith("tmp/page.htm", GenericArmGUI.LastNavigatedUrl); // мастер WELCOME_WIZARD на новой БД показал свою страницу
+                Assert.True(e.performAction("WELCOME_WIZARD")); // страница - в общем каталоге тестового хоста: читаем сразу
+                Assert.Contains("вновь созданной учетной записью", shown());
                 Assert.Contains("#cc_action_NEW_ACCOUNT", shown());
                 Assert.True(e.performWebAction(url + "#cc_action_NEW_ACCOUNT"));
                 Assert.Contains("Новая учетная запись", shown());
