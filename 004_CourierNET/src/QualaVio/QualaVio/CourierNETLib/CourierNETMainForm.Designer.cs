@@ -904,7 +904,7 @@ namespace Courier.NET
             this.simpleModeLinkLabel.Text = "Полный интерфейс";
             this.linkLabel2.Location = new System.Drawing.Point(76, 46);
             this.linkLabel2.Size = new System.Drawing.Size(150, 18);
-            this.linkLabel2.Text = "Сменить организацию";
+            this.linkLabel2.Text = "Фильтр списка";
             this.WizardPanel.Dock = System.Windows.Forms.DockStyle.Bottom;
             this.WizardPanel.Height = 90;
             this.WizardPanel.BackgroundImageLayout = System.Windows.Forms.ImageLayout.Stretch;
