@@ -176,6 +176,9 @@ namespace Courier.NET.Tests
             {
                 form.Show();
                 CourierGUI gui = CourierGUI.Instance;
+                Assert.False(form.trayIcon.Visible);
+                gui.startTryIconFlashing(1); // так о новой почте сообщает значок в трее
+                Assert.True(form.trayIcon.Visible);
                 form.MainTreeView.SelectedNode = FoldersTreeView.findNodeByTag(form.MainTreeView.Nodes, "DRAFTS", false);
                 waitFor(() => form.DocList.Items.Count == 3);
                 Assert.Equal("1,3,2", order(form.DocList)); // по дате создания, по убыванию
