@@ -24,14 +24,8 @@ namespace Courier.NET.Tests
         {
             string dir = Path.GetDirectoryName(typeof(CourierEngine).Assembly.Location), cwd = Environment.CurrentDirectory;
             string settingsFile = Path.Combine(dir, "config", "settings.xml"), settings = File.ReadAllText(settingsFile);
-            File.Delete(Path.Combine(dir, "courier6.sdf"));
             Environment.CurrentDirectory = dir;
-            CourierSQLCEDBAdapter.createDatabase("Data Source=courier6.sdf");
-            using (var c = new System.Data.SqlServerCe.SqlCeConnection("Data Source=courier6.sdf"))
-            {
-                c.Open();
-                new System.Data.SqlServerCe.SqlCeCommand("UPDATE ABONENTS SET ABN_CODE='7707083893', ABN_NAME='ООО Ромашка'", c).ExecuteNonQuery();
-            }
+            MainWindow.NewDatabase();
             var boxes = new List<string>();
             var timer = new Timer { Interval = 300 };
             timer.Tick += (s, e) =>

@@ -62,7 +62,7 @@ namespace Courier.NET.Tests
             addDoc("c.xml", "DRAFT", DateTime.Now, 7);
             FoldersTreeView tree = new FoldersTreeView(new TreeView(), e, new TestGui());
             tree.loadFoldersTree("./config/FoldersTree.xml");
-            Assert.Equal(new[] { "INBOX", "DRAFTS", "SENT", "ARCHIVE", "DELETED", "SETTINGS", "UTILS", "ONLINESERVICE" },
+            Assert.Equal(new[] { "INBOX", "DRAFTS", "SENT", "ARCHIVE", "DELETED", "SETTINGS", "UTILS", "ONLINESERVICE", "JOURNALS" },
                 tree.FoldersTree.Nodes.Cast<TreeNode>().Select(n => (string)n.Tag));
             TreeNode drafts = FoldersTreeView.findNodeByTag(tree.FoldersTree.Nodes, "DRAFTS", false);
             Assert.Equal("Черновики (3)", drafts.Text);

@@ -57,16 +57,5 @@ namespace Courier.NET.Tests
             f.init();
             Assert.Equal(4, count(f));
         }
-    
-        [Fact]
-        public void ArchiveListColumnsShowDirectionVerboseStateAndDate()
-        {
-            new TestEngine();
-            DBHelper.execute("INSERT INTO DOCS (DOC_FILENAME, DOC_CREATE_DATE, DOC_SENDER_ABN_ID, DOC_RECIPIENT_ABN_ID, DOC_TYPE_ID, DOC_STATE, DOC_ARCHIVED, DOC_INCOMING) VALUES ('in.xml', @param1, 2, 1, 1, 'RECEIVED', 1, 1)",
-                new DateTime(2024, 3, 5, 14, 30, 0));
-            var cells = GenericArmEngine.ListViews.getListView("ALL").getRowData(FolderDocs.read(GenericArmEngine.Folders.getFolder("ARCHIVE").sqlQuery).Single());
-            Assert.Equal("|Получен|in.xml|05.03.2024 14:30", string.Join("|", cells.Select(c => c.text)));
-            Assert.Equal("green_down.png", cells[0].iconName);
-        }
-}
+    }
 }

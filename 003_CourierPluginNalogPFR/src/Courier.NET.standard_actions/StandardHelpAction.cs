@@ -75,11 +75,11 @@ namespace Courier.NET.standard_actions
         }
 
         private void openLogsDir() {
-            string path = Application.StartupPath + "\\logs\\Error" + System.DateTime.Now.ToString("yyyy-MM-dd_HH-mm-ss") + ".png";
+            string path = Application.StartupPath + "/logs/Error" + System.DateTime.Now.ToString("yyyy-MM-dd_HH-mm-ss") + ".png";
             //http://msdn.microsoft.com/en-us/library/ms172249(v=vs.80).aspx
             System.Drawing.Bitmap bmpScreenshot = new System.Drawing.Bitmap(System.Windows.Forms.Screen.PrimaryScreen.Bounds.Width,
                                               System.Windows.Forms.Screen.PrimaryScreen.Bounds.Height,
-                                              System.Drawing.Imaging.PixelFormat.Format16bppRgb565);
+                                              System.Drawing.Imaging.PixelFormat.Format24bppRgb);
             System.Drawing.Graphics gfxScreenshot = System.Drawing.Graphics.FromImage(bmpScreenshot);
             gfxScreenshot.CopyFromScreen(System.Windows.Forms.Screen.PrimaryScreen.Bounds.X,
                                         System.Windows.Forms.Screen.PrimaryScreen.Bounds.Y,
@@ -93,7 +93,7 @@ namespace Courier.NET.standard_actions
                                                     "Теперь Вы можете приложить её к письму для Службы Поддержки.\r\n\r\n" +
                                                     "Внимание! Перед отправкой снимка экрана убедитесь, что он не содержит конфиденциальной информации.\r\n" +
                                                     "При необходимости отредактируйте изображение в любом графическом редакторе (например, в Paint).");
-            System.Diagnostics.Process.Start("explorer.exe", "/select, \"" + path + "\"");
+            if (CourierEngine.isMono) GenericArmEngine.viewInShell(Application.StartupPath + "/logs"); else System.Diagnostics.Process.Start("explorer.exe", "/select, \"" + path + "\"");
         }
 
         void runTeamViewer() {
@@ -120,7 +120,7 @@ namespace Courier.NET.standard_actions
 
         void makeScreenShot() {
             //http://stackoverflow.com/questions/4837871/how-to-open-explorer-and-select-a-specific-file
-            System.Diagnostics.Process.Start("explorer.exe", "/select, \"" + Application.StartupPath + "\\logs\\courier.log\"");
+            if (CourierEngine.isMono) GenericArmEngine.viewInShell(Application.StartupPath + "/logs"); else System.Diagnostics.Process.Start("explorer.exe", "/select, \"" + Application.StartupPath + "\\logs\\courier.log\"");
         }
 
     }

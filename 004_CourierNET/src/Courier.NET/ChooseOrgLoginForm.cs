@@ -25,7 +25,7 @@ namespace Courier.NET
         /// только типа abnType (null - всех типов). Поля ABONENTS и USER_LOGIN.</summary>
         public static List<Dictionary<string, object>> getLocalOrganizationsList(string login, string abnType)
         {
-            string sql = "SELECT A.ABN_ID, A.ABN_NAME, A.ABN_CODE, A.ABN_TYPE, A.ABN_EMAIL, A.ABN_CARD_ID, A.ABN_IDENTIFIER, U.USER_LOGIN " +
+            string sql = "SELECT A.ABN_ID, A.ABN_NAME, A.ABN_CODE, A.ABN_TYPE, A.ABN_EMAIL, A.ABN_CARD_ID, A.ABN_IDENTIFIER, A.ABN_EXT_INFO, U.USER_LOGIN " +
                 "FROM ABONENTS A JOIN USERS U ON U.USER_ABN_ID=A.ABN_ID WHERE A.ABN_DELETED=0 AND A.ABN_BLOCKED=0 AND U.USER_DELETED=0 " +
                 "AND A.ABN_TYPE IN (" + CourierAbonent.getLocalTypes() + ")";
             List<object> prms = new List<object>();

@@ -41,7 +41,7 @@ namespace MelveLin.GUI
             menu.Items.Clear();
         }
 
-        /// <summary>Кнопки из файла: Button@Action [Split="true"] [Text], Separator.</summary>
+        /// <summary>Кнопки из файла: Button@Action [Split="true" с подпунктами Item@Action [Text]] [Text], Separator.</summary>
         public static void fillToolBar(ToolStrip toolbar, string file, GenericArmActions actions)
         {
             foreach (XmlNode n in loadItems(file, "/Toolbar/*"))
@@ -56,6 +56,9 @@ namespace MelveLin.GUI
                 item.ToolTipText = String.IsNullOrEmpty(a.Description) ? item.Text : a.Description;
                 item.Image = GenericArmGUI.iconsCache.getIcon(a.getIconName(tag), toolbar.ImageScalingSize.Width);
                 item.TextImageRelation = TextImageRelation.ImageAboveText;
+                if (item is ToolStripSplitButton)
+                    foreach (XmlNode sub in n.SelectNodes("Item"))
+                        ((ToolStripSplitButton)item).DropDownItems.Add(new ToolStripMenuItem(XmlUtil.getAttrValue(sub, "Text", actions.getAction(actionCode(XmlUtil.getAttrValue(sub, "Action"))).ActionTitle)) { Tag = XmlUtil.getAttrValue(sub, "Action") });
                 toolbar.Items.Add(item);
             }
         }

@@ -53,6 +53,7 @@ namespace MelveLin.engine
             var res = new List<CourierDocListColumn.CourierDocListCell>();
             foreach (CourierDocListColumn c in Columns)
             {
+                if (c.formatter != null && !c.formatter.isVisibleInCurrentMode()) continue; // как в столбцах списка (updateListViewColumns)
                 object val = null;
                 if (doc.dbFields != null) doc.dbFields.TryGetValue(c.name ?? "", out val);
                 CourierDocListColumn.CourierDocListCell cell = c.formatter != null ? c.formatter.getCellData(val, doc)

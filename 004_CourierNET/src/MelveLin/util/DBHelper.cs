@@ -80,7 +80,7 @@ namespace MelveLin.util
             using (DbDataReader r = cmd.ExecuteReader())
                 while (r.Read())
                 {
-                    var row = new Dictionary<string, object>();
+                    var row = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase); // имена столбцов SQL - без учета регистра
                     for (int i = 0; i < r.FieldCount; i++) row[r.GetName(i)] = r.GetValue(i);
                     res.Add(row);
                 }
