@@ -80,7 +80,7 @@ namespace Courier.NET.Tests
         [Fact]
         public void PortalKeepsRegistrationAndRefusesForeignSigner()
         {
-            X509Certificate2 own = makeCert("own"), foreign = makeCert("foreign");
+            X509Certificate2 own = makeCert(dir, "own"), foreign = makeCert(dir, "foreign");
             SOEDHttpPortalClient portal = new SOEDHttpPortalClient { Url = "http://127.0.0.1:" + soed.HttpPort };
             Assert.Equal("true", portal.sendRegInfo(regInfoPackage(own)).DocumentElement.GetAttribute("success"));
 
@@ -114,7 +114,7 @@ namespace Courier.NET.Tests
             return cms.Encode();
         }
 
-        X509Certificate2 makeCert(string cn)
+        internal static X509Certificate2 makeCert(string dir, string cn)
         {
             string key = Path.Combine(dir, cn + ".key"), pem = Path.Combine(dir, cn + ".pem"), pfx = Path.Combine(dir, cn + ".pfx");
             openssl("req -x509 -newkey rsa:2048 -nodes -days 2 -subj /CN=" + cn + " -keyout " + key + " -out " + pem);

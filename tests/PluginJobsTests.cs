@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using Courier.NET.DB;
 using Courier.NET.engine;
 using Courier.NET.GUI;
-using Courier.NET.VisualComponents;
 using MelveLin.engine;
 using MelveLin.GUI;
 using MelveLin.util;
@@ -47,6 +46,7 @@ namespace Courier.NET.Tests
             };
             timer.Start();
             Form = new CourierNETMainForm();
+            DBHelper.execute("INSERT INTO DOC_TYPES (DT_TYPE, DT_CODE, DT_VERSION) VALUES ('UT229', '1110009', '5.03')"); // тип документов тестов
         }
 
         /// <summary>Новая БД в текущем каталоге с заполненной учетной записью (как после мастера учетной записи)</summary>
@@ -116,7 +116,7 @@ namespace Courier.NET.Tests
 
         static int addDoc(string file, DateTime created, string state = "DRAFT")
         {
-            DBHelper.execute("INSERT INTO DOCS (DOC_FILENAME, DOC_CREATE_DATE, DOC_SENDER_ABN_ID, DOC_RECIPIENT_ABN_ID, DOC_TYPE_ID, DOC_STATE) VALUES (@param1, @param2, 1, 1, 1, @param3)",
+            DBHelper.execute("INSERT INTO DOCS (DOC_FILENAME, DOC_CREATE_DATE, DOC_SENDER_ABN_ID, DOC_RECIPIENT_ABN_ID, DOC_TYPE_ID, DOC_STATE, DOC_EXT_STATE) VALUES (@param1, @param2, 1, 1, 1, @param3, '')",
                 file, created, state);
             return DBHelper.executeScalar<int>("SELECT MAX(DOC_ID) FROM DOCS");
         }
@@ -147,6 +147,34 @@ namespace Courier.NET.Tests
             DBHelper.execute("UPDATE DOCS SET DOC_TRANSFER_DATE=@param1 WHERE DOC_ID=@param2", DateTime.Now, id); // дневник - по дате передачи
             Assert.Contains("#cc_view_attachment_0_" + id, w.Page("DAILY_BLOG"));
             Assert.Contains("<html", w.Page("DAILY_JOURNAL"));
+        }
+
+        // Проверка ЭП выбранного в списке документа: подпись под его файлом верна, под измененным файлом - нет
+        [Fact]
+        public void SignaturesOfTheSelectedDocumentAreChecked()
+        {
+            var cert = ExchangeBaseTests.makeCert(Path.GetTempPath(), "signer" + Guid.NewGuid().ToString("N"));
+            byte[] content = Encoding.UTF8.GetBytes("<Файл/>");
+            int good = addDoc("signed.xml", DateTime.Now.AddDays(1)), bad = addDoc("changed.xml", DateTime.Now.AddDays(1));
+            foreach (int id in new[] { good, bad })
+            {
+                var cms = new System.Security.Cryptography.Pkcs.SignedCms(new System.Security.Cryptography.Pkcs.ContentInfo(content), true);
+                cms.ComputeSignature(new System.Security.Cryptography.Pkcs.CmsSigner(cert));
+                DBHelper.execute("INSERT INTO DOC_SIGNATURES (DS_DOC_ID, DS_CERT_THUMB, DS_FIO, DS_FILE) VALUES (@param1, @param2, 'Подписант', @param3)", id, cert.Thumbprint, cms.Encode());
+                w.E.getFileStore().writeFile(id, id == good ? "signed.xml" : "changed.xml", id == good ? content : Encoding.UTF8.GetBytes("<Файл a='1'/>"));
+            }
+            w.E.checkCertChain = false; // сертификат самоподписанный
+            CourierGUI.Instance.selectFolder("DRAFTS");
+            w.Form.DocList.Handle.ToString(); // выделение в списке Mono ведет при созданном окне
+            var results = new List<string>();
+            foreach (int id in new[] { good, bad })
+            {
+                foreach (ListViewItem i in w.Form.DocList.Items) i.Selected = ((IGenericArmDocument)i.Tag).Id == id;
+                w.Dialogs(() => w.E.performAction("CHECK_SIGNATURES"), f => { results.Add(string.Join("|", f.Controls.OfType<ListView>().Single().Items[0].SubItems.Cast<ListViewItem.ListViewSubItem>().Select(c => c.Text))); f.Close(); });
+            }
+            w.E.checkCertChain = true;
+            Assert.Equal("Подписант|" + cert.Thumbprint + "|Подпись верна, сертификат до " + cert.NotAfter.ToShortDateString(), results[0]);
+            Assert.StartsWith("Подписант|" + cert.Thumbprint + "|Ошибка: ", results[1]);
         }
 
         // Архивирование: после подтверждения в архив уходят документы старше заданного числа дней, еще не архивные
@@ -244,6 +272,7 @@ namespace Courier.NET.Tests
             DBHelper.execute("UPDATE DOCS SET DOC_ARCHIVED=1, DOC_INCOMING=1, DOC_HAS_ATTACHMENT=1, DOC_EXT_STATE='UNREAD', DOC_REL_DOC_ID=@param1 WHERE DOC_ID=@param2", doc - 1, doc);
             CourierGUI.Instance.selectFolder("ARCHIVE");
             ListViewItem row = w.Form.DocList.Items.Cast<ListViewItem>().Single(i => ((IGenericArmDocument)i.Tag).Id == doc);
+            Assert.Equal("||||Статус|Доп. статус|Файл|Создан", string.Join("|", w.Form.DocList.Columns.Cast<ColumnHeader>().Select(h => h.Text))); // группы - только в режиме групп
             Assert.Equal("||||Получен|Не прочитан|in.xml|05.03.2024 14:30", string.Join("|", row.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(c => c.Text)));
             Assert.Null(FoldersTreeView.findNodeByTag(w.Form.MainTreeView.Nodes, "DEVTOOLS", true));
             Assert.Null(FoldersTreeView.findNodeByTag(w.Form.MainTreeView.Nodes, "ORG_HISTORY", true));

@@ -109,7 +109,9 @@ namespace MelveLin.engine
         public GenericArmDocListView getListView(string name)
         {
             GenericArmDocListView v;
-            return name != null && listviewMap.TryGetValue(name, out v) ? v : null;
+            if (name == null || !listviewMap.TryGetValue(name, out v)) return null;
+            v.init(); // видимость столбцов решают их плагины - они нужны уже для заголовков списка
+            return v;
         }
     }
 
