@@ -131,6 +131,8 @@ namespace Courier.NET.Tests
             Assert.Equal(new[] { "Лицензии не обнаружено!", "Локальный файл Справки не обнаружен, ссылка на Online-версию тоже!" }, w.Boxes.Take(2));
             Assert.Contains("Диагностическая информация сохранена", w.Boxes[2]);
             Assert.Single(Directory.GetFiles(Path.Combine(Application.StartupPath, "logs"), "Error*.png"));
+            Assert.True(w.E.performAction("NEWS"));
+            Assert.True(CourierNETLib.Properties.Settings.Default.LastNewsViewed);
         }
 
         [Fact]
@@ -218,6 +220,7 @@ namespace Courier.NET.Tests
         {
             w.E.performAction("UTILS");
             Assert.Equal("UTILS", CourierGUI.Instance.currentFolder.name);
+            Assert.Empty(w.Boxes); // страница утилит построена
             w.E.performAction("SETTINGS");
             Assert.Equal("SETTINGS", CourierGUI.Instance.currentFolder.name);
         }
