@@ -53,6 +53,7 @@ namespace MelveLin.engine
             var res = new List<CourierDocListColumn.CourierDocListCell>();
             foreach (CourierDocListColumn c in Columns)
             {
+                if (c.formatter != null && !c.formatter.isVisibleInCurrentMode()) continue; // как в столбцах списка (updateListViewColumns)
                 object val = null;
                 if (doc.dbFields != null) doc.dbFields.TryGetValue(c.name ?? "", out val);
                 CourierDocListColumn.CourierDocListCell cell = c.formatter != null ? c.formatter.getCellData(val, doc)
@@ -108,7 +109,9 @@ namespace MelveLin.engine
         public GenericArmDocListView getListView(string name)
         {
             GenericArmDocListView v;
-            return name != null && listviewMap.TryGetValue(name, out v) ? v : null;
+            if (name == null || !listviewMap.TryGetValue(name, out v)) return null;
+            v.init(); // видимость столбцов решают их плагины - они нужны уже для заголовков списка
+            return v;
         }
     }
 
