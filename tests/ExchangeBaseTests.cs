@@ -114,12 +114,14 @@ namespace Courier.NET.Tests
             return cms.Encode();
         }
 
-        X509Certificate2 makeCert(string cn)
+        X509Certificate2 makeCert(string cn) { return makeCert(dir, cn); }
+
+        internal static X509Certificate2 makeCert(string dir, string cn)
         {
-            string key = Path.Combine(dir, cn + ".key"), pem = Path.Combine(dir, cn + ".pem"), pfx = Path.Combine(dir, cn + ".pfx");
-            openssl("req -x509 -newkey rsa:2048 -nodes -days 2 -subj /CN=" + cn + " -keyout " + key + " -out " + pem);
+            string f = Path.Combine(dir, Guid.NewGuid().ToString("N")), key = f + ".key", pem = f + ".pem", pfx = f + ".pfx";
+            openssl("req -x509 -newkey rsa:2048 -nodes -days 2 -utf8 -subj \"/CN=" + cn + "\" -keyout " + key + " -out " + pem);
             openssl("pkcs12 -export -inkey " + key + " -in " + pem + " -out " + pfx + " -passout pass:1 -keypbe PBE-SHA1-3DES -certpbe PBE-SHA1-3DES -macalg sha1");
-            return new X509Certificate2(pfx, "1");
+            return new X509Certificate2(pfx, "1", X509KeyStorageFlags.Exportable);
         }
 
         static void openssl(string args)

@@ -22,6 +22,12 @@ namespace System.Data.SqlServerCe
             Rule(@"\bCONVERT\s*\(\s*DATETIME\s*,", "CE_DATETIME("),
             Rule(@"\bDATEPART\s*\(\s*(\w+)\s*,", "DATEPART('$1',"),
             Rule(@"\bWITH\s*\(\s*NOLOCK\s*\)", ""),
+            // INFORMATION_SCHEMA SQL CE: таблицы и столбцы (тип без длины, длина - из скобок объявленного типа)
+            Rule(@"\bINFORMATION_SCHEMA\.TABLES\b", "(SELECT name AS TABLE_NAME, 'TABLE' AS TABLE_TYPE FROM sqlite_master WHERE type='table' AND name NOT LIKE 'sqlite%')"),
+            Rule(@"\bINFORMATION_SCHEMA\.COLUMNS\b", "(SELECT m.name AS TABLE_NAME, c.name AS COLUMN_NAME, c.cid + 1 AS ORDINAL_POSITION,"
+                + " lower(CASE WHEN instr(c.type, '(') > 0 THEN substr(c.type, 1, instr(c.type, '(') - 1) ELSE c.type END) AS DATA_TYPE,"
+                + " CASE WHEN instr(c.type, '(') > 0 THEN CAST(substr(c.type, instr(c.type, '(') + 1) AS INTEGER) END AS CHARACTER_MAXIMUM_LENGTH"
+                + " FROM sqlite_master m, pragma_table_info(m.name) c WHERE m.type='table')"),
         };
         static readonly Regex ddl = new Regex(@"\b(CREATE|ALTER)\s+TABLE\b", RegexOptions.IgnoreCase);
         static readonly KeyValuePair<Regex, string>[] ddlRules =

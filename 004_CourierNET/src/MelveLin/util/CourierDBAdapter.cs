@@ -85,7 +85,7 @@ namespace MelveLin.util
             return b.TryGetValue("User ID", out login) && !string.IsNullOrEmpty(login as string) ? (string)login : getUserName();
         }
         public virtual string getDBUserNameForLogin(string login) { return login; }
-        public virtual string getDBUserRole(string dbUser) { return null; }
+        public virtual string getDBUserRole(string dbUser) { return ""; } // без ролей БД (SQL CE): пользователь не ограничен группами
         public virtual string getDBUserSchema(string dbUser) { return "dbo"; }
         public virtual void CreateDBLogin(string login, string password, string db) { }
         public virtual void AlterUserPassword(string login, string password, string db) { }

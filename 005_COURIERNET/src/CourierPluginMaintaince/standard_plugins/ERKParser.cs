@@ -8,11 +8,11 @@ using MelveLin.util;
 namespace CourierPluginMaintaince.standard_plugins
 {
     /// <summary>
-    /// Разбор единой регистрационной карты (KO_*.xml) для импорта учетных записей (ERKImportPlugin).
-    /// Описания формата карты среди исходников нет; читается такая разметка:
-    /// корень с атрибутами ИдКарты, НаимОрг, Партнер; элементы Абонент (Тип, Код, Идентификатор, Email, Наим, внутри -
-    /// ДопСведения с доп. сведениями организации) и в них Сертификат (Шифрование 1/0, Полномочия - флаги подписи;
-    /// текст - сертификат в base64).
+    /// Разбор единой регистрационной карты (KO_*.xml, схема XDesc/regcard.xsd) для импорта учетных записей (ERKImportPlugin).
+    /// Карта - корень с атрибутами ABN_CARD_ID (ИНН клиента), ABN_NAME (организация) и ReissueCertPartner (партнер-дилер)
+    /// и учетные записи в том виде, в каком их регистрационные данные выгружает CourierAbonent.getXmlRegInfo:
+    /// элементы Абонент с полями ABN_* и Сертификаты/Сертификат с полями CERT_* (CERT_SIGN_RIGHTS, CERT_CRYPT_FLAG)
+    /// и телом сертификата в base64.
     /// </summary>
     public class ERKParser
     {
@@ -31,28 +31,29 @@ namespace CourierPluginMaintaince.standard_plugins
         public ERKParser(XmlDocument card)
         {
             XmlElement root = card.DocumentElement;
-            cardId = XmlUtil.getAttrValue(root, "ИдКарты");
-            abnName = XmlUtil.getAttrValue(root, "НаимОрг");
-            dealer = XmlUtil.getAttrValue(root, "Партнер");
+            cardId = XmlUtil.getAttrValue(root, CourierAbonent.ABN_CARD_ID);
+            abnName = XmlUtil.getAttrValue(root, CourierAbonent.ABN_NAME);
+            dealer = XmlUtil.getAttrValue(root, "ReissueCertPartner");
             foreach (XmlElement a in root.GetElementsByTagName("Абонент"))
             {
                 CourierAbonent abn = new CourierAbonent
                 {
-                    type = XmlUtil.getAttrValue(a, "Тип"),
-                    code = XmlUtil.getAttrValue(a, "Код"),
-                    subjectIdentifier = XmlUtil.getAttrValue(a, "Идентификатор"),
-                    email = XmlUtil.getAttrValue(a, "Email"),
-                    Name = XmlUtil.getAttrValue(a, "Наим", abnName)
+                    type = XmlUtil.getAttrValue(a, CourierAbonent.ABN_TYPE),
+                    code = XmlUtil.getAttrValue(a, CourierAbonent.ABN_CODE),
+                    subjectIdentifier = XmlUtil.getAttrValue(a, CourierAbonent.ABN_IDENTIFIER),
+                    email = XmlUtil.getAttrValue(a, CourierAbonent.ABN_EMAIL),
+                    Name = XmlUtil.getAttrValue(a, CourierAbonent.ABN_NAME, abnName),
+                    CardId = XmlUtil.getAttrValue(a, CourierAbonent.ABN_CARD_ID, cardId),
+                    extendedInfo = XmlUtil.getAttrValue(a, CourierAbonent.ABN_EXT_INFO)
                 };
-                XmlNode ext = a.SelectSingleNode("ДопСведения");
-                if (ext != null) abn.extendedInfo = ext.InnerXml;
                 var data = new List<CertData>();
                 foreach (XmlElement c in a.GetElementsByTagName("Сертификат"))
                 {
                     CourierCert cert = readCert(Convert.FromBase64String(c.InnerText.Trim()));
                     if (!certs.ContainsKey(cert.Thumbprint)) certs[cert.Thumbprint] = cert;
-                    data.Add(new CertData { cert = cert, cryptFlag = XmlUtil.getAttrValue(c, "Шифрование") == "1",
-                        signRights = int.Parse(XmlUtil.getAttrValue(c, "Полномочия", "0")) });
+                    string crypt = XmlUtil.getAttrValue(c, CourierCert.CERT_CRYPT_FLAG);
+                    data.Add(new CertData { cert = cert, cryptFlag = crypt == "1" || crypt.ToLower() == "true",
+                        signRights = int.Parse(XmlUtil.getAttrValue(c, CourierCert.CERT_SIGN_RIGHTS, "0")) });
                 }
                 cards[abn] = data.ToArray();
             }
@@ -66,7 +67,7 @@ namespace CourierPluginMaintaince.standard_plugins
             {
                 Thumbprint = x.Thumbprint, StartDate = x.NotBefore, EndDate = x.NotAfter, CertFile = file,
                 OwnerFIO = ASN1Parser.getName(subj), OwnerEmail = ASN1Parser.getEmail(subj),
-                OwnerCompany = ASN1Parser.getCompany(subj), OwnerPosition = ASN1Parser.getCustomOidValue(subj, "T")
+                OwnerCompany = ASN1Parser.getCompany(subj), OwnerPosition = ASN1Parser.getTitle(subj)
             };
         }
     }
