@@ -48,11 +48,6 @@ namespace Courier.NET.Tests
             settingsFile = Path.Combine(dir, "config", "settings.xml");
             settings = File.ReadAllText(settingsFile);
             Environment.CurrentDirectory = dir;
-            // страницы плагины берут из каталога запуска процесса (тестового хоста)
-            Directory.CreateDirectory(Path.Combine(Application.StartupPath, "tmp"));
-            Directory.CreateDirectory(Path.Combine(Application.StartupPath, "html"));
-            foreach (string f in Directory.GetFiles(Path.Combine(dir, "html")))
-                File.Copy(f, Path.Combine(Application.StartupPath, "html", Path.GetFileName(f)), true);
             timer.Tick += (s, e) =>
             {
                 foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Visible && !seen.Contains(f)).ToList())
@@ -99,6 +94,11 @@ namespace Courier.NET.Tests
                     new System.Data.SqlServerCe.SqlCeCommand("UPDATE ABONENTS SET ABN_CODE='7707083893', ABN_NAME='ООО Ромашка', ABN_IDENTIFIER='2AE-NP-1', ABN_EMAIL='org@soed.test'", c).ExecuteNonQuery();
                 }
             }
+            // страницы плагины берут из каталога запуска процесса (тестового хоста)
+            Directory.CreateDirectory(Path.Combine(Application.StartupPath, "tmp"));
+            Directory.CreateDirectory(Path.Combine(Application.StartupPath, "html"));
+            foreach (string f in Directory.GetFiles(Path.Combine(dir, "html")))
+                File.Copy(f, Path.Combine(Application.StartupPath, "html", Path.GetFileName(f)), true);
             main = new CourierNETMainForm();
             return CourierEngine.Instance;
         }
@@ -154,8 +154,13 @@ namespace Courier.NET.Tests
             string backups = Path.Combine(Application.StartupPath, "backup");
             if (Directory.Exists(backups)) Directory.Delete(backups, true);
             Directory.CreateDirectory(backups);
+            Assert.True(e.performAction("SETTINGS_PAGE")); // страница папки "Настройки": ссылки обслуживания
+            string links = page();
             foreach (string p in new[] { "VERIFY", "REPAIR", "COMPACT", "BACKUP" })
-                Assert.True(e.performAction("BACKUP " + p));
+            {
+                Assert.Contains("#cc_action_BACKUP " + p, links);
+                Assert.True(e.performWebAction("#cc_action_BACKUP%20" + p));
+            }
             Assert.Contains(boxes, b => b.Contains("Ошибок не обнаружено"));
             Assert.Contains(boxes, b => b.Contains("не нуждается в восстановлении"));
             Assert.Contains(boxes, b => b.Contains("успешно оптимизирована"));
