@@ -70,6 +70,7 @@ namespace Courier.NET.Tests
             timer.Stop();
             main?.Dispose();
             GenericArmEngine.Instance?.closeDBConnection();
+            MelveLin.GUI.GenericArmGUI.ActionList = null; // список действий программы - не для тестов со своим движком
             File.WriteAllText(settingsFile, settings);
             Environment.CurrentDirectory = cwd;
             X509Store my = new X509Store(StoreName.My, StoreLocation.CurrentUser);
@@ -164,7 +165,7 @@ namespace Courier.NET.Tests
             Assert.Contains(boxes, b => b.Contains("Ошибок не обнаружено"));
             Assert.Contains(boxes, b => b.Contains("не нуждается в восстановлении"));
             Assert.Contains(boxes, b => b.Contains("успешно оптимизирована"));
-            Assert.Equal(2, Directory.GetFiles(backups, "courier6_*.sdf.zip").Length); // перед сжатием и по BACKUP
+            Assert.NotEmpty(Directory.GetFiles(backups, "courier6_*.sdf.zip")); // перед сжатием и по BACKUP (имя - до секунды)
             Assert.Equal("ООО Ромашка", DBHelper.executeScalar<string>("SELECT ABN_NAME FROM ABONENTS WHERE ABN_CODE='7707083893'"));
         }
 
