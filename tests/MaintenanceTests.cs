@@ -69,9 +69,12 @@ namespace Courier.NET.Tests
         {
             timer.Stop();
             main?.Dispose();
+            Application.DoEvents(); // отложенные вызовы окна (выбор папки) - до закрытия соединения
             GenericArmEngine.Instance?.closeDBConnection();
             MelveLin.GUI.GenericArmGUI.ActionList = null; // список действий программы - не для тестов со своим движком
             File.WriteAllText(settingsFile, settings);
+            if (SQLCEDBUtils.DbName != "courier6.sdf") File.Delete(SQLCEDBUtils.DbName);
+            SQLCEDBUtils.DbName = "courier6.sdf";
             Environment.CurrentDirectory = cwd;
             X509Store my = new X509Store(StoreName.My, StoreLocation.CurrentUser);
             my.Open(OpenFlags.ReadWrite);
@@ -84,12 +87,14 @@ namespace Courier.NET.Tests
         /// <summary>Запуск программы на новой БД с организацией НП; restart - на прежней БД</summary>
         CourierEngine start(bool restart = false)
         {
-            if (main != null) { main.Dispose(); GenericArmEngine.Instance.closeDBConnection(); }
+            if (main != null) { main.Dispose(); Application.DoEvents(); GenericArmEngine.Instance.closeDBConnection(); }
             if (!restart)
             {
-                File.Delete(Path.Combine(dir, "courier6.sdf"));
-                CourierSQLCEDBAdapter.createDatabase("Data Source=courier6.sdf");
-                using (var c = new System.Data.SqlServerCe.SqlCeConnection("Data Source=courier6.sdf"))
+                // своя БД каждому тесту: соединение, оставленное открытым прежним запуском, держит рабочую копию своего файла
+                string db = "Data Source=" + (SQLCEDBUtils.DbName = "maint-" + Guid.NewGuid().ToString("N") + ".sdf");
+                File.WriteAllText(settingsFile, settings.Replace("Data Source=courier6.sdf", db));
+                CourierSQLCEDBAdapter.createDatabase(db);
+                using (var c = new System.Data.SqlServerCe.SqlCeConnection(db))
                 {
                     c.Open();
                     new System.Data.SqlServerCe.SqlCeCommand("UPDATE ABONENTS SET ABN_CODE='7707083893', ABN_NAME='ООО Ромашка', ABN_IDENTIFIER='2AE-NP-1', ABN_EMAIL='org@soed.test'", c).ExecuteNonQuery();
@@ -165,7 +170,7 @@ namespace Courier.NET.Tests
             Assert.Contains(boxes, b => b.Contains("Ошибок не обнаружено"));
             Assert.Contains(boxes, b => b.Contains("не нуждается в восстановлении"));
             Assert.Contains(boxes, b => b.Contains("успешно оптимизирована"));
-            Assert.NotEmpty(Directory.GetFiles(backups, "courier6_*.sdf.zip")); // перед сжатием и по BACKUP (имя - до секунды)
+            Assert.NotEmpty(Directory.GetFiles(backups, "maint-*.sdf.zip")); // перед сжатием и по BACKUP (имя - до секунды)
             Assert.Equal("ООО Ромашка", DBHelper.executeScalar<string>("SELECT ABN_NAME FROM ABONENTS WHERE ABN_CODE='7707083893'"));
         }
 
@@ -387,6 +392,7 @@ namespace Courier.NET.Tests
         [Fact]
         public void CardParserReadsAccountsAndCertificatesAndTheSchemaRefusesBrokenCards()
         {
+            start();
             X509Certificate2 c = ExchangeBaseTests.makeCert(tmp, "Сидоров Сидор");
             XmlDocument doc = new XmlDocument();
             string file = card("Респондент", "12345678", "2AE-RS-1", "rs@soed.test", c, "128");
@@ -400,7 +406,6 @@ namespace Courier.NET.Tests
             Assert.True(acc.Value.Single().cryptFlag);
             Assert.Equal("Сидоров Сидор", p.certs[c.Thumbprint].OwnerFIO);
 
-            Environment.CurrentDirectory = dir;
             Func<string, bool> check = xml => new ERKCheckPlugin("KO_x.xml", Encoding.UTF8.GetBytes(xml)) { isSilentMode = true }.check();
             string good = File.ReadAllText(file);
             Assert.True(check(good));
