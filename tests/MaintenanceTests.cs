@@ -275,8 +275,9 @@ namespace Courier.NET.Tests
         {
             CourierEngine e = start();
             Assert.True(e.performAction("WELCOME_WIZARD"));
-            Assert.Contains("cc_action_NEW_ACCOUNT", page());
-            Assert.Contains("Вы находитесь под уже созданной учетной записью", page());
+            string welcome = page();
+            Assert.Contains("cc_action_NEW_ACCOUNT", welcome);
+            Assert.Contains("Вы находитесь под уже созданной учетной записью", welcome);
             Assert.True(e.performAction("NEW_ACCOUNT"));
             Assert.Contains("cc_action_IMPORT_LANLENOR_CARD", page());
 
@@ -357,8 +358,9 @@ namespace Courier.NET.Tests
                 Assert.False(fatal);
 
                 Assert.True(e.performAction("SUBSCRIBE"));
-                Assert.Contains("2AE-NP-1 ", page());
-                Assert.DoesNotContain("###", page());
+                string subscribe = page();
+                Assert.Contains("2AE-NP-1 ", subscribe);
+                Assert.DoesNotContain("###", subscribe);
             }
         }
 
