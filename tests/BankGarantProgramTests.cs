@@ -1,0 +1,119 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Courier.NET.DB;
+using Courier.NET.engine;
+using Courier.NET.VisualComponents;
+using CourierPluginBank.forms;
+using CourierPluginBank.util;
+using MelveLin.engine;
+using MelveLin.util;
+using Xunit;
+
+namespace Courier.NET.Tests
+{
+    /// <summary>
+    /// Банк (ФТСКлиент) в программе, как ее создает главное окно (CourierNETMainForm → CourierGUI → CourierEngine):
+    /// создание гарантии в FTSBGForm и файловый обмен с ФТС архивами ARJ. Окна сообщений записываются и закрываются
+    /// (ответ "да"/OK, если answerYes) таймером.
+    /// </summary>
+    [Collection("MNSXMLChecker")]
+    public class BankGarantProgramTests
+    {
+        readonly List<string> boxes = new List<string>();
+        bool answerYes;
+
+        void run(string regn, string extInfo, Action<CourierEngine> job)
+        {
+            string dir = Path.GetDirectoryName(typeof(CourierEngine).Assembly.Location), cwd = Environment.CurrentDirectory;
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("ru-RU"); // даты полей формы - в русской локали пользователя
+            string settingsFile = Path.Combine(dir, "config", "settings.xml"), settings = File.ReadAllText(settingsFile);
+            File.Delete(Path.Combine(dir, "courier6.sdf"));
+            Environment.CurrentDirectory = dir;
+            CourierSQLCEDBAdapter.createDatabase("Data Source=courier6.sdf");
+            using (var c = new System.Data.SqlServerCe.SqlCeConnection("Data Source=courier6.sdf"))
+            {
+                c.Open();
+                new System.Data.SqlServerCe.SqlCeCommand("UPDATE ABONENTS SET ABN_TYPE='ФТСКлиент', ABN_NAME='АО Банк', ABN_CODE='044525225', ABN_CARD_ID='7707083893', ABN_IDENTIFIER='" + regn +
+                    "', ABN_EXT_INFO='<extInfo><OGRN>1027700132195</OGRN><CorrSchetNum>30101810400000000225</CorrSchetNum><LicenseNum>1481</LicenseNum><LicenseDate>11.08.2015</LicenseDate>" + extInfo + "</extInfo>'", c).ExecuteNonQuery();
+                new System.Data.SqlServerCe.SqlCeCommand("INSERT INTO ABONENTS (ABN_NAME, ABN_EMAIL, ABN_CODE, ABN_TYPE) VALUES ('ФТС России', '', '10000000', 'ФТС')", c).ExecuteNonQuery();
+            }
+            // типы локальных организаций программа читает из каталога запуска процесса (здесь - тестового хоста)
+            Directory.CreateDirectory(Path.Combine(Application.StartupPath, "config"));
+            File.Copy(Path.Combine(dir, "config", "LocalAbnTypes.xml"), Path.Combine(Application.StartupPath, "config", "LocalAbnTypes.xml"), true);
+            typeof(CourierAbonent).GetField("LocalAbnTypes", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+            var timer = new Timer { Interval = 200 };
+            timer.Tick += (s, e) =>
+            {
+                foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
+                {
+                    boxes.Add((string)f.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(f));
+                    var buttons = f.Controls.OfType<Button>().OrderBy(b => (b.DialogResult == DialogResult.OK || b.DialogResult == DialogResult.Yes) == answerYes ? 0 : 1);
+                    buttons.First().PerformClick();
+                }
+            };
+            timer.Start();
+            try
+            {
+                using (CourierNETMainForm form = new CourierNETMainForm())
+                    job(CourierEngine.Instance);
+            }
+            finally
+            {
+                timer.Stop();
+                GenericArmEngine.Instance?.closeDBConnection();
+                File.WriteAllText(settingsFile, settings);
+                Environment.CurrentDirectory = cwd;
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        static IEnumerable<Control> descendants(Control c) { return c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(descendants(x))); }
+
+        static void fill(Form form, params string[] tagValues)
+        {
+            var f = VisualComponentUtils.getAllDatafieldControls(form).Where(c => !string.IsNullOrEmpty(c.XmlTagName)).GroupBy(c => c.XmlTagName).ToDictionary(g => g.Key, g => g.First());
+            for (int i = 0; i < tagValues.Length; i += 2) f[tagValues[i]].setValue(tagValues[i + 1]);
+        }
+
+        // Гарантия по акцизным маркам создается в форме FTSBGForm из главного окна, сохраняется, ее XML проверяется по схеме и по правилу срока
+        [Fact]
+        public void GuaranteeIsCreatedInItsFormSavedAsXmlAndChecked()
+        {
+            run("", "", e =>
+            {
+                Application.Idle += fillForm;
+                void fillForm(object s, EventArgs a)
+                {
+                    FTSBGForm form = Application.OpenForms.OfType<FTSBGForm>().FirstOrDefault();
+                    if (form == null || !form.Visible) return;
+                    Application.Idle -= fillForm;
+                    fill(form, "НомерГарант", "БГ-17", "Сумма", "150000.00", "ДатаВыдачи", "02.03.2026", "ДатаВступ", "02.03.2026", "СрокДейст", "29.08.2026",
+                        "courierTextBox1_СрокОплата", "5", "СведенияБенефициар", "10000000", "ВидОбязат", "080100", "УлицаДомОфис", "ул. Тверская, 1", "НаселПункт", "МОСКВА",
+                        "КодСтраны", "643", "КодЯзыка", "RU", "НаимПринципал", "ООО Импортер", "ПолномДок1", "Устав", "Должность1", "Председатель", "ФИО1", "Иванов И.И.");
+                    var marka = descendants(form).OfType<CourierPluginBank.uc.ucBankGarantMarka>().First();
+                    marka.SrokObyazPicker.setValue("28.05.2026");
+                    marka.NomObyazEdit.setValue("7");
+                    descendants(form).OfType<ToolStrip>().SelectMany(t => t.Items.Cast<ToolStripItem>()).First(i => i.Text == "Проверить").PerformClick();
+                    fill(form, "СрокДейст", "31.08.2026"); // срок по правилу марок: 28.05 + 3 мес. + 1 день, с субботы на понедельник
+                    descendants(form).OfType<Button>().First(b => b.Text == "OK").PerformClick();
+                }
+                Assert.True(e.performAction("CREATEDOC ФТСБГ Гарантия"), string.Join("\n", boxes));
+                Assert.Contains("Срок гарантии 29.08.2026 меньше ожидаемого 31.08.2026, исходя из срока обязательства №7 28.05.2026", boxes.First(b => b.StartsWith("Документ не прошел проверку по схеме")));
+                CourierDocument doc = AGenericDBRecord.getAll<CourierDocument>("DOC_TYPE_ID>0").Single();
+                Assert.Equal("CHECKED", doc.state);
+                Assert.Equal("Уведомление о выдаче банковской гарантии №БГ-17 от 02.03.2026 на сумму 150000.00", doc.description);
+                byte[] xml = doc.getFile();
+                Assert.Empty(new BankGarantFileParser().checkFile("", xml));
+                Assert.Equal(doc.GUID, XmlUtil.loadFromBytes(xml).DocumentElement.GetAttribute("ИдДокум"));
+                // с регистрационным номером банку нужна лицензия: без нее создание недоступно
+                e.LocalOrganization.subjectIdentifier = "1481";
+                Assert.False(e.performAction("CREATEDOC ФТСБГ Гарантия"));
+                Assert.Single(AGenericDBRecord.getAll<CourierDocument>("DOC_TYPE_ID>0"));
+            });
+        }
+    }
+}
