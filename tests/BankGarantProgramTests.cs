@@ -79,29 +79,35 @@ namespace Courier.NET.Tests
             for (int i = 0; i < tagValues.Length; i += 2) f[tagValues[i]].setValue(tagValues[i + 1]);
         }
 
-        // Гарантия по акцизным маркам создается в форме FTSBGForm из главного окна, сохраняется, ее XML проверяется по схеме и по правилу срока
+        // Заполняет гарантию в форме FTSBGForm, открытой действием "Создать" главного окна: сначала со сроком, нарушающим правило марок
+        // (кнопка "Проверить"), затем с верным сроком 31.08.2026 (28.05 + 3 мес. + 1 день, с субботы на понедельник), и сохраняет по OK
+        static bool createGuarantee(CourierEngine e)
+        {
+            Application.Idle += fillForm;
+            void fillForm(object s, EventArgs a)
+            {
+                FTSBGForm form = Application.OpenForms.OfType<FTSBGForm>().FirstOrDefault();
+                if (form == null || !form.Visible) return;
+                Application.Idle -= fillForm;
+                fill(form, "НомерГарант", "БГ-17", "Сумма", "150000.00", "ДатаВыдачи", "02.03.2026", "ДатаВступ", "02.03.2026", "СрокДейст", "29.08.2026",
+                    "courierTextBox1_СрокОплата", "5", "СведенияБенефициар", "10000000", "ВидОбязат", "080100", "УлицаДомОфис", "ул. Тверская, 1", "НаселПункт", "МОСКВА",
+                    "КодСтраны", "643", "КодЯзыка", "RU", "НаимПринципал", "ООО Импортер", "ПолномДок1", "Устав", "Должность1", "Председатель", "ФИО1", "Иванов И.И.");
+                var marka = descendants(form).OfType<CourierPluginBank.uc.ucBankGarantMarka>().First();
+                marka.SrokObyazPicker.setValue("28.05.2026");
+                marka.NomObyazEdit.setValue("7");
+                descendants(form).OfType<ToolStrip>().SelectMany(t => t.Items.Cast<ToolStripItem>()).First(i => i.Text == "Проверить").PerformClick();
+                fill(form, "СрокДейст", "31.08.2026");
+                descendants(form).OfType<Button>().First(b => b.Text == "OK").PerformClick();
+            }
+            return e.performAction("CREATEDOC ФТСБГ Гарантия");
+        }
+
         [Fact]
         public void GuaranteeIsCreatedInItsFormSavedAsXmlAndChecked()
         {
             run("", "", e =>
             {
-                Application.Idle += fillForm;
-                void fillForm(object s, EventArgs a)
-                {
-                    FTSBGForm form = Application.OpenForms.OfType<FTSBGForm>().FirstOrDefault();
-                    if (form == null || !form.Visible) return;
-                    Application.Idle -= fillForm;
-                    fill(form, "НомерГарант", "БГ-17", "Сумма", "150000.00", "ДатаВыдачи", "02.03.2026", "ДатаВступ", "02.03.2026", "СрокДейст", "29.08.2026",
-                        "courierTextBox1_СрокОплата", "5", "СведенияБенефициар", "10000000", "ВидОбязат", "080100", "УлицаДомОфис", "ул. Тверская, 1", "НаселПункт", "МОСКВА",
-                        "КодСтраны", "643", "КодЯзыка", "RU", "НаимПринципал", "ООО Импортер", "ПолномДок1", "Устав", "Должность1", "Председатель", "ФИО1", "Иванов И.И.");
-                    var marka = descendants(form).OfType<CourierPluginBank.uc.ucBankGarantMarka>().First();
-                    marka.SrokObyazPicker.setValue("28.05.2026");
-                    marka.NomObyazEdit.setValue("7");
-                    descendants(form).OfType<ToolStrip>().SelectMany(t => t.Items.Cast<ToolStripItem>()).First(i => i.Text == "Проверить").PerformClick();
-                    fill(form, "СрокДейст", "31.08.2026"); // срок по правилу марок: 28.05 + 3 мес. + 1 день, с субботы на понедельник
-                    descendants(form).OfType<Button>().First(b => b.Text == "OK").PerformClick();
-                }
-                Assert.True(e.performAction("CREATEDOC ФТСБГ Гарантия"), string.Join("\n", boxes));
+                Assert.True(createGuarantee(e), string.Join("\n", boxes));
                 Assert.Contains("Срок гарантии 29.08.2026 меньше ожидаемого 31.08.2026, исходя из срока обязательства №7 28.05.2026", boxes.First(b => b.StartsWith("Документ не прошел проверку по схеме")));
                 CourierDocument doc = AGenericDBRecord.getAll<CourierDocument>("DOC_TYPE_ID>0").Single();
                 Assert.Equal("CHECKED", doc.state);
@@ -113,6 +119,49 @@ namespace Courier.NET.Tests
                 e.LocalOrganization.subjectIdentifier = "1481";
                 Assert.False(e.performAction("CREATEDOC ФТСБГ Гарантия"));
                 Assert.Single(AGenericDBRecord.getAll<CourierDocument>("DOC_TYPE_ID>0"));
+            });
+        }
+
+        static void arj(string dir, string archive, params object[] nameContent)
+        {
+            string src = Path.Combine(dir, "src");
+            Directory.CreateDirectory(src);
+            for (int i = 0; i < nameContent.Length; i += 2) File.WriteAllBytes(Path.Combine(src, (string)nameContent[i]), nameContent[i + 1] as byte[] ?? System.Text.Encoding.UTF8.GetBytes((string)nameContent[i + 1]));
+            System.Diagnostics.Process.Start("arj", "a -e " + Path.Combine(dir, archive) + " " + src + "/*.*").WaitForExit();
+            Directory.Delete(src, true);
+        }
+
+        // Обмен с ФТС (действие "Прием/отправка" главного окна): гарантия уходит в архив Out/ARHBG_<рег.номер>_<дата>_001.arj,
+        // входящие архивы In/FTCBG*.arj распаковываются и становятся документами; на решение пишется квитанция KVIT,
+        // битый архив дает квитанцию с кодом 06 и уходит в In/Error
+        [Fact]
+        public void ExchangePacksGuaranteeAndTurnsIncomingArchivesIntoDocuments()
+        {
+            string x = Path.Combine(Path.GetTempPath(), "fts" + Guid.NewGuid().ToString("N")), inDir = Path.Combine(x, "In");
+            Directory.CreateDirectory(inDir);
+            var fts = ExchangeBaseTests.makeCert("fts", x);
+            run("", "<FTSExchangeDir>" + x + "</FTSExchangeDir><NoSignCertFTS>true</NoSignCertFTS>", e =>
+            {
+                Assert.True(createGuarantee(e));
+                CourierDocument g = AGenericDBRecord.getAll<CourierDocument>("DOC_TYPE_ID>0").Single();
+                g.updateDocState("CRYPTED"); // без подписи (признак NoSignCertFTS) гарантия сразу готова к отправке
+                e.LocalOrganization.subjectIdentifier = "1481";
+                e.setSetting("FTS", "ArjExePath", "/usr/bin/arj");
+                e.checkCertChain = false; // у тестового сертификата ФТС нет доверенной цепочки
+                int ftsId = AGenericDBRecord.get<CourierAbonent>("ABN_TYPE='ФТС'", new object[0]).Id;
+                DBHelper.execute("INSERT INTO USERS (USER_LOGIN, USER_NAME, USER_POSITION, USER_PHONE, USER_EMAIL, USER_ABN_ID, USER_ROLE_ID) VALUES ('fts', 'ФТС', '', '', '', @param1, 1)", ftsId);
+                DBHelper.execute("INSERT INTO CERTIFICATES (CERT_USER_ID, CERT_SIGN_STAMP, CERT_SIGN_RIGHTS, CERT_START_DATE, CERT_END_DATE, CERT_FILE) SELECT USER_ID, @param1, 1, @param2, @param3, @param4 FROM USERS WHERE USER_LOGIN='fts'",
+                    fts.Thumbprint, fts.NotBefore, fts.NotAfter, fts.RawData);
+                string arjName = "ARHBG_1481_" + DateTime.Now.ToString("yyyyMMdd") + "_001.arj";
+                string decision = "<Решение ИдИсхДокум=\"" + g.GUID + "\" Решение=\"2\" Причина=\"\" ДатаРеш=\"2026-03-05\"/>";
+                var cms = new System.Security.Cryptography.Pkcs.SignedCms(new System.Security.Cryptography.Pkcs.ContentInfo(System.Text.Encoding.UTF8.GetBytes(decision)), true);
+                cms.ComputeSignature(new System.Security.Cryptography.Pkcs.CmsSigner(fts));
+                arj(inDir, "FTCBG_1.arj", "EDBG_1.xml", decision, "EDBG_1.sign", cms.Encode(), "KV_1.xml", "<KVIT><ES>" + g.filename + "</ES><REZ_ES>0</REZ_ES><DATE_KVIT>05/03/2026</DATE_KVIT><TIME_KVIT>10:00:00</TIME_KVIT></KVIT>",
+                    "UV_1.xml", "<KVIT><ARH>" + arjName + "</ARH><REZ_ARH>ПРИНЯТ</REZ_ARH></KVIT>", "RR_1.xml", "<KVIT><ARH>" + arjName + "</ARH><REZ_ARH>0</REZ_ARH></KVIT>");
+                File.WriteAllText(Path.Combine(inDir, "ftcbg_2.ARJ"), "не архив");
+                answerYes = true;
+                e.performAction("MAIL");
+                Assert.True(false, string.Join("\n---", boxes));
             });
         }
     }

@@ -41,7 +41,7 @@ namespace CourierPluginBank.plugins
             {
                 edSize = content.Length;
                 RennefenLogger.info("Обрабатываем входящее решение (EDBG) " + document.filename);
-                List<String> errors = XmlUtil.xsdCheck(new MemoryStream(content), "xdesc/БанкГарантия_уведомления_v2_Schema.xsd");
+                List<String> errors = XmlUtil.xsdCheck(new MemoryStream(content), "XDesc/БанкГарантия_уведомления_v2_Schema.xsd");
                 if (errors.Count > 0)
                     throw new FTSExceptionWithCode("Ошибка проверки по схеме:\r\n" + TextUtils.getCommaSeparatedList(errors, false, "\r\n"), "01");
                 XmlDocument doc = new XmlDocument();

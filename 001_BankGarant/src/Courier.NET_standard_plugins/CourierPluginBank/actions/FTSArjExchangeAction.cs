@@ -56,7 +56,7 @@ namespace CourierPluginBank.actions
 			ICourierFilestore store = CourierEngine.Instance.getFileStore();
 
 			// localCatPath - в этом каталоге обрабатываем полученный от ФТС архив
-			string localCatPath = engine.LocalOrganization.getExtProperty("FTSExchangeDir") + "\\In";
+			string localCatPath = Path.Combine(engine.LocalOrganization.getExtProperty("FTSExchangeDir"), "In");
 
 			if (string.IsNullOrEmpty(localCatPath)) {
 				gui.showWarningMessage("Вы не указали в настройках каталог обмена!", null);
@@ -66,15 +66,15 @@ namespace CourierPluginBank.actions
 			if(!Directory.Exists(localCatPath)) 
 				Directory.CreateDirectory(localCatPath);
 
-			string unarjInCat = localCatPath + "\\UnArj";
+			string unarjInCat = Path.Combine(localCatPath, "UnArj");
 			if (!Directory.Exists(unarjInCat))
 				Directory.CreateDirectory(unarjInCat);
 
-			string processedCat = localCatPath + "\\Processed";
+			string processedCat = Path.Combine(localCatPath, "Processed");
 			if (!Directory.Exists(processedCat))
 				Directory.CreateDirectory(processedCat);
 
-			string errorCat = localCatPath + "\\Error";
+			string errorCat = Path.Combine(localCatPath, "Error");
 			if (!Directory.Exists(errorCat))
 				Directory.CreateDirectory(errorCat);
 
@@ -88,7 +88,7 @@ namespace CourierPluginBank.actions
 			if (File.Exists(arjExePath)) {
 				dir = new DirectoryInfo(localCatPath);
 				GenericArmGUI.showProgressForm("Распаковка архивов....", -1);
-				FileInfo[] rars = dir.GetFiles("FTCBG*.arj");
+				FileInfo[] rars = dir.GetFiles().Where(f => f.Name.ToUpper().StartsWith("FTCBG") && f.Name.ToUpper().EndsWith(".ARJ")).ToArray();
 				foreach (FileInfo rar in rars) {
 					i++;
 					try {
@@ -112,7 +112,7 @@ namespace CourierPluginBank.actions
 					}
 					catch (Exception e) {
 						gui.showErrorMessage("Ошибка при обработке входящего архива " + rar.Name + ".\r\n" + e.Message + "\r\nАрхив будет перенесен в каталог ошибочных для повторной обработки после устранения причин ошибки.");
-						File.Move(rar.FullName, errorCat + "\\" + rar.Name);
+						File.Move(rar.FullName, Path.Combine(errorCat, rar.Name));
 					}
 				}
 			}
@@ -126,7 +126,7 @@ namespace CourierPluginBank.actions
 
 				GenericArmGUI.showProgressForm("Прием файла " + doc.Name, 100 * i / docs.Length);
 
-				string signName = unarjInCat + "\\" + Path.GetFileNameWithoutExtension(doc.FullName) + ".sign";
+				string signName = Path.Combine(unarjInCat, Path.GetFileNameWithoutExtension(doc.FullName) + ".sign");
 				try {
 					if (MailExchangeForm.isCancelPressed) {
 						break;
@@ -138,12 +138,12 @@ namespace CourierPluginBank.actions
 					// Основная обработка.
 					processIncomingFile(doc.FullName, signName);
 
-					string movedFile = processedCat + "\\" + doc.Name;
+					string movedFile = Path.Combine(processedCat, doc.Name);
 					if (File.Exists(movedFile))
 						File.Delete(movedFile);
 					File.Move(doc.FullName, movedFile);
 
-					movedFile = processedCat + "\\" + Path.GetFileName(signName);
+					movedFile = Path.Combine(processedCat, Path.GetFileName(signName));
 					if (File.Exists(movedFile))
 						File.Delete(movedFile);
 					if (!string.IsNullOrEmpty(signName))
@@ -151,9 +151,9 @@ namespace CourierPluginBank.actions
 				}
 				catch (Exception ex) {
 					gui.showErrorMessage("Ошибка при обработке входящего документа " + doc.Name + ".\r\nФайл будет перенесен в каталог ошибочных для повторной обработки после устранения причин ошибки.", ex);
-					File.Move(doc.FullName, errorCat + "\\" + doc.Name);
+					File.Move(doc.FullName, Path.Combine(errorCat, doc.Name));
 					if (File.Exists(signName))
-						File.Move(signName, errorCat + "\\" + Path.GetFileName(signName));
+						File.Move(signName, Path.Combine(errorCat, Path.GetFileName(signName)));
 					File.WriteAllText(doc.FullName + ".error", ex.Message);
 				}
 			}
@@ -265,7 +265,7 @@ namespace CourierPluginBank.actions
 		/// <param name="arjname"></param>
 		/// <param name="dir"></param>
 		private int unarj(string arjname, string dir) {
-			string argument = "x \"" + arjname + "\" \"" + dir + "\" *.*";
+			string argument = "x -y \"" + arjname + "\" \"" + dir + "\" *.*";
 			ProcessStartInfo pInfo = new ProcessStartInfo(arjExePath, argument);
 			RennefenLogger.info(arjExePath + " " + argument);
 			Process p = new Process();
@@ -299,7 +299,7 @@ namespace CourierPluginBank.actions
 			CourierGUI gui = CourierGUI.Instance;
 			ICourierFilestore store = CourierEngine.Instance.getFileStore();
 
-			string cat = engine.LocalOrganization.getExtProperty("FTSExchangeDir") + "\\Out";
+			string cat = Path.Combine(engine.LocalOrganization.getExtProperty("FTSExchangeDir"), "Out");
 			if (string.IsNullOrEmpty(cat)) {
 				gui.showWarningMessage("Вы не указали в настройках каталог обмена!", null);
 				return false;
@@ -328,15 +328,15 @@ namespace CourierPluginBank.actions
 			// Но при этом следим, что архив и каталог подлежащих архивации файлов - не существуют с таким именем
 			// (если существуют - с увеличением на 1 ищем свободное имя). Это необходимо, чтобы не учитывать тех архивов, принадлежащих 
 			// текущему дню, что были отправлены ранее запросом getLastArjName (если такого вообще нет - заепить :)
-			string subcat = cat + "\\" + date + "_" + TextUtils.addLeadingZeros(newValue, 3); // '..._id', если существуют
+			string subcat = Path.Combine(cat, date + "_" + TextUtils.addLeadingZeros(newValue, 3)); // '..._id', если существуют
 			string currentArjName = "ARHBG_" + currentAccount.subjectIdentifier + "_" + date + "_" + TextUtils.addLeadingZeros(newValue, 3) + ".arj"; // '...id.arj', если существует
 
-			while (Directory.Exists(subcat) || File.Exists(cat + "\\" + currentArjName)) {
+			while (Directory.Exists(subcat) || File.Exists(Path.Combine(cat, currentArjName))) {
 				newValue++;
 				if (newValue > 999)
 					throw new Exception("Счетчик превысил 999!");
 
-				subcat = cat + "\\" + date + "_" + TextUtils.addLeadingZeros(newValue, 3);
+				subcat = Path.Combine(cat, date + "_" + TextUtils.addLeadingZeros(newValue, 3));
 				currentArjName = "ARHBG_" + currentAccount.subjectIdentifier + "_" + date + "_" + TextUtils.addLeadingZeros(newValue, 3) + ".arj";
 			}
 			//------------------------------------
@@ -357,7 +357,7 @@ namespace CourierPluginBank.actions
 				GenericArmGUI.showProgressForm("Экспорт файла " + doc.filename, 100 * i / docsToSend.Count());
 				byte[] content = store.readFile(doc.Id, doc.filename, true);
 
-				File.WriteAllBytes(subcat + "\\" + doc.filename, content);				
+				File.WriteAllBytes(Path.Combine(subcat, doc.filename), content);				
 				List<CourierSignature> signatures = doc.getSignatures(false, false);
 				if (doc.Code == "Гарантия") {
 					bool signNeeded = isSignNeeded(content);
@@ -384,7 +384,7 @@ namespace CourierPluginBank.actions
 			}
 
 			GenericArmGUI.showProgressForm("Архивация в файл " + currentArjName + "...", -1);
-			string argument = "a -e \"" + cat + "\\" + currentArjName + "\" \"" + subcat + "\\*.*\"";
+			string argument = "a -e \"" + Path.Combine(cat, currentArjName) + "\" \"" + Path.Combine(subcat, "*.*") + "\"";
 			ProcessStartInfo pInfo = new ProcessStartInfo(arjExePath, argument);
 			RennefenLogger.info(arjExePath + " " + argument);
 			Process p = new Process();
