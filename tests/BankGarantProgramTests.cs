@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using System.Xml;
 using Courier.NET.DB;
 using Courier.NET.engine;
 using Courier.NET.VisualComponents;
@@ -131,6 +132,24 @@ namespace Courier.NET.Tests
             Directory.Delete(src, true);
         }
 
+        // Гарантия из формы, готовая к отправке (без подписи: признак NoSignCertFTS); банк с рег. номером 1481, arj Debian;
+        // сертификат подписи ФТС зарегистрирован за контрагентом ФТС
+        CourierDocument readyToSend(CourierEngine e, System.Security.Cryptography.X509Certificates.X509Certificate2 fts)
+        {
+            Assert.True(createGuarantee(e));
+            CourierDocument g = AGenericDBRecord.getAll<CourierDocument>("DOC_TYPE_ID>0").Single();
+            g.updateDocState("CRYPTED");
+            e.LocalOrganization.subjectIdentifier = "1481";
+            e.setSetting("FTS", "ArjExePath", "/usr/bin/arj");
+            e.checkCertChain = false; // у тестового сертификата ФТС нет доверенной цепочки
+            int ftsId = AGenericDBRecord.get<CourierAbonent>("ABN_TYPE='ФТС'", new object[0]).Id;
+            DBHelper.execute("INSERT INTO USERS (USER_LOGIN, USER_NAME, USER_POSITION, USER_PHONE, USER_EMAIL, USER_ABN_ID, USER_ROLE_ID) VALUES ('fts', 'ФТС', '', '', '', @param1, 1)", ftsId);
+            DBHelper.execute("INSERT INTO CERTIFICATES (CERT_USER_ID, CERT_SIGN_STAMP, CERT_SIGN_RIGHTS, CERT_START_DATE, CERT_END_DATE, CERT_FILE) SELECT USER_ID, @param1, 1, @param2, @param3, @param4 FROM USERS WHERE USER_LOGIN='fts'",
+                fts.Thumbprint, fts.NotBefore, fts.NotAfter, fts.RawData);
+            answerYes = true;
+            return g;
+        }
+
         // Обмен с ФТС (действие "Прием/отправка" главного окна): гарантия уходит в архив Out/ARHBG_<рег.номер>_<дата>_001.arj,
         // входящие архивы In/FTCBG*.arj распаковываются и становятся документами; на решение пишется квитанция KVIT,
         // битый архив дает квитанцию с кодом 06 и уходит в In/Error
@@ -142,16 +161,7 @@ namespace Courier.NET.Tests
             var fts = ExchangeBaseTests.makeCert("fts", x);
             run("", "<FTSExchangeDir>" + x + "</FTSExchangeDir><NoSignCertFTS>true</NoSignCertFTS>", e =>
             {
-                Assert.True(createGuarantee(e));
-                CourierDocument g = AGenericDBRecord.getAll<CourierDocument>("DOC_TYPE_ID>0").Single();
-                g.updateDocState("CRYPTED"); // без подписи (признак NoSignCertFTS) гарантия сразу готова к отправке
-                e.LocalOrganization.subjectIdentifier = "1481";
-                e.setSetting("FTS", "ArjExePath", "/usr/bin/arj");
-                e.checkCertChain = false; // у тестового сертификата ФТС нет доверенной цепочки
-                int ftsId = AGenericDBRecord.get<CourierAbonent>("ABN_TYPE='ФТС'", new object[0]).Id;
-                DBHelper.execute("INSERT INTO USERS (USER_LOGIN, USER_NAME, USER_POSITION, USER_PHONE, USER_EMAIL, USER_ABN_ID, USER_ROLE_ID) VALUES ('fts', 'ФТС', '', '', '', @param1, 1)", ftsId);
-                DBHelper.execute("INSERT INTO CERTIFICATES (CERT_USER_ID, CERT_SIGN_STAMP, CERT_SIGN_RIGHTS, CERT_START_DATE, CERT_END_DATE, CERT_FILE) SELECT USER_ID, @param1, 1, @param2, @param3, @param4 FROM USERS WHERE USER_LOGIN='fts'",
-                    fts.Thumbprint, fts.NotBefore, fts.NotAfter, fts.RawData);
+                CourierDocument g = readyToSend(e, fts);
                 string arjName = "ARHBG_1481_" + DateTime.Now.ToString("yyyyMMdd") + "_001.arj";
                 string decision = "<Решение ИдИсхДокум=\"" + g.GUID + "\" Решение=\"2\" Причина=\"\" ДатаРеш=\"2026-03-05\"/>";
                 var cms = new System.Security.Cryptography.Pkcs.SignedCms(new System.Security.Cryptography.Pkcs.ContentInfo(System.Text.Encoding.UTF8.GetBytes(decision)), true);
@@ -159,10 +169,48 @@ namespace Courier.NET.Tests
                 arj(inDir, "FTCBG_1.arj", "EDBG_1.xml", decision, "EDBG_1.sign", cms.Encode(), "KV_1.xml", "<KVIT><ES>" + g.filename + "</ES><REZ_ES>0</REZ_ES><DATE_KVIT>05/03/2026</DATE_KVIT><TIME_KVIT>10:00:00</TIME_KVIT></KVIT>",
                     "UV_1.xml", "<KVIT><ARH>" + arjName + "</ARH><REZ_ARH>ПРИНЯТ</REZ_ARH></KVIT>", "RR_1.xml", "<KVIT><ARH>" + arjName + "</ARH><REZ_ARH>0</REZ_ARH></KVIT>");
                 File.WriteAllText(Path.Combine(inDir, "ftcbg_2.ARJ"), "не архив");
-                answerYes = true;
                 e.performAction("MAIL");
-                Assert.True(false, string.Join("\n---", boxes));
+                var list = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("arj", "l " + Path.Combine(x, "Out", arjName)) { UseShellExecute = false, RedirectStandardOutput = true });
+                Assert.Contains(g.filename, list.StandardOutput.ReadToEnd());
+                g = AGenericDBRecord.getById<CourierDocument>(g.Id);
+                Assert.Equal("SENT", g.state);
+                string headers = g.getDocContentXML();
+                foreach (string h in new[] { "ArjName", "Решение", "REZ_ES", "REZ_ARH" }) Assert.Contains("<" + h + " header=\"\">", headers);
+                var docs = AGenericDBRecord.getAll<CourierDocument>("DOC_ID<>" + g.Id).ToDictionary(d => d.Code);
+                Assert.Equal(new[] { "КвитанцияНаРешение", "КвитАрхивБГ", "КвитБГ", "ОшибкаАрхива", "Решение", "Уведомление" }, docs.Keys.OrderBy(k => k));
+                XmlDocument kvit = XmlUtil.loadFromBytes(docs["КвитанцияНаРешение"].getFile()), err = XmlUtil.loadFromBytes(docs["ОшибкаАрхива"].getFile());
+                Assert.Equal(new[] { "1481", "EDBG_1.xml", "0" }, new[] { "REGN", "ED", "REZ_ED" }.Select(t => kvit.DocumentElement[t].InnerText));
+                Assert.Equal(new[] { "ftcbg_2.ARJ", "06" }, new[] { "ARH", "ERRORS_ES/ERR_REC/KOD_ERR" }.Select(t => err.DocumentElement.SelectSingleNode(t).InnerText));
+                Assert.True(File.Exists(Path.Combine(inDir, "Error", "ftcbg_2.ARJ")) && File.Exists(Path.Combine(inDir, "Processed", "EDBG_1.sign")));
             });
+            Directory.Delete(x, true);
+        }
+
+        // Квитанции на решения ФТС по кодам ошибок: 02 - нет подписи, 99 - нет исходной гарантии, 01 - ошибка схемы;
+        // архив следующего сеанса того же дня получает следующий номер, файлы каждого архива остаются в своем подкаталоге Out
+        [Fact]
+        public void DecisionReceiptsCarryErrorCodesAndArchivesOfOneDayAreNumbered()
+        {
+            string x = Path.Combine(Path.GetTempPath(), "fts" + Guid.NewGuid().ToString("N")), inDir = Path.Combine(x, "In");
+            Directory.CreateDirectory(inDir);
+            var fts = ExchangeBaseTests.makeCert("fts", x);
+            run("", "<FTSExchangeDir>" + x + "</FTSExchangeDir><NoSignCertFTS>true</NoSignCertFTS>", e =>
+            {
+                CourierDocument g = readyToSend(e, fts);
+                e.performAction("MAIL");
+                g.updateDocState("CRYPTED"); // повторная отправка
+                arj(inDir, "FTCBG_3.arj", "EDBG_2.xml", "<Решение ИдИсхДокум=\"" + g.GUID + "\" Решение=\"2\" ДатаРеш=\"2026-03-05\"/>",
+                    "EDBG_3.xml", "<Решение ИдИсхДокум=\"нет-такой\" Решение=\"2\" ДатаРеш=\"2026-03-05\"/>", "EDBG_4.xml", "<Решение ИдИсхДокум=\"" + g.GUID + "\" Решение=\"2\"/>");
+                e.performAction("MAIL");
+                string date = DateTime.Now.ToString("yyyyMMdd");
+                Assert.Equal(new[] { date + "_001", date + "_002", "ARHBG_1481_" + date + "_001.arj", "ARHBG_1481_" + date + "_002.arj" },
+                    Directory.GetFileSystemEntries(Path.Combine(x, "Out")).Select(Path.GetFileName).OrderBy(n => n, StringComparer.Ordinal));
+                Assert.True(File.Exists(Path.Combine(x, "Out", date + "_002", g.filename)));
+                var codes = AGenericDBRecord.getAll<CourierDocument>("DOC_FILENAME LIKE 'KEDBG%'").ToDictionary(d => d.filename,
+                    d => XmlUtil.loadFromBytes(d.getFile()).DocumentElement.SelectSingleNode("ERRORS_ED/ERR_REC/KOD_ERR").InnerText);
+                Assert.Equal(new[] { "02", "99", "01" }, new[] { "KEDBG_2.xml", "KEDBG_3.xml", "KEDBG_4.xml" }.Select(f => codes[f]));
+            });
+            Directory.Delete(x, true);
         }
     }
 }

@@ -105,7 +105,7 @@ namespace CourierPluginBank.actions
 								"\r\nЭто может быть связано как с некорректностью самого архива, так и с другими проблемами. Сформировать сообщение об ошибке в адрес ФТС?\r\nПри положительном ответе, будет сформировано сообщение об ошибке, а некорректный архив удален из входящих. При ответе 'Нет' - архив будет сохранен для повторных попыток обработки")) {
 
 								createErrorAnswer(rar.Name, (int)rar.Length, unarjExitCode);
-								File.Delete(rar.FullName); // delete after unzip from the local cat
+								File.Move(rar.FullName, Path.Combine(errorCat, rar.Name)); // out of the local cat, kept in Error
 								RennefenLogger.infoDevMode("Удален файл входящего архива " + rar.FullName);
 							}
 						}
