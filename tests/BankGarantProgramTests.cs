@@ -159,7 +159,7 @@ namespace Courier.NET.Tests
             string x = Path.Combine(Path.GetTempPath(), "fts" + Guid.NewGuid().ToString("N")), inDir = Path.Combine(x, "In");
             Directory.CreateDirectory(inDir);
             var fts = ExchangeBaseTests.makeCert("fts", x);
-            run("", "<FTSExchangeDir>" + x + "</FTSExchangeDir><NoSignCertFTS>true</NoSignCertFTS>", e =>
+            run("", "<FTSExchangeDir>" + x + "</FTSExchangeDir><NoSignCertFTS>1</NoSignCertFTS>", e =>
             {
                 CourierDocument g = readyToSend(e, fts);
                 string arjName = "ARHBG_1481_" + DateTime.Now.ToString("yyyyMMdd") + "_001.arj";
@@ -172,6 +172,7 @@ namespace Courier.NET.Tests
                 e.performAction("MAIL");
                 var list = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("arj", "l " + Path.Combine(x, "Out", arjName)) { UseShellExecute = false, RedirectStandardOutput = true });
                 Assert.Contains(g.filename, list.StandardOutput.ReadToEnd());
+                Assert.DoesNotContain(boxes, b => b.Contains("неверное число подписей")); // признак карточки "без подписи" (1) действует
                 g = AGenericDBRecord.getById<CourierDocument>(g.Id);
                 Assert.Equal("SENT", g.state);
                 string headers = g.getDocContentXML();
@@ -194,7 +195,7 @@ namespace Courier.NET.Tests
             string x = Path.Combine(Path.GetTempPath(), "fts" + Guid.NewGuid().ToString("N")), inDir = Path.Combine(x, "In");
             Directory.CreateDirectory(inDir);
             var fts = ExchangeBaseTests.makeCert("fts", x);
-            run("", "<FTSExchangeDir>" + x + "</FTSExchangeDir><NoSignCertFTS>true</NoSignCertFTS>", e =>
+            run("", "<FTSExchangeDir>" + x + "</FTSExchangeDir><NoSignCertFTS>1</NoSignCertFTS>", e =>
             {
                 CourierDocument g = readyToSend(e, fts);
                 e.performAction("MAIL");

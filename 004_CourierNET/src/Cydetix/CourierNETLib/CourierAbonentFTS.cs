@@ -24,7 +24,7 @@ namespace CourierNETLib.DB
 
         public override bool isSignCertUsed()
         {
-            return !getExtProperty("NoSignCertFTS").Equals("true", StringComparison.OrdinalIgnoreCase);
+            return !getExtProperty("NoSignCertFTS").Equals("true", StringComparison.OrdinalIgnoreCase) && getExtProperty("NoSignCertFTS") != "1"; // флажок карточки пишет 1
         }
 
         public override bool isCryptoCertUsed()
