@@ -158,7 +158,7 @@ namespace Courier.NET.Tests
         {
             string x = Path.Combine(Path.GetTempPath(), "fts" + Guid.NewGuid().ToString("N")), inDir = Path.Combine(x, "In");
             Directory.CreateDirectory(inDir);
-            var fts = ExchangeBaseTests.makeCert("fts", x);
+            var fts = ExchangeBaseTests.makeCert(x, "fts");
             run("", "<FTSExchangeDir>" + x + "</FTSExchangeDir><NoSignCertFTS>1</NoSignCertFTS>", e =>
             {
                 CourierDocument g = readyToSend(e, fts);
@@ -194,7 +194,7 @@ namespace Courier.NET.Tests
         {
             string x = Path.Combine(Path.GetTempPath(), "fts" + Guid.NewGuid().ToString("N")), inDir = Path.Combine(x, "In");
             Directory.CreateDirectory(inDir);
-            var fts = ExchangeBaseTests.makeCert("fts", x);
+            var fts = ExchangeBaseTests.makeCert(x, "fts");
             run("", "<FTSExchangeDir>" + x + "</FTSExchangeDir><NoSignCertFTS>1</NoSignCertFTS>", e =>
             {
                 CourierDocument g = readyToSend(e, fts);

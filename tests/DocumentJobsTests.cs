@@ -16,7 +16,7 @@ namespace Courier.NET.Tests
 {
     /// <summary>
     /// Работа с документами из главного окна (как в CourierStartTests: CourierNETMainForm → CourierGUI → CourierEngine
-    /// в каталоге программы). Учетная запись - НП без идентификатора абонента: лицензия для нее не нужна (isLicenseCheckNeeded).
+    /// в каталоге программы). Учетная запись - банк (ФТСКлиент) без идентификатора абонента: лицензия для нее не нужна (isLicenseCheckNeeded).
     /// Окна программы обрабатывает таймер: onForm решает, что с окном сделать; сообщения подтверждаются первой кнопкой.
     /// </summary>
     [Collection("MNSXMLChecker")]
@@ -37,7 +37,7 @@ namespace Courier.NET.Tests
             File.Delete(Path.Combine(dir, "courier6.sdf"));
             Environment.CurrentDirectory = dir;
             CourierSQLCEDBAdapter.createDatabase("Data Source=courier6.sdf");
-            sql("UPDATE ABONENTS SET ABN_CODE='7707083893', ABN_NAME='ООО Ромашка'");
+            sql("UPDATE ABONENTS SET ABN_CODE='7707083893', ABN_NAME='ООО Ромашка', ABN_TYPE='ФТСКлиент', ABN_CARD_ID='7707083893'");
             var seen = new HashSet<Form>();
             timer.Tick += (s, e) =>
             {
@@ -219,11 +219,11 @@ namespace Courier.NET.Tests
             Assert.Contains("БГ-17", html);
         }
 
-        // 8. Лицензия: зарегистрированному НП (с идентификатором абонента) создание и импорт без лицензии недоступны,
+        // 8. Лицензия: зарегистрированному банку (с идентификатором абонента) создание и импорт без лицензии недоступны,
         // сервер лицензий (заглушка) отказывает; Помощь - LICENSE сообщает об отсутствии лицензии.
-        // Страхователю вне корпоративного режима лицензия не нужна, НП без идентификатора - тоже (задания 1-7)
+        // Страхователю вне корпоративного режима лицензия не нужна, банку без идентификатора - тоже (задания 1-7)
         [Fact]
-        public void LicenceGateRefusesRegisteredTaxpayer()
+        public void LicenceGateRefusesRegisteredBank()
         {
             Assert.True(engine.checkCurrentLicense());
             engine.LocalOrganization.subjectIdentifier = "2AE-7707083893";
@@ -257,7 +257,8 @@ namespace Courier.NET.Tests
             CourierPluginsManager pm = engine.PluginsManager;
             Assert.IsType<CourierPluginBank.plugins.ImportFTSBGDocPlugin>(pm.getImportDocPlugin("ФТСБГ", "Гарантия", ""));
             Assert.IsType<DefaultImportDocPlugin>(pm.getImportDocPlugin("Письмо", "", ""));
-            Assert.IsType<DefaultCreateDocPlugin>(pm.getCreateDocPlugin("ФТСБГ", "Гарантия", ""));
+            Assert.IsType<CourierPluginBank.plugins.CreateFTSBGDocPlugin>(pm.getCreateDocPlugin("ФТСБГ", "Гарантия", ""));
+            Assert.IsType<DefaultCreateDocPlugin>(pm.getCreateDocPlugin("Письмо", "", ""));
             var doc = new CourierDocument(engine.getDBConnection(), engine) { docType = "ФТСБГ", Code = "Гарантия" };
             Assert.IsType<CourierPluginBank.plugins.CheckFTSBGDocPlugin>(pm.getCheckDocPlugin(doc));
             Assert.IsType<CourierPluginBank.plugins.ExchangeFTSBGDocPlugin>(pm.getExchangeDocPlugin(doc));
@@ -295,6 +296,7 @@ namespace Courier.NET.Tests
         X509Certificate2 storeCert(string cn)
         {
             X509Certificate2 cert = ExchangeBaseTests.makeCert(tmp, cn);
+            File.WriteAllBytes(Path.Combine(tmp, cn + ".pfx"), cert.Export(X509ContentType.Pfx, "1"));
             ExchangeBaseTests.run("certmgr", "-add -c -p 1 My " + Path.Combine(tmp, cn + ".pfx"));
             File.WriteAllBytes(Path.Combine(tmp, cn + ".cer"), cert.RawData);
             ExchangeBaseTests.run("certmgr", "-add -c Trust " + Path.Combine(tmp, cn + ".cer"));

@@ -369,7 +369,6 @@ namespace Courier.NET.Tests
         {
             CourierEngine e = start();
             Assert.False(e.performAction("AUTO_ACCESS_GROUPS")); // только в режиме групп на MS SQL
-            DBHelper.execute("INSERT INTO GROUPS (GRP_NAME, GRP_ABN_TYPE, GRP_ALLOWED_DOCTYPES) VALUES ('Общий доступ', 'НП', '')"); // GRP_ID 1 - еще не назначена
             DBHelper.execute("INSERT INTO GROUPS (GRP_NAME, GRP_ABN_TYPE, GRP_ALLOWED_DOCTYPES) VALUES ('Налоговые', 'НП', 'UT229')");
             DBHelper.execute("INSERT INTO GROUPS (GRP_NAME, GRP_ABN_TYPE, GRP_ALLOWED_DOCTYPES) VALUES ('Требования', 'НП', 'UT229 1110009')");
             DBHelper.execute("INSERT INTO DOC_TYPES (DT_TYPE, DT_CODE, DT_VERSION) VALUES ('UT229', '1110009', '5.03')");
@@ -385,7 +384,7 @@ namespace Courier.NET.Tests
             Func<string, string> group = f => DBHelper.executeScalar<string>("SELECT GRP_NAME FROM GROUPS, DOCS WHERE GRP_ID=DOC_GROUP_ID AND DOC_FILENAME=@param1", f);
             Assert.True("Требования" == group("a.xml"), string.Join("|", boxes)); // тип, код и версия > тип и код > тип
             Assert.Equal("Требования", group("b.xml")); // вся цепочка
-            Assert.Equal("Общий доступ", group("c.xml"));
+            Assert.Equal("Общая", group("c.xml")); // GRP_ID 1 новой БД - группа не подобрана
             Assert.Contains(boxes, b => b.Contains("Не удалось подобрать группу документам в количестве 1"));
         }
 

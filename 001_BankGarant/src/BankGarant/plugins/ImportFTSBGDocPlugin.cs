@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using CourierPluginBank.util;
 using CourierPluginStandard.standard_plugins;
+using Courier.NET.DB;
 using Courier.NET.engine;
 using com.rennefen.mns.formatchecker.intf;
 
@@ -21,6 +22,12 @@ namespace CourierPluginBank.plugins
             base.init();
             docType = "ФТСБГ";
             code = "Гарантия";
+        }
+
+        public override bool isAvailableForAbonent(CourierAbonent abn, out string errorMessage)
+        {
+            errorMessage = "";
+            return abn.type == CourierAbonent.ABN_TYPE_FTS_CLIENT;
         }
 
         public override string getFileDialogFilter()
