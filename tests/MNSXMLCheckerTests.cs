@@ -7,9 +7,16 @@ using Xunit;
 
 namespace Courier.NET.Tests
 {
-    /// <summary>Тесты меняют текущий каталог процесса: не параллельно с другими.</summary>
+    /// <summary>Тесты меняют текущий каталог процесса: не параллельно с другими.
+    /// Окно выбора файла Mono открывается на рабочем столе пользователя: без его каталога оно останавливается на сообщении.</summary>
     [CollectionDefinition("MNSXMLChecker", DisableParallelization = true)]
-    public class MNSXMLCheckerCollection { }
+    public class MNSXMLCheckerCollection : ICollectionFixture<MNSXMLCheckerCollection.Desktop>
+    {
+        public class Desktop
+        {
+            public Desktop() { Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.Desktop)); }
+        }
+    }
 
     /// <summary>Проверщик отчетов ФНС (006): запуск программы, XML- и текстовый формат, заголовки, правила.</summary>
     [Collection("MNSXMLChecker")]
