@@ -75,6 +75,9 @@ namespace Courier.NET
             deleteAbonentButton = button(panelSubAbn, "Удалить", 90, (s, e) => deleteSelected<CourierAbonent>(abonentsListView));
 
             certListView.Columns.Add("Владелец", 200); certListView.Columns.Add("Действует по", 100); certListView.Columns.Add("Отпечаток", 220);
+            certListView.Columns.Add("Полномочия", 120);
+            certListView.ContextMenuStrip = new ContextMenuStrip(); // полномочия сертификата - правой клавишей мыши
+            certListView.ContextMenuStrip.Opening += (s, e) => e.Cancel = !fillCertMenu(selected<CourierCert>(certListView));
             usersListView.Columns.Add("Логин", 120); usersListView.Columns.Add("ФИО", 250);
             abonentsListView.Columns.Add("Код", 120); abonentsListView.Columns.Add("Наименование", 300);
             certs.Controls.AddRange(new Control[] { certListView, panelCerts });
@@ -123,7 +126,8 @@ namespace Courier.NET
         {
             certListView.Items.Clear();
             foreach (CourierCert c in AGenericDBRecord.getAll<CourierCert>("CERT_USER_ID IN (SELECT USER_ID FROM USERS WHERE USER_ABN_ID=@param1)", null, Abonent.Id))
-                certListView.Items.Add(new ListViewItem(new[] { c.OwnerFIO, c.EndDate.HasValue ? c.EndDate.Value.ToString("dd.MM.yyyy") : "", c.Thumbprint }) { Tag = c });
+                certListView.Items.Add(new ListViewItem(new[] { c.OwnerFIO, c.EndDate.HasValue ? c.EndDate.Value.ToString("dd.MM.yyyy") : "", c.Thumbprint,
+                    Engine.SignRights.getSignRightsString(c.SignRights) + (c.IsForEncryption ? " шифр." : "") }) { Tag = c });
             usersListView.Items.Clear();
             foreach (CourierUser u in AGenericDBRecord.getAll<CourierUser>("USER_ABN_ID=@param1 AND USER_DELETED=0", null, Abonent.Id))
                 usersListView.Items.Add(new ListViewItem(new[] { u.login, u.name }) { Tag = u });
@@ -173,6 +177,24 @@ namespace Courier.NET
             XmlDocument x = new XmlDocument();
             x.LoadXml(String.IsNullOrEmpty(Abonent.extendedInfo) ? "<extInfo/>" : Abonent.extendedInfo);
             return x;
+        }
+
+        /// <summary>Меню сертификата: флаги полномочий подписи (SignRights.xml, подходящие типу абонента) и сертификат шифрования</summary>
+        private bool fillCertMenu(CourierCert cert)
+        {
+            ToolStripItemCollection items = certListView.ContextMenuStrip.Items;
+            items.Clear();
+            if (cert == null) return false;
+            Action<string, bool, Action> item = (text, on, toggle) =>
+                items.Add(new ToolStripMenuItem(text, null, (s, e) => { toggle(); cert.update(); loadLists(); }) { Checked = on });
+            foreach (CourierSignRight r in Engine.SignRights.SignRights)
+                if (r.isSuitableForAbnType(Abonent.type))
+                {
+                    int flag = r.Flag;
+                    item(r.Description, (cert.SignRights & flag) != 0, () => cert.SignRights ^= flag);
+                }
+            item("Для шифрования", cert.IsForEncryption, () => cert.IsForEncryption = !cert.IsForEncryption);
+            return true;
         }
 
         private static T selected<T>(ListView list) where T : class

@@ -772,7 +772,7 @@ namespace Courier.NET.engine {
                {
                    if (gui.showWarningDlg("В настройках организации не указан ИНН, открыть настройки для ввода?", default(NeverAskAgainInfo?)))
                    {
-                       performAction("EDIT_ABONENT");
+                       editLocalOrganization();
                    }
                }
            }
