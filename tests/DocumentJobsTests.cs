@@ -204,6 +204,40 @@ namespace Courier.NET.Tests
             finally { unstore("CN=signer"); }
         }
 
+        // Вход в банк без ИНН открывает его карточку; полномочия сертификата задаются в ней правой клавишей мыши - им и подписывают
+        [Fact]
+        public void CardOpenedOnSwitchSetsCertificateRightsForSigning()
+        {
+            X509Certificate2 cert = storeCert("card");
+            try
+            {
+                sql("UPDATE ABONENTS SET ABN_CARD_ID=''");
+                onForm = f =>
+                {
+                    var card = f as EditAbonentForm;
+                    if (card == null) return false;
+                    card.AbnCardTextEdit.Text = "7707083893";
+                    card.addCertificate(new X509Certificate2(cert.RawData), false, 0, true);
+                    foreach (string right in new[] { "Руководитель", "Главный бухгалтер", "Ответственный исполнитель" })
+                    {
+                        card.certListView.Items[0].Selected = true;
+                        ContextMenuStrip menu = card.certListView.ContextMenuStrip;
+                        menu.Show(card.certListView, System.Drawing.Point.Empty);
+                        menu.Items.Cast<ToolStripItem>().First(i => i.Text == right).PerformClick();
+                        menu.Close();
+                    }
+                    return click(card, "OK");
+                };
+                string login = engine.User.login;
+                Assert.True(engine.switchUserAccount(ref login, engine.LocalOrganization.Id));
+                Assert.Equal("7707083893", engine.LocalOrganization.CardId);
+                Assert.Equal(7, engine.LocalOrganization.getCertificatesForSigning().Single().SignRights);
+                Assert.True(act("SIGN", import(garant())), string.Join("\n", boxes));
+                Assert.DoesNotContain(boxes, b => b.Contains("DOCMAIN"));
+            }
+            finally { unstore("CN=card"); }
+        }
+
         // 7. Экспорт (Сохранить как - окно сохранения файла) и просмотр через XSLT гарантии в HTML
         [Fact]
         public void ExportedFileEqualsDocumentAndViewIsHtml()
