@@ -20,6 +20,9 @@ namespace Courier.NET.GUI
             list.Columns.Add("Отпечаток", 200);
             list.Columns.Add("Результат", 260);
             Controls.Add(list);
+            Button close = new Button { Text = "Закрыть", Dock = DockStyle.Bottom, DialogResult = DialogResult.Cancel };
+            Controls.Add(close);
+            CancelButton = close;
         }
 
         public void ShowAndCheck(CourierDocument document)
