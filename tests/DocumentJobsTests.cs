@@ -232,7 +232,10 @@ namespace Courier.NET.Tests
                 Assert.True(engine.switchUserAccount(ref login, engine.LocalOrganization.Id));
                 Assert.Equal("7707083893", engine.LocalOrganization.CardId);
                 Assert.Equal(7, engine.LocalOrganization.getCertificatesForSigning().Single().SignRights);
-                Assert.True(act("SIGN", import(garant())), string.Join("\n", boxes));
+                CourierDocument d = import(garant());
+                CourierGUI.Instance.selectFolder("DRAFTS");
+                Assert.True(act("SIGN", d), string.Join("\n", boxes));
+                Assert.Empty(form.getDocList().Items); // список черновиков обновлен: подписанный из него ушел
                 Assert.DoesNotContain(boxes, b => b.Contains("DOCMAIN"));
             }
             finally { unstore("CN=card"); }

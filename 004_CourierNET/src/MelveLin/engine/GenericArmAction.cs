@@ -104,6 +104,8 @@ namespace MelveLin.engine
                 if (docs != null)
                     foreach (IGenericArmDocument doc in docs)
                         res &= executeDocAction(doc, parameter, docs.Count);
+                GenericArmGUI gui = GenericArmGUI.getInstance();
+                if (docs != null && docs.Count > 0 && gui?.currentFolder != null) gui.selectFolder(gui.currentFolder.name); // список - с новыми состояниями
                 return res;
             }
             finally
