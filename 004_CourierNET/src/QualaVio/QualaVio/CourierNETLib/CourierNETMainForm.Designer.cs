@@ -1101,6 +1101,8 @@ namespace Courier.NET
             this.ResizeEnd += new System.EventHandler(this.Form1_ResizeEnd);
             this.Shown += new System.EventHandler(this.Form1_Shown);
             this.AbnFNSMenuItem.Click += new System.EventHandler(this.AbnFNSMenuItem_Click);
+            foreach (System.Windows.Forms.ToolStripMenuItem abnItem in new[] { this.AbnPFRMenuItem, this.AbnRosstatMenuItem, this.AbnFSSMenuItem, this.AbnSverkaMenuItem, this.AbnAlcoMenuItem, this.AbnFTSMenuItem, this.AbnCZNClientMenuItem, this.AbnCZNMenuItem })
+                abnItem.Click += new System.EventHandler(this.AbnFNSMenuItem_Click); // один обработчик переключения на все типы учетных записей
             this.AddCommentBtn.Click += new System.EventHandler(this.AddCommentBtn_Click_1);
             this.AdvActionsBtn.Click += new System.EventHandler(this.AdvActionsBtn_Click);
             this.AutoCheck1Item.Click += new System.EventHandler(this.AutoCheck1Item_Click);
