@@ -32,9 +32,7 @@ namespace Courier.NET.Tests
             var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
             System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("ru-RU"); // даты полей формы - в русской локали пользователя
             string settingsFile = Path.Combine(dir, "config", "settings.xml"), settings = File.ReadAllText(settingsFile);
-            File.Delete(Path.Combine(dir, "courier6.sdf"));
-            Environment.CurrentDirectory = dir;
-            CourierSQLCEDBAdapter.createDatabase("Data Source=courier6.sdf");
+            CourierStartTests.NewDatabase(dir);
             using (var c = new System.Data.SqlServerCe.SqlCeConnection("Data Source=courier6.sdf"))
             {
                 c.Open();
@@ -51,7 +49,7 @@ namespace Courier.NET.Tests
             {
                 foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
                 {
-                    boxes.Add((string)f.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(f));
+                    boxes.Add(CourierRun.BoxText(f));
                     var buttons = f.Controls.OfType<Button>().OrderBy(b => (b.DialogResult == DialogResult.OK || b.DialogResult == DialogResult.Yes) == answerYes ? 0 : 1);
                     buttons.First().PerformClick();
                 }

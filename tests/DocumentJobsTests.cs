@@ -34,10 +34,8 @@ namespace Courier.NET.Tests
         {
             Directory.CreateDirectory(tmp);
             settings = File.ReadAllText(Path.Combine(dir, "config", "settings.xml"));
-            File.Delete(Path.Combine(dir, "courier6.sdf"));
-            Environment.CurrentDirectory = dir;
-            CourierSQLCEDBAdapter.createDatabase("Data Source=courier6.sdf");
-            sql("UPDATE ABONENTS SET ABN_CODE='7707083893', ABN_NAME='ООО Ромашка', ABN_TYPE='ФТСКлиент', ABN_CARD_ID='7707083893'");
+            CourierStartTests.NewDatabase(dir);
+            sql("UPDATE ABONENTS SET ABN_TYPE='ФТСКлиент', ABN_CARD_ID='7707083893'");
             var seen = new HashSet<Form>();
             timer.Tick += (s, e) =>
             {

@@ -110,19 +110,12 @@ namespace Courier.NET.Tests
             if (!File.Exists(SettingsFile + ".orig")) // копия остается и после прерванного теста
                 File.Copy(SettingsFile, SettingsFile + ".orig");
             File.WriteAllText(SettingsFile, File.ReadAllText(SettingsFile + ".orig").Replace("MultiUser=\"false\"", dbSettings ?? "MultiUser=\"false\""));
-            File.Delete(Path.Combine(Dir, "courier6.sdf"));
-            Environment.CurrentDirectory = Dir;
-            CourierSQLCEDBAdapter.createDatabase("Data Source=courier6.sdf");
-            using (var c = new System.Data.SqlServerCe.SqlCeConnection("Data Source=courier6.sdf"))
-            {
-                c.Open();
-                new System.Data.SqlServerCe.SqlCeCommand("UPDATE ABONENTS SET ABN_CODE='7707083893', ABN_NAME='ООО Ромашка'", c).ExecuteNonQuery();
-            }
+            CourierStartTests.NewDatabase(Dir);
             timer.Tick += (s, e) =>
             {
                 foreach (var f in Application.OpenForms.Cast<System.Windows.Forms.Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
                 {
-                    Boxes.Add(f.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(f) as string);
+                    Boxes.Add(BoxText(f));
                     if (Yes) f.Controls.OfType<Button>().First().PerformClick(); else f.Close();
                 }
             };
@@ -132,6 +125,12 @@ namespace Courier.NET.Tests
         }
 
         public CourierEngine Engine { get { return CourierEngine.Instance; } }
+
+        /// <summary>Текст окна сообщения программы (MessageBoxForm Mono)</summary>
+        public static string BoxText(System.Windows.Forms.Form box)
+        {
+            return box.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(box) as string;
+        }
 
         /// <summary>(новый) запуск программы в том же каталоге</summary>
         public void start()

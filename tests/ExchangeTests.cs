@@ -44,7 +44,7 @@ namespace Courier.NET.Tests
             {
                 foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
                 {
-                    boxes.Add(f.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(f) as string);
+                    boxes.Add(CourierRun.BoxText(f));
                     f.Close();
                 }
             };

@@ -40,7 +40,7 @@ namespace Courier.NET.Tests
             {
                 foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
                 {
-                    Boxes.Add((string)f.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(f));
+                    Boxes.Add(CourierRun.BoxText(f));
                     f.Controls.OfType<Button>().OrderBy(b => b.Left).First().PerformClick();
                 }
             };

@@ -49,7 +49,7 @@ namespace Courier.NET.Tests
                     Action<Form> answer;
                     if (f.GetType().Name == "MessageBoxForm")
                     {
-                        boxes.Add((string)f.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(f));
+                        boxes.Add(CourierRun.BoxText(f));
                         f.Close();
                     }
                     else if (f.Visible && f.IsHandleCreated && !shown.Add(f) && answers.TryGetValue(f.GetType().Name, out answer))

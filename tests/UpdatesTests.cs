@@ -48,7 +48,7 @@ namespace Courier.NET.Tests
                 }
                 foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
                 {
-                    boxes.Add(f.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(f) as string);
+                    boxes.Add(CourierRun.BoxText(f));
                     Button ok = f.Controls.OfType<Button>().OrderBy(b => b.Left).FirstOrDefault(); // "OK" или "Да"
                     if (answerYes && ok != null) ok.PerformClick(); else f.Close();
                 }
