@@ -114,10 +114,11 @@ namespace Courier.NET.Tests
             return cms.Encode();
         }
 
-        internal static X509Certificate2 makeCert(string dir, string cn)
+        /// <summary>сертификат с закрытым ключом; keyFile - готовый ключ вместо нового</summary>
+        internal static X509Certificate2 makeCert(string dir, string cn, string keyFile = null)
         {
-            string f = Path.Combine(dir, Guid.NewGuid().ToString("N")), key = f + ".key", pem = f + ".pem", pfx = f + ".pfx";
-            openssl("req -x509 -newkey rsa:2048 -nodes -days 2 -utf8 -subj \"/CN=" + cn + "\" -keyout " + key + " -out " + pem);
+            string f = Path.Combine(dir, Guid.NewGuid().ToString("N")), key = keyFile ?? f + ".key", pem = f + ".pem", pfx = f + ".pfx";
+            openssl("req -x509 " + (keyFile == null ? "-newkey rsa:2048 -nodes -keyout " : "-key ") + key + " -days 2 -utf8 -subj \"/CN=" + cn + "\" -out " + pem);
             openssl("pkcs12 -export -inkey " + key + " -in " + pem + " -out " + pfx + " -passout pass:1 -keypbe PBE-SHA1-3DES -certpbe PBE-SHA1-3DES -macalg sha1");
             return new X509Certificate2(pfx, "1", X509KeyStorageFlags.Exportable);
         }

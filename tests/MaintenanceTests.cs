@@ -257,9 +257,9 @@ namespace Courier.NET.Tests
             return file;
         }
 
-        X509Certificate2 cert(string cn)
+        X509Certificate2 cert(string cn, string keyFile = null)
         {
-            X509Certificate2 c = ExchangeBaseTests.makeCert(tmp, cn);
+            X509Certificate2 c = ExchangeBaseTests.makeCert(tmp, cn, keyFile);
             installed.Add(c);
             return c;
         }
@@ -322,7 +322,8 @@ namespace Courier.NET.Tests
                 soed.Start(0, 0);
                 CourierEngine e = start();
                 e.setSetting("MailServer", "SOEDHTTPPortalURL", "http://127.0.0.1:" + soed.HttpPort);
-                X509Certificate2 c = cert("Иванов Иван Иванович");
+                // ключ, закрытая экспонента которого начинается с нулевого байта: его тоже находит getCertFromStore
+                X509Certificate2 c = cert("Иванов Иван Иванович", Path.Combine(Path.GetDirectoryName(typeof(MaintenanceTests).Assembly.Location), "zero-d.key"));
                 key = new System.Security.Cryptography.RSACryptoServiceProvider(new System.Security.Cryptography.CspParameters { KeyContainerName = Guid.NewGuid().ToString() });
                 key.ImportParameters(((System.Security.Cryptography.RSA)c.PrivateKey).ExportParameters(true));
                 key.PersistKeyInCsp = true; // ключ - в ключевые пары Mono, где его находит CryptUtils

@@ -194,13 +194,13 @@ namespace Courier.NET.Tests
             string key = Path.Combine(tmp, "old.key"), pem = Path.Combine(tmp, "old.pem"), pfx = Path.Combine(tmp, "old.pfx");
             run("openssl", "req -x509 -newkey rsa:2048 -nodes -days 30 -utf8 -subj \"/CN=Иванов Иван Иванович/1.2.643.3.131.1.1=007707083893/1.2.643.100.3=11223344595\" -keyout " + key + " -out " + pem, tmp);
             run("openssl", "pkcs12 -export -inkey " + key + " -in " + pem + " -out " + pfx + " -passout pass:1 -keypbe PBE-SHA1-3DES -certpbe PBE-SHA1-3DES -macalg sha1", tmp);
-            string xdg = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME"), util = Path.Combine(Application.StartupPath, CertRequestForm.UTILNAME);
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", tmp);
-            File.WriteAllText(util, "#!/bin/sh\nexec mono \"" + Path.Combine(dir, CertRequestForm.UTILNAME) + "\" \"$@\"\n"); // утилита рядом с процессом
+            string util = Path.Combine(Application.StartupPath, CertRequestForm.UTILNAME);
+            // хранилище теста - только утилите: Mono запоминает пути хранилищ процесса при первом обращении
+            File.WriteAllText(util, "#!/bin/sh\nexec env XDG_CONFIG_HOME=\"" + tmp + "\" mono \"" + Path.Combine(dir, CertRequestForm.UTILNAME) + "\" \"$@\"\n"); // утилита рядом с процессом
             run("chmod", "+x " + util, tmp);
             try
             {
-                if (inStore) run("certmgr", "-add -c -p 1 My " + pfx, tmp);
+                if (inStore) run("env", "XDG_CONFIG_HOME=" + tmp + " certmgr -add -c -p 1 My " + pfx, tmp);
                 var x509 = new X509Certificate2(pfx, "1");
                 CertRequestForm.CertRequestDir = Path.Combine(tmp, CertRequestForm.CERT_REQ_SUBDIR);
                 Courier.NET.Services.CertRequestStore.settingsFileName = Path.Combine(CertRequestForm.CertRequestDir, "cerStorage.xml");
@@ -244,7 +244,6 @@ namespace Courier.NET.Tests
             }
             finally
             {
-                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", xdg);
                 File.Delete(util);
             }
         }

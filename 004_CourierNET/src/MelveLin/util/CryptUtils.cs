@@ -88,7 +88,7 @@ namespace MelveLin.util
                         continue;
                     RSACryptoServiceProvider key = new RSACryptoServiceProvider();
                     key.FromXmlString(keyValue.OuterXml);
-                    X509Certificate2 withKey = cert.CopyWithPrivateKey(key);
+                    X509Certificate2 withKey = cert.CopyWithPrivateKey(new MinimalRSAParameters(key.ExportParameters(true)));
                     if (withKey.HasPrivateKey)
                         return withKey;
                     RennefenLogger.warn("Ключ сертификата " + cert.Thumbprint + " не удалось присоединить к сертификату");
@@ -99,6 +99,44 @@ namespace MelveLin.util
                 }
             }
             return cert;
+        }
+
+        /// <summary>
+        /// ключ для CopyWithPrivateKey: Mono передает его BoringSSL в PKCS#8, а тот не принимает целое с ведущим нулевым байтом,
+        /// какие дает ExportParameters (D, DP, DQ, InverseQ дополнены до полной длины)
+        /// </summary>
+        class MinimalRSAParameters : RSA
+        {
+            readonly RSAParameters p;
+
+            public MinimalRSAParameters(RSAParameters p)
+            {
+                this.p = p;
+                KeySizeValue = p.Modulus.Length * 8;
+            }
+
+            static byte[] trim(byte[] b)
+            {
+                int i = 0;
+                while (i < b.Length - 1 && b[i] == 0) i++;
+                return b.Skip(i).ToArray();
+            }
+
+            public override RSAParameters ExportParameters(bool includePrivateParameters)
+            {
+                RSAParameters r = new RSAParameters { Modulus = p.Modulus, Exponent = p.Exponent };
+                if (includePrivateParameters)
+                {
+                    r.D = trim(p.D); r.P = trim(p.P); r.Q = trim(p.Q);
+                    r.DP = trim(p.DP); r.DQ = trim(p.DQ); r.InverseQ = trim(p.InverseQ);
+                }
+                return r;
+            }
+
+            public override void ImportParameters(RSAParameters parameters)
+            {
+                throw new NotSupportedException();
+            }
         }
 
         public static void addCertToX509Store(X509Certificate2 cert, StoreName storeName, StoreLocation location)
