@@ -289,6 +289,12 @@ namespace Courier.NET.Tests
             Assert.Equal("Администратор", admin.name);
             Assert.Equal("Петров Петр Петрович", admin.getAbonent().getActiveCertificates().Single().OwnerFIO);
             Assert.Contains(boxes, b => b.Contains("создано новых: 1"));
+
+            // переключатель учетных записей главного окна: пункт СФР переводит в новую учетную запись
+            Courier.NET.GUI.CourierGUIControls.showSwitchAbnMenu();
+            main.SwitchAbnMenu.Close();
+            main.AbnPFRMenuItem.PerformClick();
+            Assert.Equal(abn.Id, CourierEngine.Instance.LocalOrganization.Id);
         }
 
         [Fact]
