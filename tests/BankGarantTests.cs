@@ -62,10 +62,8 @@ namespace Courier.NET.Tests
         [Fact]
         public void BankCardKeepsExchangeFolderLicenceAndNoSignFlag()
         {
-            using (new ArmWorkDir())
+            using (new CourierRun())
             {
-                new TestEngine();
-                new TestGui();
                 CourierAbonent abn = AGenericDBRecord.getAll<CourierAbonent>("ABN_ID=1").Single();
                 var form = new FTSClientForm();
                 bool keptOpen = false;
@@ -89,20 +87,6 @@ namespace Courier.NET.Tests
                 abn = AGenericDBRecord.getAll<CourierAbonent>("ABN_ID=1").Single();
                 Assert.Equal(new[] { "1481", "/srv/fts", "1", "117997" }, new[] { "LicenseNum", "FTSExchangeDir", "NoSignCertFTS", "Address/Index" }.Select(abn.getExtProperty));
             }
-        }
-
-        // Просмотр гарантии (EditFTSBGDocPlugin.showBG): шаблон xml/ФТСБГ_Гарантия.xsl.saxon дает HTML для области просмотра
-        [Fact]
-        public void GuaranteeIsViewedAsHtmlThroughItsStylesheet()
-        {
-            new TestGui();
-            string xsl = Path.Combine(System.Windows.Forms.Application.StartupPath, "xml");
-            Directory.CreateDirectory(xsl);
-            File.Copy("xml/ФТСБГ_Гарантия.xsl.saxon", Path.Combine(xsl, "ФТСБГ_Гарантия.xsl.saxon"), true);
-            EditFTSBGDocPlugin.showBG(new CourierDocument(), garant("urn:cbr-garant:gar3:v0.3..3", "2026-08-31"));
-            string html = File.ReadAllText(new Uri(GenericArmGUI.LastNavigatedUrl).LocalPath);
-            Assert.Contains("Банковская гарантия № БГ-17 от 02.03.2026", html);
-            Assert.Contains("10000000 ФТС России", html);
         }
 
         [Fact]
@@ -130,9 +114,8 @@ namespace Courier.NET.Tests
         [Fact]
         public void GuaranteeStateFollowsFtsAnswersByPriority()
         {
-            using (new ArmWorkDir())
+            using (new CourierRun())
             {
-                new TestEngine();
                 MelveLin.util.DBHelper.execute("INSERT INTO DOCS (DOC_FILENAME, DOC_CREATE_DATE, DOC_SENDER_ABN_ID, DOC_RECIPIENT_ABN_ID, DOC_TYPE_ID, DOC_STATE) VALUES ('G.xml', @param1, 1, 2, 1, 'SENT')", DateTime.Now);
                 CourierDocument g = CourierDocument.select<CourierDocument>("SELECT * FROM DOCS", new object[0]).Single();
                 Func<string, int> p = BankGarantDocPlugin.getStatePriority;

@@ -159,6 +159,27 @@ namespace Courier.NET.Tests
             }
         }
 
+        // Файл SQL CE 3.5 программа при запуске обновляет до 4.0 (с копией до обновления) и работает на нем дальше
+        [Fact]
+        public void AnEarlierVersionFileIsUpgradedOnStart()
+        {
+            using (var run = new CourierRun())
+            {
+                newDoc("a.txt");
+                run.Form.Dispose();
+                run.Engine.closeDBConnection();
+                byte[] b = File.ReadAllBytes("courier6.sdf");
+                BitConverter.GetBytes(0x00357B9D).CopyTo(b, 16); // версия SQL CE 3.5, как ее читает SQLCEDBUtils.DetermineVersion
+                File.WriteAllBytes("courier6.sdf", b);
+                string backup = Path.Combine(System.Windows.Forms.Application.StartupPath, "backup");
+                string[] before = Directory.Exists(backup) ? Directory.GetFiles(backup, "UpgradeFrom35_*") : new string[0];
+                run.start();
+                Assert.Contains(run.Boxes, m => m.StartsWith("Сейчас будет произведено обновление БД courier6.sdf до версии SQLCE 4.0"));
+                Assert.Equal(1, DBHelper.executeScalar<int>("SELECT COUNT(*) FROM DOCS WHERE DOC_FILENAME='a.txt'"));
+                File.Delete(Directory.GetFiles(backup, "UpgradeFrom35_*").Except(before).Single());
+            }
+        }
+
         [Fact]
         public void UpdateWritesOnlyTheFieldsChangedSinceReading()
         {

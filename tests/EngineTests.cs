@@ -15,81 +15,6 @@ using Xunit;
 namespace Courier.NET.Tests
 {
     /// <summary>
-    /// Рабочий каталог программы во временной папке: config/ и courier6.sql из 004_CourierNET/app, свежая БД.
-    /// TestEngine собирает движок из частей GenericArmEngine, как конструктор CourierEngine (для тестов, еще не перешедших на CourierRun).
-    /// </summary>
-    public class ArmWorkDir : IDisposable
-    {
-        readonly string cwd = Environment.CurrentDirectory;
-        public readonly string Dir = Path.Combine(Path.GetTempPath(), "arm" + Guid.NewGuid().ToString("N"));
-
-        public ArmWorkDir()
-        {
-            string d = AppDomain.CurrentDomain.BaseDirectory;
-            while (!Directory.Exists(Path.Combine(d, "004_CourierNET"))) d = Path.GetDirectoryName(d);
-            string app = Path.Combine(d, "004_CourierNET", "app");
-            Directory.CreateDirectory(Path.Combine(Dir, "config"));
-            foreach (string f in Directory.GetFiles(Path.Combine(app, "config")))
-                File.Copy(f, Path.Combine(Dir, "config", Path.GetFileName(f)));
-            File.Copy(Path.Combine(app, "courier6.sql"), Path.Combine(Dir, "courier6.sql"));
-            Environment.CurrentDirectory = Dir;
-        }
-
-        public void Dispose()
-        {
-            GenericArmEngine.Instance?.closeDBConnection();
-            Environment.CurrentDirectory = cwd;
-            Directory.Delete(Dir, true);
-        }
-    }
-
-    public class TestEngine : GenericArmEngine
-    {
-        public TestEngine()
-        {
-            Instance = this;
-            loadSettingsFile();
-            XmlNode db = settings.SelectSingleNode("/Settings/DataBase");
-            dbProv = XmlUtil.getAttrValue(db, "DBProvider");
-            connectionString = XmlUtil.getAttrValue(db, "ConnectionString");
-            if (!File.Exists("courier6.sdf")) CourierSQLCEDBAdapter.createDatabase(connectionString);
-            string login = "sa", pwd = null;
-            authorizeUser(ref login, ref pwd, false);
-            DBHelper.DBEngine = this;
-            AGenericDBRecord.DBEngine = this;
-            pluginsManager = new GenericPluginsManager { Engine = this };
-            pluginsManager.loadPlugins();
-            actionList = new GenericArmActions { engine = this };
-            actionList.loadActionsList("./config/actions.xml");
-            listViews = new Views(this);
-            listViews.loadFromXML("./config/ListViews.xml");
-            folders = new GenericArmFolders(this);
-            folders.loadFromXML("./config/folders.xml");
-        }
-
-        public void grant(params string[] actions) { calcState = actions.ToDictionary(a => a); }
-        Dictionary<string, string> calcState;
-        public override void calcActionState(GenericArmAction action, List<IGenericArmDocument> docs) { calcActionState(action, calcState, docs); }
-
-        class Views : GenericArmDocListViews
-        {
-            readonly GenericArmEngine e;
-            public Views(GenericArmEngine e) { this.e = e; }
-            protected override GenericArmDocListView createDocListView() { return new View { listViews = this, e = e }; }
-            public override string saveState(string s) { return s; }
-            public override void loadState(string s) { }
-        }
-
-        [Serializable]
-        class View : GenericArmDocListView
-        {
-            [NonSerialized] public GenericArmEngine e;
-            public override IColumnPlugin getColumnFormatterPlugin(string p) { return e.pluginsManager.getColumnFormatterPlugin(p); }
-            public override List<CourierListRow> getDocuments(System.Data.Common.DbConnection c, string q, Dictionary<string, object> p) { return null; }
-        }
-    }
-
-    /// <summary>
     /// Программа, как ее запускает пользователь: главное окно создает CourierGUI, а тот - CourierEngine в каталоге
     /// Courier.NET.exe, на новой БД с заполненной учетной записью (как после мастера). settings.xml после теста восстанавливается.
     /// Окна сообщений запоминаются в Boxes и закрываются (Yes - нажатием первой кнопки: ОК/Да).
@@ -170,12 +95,6 @@ namespace Courier.NET.Tests
             }
             return res;
         }
-    }
-
-    public class TestGui : GenericArmGUI
-    {
-        public List<string> Warnings = new List<string>();
-        public override void showWarningMessage(string msg, Exception ex = null) { Warnings.Add(msg); }
     }
 
     /// <summary>CourierEngine, как его создает программа (CourierRun)</summary>

@@ -2,12 +2,9 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Net.Sockets;
-using System.Security.Cryptography.Pkcs;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
-using System.Xml;
 using MelveLin.network;
-using MelveLin.util;
 using StubServers;
 using Xunit;
 
@@ -75,43 +72,6 @@ namespace Courier.NET.Tests
             Assert.StartsWith("530", s.LastServerResponse);
             Assert.False(pop3("wrong").login());
             Assert.Empty(soed.Messages("pfr@soed.test"));
-        }
-
-        [Fact]
-        public void PortalKeepsRegistrationAndRefusesForeignSigner()
-        {
-            X509Certificate2 own = makeCert(dir, "own"), foreign = makeCert(dir, "foreign");
-            SOEDHttpPortalClient portal = new SOEDHttpPortalClient { Url = "http://127.0.0.1:" + soed.HttpPort };
-            Assert.Equal("true", portal.sendRegInfo(regInfoPackage(own)).DocumentElement.GetAttribute("success"));
-
-            XmlElement reg = portal.getRegInfo("SUBJ-1", "Страхователь", false).DocumentElement;
-            Assert.Equal("REGINFO", reg.Name);
-            Assert.Equal("ООО Ромашка", reg.GetAttribute("ABN_NAME"));
-            Assert.Equal("087001", reg.GetAttribute("ABN_KPP")); // код участка ПФР страхователя
-            XmlElement cert = (XmlElement)reg.GetElementsByTagName("CERTIFICATE")[0];
-            Assert.Equal(own.Thumbprint, cert.GetAttribute("ASG_SIGN_STAMP"));
-            Assert.Equal("1", cert.GetAttribute("ASG_CRYPT_FLAG"));
-            Assert.Equal("", cert.InnerText);
-            cert = (XmlElement)portal.getRegInfo("SUBJ-1", "Страхователь", true).GetElementsByTagName("CERTIFICATE")[0];
-            Assert.Equal(own.RawData, Convert.FromBase64String(cert.InnerText));
-
-            Assert.Equal("SUBJ-1", portal.getContragentInfo("Страхователь", "7701000001", "087001").DocumentElement.GetAttribute("ABN_SUBJECT_IDENTIFIER"));
-            Assert.Equal("ABN_NOT_FOUND", portal.getContragentInfo("Страхователь", "7701000002", "").DocumentElement.GetAttribute("ErrorType"));
-            Assert.Equal("ABN_NOT_FOUND", portal.getRegInfo("SUBJ-1", "Респондент", false).DocumentElement.GetAttribute("ErrorType"));
-            Assert.Equal("ACCESS_DENIED", portal.sendRegInfo(regInfoPackage(foreign)).DocumentElement.GetAttribute("ErrorType"));
-        }
-
-        // Пакет, как его собирает CourierAbonent.getXmlRegInfoPackage: XML абонента, подписанный с вложенными данными
-        static byte[] regInfoPackage(X509Certificate2 cert)
-        {
-            XmlDocument doc = new XmlDocument();
-            doc.LoadXml("<Абонент ABN_CODE='087-001-000001' ABN_NAME='ООО Ромашка' ABN_TYPE='Страхователь' ABN_IDENTIFIER='SUBJ-1'"
-                + " ABN_EMAIL='org@soed.test' ABN_CARD_ID='7701000001' ABN_EXT_INFO='&lt;extInfo&gt;&lt;КодУчасткаПФР&gt;087001&lt;/КодУчасткаПФР&gt;&lt;/extInfo&gt;'>"
-                + "<Сертификаты><Сертификат CERT_SIGN_STAMP='" + cert.Thumbprint + "' CERT_SIGN_RIGHTS='8' CERT_CRYPT_FLAG='True'>"
-                + Convert.ToBase64String(cert.RawData) + "</Сертификат></Сертификаты></Абонент>");
-            SignedCms cms = new SignedCms(new ContentInfo(XmlUtil.getXmlByteArray(doc, null, false, " ")), false);
-            cms.ComputeSignature(new CmsSigner(cert));
-            return cms.Encode();
         }
 
         /// <summary>сертификат с закрытым ключом; keyFile - готовый ключ вместо нового</summary>

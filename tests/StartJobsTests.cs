@@ -92,7 +92,7 @@ namespace Courier.NET.Tests
             return (T)parent.Controls.Find(name, true)[0];
         }
 
-        static void waitFor(Func<bool> done)
+        internal static void waitFor(Func<bool> done)
         {
             for (int i = 0; i < 100 && !done(); i++) { Application.DoEvents(); Thread.Sleep(50); }
         }
