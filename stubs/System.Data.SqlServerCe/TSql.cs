@@ -73,7 +73,10 @@ namespace System.Data.SqlServerCe
                     else if (s[end] == ')' && depth-- == 0 || s[end] == ';' && depth == 0)
                         break;
                 string n = m.Groups[2].Success ? m.Groups[2].Value : m.Groups[3].Value;
-                s = s.Substring(0, m.Index) + "SELECT" + m.Groups[1].Value + s.Substring(start, end - start) + " LIMIT " + n + s.Substring(end);
+                // скалярный подзапрос (SELECT TOP 1 столбец ...) сравнивается в SQL CE по правилу своего столбца, в SQLite - без него
+                Match before = Regex.Match(s.Substring(0, m.Index), @"(\w*)\s*\(\s*$");
+                bool scalar = n == "1" && end < s.Length && s[end] == ')' && before.Success && !Regex.IsMatch(before.Groups[1].Value, "^(FROM|JOIN|IN|EXISTS)$", RegexOptions.IgnoreCase);
+                s = s.Substring(0, m.Index) + "SELECT" + m.Groups[1].Value + s.Substring(start, end - start) + " LIMIT " + n + (scalar ? ") COLLATE NOCASE" + s.Substring(end + 1) : s.Substring(end));
             }
             res = Regex.Replace(s, "\u0001(\\d+)\u0002", m => literals[int.Parse(m.Groups[1].Value)]);
             lock (cache)

@@ -51,7 +51,7 @@ namespace CourierPluginBank.plugins
             string sql = engine.dbAdapter.joinDocHeadersToQuery(
                 "SELECT * FROM ${V_OUT_DOCS} WHERE DOC_SENDER_ABN_ID=@param1 AND DOC_STATE='SENT'", new[] { "ArjName" });
             sql = GenericArmFolders.resolveVariables(sql);
-            sql = String.Format("select * from ({0}) as TTTTTT WHERE UPPER([ArjName])=@param2", sql);
+            sql = String.Format("select * from ({0}) as TTTTTT WHERE [ArjName]=@param2", sql);
             RennefenLogger.infoDevMode(sql);
             List<CourierDocument> col = CourierDocument.select<CourierDocument>(sql,
                 new Object[] { engine.LocalOrganization.Id, arjName });
