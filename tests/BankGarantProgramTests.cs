@@ -20,7 +20,7 @@ namespace Courier.NET.Tests
     /// создание гарантии в FTSBGForm и файловый обмен с ФТС архивами ARJ. Окна сообщений записываются и закрываются
     /// (ответ "да"/OK, если answerYes) таймером.
     /// </summary>
-    [Collection("MNSXMLChecker")]
+    [Collection("Program")]
     public class BankGarantProgramTests
     {
         readonly List<string> boxes = new List<string>();
@@ -28,11 +28,9 @@ namespace Courier.NET.Tests
 
         void run(string regn, string extInfo, Action<CourierEngine> job)
         {
-            string dir = Path.GetDirectoryName(typeof(CourierEngine).Assembly.Location), cwd = Environment.CurrentDirectory;
             var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
             System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("ru-RU"); // даты полей формы - в русской локали пользователя
-            string settingsFile = Path.Combine(dir, "config", "settings.xml"), settings = File.ReadAllText(settingsFile);
-            CourierStartTests.NewDatabase(dir);
+            CourierStartTests.NewDatabase();
             using (var c = new System.Data.SqlServerCe.SqlCeConnection("Data Source=courier6.sdf"))
             {
                 c.Open();
@@ -40,10 +38,6 @@ namespace Courier.NET.Tests
                     "', ABN_EXT_INFO='<extInfo><OGRN>1027700132195</OGRN><CorrSchetNum>30101810400000000225</CorrSchetNum><LicenseNum>1481</LicenseNum><LicenseDate>11.08.2015</LicenseDate>" + extInfo + "</extInfo>'", c).ExecuteNonQuery();
                 new System.Data.SqlServerCe.SqlCeCommand("INSERT INTO ABONENTS (ABN_NAME, ABN_EMAIL, ABN_CODE, ABN_TYPE) VALUES ('ФТС России', '', '10000000', 'ФТС')", c).ExecuteNonQuery();
             }
-            // типы локальных организаций программа читает из каталога запуска процесса (здесь - тестового хоста)
-            Directory.CreateDirectory(Path.Combine(Application.StartupPath, "config"));
-            File.Copy(Path.Combine(dir, "config", "LocalAbnTypes.xml"), Path.Combine(Application.StartupPath, "config", "LocalAbnTypes.xml"), true);
-            typeof(CourierAbonent).GetField("LocalAbnTypes", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
             var timer = new Timer { Interval = 200 };
             timer.Tick += (s, e) =>
             {
@@ -63,9 +57,7 @@ namespace Courier.NET.Tests
             finally
             {
                 timer.Stop();
-                GenericArmEngine.Instance?.closeDBConnection();
-                File.WriteAllText(settingsFile, settings);
-                Environment.CurrentDirectory = cwd;
+                ProgramFolder.CloseProgram();
                 System.Threading.Thread.CurrentThread.CurrentCulture = culture;
             }
         }

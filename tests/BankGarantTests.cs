@@ -15,16 +15,14 @@ using Xunit;
 namespace Courier.NET.Tests
 {
     // Банковская гарантия (ФТСБГ): проверка файла BankGarantFileParser (XSD из XDesc и правило срока по акцизным маркам), просмотр через XSLT
-    [Collection("MNSXMLChecker")]
+    [Collection("Program")]
     public class BankGarantTests : IDisposable
     {
         readonly string cwd = Environment.CurrentDirectory;
 
         public BankGarantTests()
         {
-            var d = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-            while (!Directory.Exists(Path.Combine(d.FullName, "004_CourierNET", "app", "XDesc"))) d = d.Parent;
-            Environment.CurrentDirectory = Path.Combine(d.FullName, "004_CourierNET", "app");
+            Environment.CurrentDirectory = ProgramFolder.App;
         }
 
         public void Dispose() { Environment.CurrentDirectory = cwd; }

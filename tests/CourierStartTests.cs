@@ -16,15 +16,13 @@ namespace Courier.NET.Tests
     /// в каталоге Courier.NET.exe (каталог теста). БД - новая, с заполненной учетной записью (как после мастера учетной записи:
     /// его страница берется из каталога запуска процесса, а это каталог тестового хоста). Окна сообщений закрываются таймером.
     /// </summary>
-    [Collection("MNSXMLChecker")]
+    [Collection("Program")]
     public class CourierStartTests
     {
-        /// <summary>Новая БД courier6.sdf с заполненной учетной записью в каталоге dir, он же текущий</summary>
-        internal static void NewDatabase(string dir)
+        /// <summary>Новая БД courier6.sdf с заполненной учетной записью в каталоге программы, он же текущий</summary>
+        internal static void NewDatabase()
         {
-            File.Delete(Path.Combine(dir, "courier6.sdf"));
-            Environment.CurrentDirectory = dir;
-            CourierSQLCEDBAdapter.createDatabase("Data Source=courier6.sdf");
+            ProgramFolder.NewDatabase("courier6.sdf");
             using (var c = new System.Data.SqlServerCe.SqlCeConnection("Data Source=courier6.sdf"))
             {
                 c.Open();
@@ -35,9 +33,8 @@ namespace Courier.NET.Tests
         [Fact]
         public void StartOnANewDatabaseOpensTheMainWindowOfItsAccount()
         {
-            string dir = Path.GetDirectoryName(typeof(CourierEngine).Assembly.Location), cwd = Environment.CurrentDirectory;
-            string settingsFile = Path.Combine(dir, "config", "settings.xml"), settings = File.ReadAllText(settingsFile);
-            NewDatabase(dir);
+            string settingsFile = Path.Combine(ProgramFolder.Dir, "config", "settings.xml");
+            NewDatabase();
             var boxes = new List<string>();
             var timer = new Timer { Interval = 300 };
             timer.Tick += (s, e) =>
@@ -69,9 +66,7 @@ namespace Courier.NET.Tests
             finally
             {
                 timer.Stop();
-                GenericArmEngine.Instance?.closeDBConnection();
-                File.WriteAllText(settingsFile, settings);
-                Environment.CurrentDirectory = cwd;
+                ProgramFolder.CloseProgram();
             }
         }
     }

@@ -14,7 +14,7 @@ using Xunit;
 namespace Courier.NET.Tests
 {
     /// <summary>Записи БД программы (CourierAbonent, CourierUser, CourierDocument, хранилища файлов, SQLCEDBUtils) в запущенной программе</summary>
-    [Collection("MNSXMLChecker")] // меняет текущий каталог процесса
+    [Collection("Program")] // меняет текущий каталог процесса
     public class DataLayerTests
     {
         /// <summary>Новый исходящий документ текущей организации, как его создает программа</summary>

@@ -4,6 +4,7 @@ using Xunit;
 
 namespace Courier.NET.Tests
 {
+    [Collection("Program")]
     public class DocFormsTests
     {
         class MarkPage : CourierUserControl

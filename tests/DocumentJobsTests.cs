@@ -19,10 +19,9 @@ namespace Courier.NET.Tests
     /// в каталоге программы). Учетная запись - банк (ФТСКлиент) без идентификатора абонента: лицензия для нее не нужна (isLicenseCheckNeeded).
     /// Окна программы обрабатывает таймер: onForm решает, что с окном сделать; сообщения подтверждаются первой кнопкой.
     /// </summary>
-    [Collection("MNSXMLChecker")]
+    [Collection("Program")]
     public class DocumentJobsTests : IDisposable
     {
-        readonly string dir = Path.GetDirectoryName(typeof(CourierEngine).Assembly.Location), cwd = Environment.CurrentDirectory, settings;
         readonly List<string> boxes = new List<string>();
         readonly Timer timer = new Timer { Interval = 200 };
         readonly CourierNETMainForm form;
@@ -33,8 +32,7 @@ namespace Courier.NET.Tests
         public DocumentJobsTests()
         {
             Directory.CreateDirectory(tmp);
-            settings = File.ReadAllText(Path.Combine(dir, "config", "settings.xml"));
-            CourierStartTests.NewDatabase(dir);
+            CourierStartTests.NewDatabase();
             sql("UPDATE ABONENTS SET ABN_TYPE='ФТСКлиент', ABN_CARD_ID='7707083893'");
             var seen = new HashSet<Form>();
             timer.Tick += (s, e) =>
@@ -59,10 +57,7 @@ namespace Courier.NET.Tests
         public void Dispose()
         {
             timer.Stop();
-            form.Dispose();
-            GenericArmEngine.Instance?.closeDBConnection();
-            File.WriteAllText(Path.Combine(dir, "config", "settings.xml"), settings);
-            Environment.CurrentDirectory = cwd;
+            ProgramFolder.CloseProgram();
             Directory.Delete(tmp, true);
         }
 

@@ -22,20 +22,16 @@ namespace Courier.NET.Tests
     /// </summary>
     public class CourierRun : IDisposable
     {
-        public static readonly string Dir = Path.GetDirectoryName(typeof(CourierEngine).Assembly.Location);
-        public readonly string SettingsFile = Path.Combine(Dir, "config", "settings.xml");
+        readonly string settingsFile = Path.Combine(ProgramFolder.Dir, "config", "settings.xml");
         public readonly List<string> Boxes = new List<string>();
         public bool Yes;
         public CourierNETMainForm Form;
-        readonly string cwd = Environment.CurrentDirectory;
         readonly Timer timer = new Timer { Interval = 200 };
 
         public CourierRun(string dbSettings = null)
         {
-            if (!File.Exists(SettingsFile + ".orig")) // копия остается и после прерванного теста
-                File.Copy(SettingsFile, SettingsFile + ".orig");
-            File.WriteAllText(SettingsFile, File.ReadAllText(SettingsFile + ".orig").Replace("MultiUser=\"false\"", dbSettings ?? "MultiUser=\"false\""));
-            CourierStartTests.NewDatabase(Dir);
+            File.WriteAllText(settingsFile, File.ReadAllText(settingsFile).Replace("MultiUser=\"false\"", dbSettings ?? "MultiUser=\"false\""));
+            CourierStartTests.NewDatabase();
             timer.Tick += (s, e) =>
             {
                 foreach (var f in Application.OpenForms.Cast<System.Windows.Forms.Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
@@ -73,10 +69,7 @@ namespace Courier.NET.Tests
         public void Dispose()
         {
             timer.Stop();
-            stop();
-            File.Copy(SettingsFile + ".orig", SettingsFile, true);
-            File.Delete(SettingsFile + ".orig");
-            Environment.CurrentDirectory = cwd;
+            ProgramFolder.CloseProgram();
         }
     }
 
@@ -98,7 +91,7 @@ namespace Courier.NET.Tests
     }
 
     /// <summary>CourierEngine, как его создает программа (CourierRun)</summary>
-    [Collection("MNSXMLChecker")] // меняет текущий каталог процесса, как и тесты проверщика
+    [Collection("Program")] // меняет текущий каталог процесса, как и тесты проверщика
     public class EngineTests
     {
         [Fact]

@@ -10,6 +10,7 @@ using Xunit;
 
 namespace Courier.NET.Tests
 {
+    [Collection("Program")]
     public class ExchangeBaseTests : IDisposable
     {
         readonly string dir = Path.Combine(Path.GetTempPath(), "exchange-" + Guid.NewGuid().ToString("N"));

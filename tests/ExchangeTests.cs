@@ -20,12 +20,11 @@ namespace Courier.NET.Tests
     /// Обмен из главного окна: программа запускается, как в CourierStartTests (главное окно → CourierGUI → CourierEngine
     /// в каталоге Courier.NET.exe), настройки MailServer указывают на заглушку СОЭД; окна сообщений закрываются таймером.
     /// </summary>
-    [Collection("MNSXMLChecker")]
+    [Collection("Program")]
     public class ExchangeTests : IDisposable
     {
-        readonly string dir = Path.GetDirectoryName(typeof(CourierEngine).Assembly.Location), cwd = Environment.CurrentDirectory;
         readonly string mail = Path.Combine(Path.GetTempPath(), "soed-" + Guid.NewGuid().ToString("N"));
-        readonly string settingsFile, settings, mailCheckFile, mailCheck;
+        readonly string settingsFile = Path.Combine(ProgramFolder.Dir, "config", "settings.xml");
         readonly SoedServer soed;
         readonly List<string> boxes = new List<string>();
         readonly Timer timer = new Timer { Interval = 300 };
@@ -33,10 +32,6 @@ namespace Courier.NET.Tests
 
         public ExchangeTests()
         {
-            settingsFile = Path.Combine(dir, "config", "settings.xml");
-            settings = File.ReadAllText(settingsFile);
-            mailCheckFile = Path.Combine(dir, "config", "AutoMailCheck.xml");
-            mailCheck = File.ReadAllText(mailCheckFile);
             Directory.CreateDirectory(mail);
             soed = new SoedServer(mail);
             soed.Start(0, 0);
@@ -54,12 +49,7 @@ namespace Courier.NET.Tests
         public void Dispose()
         {
             timer.Stop();
-            if (form != null) form.Dispose();
-            GenericArmEngine.Instance?.closeDBConnection();
-            CourierGUI.isShuttingDown = false;
-            File.WriteAllText(settingsFile, settings);
-            File.WriteAllText(mailCheckFile, mailCheck); // программа переписывает его при закрытии
-            Environment.CurrentDirectory = cwd;
+            ProgramFolder.CloseProgram(); // и config/AutoMailCheck.xml, что программа переписывает при закрытии
             soed.Dispose();
             Directory.Delete(mail, true);
         }
@@ -67,8 +57,6 @@ namespace Courier.NET.Tests
         /// <summary>Программа на новой БД с учетной записью данного типа и ящиком СОЭД (email; пароль - в ABN_EXT_INFO)</summary>
         CourierEngine start(string type, string code, string email, string extInfo, string identifier = null, params string[] settingsXml)
         {
-            File.Delete(Path.Combine(dir, "courier6.sdf"));
-            Environment.CurrentDirectory = dir;
             XmlDocument s = new XmlDocument();
             s.Load(settingsFile);
             XmlElement ms = (XmlElement)s.SelectSingleNode("/Settings/MailServer");
@@ -82,7 +70,7 @@ namespace Courier.NET.Tests
                 s.DocumentElement.AppendChild(s.ImportNode(n.DocumentElement, true));
             }
             s.Save(settingsFile);
-            CourierSQLCEDBAdapter.createDatabase("Data Source=courier6.sdf");
+            ProgramFolder.NewDatabase("courier6.sdf");
             using (var c = new System.Data.SqlServerCe.SqlCeConnection("Data Source=courier6.sdf"))
             {
                 c.Open();
@@ -94,9 +82,6 @@ namespace Courier.NET.Tests
                 cmd.Parameters.AddWithValue("@x", "<extInfo>" + extInfo + "</extInfo>");
                 cmd.ExecuteNonQuery();
             }
-            // программа читает типы локальных организаций из каталога запуска (в тестах - каталог тестового хоста)
-            Directory.CreateDirectory(Path.Combine(Application.StartupPath, "config"));
-            File.Copy(Path.Combine(dir, "config", "LocalAbnTypes.xml"), Path.Combine(Application.StartupPath, "config", "LocalAbnTypes.xml"), true);
             form = new CourierNETMainForm();
             return CourierEngine.Instance;
         }
@@ -149,6 +134,7 @@ namespace Courier.NET.Tests
             form.Show();
             form.Close();
 
+            string mailCheckFile = Path.Combine(ProgramFolder.Dir, "config", "AutoMailCheck.xml");
             XmlDocument cfg = new XmlDocument();
             cfg.Load(mailCheckFile);
             Assert.Equal(new[] { "ООО Ромашка (НП)|" + soed.Pop3Port, "ООО Лютик (Страхователь)|" }, cfg.GetElementsByTagName("Account").Cast<XmlElement>().Select(a => a.GetAttribute("Name") + "|" + a.GetAttribute("Port")));

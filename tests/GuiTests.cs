@@ -9,7 +9,7 @@ using Xunit;
 namespace Courier.NET.Tests
 {
     /// <summary>Главное окно программы (CourierRun): дерево папок, панель инструментов и меню, панель предупреждений</summary>
-    [Collection("MNSXMLChecker")] // меняет текущий каталог процесса
+    [Collection("Program")] // меняет текущий каталог процесса
     public class GuiTests
     {
         static void addDoc(string file, string state, DateTime created, int sender)

@@ -7,19 +7,8 @@ using Xunit;
 
 namespace Courier.NET.Tests
 {
-    /// <summary>Тесты меняют текущий каталог процесса: не параллельно с другими.
-    /// Окно выбора файла Mono открывается на рабочем столе пользователя: без его каталога оно останавливается на сообщении.</summary>
-    [CollectionDefinition("MNSXMLChecker", DisableParallelization = true)]
-    public class MNSXMLCheckerCollection : ICollectionFixture<MNSXMLCheckerCollection.Desktop>
-    {
-        public class Desktop
-        {
-            public Desktop() { Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.Desktop)); }
-        }
-    }
-
     /// <summary>Проверщик отчетов ФНС (006): запуск программы, XML- и текстовый формат, заголовки, правила.</summary>
-    [Collection("MNSXMLChecker")]
+    [Collection("Program")]
     public class MNSXMLCheckerTests : IDisposable
     {
         static readonly Encoding Cp1251 = Encoding.GetEncoding(1251);
@@ -30,13 +19,10 @@ namespace Courier.NET.Tests
         public MNSXMLCheckerTests()
         {
             Directory.CreateDirectory(dir);
-            // программа читает XDesc из текущего каталога
-            var d = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-            while (!Directory.Exists(Path.Combine(d.FullName, "004_CourierNET", "app", "XDesc"))) d = d.Parent;
-            Environment.CurrentDirectory = Path.Combine(d.FullName, "004_CourierNET", "app");
+            Environment.CurrentDirectory = ProgramFolder.App; // программа читает XDesc из текущего каталога
         }
 
-        public void Dispose() { Environment.CurrentDirectory = cwd; }
+        public void Dispose() { Environment.CurrentDirectory = cwd; Directory.Delete(dir, true); }
 
         static string Report(string idFile, string inn = "7701234560", string kpp = "770101001", string ogrn = "1027700123450",
             string vidNal = "1", string sum = "2000", string enc = "windows-1251") =>

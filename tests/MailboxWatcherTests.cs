@@ -9,6 +9,7 @@ using Xunit;
 
 namespace Courier.NET.Tests
 {
+    [Collection("Program")] // пишет в каталог запуска процесса
     public class MailboxWatcherTests : IDisposable
     {
         readonly string dir = Path.Combine(Path.GetTempPath(), "watcher-" + Guid.NewGuid().ToString("N"));
@@ -22,7 +23,7 @@ namespace Courier.NET.Tests
             soed.Start(0, 0);
         }
 
-        public void Dispose() { soed.Dispose(); }
+        public void Dispose() { soed.Dispose(); Directory.Delete(dir, true); }
 
         void newMail() { File.WriteAllText(Path.Combine(dir, "user@soed.test", "1.eml"), "Subject: x\r\n\r\nhello\r\n"); }
 
@@ -119,7 +120,6 @@ namespace Courier.NET.Tests
         public void TrayMenuChecksStartsArmAndExits()
         {
             string startup = Application.StartupPath;
-            Directory.CreateDirectory(Path.Combine(startup, "config"));
             newMail();
             File.Copy(config(pop3()), Path.Combine(startup, "config", "AutoMailCheck.xml"), true);
             using (Form1 form = new Form1())

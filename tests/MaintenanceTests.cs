@@ -27,10 +27,9 @@ namespace Courier.NET.Tests
     /// запущенной как в CourierStartTests. Модальные окна отвечает таймер: окна сообщений - кнопкой answer (их текст
     /// копится в boxes), прочие окна - обработчиком onForm.
     /// </summary>
-    [Collection("MNSXMLChecker")]
+    [Collection("Program")]
     public class MaintenanceTests : IDisposable
     {
-        readonly string dir = Path.GetDirectoryName(typeof(CourierEngine).Assembly.Location), cwd = Environment.CurrentDirectory;
         readonly string tmp = Path.Combine(Path.GetTempPath(), "maint-" + Guid.NewGuid().ToString("N"));
         readonly string settingsFile, settings;
         readonly List<string> boxes = new List<string>();
@@ -45,9 +44,9 @@ namespace Courier.NET.Tests
         public MaintenanceTests()
         {
             Directory.CreateDirectory(tmp);
-            settingsFile = Path.Combine(dir, "config", "settings.xml");
+            settingsFile = Path.Combine(ProgramFolder.Dir, "config", "settings.xml");
             settings = File.ReadAllText(settingsFile);
-            Environment.CurrentDirectory = dir;
+            Environment.CurrentDirectory = ProgramFolder.Dir;
             timer.Tick += (s, e) =>
             {
                 foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Visible && !seen.Contains(f)).ToList())
@@ -68,14 +67,9 @@ namespace Courier.NET.Tests
         public void Dispose()
         {
             timer.Stop();
-            main?.Dispose();
-            Application.DoEvents(); // отложенные вызовы окна (выбор папки) - до закрытия соединения
-            GenericArmEngine.Instance?.closeDBConnection();
-            MelveLin.GUI.GenericArmGUI.ActionList = null; // список действий программы - не для тестов со своим движком
-            File.WriteAllText(settingsFile, settings);
-            if (SQLCEDBUtils.DbName != "courier6.sdf") File.Delete(SQLCEDBUtils.DbName);
+            ProgramFolder.CloseProgram();
+            if (SQLCEDBUtils.DbName != "courier6.sdf") File.Delete(Path.Combine(ProgramFolder.Dir, SQLCEDBUtils.DbName));
             SQLCEDBUtils.DbName = "courier6.sdf";
-            Environment.CurrentDirectory = cwd;
             X509Store my = new X509Store(StoreName.My, StoreLocation.CurrentUser);
             my.Open(OpenFlags.ReadWrite);
             foreach (X509Certificate2 c in installed) my.Remove(c);
@@ -93,18 +87,13 @@ namespace Courier.NET.Tests
                 // своя БД каждому тесту: соединение, оставленное открытым прежним запуском, держит рабочую копию своего файла
                 string db = "Data Source=" + (SQLCEDBUtils.DbName = "maint-" + Guid.NewGuid().ToString("N") + ".sdf");
                 File.WriteAllText(settingsFile, settings.Replace("Data Source=courier6.sdf", db));
-                CourierSQLCEDBAdapter.createDatabase(db);
+                ProgramFolder.NewDatabase(SQLCEDBUtils.DbName);
                 using (var c = new System.Data.SqlServerCe.SqlCeConnection(db))
                 {
                     c.Open();
                     new System.Data.SqlServerCe.SqlCeCommand("UPDATE ABONENTS SET ABN_CODE='7707083893', ABN_NAME='ООО Ромашка', ABN_IDENTIFIER='2AE-NP-1', ABN_EMAIL='org@soed.test'", c).ExecuteNonQuery();
                 }
             }
-            // страницы плагины берут из каталога запуска процесса (тестового хоста)
-            Directory.CreateDirectory(Path.Combine(Application.StartupPath, "tmp"));
-            Directory.CreateDirectory(Path.Combine(Application.StartupPath, "html"));
-            foreach (string f in Directory.GetFiles(Path.Combine(dir, "html")))
-                File.Copy(f, Path.Combine(Application.StartupPath, "html", Path.GetFileName(f)), true);
             main = new CourierNETMainForm();
             return CourierEngine.Instance;
         }

@@ -20,22 +20,11 @@ namespace Courier.NET.Tests
     {
         public readonly CourierNETMainForm Form;
         public readonly List<string> Boxes = new List<string>();
-        readonly string cwd = Environment.CurrentDirectory, settingsFile, settings;
         readonly Timer timer = new Timer { Interval = 300 };
 
         public MainWindow()
         {
-            string dir = Path.GetDirectoryName(typeof(CourierEngine).Assembly.Location);
-            settingsFile = Path.Combine(dir, "config", "settings.xml");
-            settings = File.ReadAllText(settingsFile);
-            Environment.CurrentDirectory = dir;
-            CourierStartTests.NewDatabase(Environment.CurrentDirectory);
-            // страницы плагины берут из каталога запуска процесса (Application.StartupPath), а это каталог тестового хоста
-            Directory.CreateDirectory(Path.Combine(Application.StartupPath, "html"));
-            foreach (string f in Directory.GetFiles(Path.Combine(dir, "html")))
-                File.Copy(f, Path.Combine(Application.StartupPath, "html", Path.GetFileName(f)), true);
-            Directory.CreateDirectory(Path.Combine(Application.StartupPath, "tmp"));
-            Directory.CreateDirectory(Path.Combine(Application.StartupPath, "logs"));
+            CourierStartTests.NewDatabase();
             timer.Tick += (s, e) =>
             {
                 foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
@@ -86,17 +75,13 @@ namespace Courier.NET.Tests
         public void Dispose()
         {
             timer.Stop();
-            Form.Dispose();
-            GenericArmEngine.Instance?.closeDBConnection();
-            GenericArmGUI.ActionList = null; // список действий окна - статический: следующим тестам - свой
-            File.WriteAllText(settingsFile, settings);
-            Environment.CurrentDirectory = cwd;
+            ProgramFolder.CloseProgram();
         }
     }
 
     /// <summary>Задания стандартных плагинов 003 из главного окна: действия по кодам config/actions.xml, как их вызывают меню,
     /// панель инструментов, контекстное меню списка и папки-страницы дерева.</summary>
-    [Collection("MNSXMLChecker")]
+    [Collection("Program")]
     public class PluginJobsTests : IClassFixture<MainWindow>
     {
         readonly MainWindow w;
@@ -143,7 +128,9 @@ namespace Courier.NET.Tests
         [Fact]
         public void SignaturesOfTheSelectedDocumentAreChecked()
         {
-            var cert = ExchangeBaseTests.makeCert(Path.GetTempPath(), "signer" + Guid.NewGuid().ToString("N"));
+            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "signer" + Guid.NewGuid().ToString("N"))).FullName;
+            var cert = ExchangeBaseTests.makeCert(dir, "signer");
+            Directory.Delete(dir, true);
             byte[] content = Encoding.UTF8.GetBytes("<Файл/>");
             int good = addDoc("signed.xml", DateTime.Now.AddDays(1)), bad = addDoc("changed.xml", DateTime.Now.AddDays(1));
             foreach (int id in new[] { good, bad })

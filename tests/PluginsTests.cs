@@ -11,7 +11,7 @@ using Xunit;
 namespace Courier.NET.Tests
 {
     /// <summary>Стандартные плагины 003: действия главного окна по их кодам, панель поиска папки.</summary>
-    [Collection("MNSXMLChecker")] // меняет текущий каталог процесса
+    [Collection("Program")] // меняет текущий каталог процесса
     public class PluginsTests
     {
         [Fact]

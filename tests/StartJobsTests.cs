@@ -25,10 +25,10 @@ namespace Courier.NET.Tests
     /// Работы запуска Courier.NET так, как их ведет пользователь: главное окно на новой БД в каталоге программы (каталог теста),
     /// модальные окна программы отвечаются таймером (окна сообщений закрываются, их текст запоминается).
     /// </summary>
-    [Collection("MNSXMLChecker")]
+    [Collection("Program")]
     public class StartJobsTests : IDisposable
     {
-        readonly string dir = Path.GetDirectoryName(typeof(CourierEngine).Assembly.Location), cwd = Environment.CurrentDirectory, settings,
+        readonly string dir = ProgramFolder.Dir, settings,
             db = "start" + Guid.NewGuid().ToString("N") + ".sdf";
         readonly List<string> boxes = new List<string>();
         readonly Dictionary<string, Action<Form>> answers = new Dictionary<string, Action<Form>>();
@@ -38,9 +38,8 @@ namespace Courier.NET.Tests
         public StartJobsTests()
         {
             settings = File.ReadAllText(Path.Combine(dir, "config", "settings.xml"));
-            Environment.CurrentDirectory = dir; // программа работает в своем каталоге, БД - своя у каждого теста
             File.WriteAllText(Path.Combine(dir, "config", "settings.xml"), settings.Replace("Data Source=courier6.sdf", "Data Source=" + db));
-            CourierSQLCEDBAdapter.createDatabase("Data Source=" + db);
+            ProgramFolder.NewDatabase(db); // программа работает в своем каталоге, БД - своя у каждого теста
             Settings.Default.UserDBLogin = "sa"; Settings.Default.lastAbnId = 0; Settings.Default.FormState = Settings.Default.ListViewsState = "";
             timer.Tick += (s, e) =>
             {
@@ -65,15 +64,9 @@ namespace Courier.NET.Tests
         public void Dispose()
         {
             timer.Stop();
-            // закрытое окно завершило бы процесс программы: его GUI не остается другим тестам
-            CourierGUI.isShuttingDown = false; GenericArmGUI.ActionList = null; GenericArmGUI.mainForm = null; GenericArmGUI.iArmMainForm = null;
-            typeof(GenericArmGUI).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
-            GenericArmEngine.Instance?.closeDBConnection();
-            Settings.Default.UserDBLogin = "sa"; Settings.Default.lastAbnId = 0; Settings.Default.FormState = Settings.Default.ListViewsState = "";
-            Settings.Default.Save();
-            File.WriteAllText(Path.Combine(dir, "config", "settings.xml"), settings);
+            ProgramFolder.CloseProgram(); // закрытое окно завершило бы процесс программы: его GUI не остается другим тестам
+            Settings.Default.Reset();
             File.Delete(Path.Combine(dir, db));
-            Environment.CurrentDirectory = cwd;
         }
 
         void sql(string text, params object[] prms)

@@ -21,12 +21,11 @@ namespace Courier.NET.Tests
     /// Обновления, запрос на перевыпуск сертификата, диагностика - из главного окна программы (CourierNETMainForm на новой БД
     /// в каталоге Courier.NET.exe, как в CourierStartTests); окна сообщений закрываются таймером, их тексты - в boxes.
     /// </summary>
-    [Collection("MNSXMLChecker")]
+    [Collection("Program")]
     public class UpdatesTests : IDisposable
     {
-        readonly string dir = Path.GetDirectoryName(typeof(CourierEngine).Assembly.Location), cwd = Environment.CurrentDirectory,
-            tmp = Path.Combine(Path.GetTempPath(), "upd" + Guid.NewGuid().ToString("N"));
-        readonly string settings, updates = Path.Combine(Application.StartupPath, "update"); // каталог загрузки (рядом с процессом)
+        readonly string dir = ProgramFolder.Dir, tmp = Path.Combine(Path.GetTempPath(), "upd" + Guid.NewGuid().ToString("N"));
+        readonly string updates = Path.Combine(Application.StartupPath, "update"); // каталог загрузки (рядом с процессом)
         readonly List<string> boxes = new List<string>();
         readonly Timer timer = new Timer { Interval = 200 };
         CourierNETMainForm main;
@@ -35,7 +34,6 @@ namespace Courier.NET.Tests
 
         public UpdatesTests()
         {
-            settings = File.ReadAllText(Path.Combine(dir, "config", "settings.xml"));
             Directory.CreateDirectory(tmp);
             timer.Tick += (s, e) =>
             {
@@ -58,7 +56,7 @@ namespace Courier.NET.Tests
 
         CourierEngine start()
         {
-            CourierStartTests.NewDatabase(dir);
+            CourierStartTests.NewDatabase();
             main = new CourierNETMainForm();
             return CourierEngine.Instance;
         }
@@ -66,12 +64,7 @@ namespace Courier.NET.Tests
         public void Dispose()
         {
             timer.Stop();
-            main?.Dispose();
-            GenericArmEngine.Instance?.closeDBConnection();
-            MelveLin.GUI.GenericArmGUI.ActionList = null; // действия и главное окно программы не переходят к следующим тестам
-            MelveLin.GUI.GenericArmGUI.mainForm = null;
-            File.WriteAllText(Path.Combine(dir, "config", "settings.xml"), settings);
-            Environment.CurrentDirectory = cwd;
+            ProgramFolder.CloseProgram();
             if (Directory.Exists(updates)) Directory.Delete(updates, true);
             Directory.Delete(tmp, true);
         }
