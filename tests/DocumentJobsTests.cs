@@ -102,12 +102,12 @@ namespace Courier.NET.Tests
 
         static byte[] garant(bool good = true) => BankGarantTests.garant("urn:cbr-garant:gar3:v0.3..3", "2026-08-31", !good);
 
-        // Mono: окно выбора файла - CommonDialog.DialogForm с полем имени и кнопкой "Open"
+        // Mono: окно выбора файла - CommonDialog.DialogForm с полем имени и кнопкой "Open" ("Save")
         bool openFile(Form f, string path)
         {
             if (f.GetType().Name != "DialogForm") return false;
             all(f).OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
-            all(f).OfType<Button>().First(b => b.Text.Contains("Open")).PerformClick();
+            all(f).OfType<Button>().First(b => b.Text.Contains("Open") || b.Text.Contains("Save")).PerformClick();
             return true;
         }
 
@@ -168,9 +168,39 @@ namespace Courier.NET.Tests
             };
             Assert.True(act("EDIT", d), string.Join("\n", boxes));
             Assert.Equal("БГ-17", loaded);
+            Assert.Equal("DRAFTS", engine.getGUI().currentFolder.name); // после правки - папка документа (GoToFolder действия EDIT)
+            Assert.DoesNotContain(boxes, b => b.Contains("Не найдено описание папки"));
             d = reload(d);
             Assert.Contains("№БГ-18", d.description);
             Assert.Contains("НомерГарант=\"БГ-18\"", System.Text.Encoding.UTF8.GetString(d.getDocContent()));
+        }
+
+        // Меню вложений главного окна: вложение выбранного документа открывается как текст, сохраняется в файл и удаляется
+        [Fact]
+        public void AttachmentIsOpenedSavedAndDeletedFromItsMenu()
+        {
+            CourierDocument d = create("БГ-17");
+            d.attachFile("опись.csv", System.Text.Encoding.UTF8.GetBytes("1;2"), CourierAttachment.DEFAULT_ATT_TYPE, true);
+            engine.getGUI().selectGUIFolder("DRAFTS", d.Id);
+            form.attachmentsList.Items[0].Selected = true;
+            Action<string> item = title => // щелчок мышью по пункту меню (Mono поднимает ItemClicked из OnMouseUp над пунктом)
+            {
+                form.attachmentsMenu.Show(form.attachmentsList, 0, 0);
+                System.Drawing.Rectangle r = form.attachmentsMenu.Items.Cast<ToolStripItem>().First(i => i.Text == title).Bounds;
+                foreach (string m in new[] { "OnMouseMove", "OnMouseUp" })
+                    typeof(ToolStrip).GetMethod(m, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                        .Invoke(form.attachmentsMenu, new object[] { new MouseEventArgs(MouseButtons.Left, 1, r.X + 5, r.Y + 5, 0) });
+            };
+            string text = Path.Combine(GenericArmEngine.TempPath, "опись.txt"), saved = Path.Combine(tmp, "копия.csv");
+            File.Delete(text);
+            item("Открыть как текст");
+            Assert.Equal("1;2", File.ReadAllText(text));
+            onForm = f => openFile(f, saved);
+            item("Сохранить как...");
+            Assert.Equal("1;2", File.ReadAllText(saved));
+            item("Удалить вложение");
+            Assert.Empty(reload(d).getAttachments());
+            Assert.Equal(0, form.attachmentsList.Items.Count);
         }
 
         // 5. Подпись сертификатом из хранилища (certmgr): SIGNED; проверка подписей - верна, после изменения содержимого - ошибка

@@ -316,8 +316,8 @@ namespace MelveLin.GUI
             foreach (string w in genericWarnings.Values)
             {
                 string line = w;
-                int a = line.IndexOf('{'), b = line.IndexOf('|'), c = line.IndexOf('}');
-                if (a >= 0 && b > a && c > b)
+                int a, b, c;
+                while ((a = line.IndexOf('{')) >= 0 && (b = line.IndexOf('|', a)) > a && (c = line.IndexOf('}', b)) > b)
                 {
                     string linkText = line.Substring(a + 1, b - a - 1);
                     label.Links.Add(text.Length + a, linkText.Length, line.Substring(b + 1, c - b - 1));

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using System.Xml;
 using MelveLin.engine;
@@ -93,7 +94,7 @@ namespace MelveLin.GUI
 
         #region Привязка к действиям
         /// <summary>Привязывает к обработчику все элементы с кодом действия в Tag: на панелях, в главном меню
-        /// и в контекстных меню элементов формы.</summary>
+        /// и в контекстных меню элементов формы, что состоят из действий (меню со своим разбором пунктов - нет).</summary>
         public void joinGUIControlsToActions(Form form, EventHandler dispatcher, params ToolStrip[] strips)
         {
             form1 = form;
@@ -109,7 +110,9 @@ namespace MelveLin.GUI
         {
             foreach (Control c in parent.Controls)
             {
-                if (c.ContextMenuStrip != null && !list.Contains(c.ContextMenuStrip)) list.Add(c.ContextMenuStrip);
+                if (c.ContextMenuStrip != null && !list.Contains(c.ContextMenuStrip) && c.ContextMenuStrip.Items.Cast<ToolStripItem>()
+                    .All(i => i is ToolStripSeparator || GenericArmGUI.ActionList.getAction(actionCode(i.Tag)) != null))
+                    list.Add(c.ContextMenuStrip);
                 collectContextMenus(c, list);
             }
         }

@@ -275,7 +275,7 @@ namespace MelveLin.engine
 
         /// <summary>
         /// Сверяет версии файлов программы (каталог запуска - текущий) с checklist.xml (CheckList/File@Name,Version); quick - только exe и dll.
-        /// Запоминает требуемую версию БД (CheckList@DBVersion).
+        /// Запоминает требуемую версию БД (CheckList@DBVersion). Полная сверка (по команде пользователя) показывает свой итог.
         /// </summary>
         public bool checkFileVersions(bool quick)
         {
@@ -283,6 +283,7 @@ namespace MelveLin.engine
             doc.Load("checklist.xml");
             CurrentDBVersionFromCheckList = XmlUtil.getAttrValue(doc.DocumentElement, "DBVersion");
             bool ok = true;
+            string differs = "";
             foreach (XmlNode f in doc.SelectNodes("/CheckList/File"))
             {
                 string name = XmlUtil.getAttrValue(f, "Name");
@@ -293,9 +294,16 @@ namespace MelveLin.engine
                 Version h, n;
                 if (have == null || (Version.TryParse(need, out n) && (!Version.TryParse(have, out h) || h < n)))
                 {
-                    RennefenLogger.warn("Файл " + name + (have == null ? " отсутствует" : " версии " + have + ", требуется " + need));
+                    string line = "Файл " + name + (have == null ? " отсутствует" : " версии " + have + ", требуется " + need);
+                    RennefenLogger.warn(line);
+                    differs += "\r\n" + line;
                     ok = false;
                 }
+            }
+            if (!quick && GenericArmGUI.getInstance() != null)
+            {
+                if (ok) GenericArmGUI.getInstance().showMessage("Все файлы программы соответствуют эталонному списку (checklist.xml)", null);
+                else GenericArmGUI.getInstance().showWarningMessage("Файлы программы, отличающиеся от эталонного списка (checklist.xml):" + differs, null);
             }
             return ok;
         }
