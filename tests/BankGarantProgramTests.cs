@@ -93,6 +93,28 @@ namespace Courier.NET.Tests
             return e.performAction("CREATEDOC ФТСБГ Гарантия");
         }
 
+        // Импорт гарантии из файла действием главного окна: окно выбора файла Mono (поле имени, "Open"), форма импорта - OK
+        static CourierDocument importGuarantee(CourierEngine e, string file)
+        {
+            Application.Idle += answer;
+            void answer(object s, EventArgs a)
+            {
+                Form f = Application.OpenForms.Cast<Form>().LastOrDefault(x => x.Visible);
+                if (f != null && f.GetType().Name == "DialogForm")
+                {
+                    descendants(f).OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = file;
+                    descendants(f).OfType<Button>().First(b => b.Text.Contains("Open")).PerformClick();
+                }
+                else if (f is Courier.NET.standard_plugins.DefaultImportDocForm)
+                {
+                    Application.Idle -= answer;
+                    descendants(f).OfType<Button>().First(b => b.Text == "OK").PerformClick();
+                }
+            }
+            e.performAction("IMPORT ФТСБГ Гарантия");
+            return AGenericDBRecord.getAll<CourierDocument>("DOC_TYPE_ID>0", "DOC_ID").Last();
+        }
+
         [Fact]
         public void GuaranteeIsCreatedInItsFormSavedAsXmlAndChecked()
         {
@@ -127,7 +149,7 @@ namespace Courier.NET.Tests
         CourierDocument readyToSend(CourierEngine e, System.Security.Cryptography.X509Certificates.X509Certificate2 fts)
         {
             Assert.True(createGuarantee(e));
-            CourierDocument g = AGenericDBRecord.getAll<CourierDocument>("DOC_TYPE_ID>0").Single();
+            CourierDocument g = AGenericDBRecord.getAll<CourierDocument>("DOC_TYPE_ID>0", "DOC_ID").Last();
             g.updateDocState("CRYPTED");
             e.LocalOrganization.subjectIdentifier = "1481";
             e.setSetting("FTS", "ArjExePath", "/usr/bin/arj");
@@ -178,6 +200,7 @@ namespace Courier.NET.Tests
         }
 
         // Квитанции на решения ФТС по кодам ошибок: 02 - нет подписи, 99 - нет исходной гарантии, 01 - ошибка схемы;
+        // решение по импортированной гарантии (ее ИдДокум из файла) привязывается к ней;
         // архив следующего сеанса того же дня получает следующий номер, файлы каждого архива остаются в своем подкаталоге Out
         [Fact]
         public void DecisionReceiptsCarryErrorCodesAndArchivesOfOneDayAreNumbered()
@@ -185,13 +208,17 @@ namespace Courier.NET.Tests
             string x = Path.Combine(Path.GetTempPath(), "fts" + Guid.NewGuid().ToString("N")), inDir = Path.Combine(x, "In");
             Directory.CreateDirectory(inDir);
             var fts = ExchangeBaseTests.makeCert(x, "fts");
+            File.WriteAllBytes(Path.Combine(x, "bg.xml"), BankGarantTests.garant("urn:cbr-garant:gar3:v0.3..3", "2026-08-31"));
             run("", "<FTSExchangeDir>" + x + "</FTSExchangeDir><NoSignCertFTS>1</NoSignCertFTS>", e =>
             {
+                CourierDocument imported = importGuarantee(e, Path.Combine(x, "bg.xml"));
                 CourierDocument g = readyToSend(e, fts);
+                imported.updateDocState("CRYPTED");
                 e.performAction("MAIL");
                 g.updateDocState("CRYPTED"); // повторная отправка
                 arj(inDir, "FTCBG_3.arj", "EDBG_2.xml", "<Решение ИдИсхДокум=\"" + g.GUID + "\" Решение=\"2\" ДатаРеш=\"2026-03-05\"/>",
-                    "EDBG_3.xml", "<Решение ИдИсхДокум=\"нет-такой\" Решение=\"2\" ДатаРеш=\"2026-03-05\"/>", "EDBG_4.xml", "<Решение ИдИсхДокум=\"" + g.GUID + "\" Решение=\"2\"/>");
+                    "EDBG_3.xml", "<Решение ИдИсхДокум=\"нет-такой\" Решение=\"2\" ДатаРеш=\"2026-03-05\"/>", "EDBG_4.xml", "<Решение ИдИсхДокум=\"" + g.GUID + "\" Решение=\"2\"/>",
+                    "EDBG_5.xml", "<Решение ИдИсхДокум=\"3f2504e0-4f89-11d3-9a0c-0305e82c3301\" Решение=\"2\" ДатаРеш=\"2026-03-05\"/>");
                 e.performAction("MAIL");
                 string date = DateTime.Now.ToString("yyyyMMdd");
                 Assert.Equal(new[] { date + "_001", date + "_002", "ARHBG_1481_" + date + "_001.arj", "ARHBG_1481_" + date + "_002.arj" },
@@ -199,7 +226,8 @@ namespace Courier.NET.Tests
                 Assert.True(File.Exists(Path.Combine(x, "Out", date + "_002", g.filename)));
                 var codes = AGenericDBRecord.getAll<CourierDocument>("DOC_FILENAME LIKE 'KEDBG%'").ToDictionary(d => d.filename,
                     d => XmlUtil.loadFromBytes(d.getFile()).DocumentElement.SelectSingleNode("ERRORS_ED/ERR_REC/KOD_ERR").InnerText);
-                Assert.Equal(new[] { "02", "99", "01" }, new[] { "KEDBG_2.xml", "KEDBG_3.xml", "KEDBG_4.xml" }.Select(f => codes[f]));
+                Assert.Equal(new[] { "02", "99", "01", "02" }, new[] { "KEDBG_2.xml", "KEDBG_3.xml", "KEDBG_4.xml", "KEDBG_5.xml" }.Select(f => codes[f]));
+                Assert.Equal(imported.Id, AGenericDBRecord.getAll<CourierDocument>("DOC_FILENAME='EDBG_5.xml'").Single().relatedDocId);
             });
             Directory.Delete(x, true);
         }

@@ -56,17 +56,22 @@ namespace Courier.NET.Tests
 
         }
 
-        // Карточка банка (FTSClientForm): каталог обмена, лицензия, признак "без подписи" - в доп. сведения участника; лицензия с лидирующим нулем не принимается
+        // Карточка банка открывается программой (Моя организация, #cc_edit_abonent) как FTSClientForm: каталог обмена, лицензия,
+        // признак "без подписи" - в доп. сведения участника; лицензия с лидирующим нулем не принимается
         [Fact]
-        public void BankCardKeepsExchangeFolderLicenceAndNoSignFlag()
+        public void BankCardIsFTSClientFormAndKeepsExchangeFolderLicenceAndNoSignFlag()
         {
-            using (new CourierRun())
+            using (var run = new CourierRun())
             {
-                CourierAbonent abn = AGenericDBRecord.getAll<CourierAbonent>("ABN_ID=1").Single();
-                var form = new FTSClientForm();
-                bool keptOpen = false;
-                form.Shown += (s, a) =>
+                MelveLin.util.DBHelper.execute("UPDATE ABONENTS SET ABN_TYPE='ФТСКлиент' WHERE ABN_ID=1");
+                bool opened = false, keptOpen = false;
+                EventHandler idle = (s, a) =>
                 {
+                    var card = System.Windows.Forms.Application.OpenForms.OfType<Courier.NET.EditAbonentForm>().FirstOrDefault(x => x.Visible);
+                    if (card == null || opened) return;
+                    opened = true;
+                    FTSClientForm form = card as FTSClientForm;
+                    if (form == null) { card.Close(); return; } // общая карточка вместо карточки банка
                     form.nameTextBox.Text = "АО Банк";
                     form.codeTextBox.Text = "044525225";
                     var f = VisualComponentUtils.getAllDatafieldControls(form).ToDictionary(c => c.XmlTagName);
@@ -79,10 +84,11 @@ namespace Courier.NET.Tests
                     f["LicenseNum"].setValue("1481");
                     form.okButton.PerformClick();
                 };
-                form.Abonent = abn; // карточка без edit(): списки сертификатов и пользователей требуют полного CourierEngine
-                form.Show();
-                Assert.True(keptOpen);
-                abn = AGenericDBRecord.getAll<CourierAbonent>("ABN_ID=1").Single();
+                System.Windows.Forms.Application.Idle += idle;
+                try { Assert.True(run.Engine.performWebAction("#cc_edit_abonent")); }
+                finally { System.Windows.Forms.Application.Idle -= idle; }
+                Assert.True(opened && keptOpen);
+                CourierAbonent abn = AGenericDBRecord.getAll<CourierAbonent>("ABN_ID=1").Single();
                 Assert.Equal(new[] { "1481", "/srv/fts", "1", "117997" }, new[] { "LicenseNum", "FTSExchangeDir", "NoSignCertFTS", "Address/Index" }.Select(abn.getExtProperty));
             }
         }

@@ -207,7 +207,7 @@ namespace Courier.NET.Tests
         [Fact]
         public void SignedDocumentSignatureIsValidUntilContentChanges()
         {
-            X509Certificate2 cert = storeCert("signer");
+            X509Certificate2 cert = ExchangeBaseTests.storeCert(tmp, "signer");
             try
             {
                 engine.LocalOrganization.appendNewCert(new X509Certificate2(cert.RawData), true, 7);
@@ -224,17 +224,19 @@ namespace Courier.NET.Tests
                 Assert.True(act("CRYPT", d), string.Join("\n", boxes));
                 Assert.Equal("CRYPTED", reload(d).state);
             }
-            finally { unstore("CN=signer"); }
+            finally { ExchangeBaseTests.unstore("CN=signer"); }
         }
 
         // Вход в банк без ИНН открывает его карточку; полномочия сертификата задаются в ней правой клавишей мыши - им и подписывают
         [Fact]
         public void CardOpenedOnSwitchSetsCertificateRightsForSigning()
         {
-            X509Certificate2 cert = storeCert("card");
+            X509Certificate2 cert = ExchangeBaseTests.storeCert(tmp, "card");
             try
             {
-                sql("UPDATE ABONENTS SET ABN_CARD_ID=''");
+                sql("UPDATE ABONENTS SET ABN_CARD_ID='', ABN_CODE='044525225', ABN_EXT_INFO='<extInfo><OGRN>1027700132195</OGRN><OKPO>00032537</OKPO>" + // карточка банка заполнена
+                    "<CorrSchetNum>30101810400000000225</CorrSchetNum><Address><OKATO>45293</OKATO><NasPunkt>МОСКВА</NasPunkt><StreetAddr>УЛ. ВАВИЛОВА, 19</StreetAddr>" +
+                    "<Index>117997</Index></Address><LicenseNum>1481</LicenseNum><LicenseDate>11.08.2015</LicenseDate><FTSExchangeDir>/srv/fts</FTSExchangeDir></extInfo>'");
                 onForm = f =>
                 {
                     var card = f as EditAbonentForm;
@@ -261,7 +263,7 @@ namespace Courier.NET.Tests
                 Assert.Empty(form.getDocList().Items); // список черновиков обновлен: подписанный из него ушел
                 Assert.DoesNotContain(boxes, b => b.Contains("DOCMAIN"));
             }
-            finally { unstore("CN=card"); }
+            finally { ExchangeBaseTests.unstore("CN=card"); }
         }
 
         // 7. Экспорт (Сохранить как - окно сохранения файла) и просмотр через XSLT гарантии в HTML
@@ -304,9 +306,13 @@ namespace Courier.NET.Tests
             {
                 server.Start(port);
                 engine.setSetting("OnlineService", "LicenseServerURL", "http://127.0.0.1:" + port + "/licenses/");
-                string error;
-                Assert.False(new CourierNETLib.Utils.OnlineLicenseLoader { LicensesDir = tmp }.loadLicenseArchive(engine.LocalOrganization, out error));
-                Assert.Contains("лицензий не найдено", error);
+                // переход в зарегистрированную учетную запись НП: программа запрашивает ее лицензии - с ИНН, типом и кодом; заглушка отказывает
+                DBHelper.execute("INSERT INTO ABONENTS (ABN_NAME, ABN_EMAIL, ABN_CODE, ABN_TYPE, ABN_IDENTIFIER, ABN_CARD_ID) VALUES ('ООО Лютик', '', '7701000001', 'НП', '2AE-7701000001', '7701000001')");
+                int np = DBHelper.executeScalar<int>("SELECT MAX(ABN_ID) FROM ABONENTS");
+                DBHelper.execute("INSERT INTO USERS (USER_LOGIN, USER_NAME, USER_POSITION, USER_PHONE, USER_EMAIL, USER_ABN_ID, USER_ROLE_ID) VALUES ('sa', 'Администратор', '', '', '', @param1, 1)", np);
+                onForm = f => f.GetType().Name == "ContactDataForm" && click(f, "Отмена"); // счет на лицензию не запрашиваем
+                engine.performWebAction("#cc_switch_user_sa_" + np);
+                Assert.Contains(boxes, b => b.Contains("Для учетной записи ИНН 7701000001 (НП 7701000001) лицензий не найдено"));
             }
         }
 
@@ -350,27 +356,6 @@ namespace Courier.NET.Tests
             doc.decompress();
             Assert.Equal(garant(), doc.DocContent);
             CryptUtils.checkDetachedSignStream(new MemoryStream(doc.DocContent), doc.SignList.Single().SignData);
-        }
-
-        // Сертификат с ключом - в хранилище "Личные" Mono, как в README (certmgr -add -c -p); самоподписанный - и в доверенные корневые
-        X509Certificate2 storeCert(string cn)
-        {
-            X509Certificate2 cert = ExchangeBaseTests.makeCert(tmp, cn);
-            File.WriteAllBytes(Path.Combine(tmp, cn + ".pfx"), cert.Export(X509ContentType.Pfx, "1"));
-            ExchangeBaseTests.run("certmgr", "-add -c -p 1 My " + Path.Combine(tmp, cn + ".pfx"));
-            File.WriteAllBytes(Path.Combine(tmp, cn + ".cer"), cert.RawData);
-            ExchangeBaseTests.run("certmgr", "-add -c Trust " + Path.Combine(tmp, cn + ".cer"));
-            return cert;
-        }
-
-        static void unstore(string subject)
-        {
-            foreach (StoreName name in new[] { StoreName.My, StoreName.Root })
-                using (var store = new X509Store(name, StoreLocation.CurrentUser))
-                {
-                    store.Open(OpenFlags.ReadWrite);
-                    foreach (X509Certificate2 c in store.Certificates.Find(X509FindType.FindBySubjectDistinguishedName, subject, false)) store.Remove(c);
-                }
         }
 
         // Проверка ЭП из главного окна: документ выбран в папке, действие CHECK_SIGNATURES показывает результат по подписи

@@ -5,6 +5,7 @@ using MelveLin.util;
 
 namespace CourierPluginBank
 {
+    [Courier.NET.engine.CourierAbnForm]
     public class FTSForm : Courier.NET.EditAbonentForm
     {
         private System.ComponentModel.IContainer components = null;

@@ -47,6 +47,13 @@ namespace CourierPluginBank.plugins
             return docChecked || askToIgnoreErrors(errs, content, filename);
         }
 
+        // гарантия сохраняет свой идентификатор (ИдДокум), как и созданная в форме: по нему ФТС ссылается на нее в решении
+        protected override void initDocument(string fname, bool docChecked)
+        {
+            base.initDocument(fname, docChecked);
+            if (parser.IdDoc != "") document.GUID = parser.IdDoc;
+        }
+
         protected override string generateDescription()
         {
             return "Банковская гарантия " + parser.GarantNumber;

@@ -13,6 +13,7 @@ using MelveLin.engine;
 
 namespace CourierPluginBank
 {
+    [Courier.NET.engine.CourierAbnForm]
     public class FTSClientForm : EditAbonentForm
     {
         public FTSClientForm()

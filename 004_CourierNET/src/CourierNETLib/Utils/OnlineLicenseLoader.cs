@@ -32,24 +32,24 @@ namespace CourierNETLib.Utils
         public string LicensesDir = Path.Combine(Application.StartupPath, "Licenses");
 
         /// <summary>загрузить архив действующих лицензий учётной записи (abn - абонент организации)</summary>
-        public bool loadLicenseArchive(AGenericDBRecord abn, out string error)
+        public bool loadLicenseArchive(CourierAbonent abn, out string error)
         {
             return request(ServerURL + "archive", abn, null, out error);
         }
 
         /// <summary>запросить временную лицензию, contactData - контактные данные для счёта</summary>
-        public bool getTrialLicense(AGenericDBRecord abn, string contactData, out string error)
+        public bool getTrialLicense(CourierAbonent abn, string contactData, out string error)
         {
             return request(ServerURL + "trial", abn, contactData, out error);
         }
 
-        protected bool request(string url, AGenericDBRecord abn, string contactData, out string error)
+        protected bool request(string url, CourierAbonent abn, string contactData, out string error)
         {
             error = "";
             NameValueCollection form = new NameValueCollection();
-            form["type"] = field(abn, "ABN_TYPE");
-            form["code"] = field(abn, "ABN_CODE");
-            form["inn"] = field(abn, "ABN_CARD_ID");
+            form["type"] = abn.type;
+            form["code"] = abn.code;
+            form["inn"] = abn.CardId ?? "";
             if (contactData != null)
                 form["contact"] = contactData;
             byte[] archive;
@@ -84,12 +84,6 @@ namespace CourierNETLib.Utils
                 return false;
             }
             return true;
-        }
-
-        static string field(AGenericDBRecord abn, string column)
-        {
-            object v;
-            return abn != null && abn.dbFields != null && abn.dbFields.TryGetValue(column, out v) && v != null ? v.ToString() : "";
         }
     }
 }
