@@ -84,6 +84,27 @@ namespace Courier.NET.Tests
             return new X509Certificate2(pfx, "1", X509KeyStorageFlags.Exportable);
         }
 
+        // Сертификат с ключом - в хранилище "Личные" Mono, как в README (certmgr -add -c -p); самоподписанный - и в доверенные корневые
+        internal static X509Certificate2 storeCert(string dir, string cn)
+        {
+            X509Certificate2 cert = makeCert(dir, cn);
+            File.WriteAllBytes(Path.Combine(dir, cn + ".pfx"), cert.Export(X509ContentType.Pfx, "1"));
+            run("certmgr", "-add -c -p 1 My " + Path.Combine(dir, cn + ".pfx"));
+            File.WriteAllBytes(Path.Combine(dir, cn + ".cer"), cert.RawData);
+            run("certmgr", "-add -c Trust " + Path.Combine(dir, cn + ".cer"));
+            return cert;
+        }
+
+        internal static void unstore(string subject)
+        {
+            foreach (StoreName name in new[] { StoreName.My, StoreName.Root })
+                using (var store = new X509Store(name, StoreLocation.CurrentUser))
+                {
+                    store.Open(OpenFlags.ReadWrite);
+                    foreach (X509Certificate2 c in store.Certificates.Find(X509FindType.FindBySubjectDistinguishedName, subject, false)) store.Remove(c);
+                }
+        }
+
         static void openssl(string args) { run("openssl", args); }
 
         internal static void run(string exe, string args)

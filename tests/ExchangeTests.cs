@@ -148,7 +148,9 @@ namespace Courier.NET.Tests
         CourierAbonent agency(string type, string email)
         {
             X509Certificate2 cert = ExchangeBaseTests.makeCert(mail, "agency");
-            soed.Agencies[email] = cert;
+            Directory.CreateDirectory(Path.Combine(mail, "agencies")); // орган заглушки - файл <mailRoot>/agencies/<ящик>.pfx
+            File.WriteAllBytes(Path.Combine(mail, "agencies", email + ".pfx"), cert.Export(X509ContentType.Pfx, ""));
+            soed.LoadAgencies();
             DBHelper.execute("INSERT INTO ABONENTS (ABN_NAME, ABN_EMAIL, ABN_CODE, ABN_TYPE, ABN_IDENTIFIER) VALUES ('Орган', @param1, '087001', @param2, '087001')", email, type);
             int abn = DBHelper.executeScalar<int>("SELECT MAX(ABN_ID) FROM ABONENTS");
             DBHelper.execute("INSERT INTO USERS (USER_LOGIN, USER_NAME, USER_POSITION, USER_PHONE, USER_EMAIL, USER_ABN_ID, USER_ROLE_ID) VALUES ('agency', 'Орган', '', '', '', @param1, 2)", abn);
@@ -176,11 +178,12 @@ namespace Courier.NET.Tests
             return doc;
         }
 
-        /// <summary>Обмен из главного окна (MAIL): документ уходит органу и становится SENT, квитанция и протокол приходят связанными с ним</summary>
-        void sendAndReceiveAnswers(CourierEngine e, CourierDocument doc, string agencyBox, string ownBox)
+        /// <summary>Обмен из главного окна (MAIL): документ уходит органу и становится SENT, квитанция и протокол приходят связанными с ним;
+        /// sent - писем органу (с квитанцией программы на протокол, если у пользователя есть ключ)</summary>
+        void sendAndReceiveAnswers(CourierEngine e, CourierDocument doc, string agencyBox, string ownBox, int sent = 1)
         {
             Assert.True(e.performAction("MAIL"));
-            Assert.Single(soed.Messages(agencyBox));
+            Assert.Equal(sent, soed.Messages(agencyBox).Count);
             doc.getById(doc.Id);
             Assert.Equal("SENT", doc.state);
             Assert.Equal("ACCEPTED", doc.extState); // протокол положительный: документ пришел подписанным и зашифрованным
@@ -196,7 +199,21 @@ namespace Courier.NET.Tests
             soed.Accounts["ins@soed.test"] = "cscp";
             CourierEngine e = start("Страхователь", "087-001-000001", "ins@soed.test", "<ПарольCSCP>cscp</ПарольCSCP>");
             DBHelper.execute("INSERT INTO ABONENTS (ABN_NAME, ABN_EMAIL, ABN_CODE, ABN_TYPE, ABN_IDENTIFIER) VALUES ('УДЦ', '', 'UDC', 'УДЦ', '2AE')"); // спецоператор ПФР
-            sendAndReceiveAnswers(e, outgoing(e, agency("ПФР", "upfr@soed.test"), "ПФР"), "upfr@soed.test", "ins@soed.test");
+            // ключ шифрования пользователя - в хранилище: им программа подписывает свои квитанции на ответы органа
+            X509Certificate2 own = ExchangeBaseTests.storeCert(mail, "client");
+            DBHelper.execute("INSERT INTO CERTIFICATES (CERT_USER_ID, CERT_SIGN_STAMP, CERT_CRYPT_FLAG, CERT_SIGN_RIGHTS, CERT_SIGN_FIO, CERT_START_DATE, CERT_END_DATE, CERT_FILE) " +
+                "SELECT USER_ID, @param1, 1, 255, 'client', @param2, @param3, @param4 FROM USERS WHERE USER_LOGIN='sa'", own.Thumbprint, own.NotBefore, own.NotAfter, own.RawData);
+            try
+            {
+                CourierDocument doc = outgoing(e, agency("ПФР", "upfr@soed.test"), "ПФР");
+                // квитанция программы на протокол уходит органу в том же сеансе; орган на нее не отвечает:
+                // и после следующего сеанса документ принят, ответов - два
+                sendAndReceiveAnswers(e, doc, "upfr@soed.test", "ins@soed.test", 2);
+                Assert.True(e.performAction("MAIL"));
+                Assert.Equal("ACCEPTED", AGenericDBRecord.getById<CourierDocument>(doc.Id).extState);
+                Assert.Equal(2, CourierDocument.getAll<CourierDocument>("DOC_REL_DOC_ID=@param1 AND DOC_INCOMING=1", "DOC_ID", doc.Id).Count);
+            }
+            finally { ExchangeBaseTests.unstore("CN=client"); }
         }
 
         // НП (FNSEGRNExchangeAction), респондент через портал и через CSCP (RosstatHttpPortal-/RosstatCscpExchangeAction), клиент ФСС (FSSExchangeAction);

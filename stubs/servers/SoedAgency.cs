@@ -2,6 +2,8 @@
 // to an agency's mailbox (zip with packageDescription.xml, as MelveLin.transport.UniFormatContainer writes it) is answered
 // to its sender with a receipt (подтверждениеПолучения) and a protocol (протокол) of the same exchange, each signed with
 // the agency's certificate; the protocol is positive when every document of the container came encrypted and signed.
+// The client's own receipts of the agency's answers (transaction type ending in "Квитанция") are not answered.
+// The started stand-in (Program.cs) reads the agencies from <mailRoot>/agencies/<mailbox>.pfx (PKCS#12 without password).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -21,6 +23,15 @@ namespace StubServers
         /// <summary>Ящики органов и сертификаты (с закрытым ключом), которыми подписываются их ответы</summary>
         public readonly Dictionary<string, X509Certificate2> Agencies = new Dictionary<string, X509Certificate2>();
 
+        /// <summary>Органы из файлов &lt;mailRoot&gt;/agencies/&lt;ящик&gt;.pfx</summary>
+        public void LoadAgencies()
+        {
+            string dir = Path.Combine(MailRoot, "agencies");
+            if (Directory.Exists(dir))
+                foreach (string f in Directory.GetFiles(dir, "*.pfx"))
+                    Agencies[Path.GetFileNameWithoutExtension(f)] = new X509Certificate2(f, "", X509KeyStorageFlags.Exportable);
+        }
+
         void answer(string agency, string sender, string message)
         {
             X509Certificate2 cert;
@@ -37,6 +48,8 @@ namespace StubServers
             }
             catch (Exception) { return; } // не контейнер: письмо остается в ящике без ответа
             XmlElement root = desc.DocumentElement;
+            if (root.GetAttribute("типТранзакции").EndsWith("Квитанция"))
+                return; // квитанция клиента на ответ органа
             List<XmlElement> docs = root.GetElementsByTagName("документ").Cast<XmlElement>().ToList();
             string errors = string.Concat(docs.Where(d => d.GetAttribute("зашифрован") != "true" || d.GetElementsByTagName("подпись").Count == 0)
                 .Select(d => "<ошибка>Документ " + d.GetAttribute("исходноеИмяФайла") + " не зашифрован или не подписан</ошибка>"));

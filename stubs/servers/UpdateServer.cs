@@ -79,10 +79,10 @@ namespace StubServers
                 : File.Exists(Path.Combine(Folder, name)) ? File.ReadAllBytes(Path.Combine(Folder, name)) : null;
         }
 
-        /// <summary>Список обновлений: файлы update_*_<версия>.7z папки, по возрастанию версий</summary>
+        /// <summary>Список обновлений: файлы update_*_<версия>.7z папки, по возрастанию версий (нет папки - нет обновлений)</summary>
         public string UpdateList()
         {
-            var files = new DirectoryInfo(Folder).GetFiles("update_*.7z")
+            var files = (Directory.Exists(Folder) ? new DirectoryInfo(Folder).GetFiles("update_*.7z") : new FileInfo[0])
                 .Select(f => new { f, v = new Version(Path.GetFileNameWithoutExtension(f.Name).Split('_').Last()) })
                 .OrderBy(u => u.v).ToList();
             XElement list = new XElement("UpdateList", new XAttribute("LastVersion", files.Count > 0 ? files.Last().v.ToString() : ""));
