@@ -93,10 +93,20 @@ namespace Courier.NET
 
         private static Button button(Panel panel, string text, int left, EventHandler click)
         {
-            Button b = new Button { Text = text, Left = left, Top = 6, Width = 80 };
+            Button b = new Button { Text = text, Left = left, Top = 6, Width = 80, BackColor = SystemColors.Control };
             if (click != null) b.Click += click;
             panel.Controls.Add(b);
             return b;
+        }
+
+        // поля кода и идентификатора стоят за своими подписями, подпись наименования - у его поля: карточки-наследники
+        // переставляют в своем дизайнере подписи и поле наименования
+        protected override void OnLoad(EventArgs e)
+        {
+            AbnNameLabel.Top = nameTextBox.Top + 3;
+            codeTextBox.Location = new Point(CodeLabel.Right + 3, CodeLabel.Top - 3);
+            identifierTextBox.Location = new Point(subjIdLabel.Right + 3, subjIdLabel.Top - 3);
+            base.OnLoad(e);
         }
 
         public void init(CourierEngine engine)

@@ -938,7 +938,7 @@ namespace Courier.NET
             this.WarningImg.Size = new System.Drawing.Size(40, 40);
             this.WarningImg.SizeMode = System.Windows.Forms.PictureBoxSizeMode.CenterImage;
             this.WarningsLabel.Dock = System.Windows.Forms.DockStyle.Fill;
-            this.WarningsLabel.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
+            this.WarningsLabel.TextAlign = System.Drawing.ContentAlignment.TopLeft; // Mono рисует LinkLabel с выравниванием по середине ниже его границ
             this.FilterBox.Dock = System.Windows.Forms.DockStyle.Top;
             this.FilterBox.Height = 60;
             this.FilterBox.Visible = false;
