@@ -76,12 +76,13 @@ namespace Courier.NET.Tests
         }
 
         /// <summary>сертификат с закрытым ключом; keyFile - готовый ключ вместо нового</summary>
-        internal static X509Certificate2 makeCert(string dir, string cn, string keyFile = null)
+        // name - имя файлов сертификата (.key, .pem, .pfx), pass - пароль PKCS#12
+        internal static X509Certificate2 makeCert(string dir, string cn, string keyFile = null, string name = null, string pass = "1")
         {
-            string f = Path.Combine(dir, Guid.NewGuid().ToString("N")), key = keyFile ?? f + ".key", pem = f + ".pem", pfx = f + ".pfx";
+            string f = Path.Combine(dir, name ?? Guid.NewGuid().ToString("N")), key = keyFile ?? f + ".key", pem = f + ".pem", pfx = f + ".pfx";
             openssl("req -x509 " + (keyFile == null ? "-newkey rsa:2048 -nodes -keyout " : "-key ") + key + " -days 2 -utf8 -subj \"/CN=" + cn + "\" -out " + pem);
-            openssl("pkcs12 -export -inkey " + key + " -in " + pem + " -out " + pfx + " -passout pass:1 -keypbe PBE-SHA1-3DES -certpbe PBE-SHA1-3DES -macalg sha1");
-            return new X509Certificate2(pfx, "1", X509KeyStorageFlags.Exportable);
+            openssl("pkcs12 -export -inkey " + key + " -in " + pem + " -out " + pfx + " -passout pass:" + pass + " -keypbe PBE-SHA1-3DES -certpbe PBE-SHA1-3DES -macalg sha1");
+            return new X509Certificate2(pfx, pass, X509KeyStorageFlags.Exportable);
         }
 
         // Сертификат с ключом - в хранилище "Личные" Mono, как в README (certmgr -add -c -p); самоподписанный - и в доверенные корневые

@@ -147,9 +147,8 @@ namespace Courier.NET.Tests
         /// <summary>Орган (ПФР) - контрагент с ящиком СОЭД и зарегистрированным сертификатом; его ответы подписывает заглушка</summary>
         CourierAbonent agency(string type, string email)
         {
-            X509Certificate2 cert = ExchangeBaseTests.makeCert(mail, "agency");
-            Directory.CreateDirectory(Path.Combine(mail, "agencies")); // орган заглушки - файл <mailRoot>/agencies/<ящик>.pfx
-            File.WriteAllBytes(Path.Combine(mail, "agencies", email + ".pfx"), cert.Export(X509ContentType.Pfx, ""));
+            // орган заглушки - файл <mailRoot>/agencies/<ящик>.pfx без пароля, сделанный openssl, как в README
+            X509Certificate2 cert = ExchangeBaseTests.makeCert(Directory.CreateDirectory(Path.Combine(mail, "agencies")).FullName, "agency", null, email, "");
             soed.LoadAgencies();
             DBHelper.execute("INSERT INTO ABONENTS (ABN_NAME, ABN_EMAIL, ABN_CODE, ABN_TYPE, ABN_IDENTIFIER) VALUES ('Орган', @param1, '087001', @param2, '087001')", email, type);
             int abn = DBHelper.executeScalar<int>("SELECT MAX(ABN_ID) FROM ABONENTS");

@@ -65,7 +65,8 @@ namespace Courier.NET.Tests
         {
             timer.Stop();
             ProgramFolder.CloseProgram(); // закрытое окно завершило бы процесс программы: его GUI не остается другим тестам
-            Settings.Default.Reset();
+            Settings.Default.UserDBLogin = "sa"; Settings.Default.lastAbnId = 0; Settings.Default.FormState = Settings.Default.ListViewsState = "";
+            Settings.Default.Save();
             File.Delete(Path.Combine(dir, db));
         }
 
