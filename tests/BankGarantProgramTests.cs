@@ -93,19 +93,15 @@ namespace Courier.NET.Tests
             return e.performAction("CREATEDOC ФТСБГ Гарантия");
         }
 
-        // Импорт гарантии из файла действием главного окна: окно выбора файла Mono (поле имени, "Open"), форма импорта - OK
+        // Импорт гарантии из файла действием главного окна: окно выбора файла Mono, форма импорта - OK
         static CourierDocument importGuarantee(CourierEngine e, string file)
         {
             Application.Idle += answer;
             void answer(object s, EventArgs a)
             {
                 Form f = Application.OpenForms.Cast<Form>().LastOrDefault(x => x.Visible);
-                if (f != null && f.GetType().Name == "DialogForm")
-                {
-                    descendants(f).OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = file;
-                    descendants(f).OfType<Button>().First(b => b.Text.Contains("Open")).PerformClick();
-                }
-                else if (f is Courier.NET.standard_plugins.DefaultImportDocForm)
+                if (f == null || DocumentJobsTests.openFile(f, file)) return;
+                if (f is Courier.NET.standard_plugins.DefaultImportDocForm)
                 {
                     Application.Idle -= answer;
                     descendants(f).OfType<Button>().First(b => b.Text == "OK").PerformClick();

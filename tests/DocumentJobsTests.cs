@@ -103,7 +103,7 @@ namespace Courier.NET.Tests
         static byte[] garant(bool good = true) => BankGarantTests.garant("urn:cbr-garant:gar3:v0.3..3", "2026-08-31", !good);
 
         // Mono: окно выбора файла - CommonDialog.DialogForm с полем имени и кнопкой "Open" ("Save")
-        bool openFile(Form f, string path)
+        internal static bool openFile(Form f, string path)
         {
             if (f.GetType().Name != "DialogForm") return false;
             all(f).OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = path;

@@ -282,7 +282,6 @@ namespace MelveLin.engine
             XmlDocument doc = new XmlDocument();
             doc.Load("checklist.xml");
             CurrentDBVersionFromCheckList = XmlUtil.getAttrValue(doc.DocumentElement, "DBVersion");
-            bool ok = true;
             string differs = "";
             foreach (XmlNode f in doc.SelectNodes("/CheckList/File"))
             {
@@ -297,9 +296,9 @@ namespace MelveLin.engine
                     string line = "Файл " + name + (have == null ? " отсутствует" : " версии " + have + ", требуется " + need);
                     RennefenLogger.warn(line);
                     differs += "\r\n" + line;
-                    ok = false;
                 }
             }
+            bool ok = differs == "";
             if (!quick && GenericArmGUI.getInstance() != null)
             {
                 if (ok) GenericArmGUI.getInstance().showMessage("Все файлы программы соответствуют эталонному списку (checklist.xml)", null);
