@@ -111,6 +111,37 @@ namespace Courier.NET.Tests
             return AGenericDBRecord.getAll<CourierDocument>("DOC_TYPE_ID>0", "DOC_ID").Last();
         }
 
+        // Область просмотра главного окна: выбранная гарантия ("Документ") - файл tmp/preview.htm по ее шаблону, без внешней программы;
+        // "Сведения" - страница с отправителем и получателем, кнопки панели остаются доступны
+        [Fact]
+        public void SelectedGuaranteeIsPreviewedAndItsInformationShown()
+        {
+            string x = Path.Combine(Path.GetTempPath(), "bg" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(x);
+            File.WriteAllBytes(Path.Combine(x, "bg.xml"), BankGarantTests.garant("urn:cbr-garant:gar3:v0.3..3", "2026-08-31"));
+            run("", "", e =>
+            {
+                CourierDocument g = importGuarantee(e, Path.Combine(x, "bg.xml"));
+                var form = (CourierNETMainForm)MelveLin.GUI.GenericArmGUI.mainForm;
+                Courier.NET.GUI.CourierGUI.Instance.selectFolder("DRAFTS");
+                form.DocList.Handle.ToString(); // выделение в списке Mono ведет при созданном окне
+                form.DocList.Items.Cast<ListViewItem>().Single(i => ((CourierDocument)i.Tag).Id == g.Id).Selected = true;
+                var buttons = form.previewHeadersPanel.Items.Cast<ToolStripItem>();
+                boxes.Clear();
+                buttons.First(b => b.Text == "Документ").PerformClick();
+                Assert.Contains("Банковская гарантия № БГ-17", File.ReadAllText(Path.Combine(GenericArmEngine.TempPath, "preview.htm")));
+                Assert.False(File.Exists(Path.Combine(GenericArmEngine.TempPath, "doc" + g.Id + ".xml")));
+                buttons.First(b => b.Text == "Сведения").PerformClick();
+                string page = File.ReadAllText(Path.Combine(GenericArmEngine.TempPath, "page.htm"));
+                Assert.Contains("<h3>Отправитель</h3>", page);
+                Assert.Contains("<h3>Получатель</h3>", page);
+                Assert.Contains("АО Банк (ФТСКлиент 044525225)", page);
+                Assert.True(form.previewHeadersPanel.Enabled);
+                Assert.Empty(boxes);
+            });
+            Directory.Delete(x, true);
+        }
+
         [Fact]
         public void GuaranteeIsCreatedInItsFormSavedAsXmlAndChecked()
         {
@@ -159,7 +190,7 @@ namespace Courier.NET.Tests
         }
 
         // Обмен с ФТС (действие "Прием/отправка" главного окна): гарантия уходит в архив Out/ARHBG_<рег.номер>_<дата>_001.arj,
-        // входящие архивы In/FTCBG*.arj распаковываются и становятся документами; на решение пишется квитанция KVIT,
+        // входящие архивы In/FTCBG*.arj распаковываются и становятся документами; на решение (отказ) пишется квитанция KVIT,
         // битый архив дает квитанцию с кодом 06 и уходит в In/Error
         [Fact]
         public void ExchangePacksGuaranteeAndTurnsIncomingArchivesIntoDocuments()
@@ -171,18 +202,21 @@ namespace Courier.NET.Tests
             {
                 CourierDocument g = readyToSend(e, fts);
                 string arjName = "ARHBG_1481_" + DateTime.Now.ToString("yyyyMMdd") + "_001.arj";
-                string decision = "<Решение ИдИсхДокум=\"" + g.GUID + "\" Решение=\"2\" Причина=\"\" ДатаРеш=\"2026-03-05\"/>";
+                string decision = "<Решение ИдИсхДокум=\"" + g.GUID + "\" Решение=\"1\" Причина=\"Неверная сумма\" ДатаРеш=\"2026-03-05\"/>";
                 var cms = new System.Security.Cryptography.Pkcs.SignedCms(new System.Security.Cryptography.Pkcs.ContentInfo(System.Text.Encoding.UTF8.GetBytes(decision)), true);
                 cms.ComputeSignature(new System.Security.Cryptography.Pkcs.CmsSigner(fts));
-                arj(inDir, "FTCBG_1.arj", "EDBG_1.xml", decision, "EDBG_1.sign", cms.Encode(), "KV_1.xml", "<KVIT><ES>" + g.filename + "</ES><REZ_ES>0</REZ_ES><DATE_KVIT>05/03/2026</DATE_KVIT><TIME_KVIT>10:00:00</TIME_KVIT></KVIT>",
+                arj(inDir, "FTCBG_1.arj", "EDBG_1.xml", decision, "EDBG_1.sign", cms.Encode(),
                     "UV_1.xml", "<KVIT><ARH>" + arjName + "</ARH><REZ_ARH>ПРИНЯТ</REZ_ARH></KVIT>", "RR_1.xml", "<KVIT><ARH>" + arjName + "</ARH><REZ_ARH>0</REZ_ARH></KVIT>");
                 File.WriteAllText(Path.Combine(inDir, "ftcbg_2.ARJ"), "не архив");
+                e.performAction("MAIL");
+                arj(inDir, "FTCBG_3.arj", "KV_1.xml", "<KVIT><ES>" + g.filename + "</ES><REZ_ES>0</REZ_ES><DATE_KVIT>05/03/2026</DATE_KVIT><TIME_KVIT>10:00:00</TIME_KVIT></KVIT>");
                 e.performAction("MAIL");
                 var list = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("arj", "l " + Path.Combine(x, "Out", arjName)) { UseShellExecute = false, RedirectStandardOutput = true });
                 Assert.Contains(g.filename, list.StandardOutput.ReadToEnd());
                 Assert.DoesNotContain(boxes, b => b.Contains("неверное число подписей")); // признак карточки "без подписи" (1) действует
                 g = AGenericDBRecord.getById<CourierDocument>(g.Id);
                 Assert.Equal("SENT", g.state);
+                Assert.Equal("EOD_ERROR", g.extState); // отказ таможни не затирается положительной квитанцией KV более позднего архива
                 string headers = g.getDocContentXML();
                 foreach (string h in new[] { "ArjName", "Решение", "REZ_ES", "REZ_ARH" }) Assert.Contains("<" + h + " header=\"\">", headers);
                 var docs = AGenericDBRecord.getAll<CourierDocument>("DOC_ID<>" + g.Id).ToDictionary(d => d.Code);

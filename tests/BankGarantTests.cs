@@ -57,7 +57,8 @@ namespace Courier.NET.Tests
         }
 
         // Карточка банка открывается программой (Моя организация, #cc_edit_abonent) как FTSClientForm: каталог обмена, лицензия,
-        // признак "без подписи" - в доп. сведения участника; лицензия с лидирующим нулем не принимается
+        // признак "без подписи" - в доп. сведения участника; лицензия с лидирующим нулем не принимается: сообщение называет поле;
+        // скрытое поле e-mail не проверяется
         [Fact]
         public void BankCardIsFTSClientFormAndKeepsExchangeFolderLicenceAndNoSignFlag()
         {
@@ -74,6 +75,7 @@ namespace Courier.NET.Tests
                     if (form == null) { card.Close(); return; } // общая карточка вместо карточки банка
                     form.nameTextBox.Text = "АО Банк";
                     form.codeTextBox.Text = "044525225";
+                    form.emailTextBox.Text = "bank.example.ru"; // e-mail с ошибкой в поле, которого карточка банка не показывает
                     var f = VisualComponentUtils.getAllDatafieldControls(form).ToDictionary(c => c.XmlTagName);
                     string[][] vals = { new[] { "OGRN", "1027700132195" }, new[] { "OKPO", "00032537" }, new[] { "CorrSchetNum", "30101810400000000225" },
                         new[] { "Address/OKATO", "45293" }, new[] { "Address/NasPunkt", "МОСКВА" }, new[] { "Address/StreetAddr", "УЛ. ВАВИЛОВА, 19" },
@@ -83,11 +85,13 @@ namespace Courier.NET.Tests
                     keptOpen = form.Visible && form.DialogResult == System.Windows.Forms.DialogResult.None;
                     f["LicenseNum"].setValue("1481");
                     form.okButton.PerformClick();
+                    if (form.DialogResult == System.Windows.Forms.DialogResult.None) form.Close(); // карточка не сохранилась
                 };
                 System.Windows.Forms.Application.Idle += idle;
                 try { Assert.True(run.Engine.performWebAction("#cc_edit_abonent")); }
                 finally { System.Windows.Forms.Application.Idle -= idle; }
                 Assert.True(opened && keptOpen);
+                Assert.Contains("Номер лицензии [Основные] - Номер лицензии не должен содержать лидирующие нули", run.Boxes);
                 CourierAbonent abn = AGenericDBRecord.getAll<CourierAbonent>("ABN_ID=1").Single();
                 Assert.Equal(new[] { "1481", "/srv/fts", "1", "117997" }, new[] { "LicenseNum", "FTSExchangeDir", "NoSignCertFTS", "Address/Index" }.Select(abn.getExtProperty));
             }

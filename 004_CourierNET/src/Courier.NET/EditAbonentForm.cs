@@ -156,13 +156,19 @@ namespace Courier.NET
         {
             nameErrorLabel.Text = nameTextBox.Text.Trim() == "" ? "Укажите наименование" : "";
             codeErrorLabel.Text = checkAbnCode(codeTextBox.Text.Trim()) ? "" : "Неверный код";
-            emailErrorLabel.Text = emailTextBox.Text.Trim() == "" || emailTextBox.Text.Contains("@") ? "" : "Неверный адрес e-mail";
+            tabControl1.SelectedTab = tabPageMain; // ошибки полей видны на основной вкладке; скрытое поле (e-mail карточки банка) не проверяется
+            emailErrorLabel.Text = !emailTextBox.Visible || emailTextBox.Text.Trim() == "" || emailTextBox.Text.Contains("@") ? "" : "Неверный адрес e-mail";
             if (nameErrorLabel.Text + codeErrorLabel.Text + emailErrorLabel.Text != "") return;
             // поля форм типов участников (XmlTagName - путь в доп. сведениях ABN_EXT_INFO, напр. Address/Index)
             List<ICourierVisualComponent> fields = VisualComponentUtils.getAllDatafieldControls(this);
             if (fields.Count > 0)
             {
-                if (VisualComponentUtils.checkGroup(this).Count > 0) return;
+                List<VisualComponentUtils.ComponentWithError> errors = VisualComponentUtils.checkGroup(this);
+                if (errors.Count > 0)
+                {
+                    GenericArmGUI.getInstance().showErrorMessage(VisualComponentUtils.getNavigatableName(errors[0].ctrl, this) + " - " + errors[0].errorMessage);
+                    return;
+                }
                 XmlDocument x = extInfo();
                 foreach (ICourierVisualComponent f in fields)
                 {

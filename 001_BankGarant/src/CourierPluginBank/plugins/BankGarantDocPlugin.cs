@@ -7,7 +7,8 @@ namespace CourierPluginBank.plugins
     public static class BankGarantDocPlugin
     {
         // уведомление о приеме архива (DELIVERED/ERROR) -> квитанция на архив (CONFIRMED/REJECTED) -> квитанция на гарантию (ACCEPTED/REJECTED)
-        private static readonly List<String> states = new List<String> { "DELIVERED", "ERROR", "CONFIRMED", "REJECTED", "ACCEPTED" };
+        // -> решение таможни (EOD_UU/EOD_ERROR) - ее последний ответ
+        private static readonly List<String> states = new List<String> { "DELIVERED", "ERROR", "CONFIRMED", "REJECTED", "ACCEPTED", "EOD_UU", "EOD_ERROR" };
 
         /// <summary>Приоритет статуса: более поздний ответ не затирается более ранним; прочие статусы - 0</summary>
         public static int getStatePriority(String extState)

@@ -38,8 +38,8 @@ namespace Courier.NET.VisualComponents
             ToolTips = new Dictionary<string, ToolTip>();
             toolBar = new ToolStrip { Dock = DockStyle.Top, GripStyle = ToolStripGripStyle.Hidden };
             panel1 = new Panel { Dock = DockStyle.Bottom, Height = 47 };
-            okButton = new Button { Text = "OK", Size = new Size(90, 25), Anchor = AnchorStyles.Top | AnchorStyles.Right };
-            cancelButton = new Button { Text = "Отмена", Size = new Size(90, 25), Anchor = AnchorStyles.Top | AnchorStyles.Right, DialogResult = DialogResult.Cancel };
+            okButton = new Button { Text = "OK", Size = new Size(90, 25), Anchor = AnchorStyles.Top | AnchorStyles.Right, BackColor = SystemColors.Control };
+            cancelButton = new Button { Text = "Отмена", Size = new Size(90, 25), Anchor = AnchorStyles.Top | AnchorStyles.Right, DialogResult = DialogResult.Cancel, BackColor = SystemColors.Control };
             F12HintLabel = new Label { Text = "F12 - просмотр XML", AutoSize = true, Location = new Point(180, 16) };
             okButton.Location = new Point(panel1.Width - 200, 11);
             cancelButton.Location = new Point(panel1.Width - 100, 11);

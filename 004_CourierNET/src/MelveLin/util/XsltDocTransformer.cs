@@ -4,47 +4,54 @@ using System.Windows.Forms;
 using System.Xml;
 using Courier.NET.DB;
 using MelveLin.engine;
-using MelveLin.GUI;
 
 namespace MelveLin.util
 {
     /// <summary>
-    /// Печатная форма документа: XML документа через шаблон forms/&lt;тип&gt;_&lt;код&gt;.xslt (или forms/&lt;тип&gt;.xslt);
-    /// без шаблона - сам XML.
+    /// Печатная форма документа: XML документа через шаблон forms/&lt;тип&gt;_&lt;код&gt;.xslt (или forms/&lt;тип&gt;.xslt),
+    /// либо файл документа через шаблон просмотра плагина xml/&lt;тип&gt;_&lt;код&gt;.xsl.saxon; без шаблона - сам XML.
     /// </summary>
     public static class XsltDocTransformer
     {
         static string findXslt(CourierDocument doc)
         {
-            foreach (string name in new[] { doc.docType + "_" + doc.Code, doc.docType })
+            foreach (string name in new[] { "forms/" + doc.docType + "_" + doc.Code + ".xslt", "forms/" + doc.docType + ".xslt", "xml/" + doc.docType + "_" + doc.Code + ".xsl.saxon" })
             {
-                string path = Path.Combine(Application.StartupPath, "forms", name + ".xslt");
+                string path = Path.Combine(Application.StartupPath, name);
                 if (File.Exists(path)) return path;
             }
             return null;
         }
 
+        static byte[] transform(string xslt, string xml, CourierDocument doc)
+        {
+            var html = new MemoryStream();
+            using (XmlReader r = xslt.EndsWith(".saxon") ? XmlReader.Create(new MemoryStream(doc.getFile())) : XmlReader.Create(new StringReader(xml)))
+                XsltUtils.load(File.ReadAllBytes(xslt)).Transform(r, null, html);
+            return html.ToArray();
+        }
+
+        /// <summary>HTML документа; без шаблона - для просмотра null (область просмотра покажет html/preview_error.htm), иначе сам XML</summary>
         public static string transformDocumentToString(string xml, CourierDocument doc, bool forPreview)
         {
             string xslt = findXslt(doc);
-            if (xslt == null) return xml;
-            var t = new System.Xml.Xsl.XslCompiledTransform();
-            t.Load(xslt);
-            var doc1 = new XmlDocument();
-            doc1.LoadXml(xml);
-            var sw = new StringWriter();
-            t.Transform(doc1, null, sw);
-            return sw.ToString();
+            if (xslt == null) return forPreview ? null : xml;
+            return Encoding.UTF8.GetString(transform(xslt, xml, doc));
         }
 
-        /// <summary>Показывает документ: в области просмотра (forPreview) или во внешней программе</summary>
+        /// <summary>
+        /// Показывает документ: для области просмотра пишет &lt;TempPath&gt;/preview.htm, который показывает CourierGUI.previewDocument
+        /// (без шаблона файл не пишется); иначе - во внешней программе
+        /// </summary>
         public static void transformDocument(string xml, CourierDocument doc, bool forPreview)
         {
-            string text = transformDocumentToString(xml, doc, forPreview);
-            byte[] content = Encoding.UTF8.GetBytes(text);
-            bool html = findXslt(doc) != null;
-            if (forPreview && html && GenericArmGUI.getInstance() != null) GenericArmGUI.getInstance().showDocumentAsHtml(doc, content);
-            else GenericArmEngine.viewInShell("doc" + doc.Id + (html ? ".htm" : ".xml"), content);
+            string xslt = findXslt(doc);
+            if (forPreview)
+            {
+                if (xslt != null) File.WriteAllBytes(Path.Combine(GenericArmEngine.TempPath, "preview.htm"), transform(xslt, xml, doc));
+                return;
+            }
+            GenericArmEngine.viewInShell("doc" + doc.Id + (xslt != null ? ".htm" : ".xml"), xslt != null ? transform(xslt, xml, doc) : Encoding.UTF8.GetBytes(xml));
         }
     }
 }

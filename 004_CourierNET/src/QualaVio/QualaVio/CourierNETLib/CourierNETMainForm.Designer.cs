@@ -1041,10 +1041,10 @@ namespace Courier.NET
             this.attachmentsList.Columns.AddRange(new System.Windows.Forms.ColumnHeader[] { this.columnHeader1, this.columnHeader2, this.columnHeader3 });
             this.columnHeader1.Text = "Вложение";
             this.columnHeader1.Width = 300;
-            this.columnHeader2.Text = "Размер";
-            this.columnHeader2.Width = 80;
-            this.columnHeader3.Text = "Описание";
-            this.columnHeader3.Width = 250;
+            this.columnHeader2.Text = "Тип";
+            this.columnHeader2.Width = 150;
+            this.columnHeader3.Text = "Размер";
+            this.columnHeader3.Width = 80;
             this.CommentPanel.Dock = System.Windows.Forms.DockStyle.Bottom;
             this.CommentPanel.Height = 50;
             this.CommentPanel.Text = "Комментарий";
