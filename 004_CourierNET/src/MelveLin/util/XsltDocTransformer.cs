@@ -9,7 +9,7 @@ namespace MelveLin.util
 {
     /// <summary>
     /// Печатная форма документа: XML документа через шаблон forms/&lt;тип&gt;_&lt;код&gt;.xslt (или forms/&lt;тип&gt;.xslt),
-    /// либо файл документа через шаблон просмотра плагина xml/&lt;тип&gt;_&lt;код&gt;.xsl.saxon; без шаблона - сам XML.
+    /// либо файл документа через шаблон просмотра плагина xml/&lt;тип&gt;_&lt;код&gt;.xsl.saxon.
     /// </summary>
     public static class XsltDocTransformer
     {
@@ -31,27 +31,18 @@ namespace MelveLin.util
             return html.ToArray();
         }
 
-        /// <summary>HTML документа; без шаблона - для просмотра null (область просмотра покажет html/preview_error.htm), иначе сам XML</summary>
+        /// <summary>HTML документа для области просмотра; без шаблона - null (область просмотра покажет html/preview_error.htm)</summary>
         public static string transformDocumentToString(string xml, CourierDocument doc, bool forPreview)
         {
             string xslt = findXslt(doc);
-            if (xslt == null) return forPreview ? null : xml;
-            return Encoding.UTF8.GetString(transform(xslt, xml, doc));
+            return xslt == null ? null : Encoding.UTF8.GetString(transform(xslt, xml, doc));
         }
 
-        /// <summary>
-        /// Показывает документ: для области просмотра пишет &lt;TempPath&gt;/preview.htm, который показывает CourierGUI.previewDocument
-        /// (без шаблона файл не пишется); иначе - во внешней программе
-        /// </summary>
+        /// <summary>Пишет &lt;TempPath&gt;/preview.htm, который показывает CourierGUI.previewDocument; без шаблона файл не пишется</summary>
         public static void transformDocument(string xml, CourierDocument doc, bool forPreview)
         {
             string xslt = findXslt(doc);
-            if (forPreview)
-            {
-                if (xslt != null) File.WriteAllBytes(Path.Combine(GenericArmEngine.TempPath, "preview.htm"), transform(xslt, xml, doc));
-                return;
-            }
-            GenericArmEngine.viewInShell("doc" + doc.Id + (xslt != null ? ".htm" : ".xml"), xslt != null ? transform(xslt, xml, doc) : Encoding.UTF8.GetBytes(xml));
+            if (xslt != null) File.WriteAllBytes(Path.Combine(GenericArmEngine.TempPath, "preview.htm"), transform(xslt, xml, doc));
         }
     }
 }
