@@ -136,6 +136,7 @@ namespace Courier.NET.Tests
                 Assert.Contains("<h3>Отправитель</h3>", page);
                 Assert.Contains("<h3>Получатель</h3>", page);
                 Assert.Contains("АО Банк (ФТСКлиент 044525225)", page);
+                Assert.Contains("ФТС России (ФТС 10000000)", page); // получатель импортированной гарантии - таможня
                 Assert.True(form.previewHeadersPanel.Enabled);
                 Assert.Empty(boxes);
             });

@@ -30,6 +30,12 @@ namespace CourierPluginBank.plugins
             return abn.type == CourierAbonent.ABN_TYPE_FTS_CLIENT;
         }
 
+        // получатель гарантии - таможня (как у созданной в форме, CreateFTSBGDocPlugin.getRecipientId)
+        protected override string getTargetAbonentsQuery()
+        {
+            return base.getTargetAbonentsQuery() + " AND ABN_TYPE='" + CourierAbonent.ABN_TYPE_FTS_SERVER + "'";
+        }
+
         public override string getFileDialogFilter()
         {
             return "Банковские гарантии (*.xml)|*.xml|Любые файлы|*.*";

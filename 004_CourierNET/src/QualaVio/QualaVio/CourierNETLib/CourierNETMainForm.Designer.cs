@@ -984,10 +984,10 @@ namespace Courier.NET
             this.HistoryList.Columns.AddRange(new System.Windows.Forms.ColumnHeader[] { this.columnHeader19, this.columnHeader20, this.columnHeader22 });
             this.columnHeader19.Text = "Дата";
             this.columnHeader19.Width = 130;
-            this.columnHeader20.Text = "Событие";
-            this.columnHeader20.Width = 400;
-            this.columnHeader22.Text = "Пользователь";
-            this.columnHeader22.Width = 150;
+            this.columnHeader20.Text = "Пользователь";
+            this.columnHeader20.Width = 150;
+            this.columnHeader22.Text = "Событие";
+            this.columnHeader22.Width = 400;
             // Быстрый поиск по списку
             this.FastSearchPanel.Dock = System.Windows.Forms.DockStyle.Bottom;
             this.FastSearchPanel.Height = 44;
