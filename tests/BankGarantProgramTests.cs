@@ -182,12 +182,17 @@ namespace Courier.NET.Tests
             e.LocalOrganization.subjectIdentifier = "1481";
             e.setSetting("FTS", "ArjExePath", "/usr/bin/arj");
             e.checkCertChain = false; // у тестового сертификата ФТС нет доверенной цепочки
-            int ftsId = AGenericDBRecord.get<CourierAbonent>("ABN_TYPE='ФТС'", new object[0]).Id;
-            DBHelper.execute("INSERT INTO USERS (USER_LOGIN, USER_NAME, USER_POSITION, USER_PHONE, USER_EMAIL, USER_ABN_ID, USER_ROLE_ID) VALUES ('fts', 'ФТС', '', '', '', @param1, 1)", ftsId);
-            DBHelper.execute("INSERT INTO CERTIFICATES (CERT_USER_ID, CERT_SIGN_STAMP, CERT_SIGN_RIGHTS, CERT_START_DATE, CERT_END_DATE, CERT_FILE) SELECT USER_ID, @param1, 1, @param2, @param3, @param4 FROM USERS WHERE USER_LOGIN='fts'",
-                fts.Thumbprint, fts.NotBefore, fts.NotAfter, fts.RawData);
+            registerFtsCert(fts);
             answerYes = true;
             return g;
+        }
+
+        // сертификат ФТС (подпись решений, шифрование при подготовке к отправке) - за пользователем контрагента ФТС
+        internal static void registerFtsCert(System.Security.Cryptography.X509Certificates.X509Certificate2 cert)
+        {
+            DBHelper.execute("INSERT INTO USERS (USER_LOGIN, USER_NAME, USER_POSITION, USER_PHONE, USER_EMAIL, USER_ABN_ID, USER_ROLE_ID) SELECT 'fts', 'ФТС', '', '', '', ABN_ID, 1 FROM ABONENTS WHERE ABN_TYPE='ФТС'");
+            DBHelper.execute("INSERT INTO CERTIFICATES (CERT_USER_ID, CERT_SIGN_STAMP, CERT_CRYPT_FLAG, CERT_SIGN_RIGHTS, CERT_START_DATE, CERT_END_DATE, CERT_FILE) SELECT USER_ID, @param1, 1, 1, @param2, @param3, @param4 FROM USERS WHERE USER_LOGIN='fts'",
+                cert.Thumbprint, cert.NotBefore, cert.NotAfter, cert.RawData);
         }
 
         // Обмен с ФТС (действие "Прием/отправка" главного окна): гарантия уходит в архив Out/ARHBG_<рег.номер>_<дата>_001.arj,

@@ -223,9 +223,7 @@ namespace Courier.NET.Tests
                 Assert.StartsWith("Ошибка", checkSignatures(d));
                 // 6. Подготовка к отправке: гарантия уходит в ФТС без шифрования (ExchangeFTSBGDocPlugin) - CRYPTED;
                 // программа требует действующий сертификат шифрования получателя (ФТС)
-                DBHelper.execute("INSERT INTO USERS (USER_LOGIN, USER_NAME, USER_POSITION, USER_PHONE, USER_EMAIL, USER_ABN_ID, USER_ROLE_ID) SELECT 'fts', 'ФТС', '', '', '', ABN_ID, 1 FROM ABONENTS WHERE ABN_TYPE='ФТС'");
-                DBHelper.execute("INSERT INTO CERTIFICATES (CERT_USER_ID, CERT_SIGN_STAMP, CERT_CRYPT_FLAG, CERT_SIGN_RIGHTS, CERT_START_DATE, CERT_END_DATE, CERT_FILE) SELECT USER_ID, @param1, 1, 0, @param2, @param3, @param4 FROM USERS WHERE USER_LOGIN='fts'",
-                    cert.Thumbprint, cert.NotBefore, cert.NotAfter, cert.RawData);
+                BankGarantProgramTests.registerFtsCert(cert);
                 Assert.True(act("CRYPT", d), string.Join("\n", boxes));
                 Assert.Equal("CRYPTED", reload(d).state);
             }

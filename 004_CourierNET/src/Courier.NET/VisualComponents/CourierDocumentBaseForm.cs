@@ -38,11 +38,9 @@ namespace Courier.NET.VisualComponents
             ToolTips = new Dictionary<string, ToolTip>();
             toolBar = new ToolStrip { Dock = DockStyle.Top, GripStyle = ToolStripGripStyle.Hidden };
             panel1 = new Panel { Dock = DockStyle.Bottom, Height = 47 };
-            okButton = new Button { Text = "OK", Size = new Size(90, 25), BackColor = SystemColors.Control };
-            cancelButton = new Button { Text = "Отмена", Size = new Size(90, 25), DialogResult = DialogResult.Cancel, BackColor = SystemColors.Control };
+            okButton = new Button { Text = "OK", Size = new Size(90, 25), Top = 11, BackColor = SystemColors.Control };
+            cancelButton = new Button { Text = "Отмена", Size = new Size(90, 25), Top = 11, DialogResult = DialogResult.Cancel, BackColor = SystemColors.Control };
             F12HintLabel = new Label { Text = "F12 - просмотр XML", AutoSize = true, Location = new Point(180, 16) };
-            okButton.Location = new Point(panel1.Width - 200, 11);
-            cancelButton.Location = new Point(panel1.Width - 100, 11);
             // у правого края панели при каждой ее раскладке (под Mono масштаб формы наследника сдвигает их и после Anchor)
             panel1.Layout += delegate { cancelButton.Left = panel1.Width - cancelButton.Width - 10; okButton.Left = cancelButton.Left - okButton.Width - 10; };
             panel1.Controls.AddRange(new Control[] { okButton, cancelButton, F12HintLabel });
