@@ -72,6 +72,7 @@ namespace Courier.NET.Tests
 
         // Заполняет гарантию в форме FTSBGForm, открытой действием "Создать" главного окна: сначала со сроком, нарушающим правило марок
         // (кнопка "Проверить"), затем с верным сроком 31.08.2026 (28.05 + 3 мес. + 1 день, с субботы на понедельник), и сохраняет по OK
+        static bool goodsEnabled;
         static bool createGuarantee(CourierEngine e)
         {
             Application.Idle += fillForm;
@@ -83,6 +84,7 @@ namespace Courier.NET.Tests
                 fill(form, "НомерГарант", "БГ-17", "Сумма", "150000.00", "ДатаВыдачи", "02.03.2026", "ДатаВступ", "02.03.2026", "СрокДейст", "29.08.2026",
                     "courierTextBox1_СрокОплата", "5", "СведенияБенефициар", "10000000", "ВидОбязат", "080100", "УлицаДомОфис", "ул. Тверская, 1", "НаселПункт", "МОСКВА",
                     "КодСтраны", "643", "КодЯзыка", "RU", "НаимПринципал", "ООО Импортер", "ПолномДок1", "Устав", "Должность1", "Председатель", "ФИО1", "Иванов И.И.");
+                goodsEnabled = form.TovarGrid.Enabled;
                 var marka = descendants(form).OfType<CourierPluginBank.uc.ucBankGarantMarka>().First();
                 marka.SrokObyazPicker.setValue("28.05.2026");
                 marka.NomObyazEdit.setValue("7");
@@ -152,6 +154,7 @@ namespace Courier.NET.Tests
                 Assert.Contains("Срок гарантии 29.08.2026 меньше ожидаемого 31.08.2026, исходя из срока обязательства №7 28.05.2026", boxes.First(b => b.StartsWith("Документ не прошел проверку по схеме")));
                 CourierDocument doc = AGenericDBRecord.getAll<CourierDocument>("DOC_TYPE_ID>0").Single();
                 Assert.Equal("CHECKED", doc.state);
+                Assert.False(goodsEnabled); // сведения о товарах - только при простом обеспечении и ВидОбязат вне списка (080100 в нем)
                 Assert.Equal("Уведомление о выдаче банковской гарантии №БГ-17 от 02.03.2026 на сумму 150000.00", doc.description);
                 byte[] xml = doc.getFile();
                 Assert.Empty(new BankGarantFileParser().checkFile("", xml));

@@ -541,8 +541,8 @@ namespace CourierPluginBank.forms
 
         private void updateTovarGridAvailability()
         {
-            bool needEnable = GaranttypeBox.SelectedIndex == 1 && OBYAZ_FOR_TOVAR.Contains(VidObyazPicker.getValue());
-            TovarGrid.Enabled = TovarGridCtrl.Enabled = !needEnable;
+            bool needEnable = GaranttypeBox.SelectedIndex == 0 && !OBYAZ_FOR_TOVAR.Contains(VidObyazPicker.getValue());
+            TovarGrid.Enabled = TovarGridCtrl.Enabled = needEnable;
         }
 
         private void cbPrincipalType_SelectedIndexChanged(object sender, EventArgs e)
