@@ -56,7 +56,8 @@ namespace CourierPluginBank.actions
 			ICourierFilestore store = CourierEngine.Instance.getFileStore();
 
 			// localCatPath - в этом каталоге обрабатываем полученный от ФТС архив
-			string localCatPath = Path.Combine(engine.LocalOrganization.getExtProperty("FTSExchangeDir"), "In");
+			string exchangeDir = engine.LocalOrganization.getExtProperty("FTSExchangeDir");
+			string localCatPath = string.IsNullOrEmpty(exchangeDir) ? "" : Path.Combine(exchangeDir, "In");
 
 			if (string.IsNullOrEmpty(localCatPath)) {
 				gui.showWarningMessage("Вы не указали в настройках каталог обмена!", null);
@@ -299,7 +300,8 @@ namespace CourierPluginBank.actions
 			CourierGUI gui = CourierGUI.Instance;
 			ICourierFilestore store = CourierEngine.Instance.getFileStore();
 
-			string cat = Path.Combine(engine.LocalOrganization.getExtProperty("FTSExchangeDir"), "Out");
+			string exchangeDir = engine.LocalOrganization.getExtProperty("FTSExchangeDir");
+			string cat = string.IsNullOrEmpty(exchangeDir) ? "" : Path.Combine(exchangeDir, "Out");
 			if (string.IsNullOrEmpty(cat)) {
 				gui.showWarningMessage("Вы не указали в настройках каталог обмена!", null);
 				return false;
