@@ -76,6 +76,7 @@ namespace MelveLin.network
         public SMTPClient()
         {
             LastServerResponseFull = new List<string>();
+            AuthType = SMTPClient.AUTH_NONE;
         }
 
         //------------------------------------------------------------
