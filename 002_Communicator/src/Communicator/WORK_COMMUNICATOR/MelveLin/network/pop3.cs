@@ -70,6 +70,9 @@ namespace MelveLin.network
         public POP3Client()
             : base()
         {
+            FullServerResponse = new List<string>();
+            MessageSizes = new List<int>();
+            AuthType = AUTH_PLAIN;
         }
 
         // контрукторы
@@ -135,7 +138,7 @@ namespace MelveLin.network
             if (!readServerResponse()) return false; // In response to LastServerResponse keep becoming timestamp
 
             int tss = LastServerResponse.LastIndexOf('<') + 1, tse = LastServerResponse.LastIndexOf('>');
-            if (tss > 0 && tse > tss) APOPTimestamp = LastServerResponse.Substring(tss, tse - tss);
+            if (tss > 0 && tse > tss) APOPTimestamp = LastServerResponse.Substring(tss - 1, tse - tss + 2);
 
             if (useSTARTTLS && !startTLS()) return false;
 
@@ -181,7 +184,7 @@ namespace MelveLin.network
         // top
         public bool top(int n, int maxcnt)
         {
-            return sendCommand("TOP " + n + " " + maxcnt, false);
+            return sendCommand("TOP " + n + " " + maxcnt, true);
         }
 
         //------------------------------------------------------------
@@ -195,7 +198,7 @@ namespace MelveLin.network
         // uidl
         public bool uidl()
         {
-            return sendCommand("UIDL", false);
+            return sendCommand("UIDL", true);
         }
 
         //------------------------------------------------------------
