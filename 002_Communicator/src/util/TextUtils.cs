@@ -262,7 +262,7 @@ namespace MelveLin.util
                     }
                     catch { }
                 }
-                return htmlLower;
+                return (from >= 0 && to > from) ? htmlLower : html;
             }
             catch { }
             return html;
