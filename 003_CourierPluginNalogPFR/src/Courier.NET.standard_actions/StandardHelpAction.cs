@@ -111,7 +111,6 @@ namespace Courier.NET.standard_actions
             {
                 using (Process exeProcess = Process.Start(startInfo))
                 {
-                    exeProcess.WaitForExit();
                 }
             }
             catch (Exception ex) { CourierGUI.getInstance().showErrorMessage("Ошибка запуска утилиты " + nm + ": ", ex); }
