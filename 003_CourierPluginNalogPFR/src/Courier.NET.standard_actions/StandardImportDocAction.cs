@@ -243,7 +243,7 @@ namespace Courier.NET.standard_actions
 		protected virtual string[] selectFromFolder(string folder, string mask, Type parsingFilterType) {
 
             List<string> files = new List<string>();
-            IFileParsingFilter fltParser = (IFileParsingFilter)Activator.CreateInstance(parsingFilterType);
+            IFileParsingFilter fltParser = parsingFilterType == null ? null : (IFileParsingFilter)Activator.CreateInstance(parsingFilterType);
             RennefenLogger.info("Просмотр каталога " + folder + " по маске " + mask);
             string[] masks = mask.Split(";".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
             foreach (string nextMask in masks) {
@@ -253,11 +253,11 @@ namespace Courier.NET.standard_actions
 				List<string> nextFolderValidFiles = new List<string>();
                 foreach (string fname in directories) {
 					//не-файлы, в случае directory.EnumerateFiles, не попадают, поэтому проверку делать и не нужно.
-                    if (!fltParser.parse(fname)) {
+                    if (fltParser != null && !fltParser.parse(fname)) {
                         continue; //до обработки наружу даем только файлы, успешно проходящие парсинг фильтром, если parsingFilterType был задан
                     }
 
-                    if (!fltParser.isContentSuitable()) continue;
+                    if (fltParser != null && !fltParser.isContentSuitable()) continue;
 					
 					nextFolderValidFiles.Add(fname);
                 }
