@@ -431,7 +431,7 @@ namespace Courier.NET
         private void PreviewArea_Navigating(object sender, WebBrowserNavigatingEventArgs e)
         {
             isDocumentCompleted = false;
-            e.Cancel = e.Cancel || ((PreviewArea.Url.AbsoluteUri.StartsWith("file://") && performEngineWebAction(e.Url.AbsoluteUri)));
+            e.Cancel = e.Cancel || ((PreviewArea.Url != null && PreviewArea.Url.AbsoluteUri.StartsWith("file://") && performEngineWebAction(e.Url.AbsoluteUri)));
             if (e.Cancel)
                 URLLabel.Text = "";
             else
