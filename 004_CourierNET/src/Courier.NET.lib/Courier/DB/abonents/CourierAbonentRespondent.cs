@@ -23,7 +23,7 @@ namespace Courier.NET.DB
         public static bool isCEMPMode(string togsCode)
         {
 
-            string[] cempCodes = CourierEngine.Instance.getSetting("RSParams", "CEMPCodes", "52").Split(",; ".ToCharArray());
+            string[] cempCodes = CourierEngine.Instance.getSetting("RSParams", "CEMPCodes", "52").Split(",; ".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
             if (cempCodes.Length == 1 && cempCodes[0] == "*")
                 return true;
             else
