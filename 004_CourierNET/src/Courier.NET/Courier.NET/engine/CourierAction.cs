@@ -107,7 +107,7 @@ namespace Courier.NET.engine
                 return false;
             }
 
-            if (org.unlockAction(actionTagName, true) && !org.tryLockAction(actionTagName, out lockInfo))
+            if (!org.unlockAction(actionTagName, true) || !org.tryLockAction(actionTagName, out lockInfo))
             {
                 gui.showErrorMessage("Не удалось снять блокировку, попытайтесь повторить операцию чуть позже!");
                 return false;
