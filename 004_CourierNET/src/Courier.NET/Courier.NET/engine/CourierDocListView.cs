@@ -135,6 +135,31 @@ namespace Courier.NET.engine
             {
                 RennefenLogger.warn("Не удалось показать план исполнения (обычно, нет прав на показ): " + ex2.Message);
             }
+            finally
+            {
+                SqlConnection conn = cmd.Connection as SqlConnection;
+                if (conn != null)
+                {
+                    execOptionQuietly(conn, "set SHOWPLAN_XML OFF");
+                    execOptionQuietly(conn, "set STATISTICS XML OFF");
+                    conn.InfoMessage -= logInfoMsg;
+                }
+            }
+        }
+
+        private static void execOptionQuietly(SqlConnection conn, string sql)
+        {
+            try
+            {
+                using (SqlCommand command = new SqlCommand(sql, conn))
+                {
+                    command.ExecuteNonQuery();
+                }
+            }
+            catch (Exception ex)
+            {
+                RennefenLogger.warn(sql + ": " + ex.Message);
+            }
         }
 
         private void logInfoMsg(object sender, SqlInfoMessageEventArgs e)
