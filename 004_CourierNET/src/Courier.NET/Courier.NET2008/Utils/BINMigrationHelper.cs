@@ -90,6 +90,7 @@ namespace CourierNETLib.Utils
         {
             if (!GP3MigratorHelper.isNewGP3Account(abn)) return;
             if (isNewBINAccount(abn)) return;
+            if (!isOldBINAccount(abn)) return;
             int? newBinAcc = findNewBINAccountForOldAbn(abn);
             if (newBinAcc != null && abn.type == "НП")
             {
