@@ -93,7 +93,7 @@ namespace Courier.NET.VisualComponents {
                     if (cell is DataGridViewTextBoxCell)
                         cell.Value = cellNode.InnerText;
                     if (cell is DataGridViewCheckBoxCell)
-                        cell.Value = Boolean.Parse(cellNode.InnerText);
+                        cell.Value = cellNode.InnerText != "" && Boolean.Parse(cellNode.InnerText);
                     row.Cells.Add(cell);
                     j++;
                 }
@@ -153,7 +153,7 @@ namespace Courier.NET.VisualComponents {
         }
 
         public virtual XmlNode writeToExternalXML1(XmlNode parent) {
-            String[] attrs = (ExternalColumnAttrs ?? "").Split(";, ".ToCharArray());
+            String[] attrs = (ExternalColumnAttrs ?? "").Split(";, ".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
             GridRowSubForm subForm = null;
             if (GridControls != null) {
                 subForm = (GridRowSubForm)GridControls.getSubEditForm(CourierDocumentBaseForm.FormEditMode.OTHER);
@@ -175,6 +175,8 @@ namespace Courier.NET.VisualComponents {
                 } else {
                     int j = 0;
                     foreach (DataGridViewCell cell in row.Cells) {
+                        if (j >= attrs.Length)
+                            break;
                         var attrWithPath = attrs[j];
                         String attr = attrWithPath;
                         XmlNode node = rowNode;
@@ -217,14 +219,14 @@ namespace Courier.NET.VisualComponents {
         }
 
         public String getCellValue(DataGridViewCell cell) {
-            var val = cell.FormattedValue as string ?? "";
+            var val = Convert.ToString(cell.FormattedValue) ?? "";
             if (TrimTextValue)
                 val = val.Trim();
             return val;
         }
         protected void refreshTotalNumField() {
             if (TotalNumField != null)
-                TotalNumField.setValue(Rows.Count.ToString() ?? "");
+                TotalNumField.setValue((NewRowIndex >= 0 ? Rows.Count - 1 : Rows.Count).ToString() ?? "");
         }
 
         public bool check(out string errorMessage) {
@@ -317,8 +319,11 @@ namespace Courier.NET.VisualComponents {
                 return false;
             }
 
-            if (CustomCheck != null)
-                CustomCheck(this, out errorMessage);
+            if (CustomCheck != null) {
+                string customError;
+                CustomCheck(this, out customError);
+                errorMessage += customError;
+            }
 
             return String.IsNullOrEmpty(errorMessage);
         }
