@@ -51,6 +51,7 @@ namespace Courier.NET
         public Panel panel3;
         protected CourierGUI gui = CourierEngine.Instance.getGUI();
         protected List<string> certsToExclude = null;
+        private LoadCertHandler currentLoadCertHandler = null;
         public List<CourierCert> certsToDisplay = null;
         public bool ShowAllLabelEnabled = true;
         private IContainer components = null;
@@ -203,6 +204,7 @@ namespace Courier.NET
         public List<CourierCert> chooseCertificates(string caption, bool multipleChoice,
             List<string> certsToExclude, LoadCertHandler loadCertHandler)
         {
+            currentLoadCertHandler = loadCertHandler;
             fillCertList(certsToExclude, false, loadCertHandler);
             if (CertList.Items.Count == 0)
             {
@@ -260,6 +262,11 @@ namespace Courier.NET
                 {
                     CourierCert cert = (CourierCert)item.Tag;
                     item.Selected = false;
+                    if (cert.IsRevoked)
+                    {
+                        gui.showWarningMessage("Сертификат \"" + item.Text + "\" отозван!");
+                        if (!confirmChooseInvalidCert()) return;
+                    }
                     try
                     {
                         DateTime date = cert.EndDate.Value;
@@ -310,7 +317,7 @@ namespace Courier.NET
                     if (!CryptUtils.bindCertToKeyMedia(CryptUtils.getCertFromBytes(cert.CertFile), true))
                         gui.showErrorMessage("Ошибка привязки ключевого носителя - убедитесь, что носитель вставлен " +
                             "(обратите внимание, есть ли признаки его активности в момент привязки)");
-                    fillCertList(certsToExclude, false, null);
+                    fillCertList(certsToExclude, false, currentLoadCertHandler);
                     return;
                 }
             }
