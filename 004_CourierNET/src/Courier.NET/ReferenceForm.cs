@@ -23,6 +23,7 @@ namespace Courier.NET
         private FlowLayoutPanel buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 36, FlowDirection = FlowDirection.RightToLeft };
         private CourierReferenceCategory category;
         private List<CourierRefEntry> entries = new List<CourierRefEntry>();
+        private HashSet<string> checkedKeys = new HashSet<string>();
 
         public ReferenceForm()
         {
@@ -78,6 +79,7 @@ namespace Courier.NET
         private void fillList()
         {
             list.BeginUpdate();
+            rememberChecked();
             list.Items.Clear();
             string text = searchBox.Text.Trim();
             foreach (CourierRefEntry entry in entries)
@@ -89,8 +91,16 @@ namespace Courier.NET
                 ListViewItem item = new ListViewItem(cells.ToArray()) { Tag = entry };
                 list.Items.Add(item);
                 if (entry.Key == SelectedKey) item.Selected = true;
+                item.Checked = checkedKeys.Contains(entry.Key);
             }
             list.EndUpdate();
+        }
+
+        private void rememberChecked()
+        {
+            foreach (ListViewItem item in list.Items)
+                if (item.Checked) checkedKeys.Add(((CourierRefEntry)item.Tag).Key);
+                else checkedKeys.Remove(((CourierRefEntry)item.Tag).Key);
         }
 
         private CourierRefEntry selected()
@@ -156,10 +166,12 @@ namespace Courier.NET
         public List<CourierRefEntry> showSelectMiltipleDialog(HashSet<string> selectedKeys)
         {
             list.CheckBoxes = true;
+            checkedKeys = new HashSet<string>(selectedKeys);
             load(true);
             foreach (ListViewItem item in list.Items) item.Checked = selectedKeys.Contains(((CourierRefEntry)item.Tag).Key);
             if (ShowDialog() != DialogResult.OK) return null;
-            return list.CheckedItems.Cast<ListViewItem>().Select(i => (CourierRefEntry)i.Tag).ToList();
+            rememberChecked();
+            return entries.Where(i => checkedKeys.Contains(i.Key)).ToList();
         }
 
         public void showViewDialog()
