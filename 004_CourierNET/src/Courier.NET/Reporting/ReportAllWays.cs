@@ -9,6 +9,7 @@ using MelveLin.GUI;
 using MelveLin.util;
 using System.IO;
 using System.Xml;
+using System.Globalization;
 using MelveLin.engine;
 using ReportingCloud.Engine;
 using ReportingCloud.Viewer;
@@ -269,11 +270,11 @@ namespace Courier.NET.Reports
 
         private double getDouble(string s){
             double d0;
-            if (!double.TryParse(s, out d0)){
+            if (!double.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out d0)){
                 if (s.Contains(".")) s = s.Replace(".", ",");
                 else s = s.Replace(",", ".");
                 RennefenLogger.info("вторая попытка преобразовать в double: " + s);
-                d0 = double.Parse(s);
+                d0 = double.Parse(s, NumberStyles.Float, CultureInfo.InvariantCulture);
             }
             return d0;
         }
