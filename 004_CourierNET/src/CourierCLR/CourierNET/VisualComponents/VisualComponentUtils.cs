@@ -99,13 +99,14 @@ namespace Courier.NET.VisualComponents
                 {
                     var cuc = (ctrl as CourierUserControl);
                     String s = cuc.XmlTagName;
+                    XmlNode childNode = node;
                     if (!string.IsNullOrEmpty(s))
                     {
                         s = s.Trim();
-                        node = XmlUtil.AppendNode(node, s, null);
+                        childNode = XmlUtil.AppendNode(node, s, null);
                     }
                     //выбираем правильный узел в соответствии с XmlTagName
-                    saveControlsState(ctrl,node);
+                    saveControlsState(ctrl,childNode);
                 }
                 else
                     saveControlsState(ctrl, node);
