@@ -81,7 +81,8 @@ namespace Courier.NET.VisualComponents
                 }
                 Items.Clear();
                 Items.AddRange(newItems.ToArray());
-                SelectedIndex = 0;
+                if (Items.Count > 0)
+                    SelectedIndex = 0;
             }
             if (!Required && DropDownStyle == ComboBoxStyle.DropDownList)
             {
@@ -153,16 +154,23 @@ namespace Courier.NET.VisualComponents
         /// </summary>
         protected virtual void fillDBItems()
         {
+            foreach (TextAndValueItem old in dbItems)
+                Items.Remove(old);
+            dbItems.Clear();
             if (!String.IsNullOrEmpty(Reference))
             {
                 CourierReference reference = new CourierReference(CourierEngine.Instance);
                 List<CourierRefEntry> entries = reference.getAllEntries(Reference);
                 foreach (CourierRefEntry entry in entries)
                 {
-                    Items.Add(createItem(entry));
+                    TextAndValueItem item = createItem(entry);
+                    dbItems.Add(item);
+                    Items.Add(item);
                 }
             }
         }
+
+        private List<TextAndValueItem> dbItems = new List<TextAndValueItem>();
 
         /// <summary>
         /// Ссылка на форму, где расположен компонент.
