@@ -301,7 +301,8 @@ namespace Courier.NET.Tests
                 field<ToolStripMenuItem>(main, item).PerformClick();
             };
             menu("проверитьПрисоединеннуюПодписьToolStripMenuItem", new[] { sgn });
-            Assert.True(boxes.Last().Contains("CN=Signer") && !boxes.Last().Contains("ОШИБКА"), boxes.Last());
+            Assert.True(boxes.Last().Contains("CN=Signer") && boxes.Last().Contains("Проверка подписи:" + Environment.NewLine + "OK")
+                && boxes.Last().Contains("Проверка сертификатов:" + Environment.NewLine + "ОШИБКА"), boxes.Last()); // самоподписанный сертификат не доверен
             menu("извлечьСертификатИзЭЦПToolStripMenuItem", new[] { sgn });
             string thumb = new X509Certificate2(cer).Thumbprint;
             Assert.Equal(File.ReadAllBytes(cer), File.ReadAllBytes(Path.Combine(tmp, thumb + ".cer")));

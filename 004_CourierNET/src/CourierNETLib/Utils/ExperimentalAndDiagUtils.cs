@@ -415,7 +415,7 @@ namespace CourierNETLib.Utils
                 try
                 {
                     sb.AppendLine("Проверка сертификатов:");
-                    cms.CheckSignature(true);
+                    cms.CheckSignature(false);
                     sb.AppendLine("OK");
                 }
                 catch (Exception ex) {
@@ -609,16 +609,16 @@ namespace CourierNETLib.Utils
 
                 Regex regex = new Regex(@"\d{2,8}-\d{2,8}(-\d{2,12})*");
 
-                Match match = regex.Match(s);
+                MatchCollection matches = regex.Matches(s);
 
                 //На сайте указаны разные ID, находим самый длинный
                 int i = 0;
                 s = "";
-                foreach (Capture cap in match.Captures)
+                foreach (Match match in matches)
                 {
-                    if (i < cap.Value.Length)
+                    if (i < match.Value.Length)
                     {
-                        s = cap.Value;
+                        s = match.Value;
                         i = s.Length;
                     }
                 }
