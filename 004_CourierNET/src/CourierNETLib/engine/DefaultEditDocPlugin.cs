@@ -495,7 +495,7 @@ namespace Courier.NET.engine
 			    
             engine.Filestore.writeFile(document.Id, document.filename, content);
             document.updateDocState(docStillHasErrors ? 
-				(document.getDocPlugin() as DefaultDocumentPlugin).getCheckedDocState() : "DRAFT");
+				"DRAFT" : (document.getDocPlugin() as DefaultDocumentPlugin).getCheckedDocState());
             
             // напоминаю: если использовать updateDocStateWithDate("MODIFIED", "DOC_LAST_EDITED_DATE");
             // то в случае ошибки в checkDocument, mustFinishEditing будет бесконечно зацикливаться.
