@@ -173,7 +173,7 @@ namespace Courier.NET.VisualComponents
 
             if (subEditForm.IsReferenceModified)
             {
-                ((this.ParentForm as GridRowSubForm)).IsReferenceModified = true;
+                if (this.ParentForm is CourierDocumentBaseForm) ((CourierDocumentBaseForm)this.ParentForm).IsReferenceModified = true;
                 VisualComponentUtils.refreshAfterReferenceUpdate(this.ParentForm, ReferenceController.COMMERCIAL_ORG_MODIFIED);
             }
             return true;
