@@ -99,10 +99,9 @@ namespace Courier.NET.DB
 
         public override bool delete()
         {
-            DBHelper.execute("DELETE FROM DOC_SIGNATURES WHERE DS_ATT_ID=@param1", Id);
-
             if (CourierEngine.Instance.Filestore.deleteFile(DocId, FileName))
             {
+                DBHelper.execute("DELETE FROM DOC_SIGNATURES WHERE DS_ATT_ID=@param1", Id);
                 base.delete(); 
                 return true;
             }
@@ -167,7 +166,7 @@ namespace Courier.NET.DB
         public CourierBlocking(DbConnection connection) : base(connection) { }
         public CourierBlocking() : base() { }
 
-        public int Id { get; set; }
+        public new int Id { get { return id; } set { id = value; } }
         public int docId { get; set; }
         public int userId { get; set; }
         public string userLogin { get; set; }
@@ -330,9 +329,9 @@ namespace Courier.NET.DB
             DBHelper.addWithValue(cmd, CERT_SIGN_FIO, ownerFIO);
             DBHelper.addWithValue(cmd, CERT_START_DATE, startDate);
             DBHelper.addWithValue(cmd, CERT_END_DATE, endDate);
-            DBHelper.addWithValue(cmd, CERT_COMPANY, ownerCompany.Substring(0, Math.Min(ownerCompany.Length, 255)));
-            DBHelper.addWithValue(cmd, CERT_EMAIL, ownerEmail.Substring(0, Math.Min(ownerEmail.Length, 255)));
-            DBHelper.addWithValue(cmd, CERT_POSITION, ownerPosition.Substring(0, Math.Min(ownerPosition.Length, 64)));
+            DBHelper.addWithValue(cmd, CERT_COMPANY, ownerCompany == null ? null : ownerCompany.Substring(0, Math.Min(ownerCompany.Length, 255)));
+            DBHelper.addWithValue(cmd, CERT_EMAIL, ownerEmail == null ? null : ownerEmail.Substring(0, Math.Min(ownerEmail.Length, 255)));
+            DBHelper.addWithValue(cmd, CERT_POSITION, ownerPosition == null ? null : ownerPosition.Substring(0, Math.Min(ownerPosition.Length, 64)));
             DBHelper.addWithValue(cmd, CERT_FILE, certFile);
             if (revokeDate.HasValue)  DBHelper.addWithValue(cmd, CERT_REVOKE_DATE, revokeDate);
             else DBHelper.addWithValue(cmd, CERT_REVOKE_DATE, DBNull.Value);
