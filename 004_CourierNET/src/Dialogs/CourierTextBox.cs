@@ -139,7 +139,6 @@ namespace Courier.NET.VisualComponents {
 
 			public void readFromXML(XmlNode node) {				
 				string value = node.InnerText;
-				if (ReadAndFormatValue != null) value = ReadAndFormatValue(this, value);
                 setValue(value);
 			}		
 
