@@ -11,7 +11,7 @@ namespace Courier.NET.VisualComponents {
 	public class CourierValueComboBox : CourierComboBox {
         public override XmlNode writeToXML(XmlNode parent) {
             XmlNode node = VisualComponentUtils.createComponentXmlNode(this, parent);
-			node.InnerText = ((TextAndValueItem)SelectedItem).value;
+			node.InnerText = SelectedItem != null ? ((TextAndValueItem)SelectedItem).value : "";
             if (IsDocHeader) XmlUtil.setAttrValue(node, "header", "true");
 			return node;
 		}
