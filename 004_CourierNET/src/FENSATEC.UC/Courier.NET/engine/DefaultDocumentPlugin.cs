@@ -502,7 +502,7 @@ namespace Courier.NET.engine
                 else
                 {
                     DefaultEditDocPlugin epc = ep as DefaultEditDocPlugin;
-                    if (epc.isAddingSignaturesInfoToXmlAvailable(att.FileName))
+                    if (epc != null && epc.isAddingSignaturesInfoToXmlAvailable(att.FileName))
                     {
                         epc.IsAddingSignaturesToViewNeeded = CourierGUI.Instance.showConfirmDlgYesNo("Добавить в печатное представление информацию об ЭП, которыми подписано данное вложение?", null);
                     }
