@@ -51,7 +51,7 @@ namespace Courier.NET.Debug
                             
                             foreach (FileInfo file in envelopeInfo.GetFiles())
                             {
-                                file.CopyTo(Path.Combine(destinationFolder, file.Name));
+                                file.CopyTo(Path.Combine(destinationFolder, file.Name), true);
                                 file.Delete();
                             }
                         }
@@ -69,7 +69,7 @@ namespace Courier.NET.Debug
 
                                 foreach (FileInfo file in orgDir.GetFiles())
                                 {                                                                        
-                                    file.CopyTo(Path.Combine(destinationFolder, file.Name));
+                                    file.CopyTo(Path.Combine(destinationFolder, file.Name), true);
                                     file.Delete();
                                 }
                             }
