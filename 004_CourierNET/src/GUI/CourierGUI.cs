@@ -577,7 +577,7 @@ namespace Courier.NET.GUI {
 						StringBuilder sb = new StringBuilder();
 						int i = 0;
 						foreach (IGenericArmDocument d in docs) {
-							sb.AppendLine("<p class=\"boldlink12\">" + d.filename + "</p>");
+							sb.AppendLine("<p class=\"boldlink12\">" + HTMLHelper.filterHTML(d.filename) + "</p>");
 							sb.AppendLine("<p class=\"small\">" + HTMLHelper.filterHTML(d.description) + "</p>");
 							i++;
 							if (i > 100) {
@@ -1046,7 +1046,7 @@ namespace Courier.NET.GUI {
 
 					if (abortCurrentListFilling) {
 						showState("");
-						return;
+						throw new Exception("SILENT");
 					}
 					showState("Получение списка документов...", -1);
 
