@@ -12,6 +12,7 @@ namespace Courier.NET.VisualComponents {
 		protected String xmlTagName;
 		private String selectedKey;
 		private bool directEditMode = false;
+		private bool settingText = false;
 
 		//это необходимо для реализации "навязывания" доп. проверки значения.
 		//вызывается ПОСЛЕ основных проверок
@@ -107,7 +108,8 @@ namespace Courier.NET.VisualComponents {
 		}
 
 		public void setTextByKey() {
-			if (!this.DirectEditMode && !String.IsNullOrWhiteSpace(this.TextTemplate) && !String.IsNullOrEmpty(this.selectedKey)) {
+			this.settingText = true;
+			if (!this.DirectEditMode && !String.IsNullOrEmpty(this.selectedKey)) {
 				try {
 					DB.CourierRefEntry rf = engine.CourierEngine.Instance.Reference.get(this.selectedKey, this.ReferenceCategory);
 					textBox.Text = rf.Value;
@@ -137,6 +139,7 @@ namespace Courier.NET.VisualComponents {
 				if (textBox.Text != this.selectedKey)
 					textBox.Text = this.selectedKey;
 			}
+			this.settingText = false;
 
 
 		}
@@ -172,7 +175,7 @@ namespace Courier.NET.VisualComponents {
 			// AutoComplete-выбор на основе списка возможных значений
 			else {
 				// произвольное (введенное вручную) значение
-				if (this.AllowCustomValue) {
+				if (this.AllowCustomValue && !this.settingText) {
 					selectedKey = textBox.Text;
 					setTextByKey();
 				}
