@@ -122,9 +122,11 @@ namespace Courier.NET.DB
             {
                 fillInsertParameters(cmd);
                 pendingUpdate = cmd;
-                try { cmd.CommandText = getUpdateQuery(); }
+                string sql;
+                try { sql = getUpdateQuery(); }
                 finally { pendingUpdate = null; }
-                if (cmd.CommandText == null) return true; // ничего не изменилось
+                if (sql == null) return true; // ничего не изменилось
+                cmd.CommandText = sql;
                 DBHelper.addWithValue(cmd, getPKName(), id);
                 bool ok = cmd.ExecuteNonQuery() > 0;
                 if (ok && dbFields != null)
