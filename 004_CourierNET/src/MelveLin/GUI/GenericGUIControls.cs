@@ -59,7 +59,10 @@ namespace MelveLin.GUI
                 item.TextImageRelation = TextImageRelation.ImageAboveText;
                 if (item is ToolStripSplitButton)
                     foreach (XmlNode sub in n.SelectNodes("Item"))
-                        ((ToolStripSplitButton)item).DropDownItems.Add(new ToolStripMenuItem(XmlUtil.getAttrValue(sub, "Text", actions.getAction(actionCode(XmlUtil.getAttrValue(sub, "Action"))).ActionTitle)) { Tag = XmlUtil.getAttrValue(sub, "Action") });
+                    {
+                        GenericArmAction sa = actions.getAction(actionCode(XmlUtil.getAttrValue(sub, "Action")));
+                        ((ToolStripSplitButton)item).DropDownItems.Add(new ToolStripMenuItem(XmlUtil.getAttrValue(sub, "Text", sa == null ? "" : sa.ActionTitle)) { Tag = XmlUtil.getAttrValue(sub, "Action") });
+                    }
                 toolbar.Items.Add(item);
             }
         }
