@@ -143,7 +143,7 @@ namespace MelveLin.engine
                 a.readFromXML(n);
                 actions[a.actionTagName] = a;
             }
-            foreach (XmlNode n in doc.SelectNodes("/Actions/Icon"))
+            foreach (XmlNode n in doc.SelectNodes("/Actions/ActionIcons/Icon"))
                 actionIcons[XmlUtil.getAttrValue(n, "Type")] = XmlUtil.getAttrValue(n, "Name");
         }
 
