@@ -319,9 +319,8 @@ namespace MelveLin.engine
         {
             if (DateTime.Now > cert.NotAfter || DateTime.Now < cert.NotBefore)
             {
-                if (expiredCertsIgnoredByUser.Contains(cert.Thumbprint)) return true;
-                if (!askToIgnoreExpiration || GenericArmGUI.getInstance() == null ||
-                    !GenericArmGUI.getInstance().showConfirmDlg("Срок действия сертификата " + cert.Subject + " истек или не наступил. Продолжить?", null))
+                if (!expiredCertsIgnoredByUser.Contains(cert.Thumbprint) && (!askToIgnoreExpiration || GenericArmGUI.getInstance() == null ||
+                    !GenericArmGUI.getInstance().showConfirmDlg("Срок действия сертификата " + cert.Subject + " истек или не наступил. Продолжить?", null)))
                     throw new Exception("Срок действия сертификата " + cert.Subject + " истек или не наступил");
                 expiredCertsIgnoredByUser.Add(cert.Thumbprint);
             }
@@ -329,6 +328,7 @@ namespace MelveLin.engine
             {
                 X509Chain chain = new X509Chain();
                 chain.ChainPolicy.RevocationMode = !CheckCRL ? X509RevocationMode.NoCheck : CheckCRLOnline ? X509RevocationMode.Online : X509RevocationMode.Offline;
+                if (expiredCertsIgnoredByUser.Contains(cert.Thumbprint)) chain.ChainPolicy.VerificationFlags = X509VerificationFlags.IgnoreNotTimeValid;
                 if (!chain.Build(cert))
                     throw new Exception("Цепочка сертификата " + cert.Subject + " не проверена: " +
                         (chain.ChainStatus.Length > 0 ? chain.ChainStatus[0].StatusInformation : ""));
