@@ -27,6 +27,7 @@ namespace MelveLin.util
     {
         protected string baseConnectionString;
         protected DbConnection conn;
+        private string connString;
 
         public CourierDBAdapter(string connectionString)
         {
@@ -55,11 +56,12 @@ namespace MelveLin.util
 
         public DbConnection getDBConnection()
         {
-            if (conn == null || conn.ConnectionString != ConnectionString)
+            if (conn == null || connString != ConnectionString)
             {
                 if (conn != null) conn.Dispose();
                 conn = Factory.CreateConnection();
                 conn.ConnectionString = ConnectionString;
+                connString = ConnectionString;
             }
             if (conn.State != System.Data.ConnectionState.Open) conn.Open();
             return conn;
