@@ -57,7 +57,7 @@ namespace MelveLin.util
                 cmd.Transaction = tr;
                 for (int i = 0; i < prms.Length; i++) addWithValue(cmd, "param" + (i + 1), prms[i]);
                 object o = cmd.ExecuteScalar();
-                return o == null || o is DBNull ? default(T) : (T)Convert.ChangeType(o, typeof(T));
+                return o == null || o is DBNull ? default(T) : (T)Convert.ChangeType(o, Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T));
             }
         }
 
