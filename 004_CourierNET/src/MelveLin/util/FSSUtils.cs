@@ -34,6 +34,10 @@ namespace MelveLin.util
             SignedCms cms = new SignedCms();
             cms.Decode(signed);
             cms.CheckSignature(true);
+            X509Certificate2 expected = fssCert(fssCertThumbprint);
+            foreach (SignerInfo si in cms.SignerInfos)
+                if (si.Certificate == null || !string.Equals(si.Certificate.Thumbprint, expected.Thumbprint, System.StringComparison.OrdinalIgnoreCase))
+                    throw new InvalidDataException("Ответ подписан не сертификатом СФР " + fssCertThumbprint);
             return ZipUtils.unzipToMemory(new MemoryStream(cms.ContentInfo.Content));
         }
 
