@@ -74,7 +74,9 @@ namespace MelveLin.util
         {
             foreach (MemoryFile f in unzipToMemory(s))
             {
-                string dest = Path.Combine(path, f.FileName);
+                string dest = Path.GetFullPath(Path.Combine(path, f.FileName));
+                if (!dest.StartsWith(Path.GetFullPath(path).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar, System.StringComparison.Ordinal))
+                    throw new InvalidDataException("Файл архива вне каталога распаковки: " + f.FileName);
                 Directory.CreateDirectory(Path.GetDirectoryName(dest));
                 File.WriteAllBytes(dest, f.Content);
             }
