@@ -145,7 +145,7 @@ namespace Courier.NET.Tests
         }
 
         [Fact]
-        public void UpdateVersionsCompareAsVersionsAndADownloadFailingItsChecksumIsDropped()
+        public void UpdateVersionsCompareAsVersionsAndADownloadFailingItsChecksumIsDownloadedAgain()
         {
             string srv = Path.Combine(tmp, "srv");
             Directory.CreateDirectory(srv);
@@ -165,13 +165,9 @@ namespace Courier.NET.Tests
                 {
                     form.Show();
                     click(form, "loadUpdates_Click");
-                    waitFor("Было загружено (ранее) 2 обновления");
+                    waitFor("Было загружено 1 обновление"); // испорченный .part удален и загружен заново
                     Assert.Contains(boxes, b => b.Contains("update_Courier.NET_6.1.1.0.7z\r\nявляется некорректным"));
                     Assert.Equal(new[] { "10.0.0.0", "6.1.1.0" }, form.updatesListView.Items.Cast<ListViewItem>().Select(i => i.Text));
-                    Assert.Equal(new[] { "update_Courier.NET_10.0.0.0.7z" }, Directory.GetFiles(updates).Select(Path.GetFileName));
-                    boxes.Clear();
-                    click(form, "loadUpdates_Click"); // повторно: загружается заново
-                    waitFor("Было загружено 1 обновление");
                     Assert.Equal(File.ReadAllBytes(Path.Combine(srv, "update_Courier.NET_6.1.1.0.7z")), File.ReadAllBytes(Path.Combine(updates, "update_Courier.NET_6.1.1.0.7z")));
                 }
             }

@@ -394,7 +394,7 @@ namespace Courier.NET.updates
                 form.Invoke((MethodInvoker)delegate()
                                             {
                                                 form.loadUpdatesBtn.Enabled = true;
-                                                form.installUpdatesBtn.Enabled = filesToInstall > 0;
+                                                form.installUpdatesBtn.Enabled = filesToInstall > 0 || filesDownloaded > 0;
                                                 form.checkFilesButton.Enabled = true;
                                             });
                 if (exceptionWasFromThread)
@@ -539,6 +539,7 @@ namespace Courier.NET.updates
                 if (File.Exists(Path.Combine(updatesFolder, info.FileName)))
                 {
                     listItem.Checked = true;
+                    filesToInstall++;
                 }
                 else
                 {
@@ -546,7 +547,6 @@ namespace Courier.NET.updates
                     totalFiles++;
                     totalBytes += info.Size;
                 }
-                filesToInstall++;
                 form.Invoke((MethodInvoker)delegate()
                                             {
                                                 form.updatesListView.Items.Add(listItem);
@@ -589,7 +589,7 @@ namespace Courier.NET.updates
                     GetUpdateFromDB(item.update);
                 else if (!useDBUpdatesOnly)
                 {
-                    downloadFile(item.update); // 2. no file in DB, download
+                    while (!downloadFile(item.update)) ; // 2. no file in DB, download
                 }
                 form.Invoke((MethodInvoker)delegate()
                                             {
