@@ -15,6 +15,7 @@ namespace Courier.NET.VisualComponents
     public class ReferencePickerWithDropdown : UserControl, ICourierVisualComponent
     {
         private string selectedKey;
+        private string shownText;
         public Button chooseButton;
         public ComboBox textBox;
         private IContainer components = null;
@@ -104,7 +105,7 @@ namespace Courier.NET.VisualComponents
             {
                 CourierRefEntry e = CourierEngine.Instance.Reference.get(selectedKey, ReferenceCategory);
 
-                textBox.Text = e.Value;
+                textBox.Text = shownText = e.Value;
                 textBox.ForeColor = this.ForeColor;
             }
             catch
@@ -219,7 +220,7 @@ namespace Courier.NET.VisualComponents
                 if (picked != null && referenceForm.DialogResult == DialogResult.OK)
                 {
                     selectedKey = picked.Key;
-                    textBox.Text = UseKeyAsValueText ? picked.Key : picked.Value;
+                    textBox.Text = shownText = UseKeyAsValueText ? picked.Key : picked.Value;
                     textBox.ForeColor = this.ForeColor;
                 }
             }
@@ -347,7 +348,8 @@ namespace Courier.NET.VisualComponents
         private void textBox_Leave(object sender, EventArgs e)
         {
             textBox.Text = fixText(textBox.Text);
-            selectedKey = textBox.Text;
+            if (textBox.Text != shownText)
+                selectedKey = textBox.Text;
         }
 
         private void textBox_DropDownClosed(object sender, EventArgs e)
@@ -377,7 +379,11 @@ namespace Courier.NET.VisualComponents
         private void textBox_TextChanged_1(object sender, EventArgs e)
         {
             textBox.Text = fixText(textBox.Text);
-            selectedKey = textBox.Text;
+            if (textBox.Text != shownText)
+            {
+                selectedKey = textBox.Text;
+                shownText = null;
+            }
         }
 
         protected override void Dispose(bool disposing)
