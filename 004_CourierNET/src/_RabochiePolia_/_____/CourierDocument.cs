@@ -636,7 +636,7 @@ namespace Courier.NET.DB
 
         public void setRead()
         {
-            if (!extState.StartsWith(DOCSTATE_EXT_UNREAD))
+            if (extState == null || !extState.StartsWith(DOCSTATE_EXT_UNREAD))
                 return;
             if (extState == DOCSTATE_EXT_UNREAD)
             {
@@ -654,7 +654,7 @@ namespace Courier.NET.DB
 
         public void setUnread()
         {
-            if (extState.StartsWith(DOCSTATE_EXT_UNREAD))
+            if (extState != null && extState.StartsWith(DOCSTATE_EXT_UNREAD))
                 return;
 
             extState = (DOCSTATE_EXT_UNREAD + " " + extState).Trim();
