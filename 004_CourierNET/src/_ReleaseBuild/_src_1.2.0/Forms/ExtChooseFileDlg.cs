@@ -370,6 +370,7 @@ namespace Courier.NET.GUI
                     isReadingFolder = false;
                     return false;
                 }
+                isReadingFolder = false;
                 return true;
             }
 
@@ -571,7 +572,13 @@ namespace Courier.NET.GUI
             }
 
             Application.DoEvents();
-            if (abortReading) return; //user cancelled
+            if (abortReading) //user cancelled
+            {
+                FileList.EndUpdate();
+                this.progressBar.Visible = false;
+                progressBar.ShowInTaskbar = false;
+                return;
+            }
             List<FileInfo> filesList = new List<FileInfo>();
             string[] filterParts = filterMask.Split(new char[] { ';' });
             foreach (string filt in filterParts)
@@ -929,8 +936,8 @@ namespace Courier.NET.GUI
             {
                 if (fragment.Length == 0)
                 {
-                    item.ImageIndex = fileIconIndex;
-                    return;
+                    if (item.ImageIndex == highlightIconIndex) item.ImageIndex = fileIconIndex;
+                    continue;
                 }
                 if (item.ImageIndex == folderIconIndex || item.ImageIndex == folderLinkIconIndex || item.ImageIndex < 0)
                 {
