@@ -74,7 +74,7 @@ namespace Courier.NET.DB
 
                 GenericArmGUI.showProgressForm("Сжатие и оптимизация БД...");
                 SqlCeEngine en = new SqlCeEngine("Data Source = " + DbName);
-                en.Compact("Data Source = " + DbName);
+                en.Compact(null);
                 GenericArmGUI.hideProgressForm();
                 gui.showMessage("База данных успешно оптимизирована!");
             }
