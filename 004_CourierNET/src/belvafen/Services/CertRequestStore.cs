@@ -16,6 +16,7 @@ namespace Courier.NET.Services
         public static readonly List<string> BAD_STATES = new List<string>() 
         { 
             ERROR, 
+            DECLINED, 
             EXPIRED, 
         };
 
@@ -62,6 +63,8 @@ namespace Courier.NET.Services
             if (xml == null)
             {
                 xml = new XmlDocument();
+                if (!File.Exists(settingsFileName))
+                    createStoreXml();
                 xml.Load(settingsFileName);
             }
 
@@ -107,6 +110,8 @@ namespace Courier.NET.Services
 			if (xml == null)
 				return "";
 			XmlNode cerNode = getCertNode(thumbprint);
+			if (cerNode == null)
+				return "";
 			XmlNode contactNode = cerNode.ChildNodes[0];
             try
             {
