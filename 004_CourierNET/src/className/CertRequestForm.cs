@@ -477,9 +477,10 @@ namespace Courier.NET
                 RennefenLogger.info("Запуск утилиты, параметры: " + procInfo.Arguments);
                 using (Process process = Process.Start(procInfo))
                 {
+                    string output = process.StandardOutput.ReadToEnd();
                     process.WaitForExit();
 
-                    RennefenLogger.info("===================ЛОГ УТИЛИТЫ==================\r\n" + process.StandardOutput.ReadToEnd());
+                    RennefenLogger.info("===================ЛОГ УТИЛИТЫ==================\r\n" + output);
 
                     if (process.ExitCode != 0)
                     {
@@ -534,8 +535,9 @@ namespace Courier.NET
             {
                 using (var proc = Process.Start(procInfo))
                 {
+                    string output = proc.StandardOutput.ReadToEnd();
                     proc.WaitForExit();
-                    RennefenLogger.info("===================ЛОГ УТИЛИТЫ==================\r\n" + proc.StandardOutput.ReadToEnd());
+                    RennefenLogger.info("===================ЛОГ УТИЛИТЫ==================\r\n" + output);
                     if (proc.ExitCode != 0)
                     {
                         try
