@@ -172,9 +172,10 @@ namespace Courier.NET.VisualComponents {
 		public void loadSubEditForm(CourierDocumentBaseForm.FormEditMode editMode = CourierDocumentBaseForm.FormEditMode.OTHER) {
 			if (subEditForm == null) {
                 subEditForm = (CourierDocumentBaseForm)CourierEngine.Instance.PluginsManager.getDocFormPlugin(SubEditForm, null, null);
-                subEditForm.EditMode = CourierDocumentBaseForm.FormEditMode.OTHER;
+                subEditForm.EditMode = editMode;
                 subEditForm.init(CourierEngine.Instance);
 			}
+			subEditForm.EditMode = editMode;
 			subEditForm.loadFromXML(innerXMLDoc.DocumentElement);
 		}
 
