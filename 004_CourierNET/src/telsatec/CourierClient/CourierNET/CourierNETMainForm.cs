@@ -379,8 +379,20 @@ namespace Courier.NET
             {
                 RennefenLogger.warn("Ошибка отработки таймера автопроверки почты: " + x.Message);
                 timer1.Enabled = false;
-                System.Threading.Thread.Sleep(600000);
-                setAutoCheckMail(this.engine.getIntSetting("MailServer", "AutoCheckInterval", 15));
+                Thread retryThread = new Thread(delegate()
+                {
+                    System.Threading.Thread.Sleep(600000);
+                    try
+                    {
+                        gui.Invoke(new MethodInvoker(delegate
+                        {
+                            setAutoCheckMail(this.engine.getIntSetting("MailServer", "AutoCheckInterval", 15));
+                        }));
+                    }
+                    catch { }
+                });
+                retryThread.IsBackground = true;
+                retryThread.Start();
             }
         }
 
@@ -724,7 +736,7 @@ namespace Courier.NET
 
         private void просмотрПечатнойФормыToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            String fileName = GenericArmGUI.showOpenFileDlg("Выберите XML файл НБО", "Файлы XML НБО|NO_.xml");
+            String fileName = GenericArmGUI.showOpenFileDlg("Выберите XML файл НБО", "Файлы XML НБО|NO_*.xml");
             if (String.IsNullOrEmpty(fileName)) return;
             MelveLin.mns.MNSFileViewerUtil.viewFile(
                                 Path.GetFileName(fileName),
