@@ -76,7 +76,7 @@ namespace CourierPluginMaintaince
             if (v is bool) return (bool)v ? "1" : "0";
             if (v is DateTime) return "'" + ((DateTime)v).ToString("yyyy-MM-ddTHH:mm:ss.fff") + "'";
             if (v is byte[]) { var sb = new StringBuilder("0x"); foreach (byte b in (byte[])v) sb.Append(b.ToString("X2")); return sb.ToString(); }
-            if (v is IFormattable && !(v is string)) return ((IFormattable)v).ToString(null, System.Globalization.CultureInfo.InvariantCulture);
+            if (v is IFormattable && !(v is string) && !(v is Guid)) return ((IFormattable)v).ToString(null, System.Globalization.CultureInfo.InvariantCulture);
             return "N'" + v.ToString().Replace("'", "''") + "'";
         }
 
