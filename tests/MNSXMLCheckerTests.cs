@@ -126,6 +126,9 @@ namespace Courier.NET.Tests
                 Assert.Equal(new[] { c[0], "1151006", "5.01", "7701234560", "770101001", "7701", c[3], c[4] }, new[] { c[0], reader.getKnd(),
                     reader.getFormatVersion(), reader.getTaxpayerINN(), reader.getTaxpayerKPP(), reader.getTaxcode(), reader.getPeriodCode(), reader.getPeriodYear() });
             }
+            MNSXMLHeaderReader ndfl = MNSXMLHeaderReaderFactory.createHeaderReader("X.xml", cache); // КНД справки 2-НДФЛ - по корневому элементу
+            ndfl.parseHeaders(Cp1251.GetBytes("<?xml version=\"1.0\" encoding=\"windows-1251\"?><НДФЛ2><Документ ОтчетГод=\"2023\"/></НДФЛ2>"));
+            Assert.Equal("1151078", ndfl.getKnd());
         }
 
         [Fact]

@@ -266,7 +266,7 @@ namespace com.rennefen.mns.xmlchecker
 				for (int i = 0; i < list.size(); i++)
 				{
 					string version = ((IMNSDocSchema)list.get(i)).getVersion();
-					if (version.Length != 0 && version[0] >= '4' && version[0] != '1')
+					if (version.Length != 0 && (version[0] >= '4' || version[0] == '1'))
 					{
 						this.formatVersion = version;
 						this.defaultSchemaFileName = ((IMNSDocSchema)list.get(i)).getXsdSchemaName();
@@ -482,7 +482,7 @@ namespace com.rennefen.mns.xmlchecker
 				}
 				else if (sName.Equals(this.DocumentTag) || sName.Equals("ОписПерСвед"))
 				{
-					string kndAttr = MNSXMLHeaderReader.getAttrValue(attrs, "КНД");
+					string kndAttr = attrs.getValue("КНД");
 					if (kndAttr != null)
 					{
 						this.knd = kndAttr;
