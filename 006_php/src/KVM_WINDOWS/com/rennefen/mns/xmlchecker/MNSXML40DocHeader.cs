@@ -253,7 +253,7 @@ namespace com.rennefen.mns.xmlchecker
 				java.lang.System.err.println(new StringBuilder().append("Ошибка парсинга кода периода отчетности '").append(per).append("'")
 					.ToString());
 			}
-			if (String.instancehelper_equals(per, "34"))
+			if (String.instancehelper_equals(periodCodeFormatXML, "34"))
 			{
 				setPeriodNum(1);
 				setPeriodType(0);
