@@ -106,6 +106,7 @@ namespace com.rennefen.mns.xmlchecker
 				script = tagScript.getOnTagEndScript();
 				if (script != null)
 				{
+					this.tagValue = tagValue;
 					execute(script);
 				}
 			}
