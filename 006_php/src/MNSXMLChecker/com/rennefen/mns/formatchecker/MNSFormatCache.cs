@@ -246,7 +246,7 @@ namespace com.rennefen.mns.formatchecker
 						}
 						// запрет (если есть) ретрансляции XML шаблонов с нестандартными схемами
 						string norelay = attrs.getValue("norelay");
-						schema.setRelayAllowed(norelay != null && java.lang.String.instancehelper_equalsIgnoreCase(norelay, "true"));
+						schema.setRelayAllowed(norelay == null || !java.lang.String.instancehelper_equalsIgnoreCase(norelay, "true"));
 						XmlFileRelayRules.put(xsdSchemaName, java.lang.Boolean.valueOf(schema.isRelayAllowed()));
 					}
 					// а это в v3 и далее - разрешено размещать блок не только в годовые даты
