@@ -174,8 +174,11 @@ namespace Courier.NET.Tests
             Assert.Equal("! jsHelper.isEmpty(jsHelper.getValue('КБК'))  &&  jsHelper.getValue('СумНал') > 0 || 'Ошибка А' == ''",
                 com.rennefen.mns.formatchecker.script.MNSConditionScript.parseConditionScript("not empty(КБК) and СумНал > 0 or \"Ошибка А\" == ''", ids));
             Assert.Equal(2, ids.size());
-            var e = Assert.ThrowsAny<java.lang.Exception>(() => new com.rennefen.mns.formatchecker.script.MNSConditionScript("А xor Б", ids));
-            Assert.Contains("^^", e.getMessage());
+            Assert.Equal("jsHelper.getValue('А')  !=  jsHelper.getValue('Б')",
+                com.rennefen.mns.formatchecker.script.MNSConditionScript.parseConditionScript("А xor Б", ids));
+            new com.rennefen.mns.formatchecker.script.MNSConditionScript("А xor Б", ids);
+            var e = Assert.ThrowsAny<java.lang.Exception>(() => new com.rennefen.mns.formatchecker.script.MNSConditionScript("А and or Б", ids));
+            Assert.Contains("&&  ||", e.getMessage());
         }
 
         [Fact]

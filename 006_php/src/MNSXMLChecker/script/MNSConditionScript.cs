@@ -72,7 +72,7 @@ namespace com.rennefen.mns.formatchecker.script
                 }
                 else if (java.lang.String.instancehelper_equals(token, (System.String)"xor"))
                 {
-                    token = " ^^ ";
+                    token = " != ";
                 }
                 else if (java.lang.String.instancehelper_equals(token, (System.String)"not"))
                 {
