@@ -32,7 +32,7 @@ namespace com.rennefen.mns.formatchecker.v300
 			int num = global::java.lang.Integer.parseInt(text4);
 			if (!global::java.lang.String.instancehelper_equals(text, "1") || perType != 1)
 			{
-				if (global::java.lang.String.instancehelper_equals(text, "2") && perType == 3)
+				if (!global::java.lang.String.instancehelper_equals(text, "2") || perType != 3)
 				{
 					base.logError(new global::java.lang.StringBuilder().append("Некорректное сочетание ПризПериодОтч ").append(perType).append(" и фрагмента (символ 26) ИдДок ").append(text).toString());
 				}
