@@ -187,13 +187,13 @@ namespace com.rennefen.mns.formatchecker
 		protected internal virtual bool mayStartForm(IChapter chapter)
 		{
 			IChapter parent = chapter.getParentChapter();
-			return chapter.mayBeFirst() && (parent == rootChapter || parent.getBlocks() == null && mayStartForm(parent));
+			return chapter == rootChapter || chapter.mayBeFirst() && (parent == rootChapter || parent.getBlocks() == null && mayStartForm(parent));
 		}
 
 		protected internal virtual bool mayEndForm(IChapter chapter)
 		{
 			IChapter parent = chapter.getParentChapter();
-			return chapter.mayBeLast() && (parent == rootChapter || mayEndForm(parent));
+			return chapter == rootChapter || chapter.mayBeLast() && (parent == rootChapter || mayEndForm(parent));
 		}
 
 		public virtual bool isCorrectSequence(IRequisiteBlock previous, IRequisiteBlock next)
