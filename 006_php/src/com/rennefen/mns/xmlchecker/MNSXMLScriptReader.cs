@@ -36,6 +36,7 @@ namespace com.rennefen.mns.xmlchecker
 				MNSXMLScriptChecker checker = new MNSXMLScriptChecker();
 				java.util.Map tagScripts = new java.util.HashMap();
 				java.util.Set importantTags = new java.util.HashSet();
+				java.util.Set lookUpMoreNames = new java.util.HashSet();
 				foreach (XmlElement lov in doc.DocumentElement.SelectNodes("lov"))
 					MNSXMLScriptChecker.loadGlobalLOV(lov.GetAttribute("name"), xDescPath, logger);
 				foreach (XmlElement tag in doc.DocumentElement.SelectNodes("tag"))
@@ -52,7 +53,11 @@ namespace com.rennefen.mns.xmlchecker
 						tagScript.setOnTagEndScript(cx.compileString(end.InnerText, fileName + ": " + name, 1, null));
 					importantTags.add(name);
 					if (path == null)
+					{
+						if (lookUpMoreNames.contains(name))
+							tagScript.setLookUpMoreScripts(true);
 						tagScripts.put(name, tagScript);
+					}
 					else
 					{
 						tagScripts.put(path, tagScript);
@@ -60,6 +65,7 @@ namespace com.rennefen.mns.xmlchecker
 						if (byName == null)
 							tagScripts.put(name, byName = new MNSXMLTagScript());
 						byName.setLookUpMoreScripts(true);
+						lookUpMoreNames.add(name);
 					}
 				}
 				checker.setTagScripts(tagScripts);
