@@ -57,6 +57,7 @@ namespace com.rennefen.mns.xmlchecker
 				reader.isPeriodForcedTo99 = true;
 			}
 			this.doc = null;
+			this.schemaFileName = "";
 			if (java.lang.String.instancehelper_startsWith(nSiFType, "NO_NDFL2_"))
 			{
 				if (file2 != null)
