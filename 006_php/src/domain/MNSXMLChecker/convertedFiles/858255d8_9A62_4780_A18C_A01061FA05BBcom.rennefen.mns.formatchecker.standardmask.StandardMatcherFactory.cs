@@ -74,7 +74,7 @@ namespace com.rennefen.mns.formatchecker.standardmask
 			if (java.lang.String.instancehelper_startsWith(mask, "N("))
 			{
 				int dotPos = java.lang.String.instancehelper_indexOf(mask, 46);
-				if (dotPos < 0)
+				if (dotPos < 0 && java.lang.String.instancehelper_indexOf(mask, "/") < 0)
 				{
 					result = new NMaskChecker(StandardMatcherFactory.getNumericArgument(mask));
 				}
