@@ -129,7 +129,7 @@ namespace com.rennefen.mns.formatchecker
 				else
 				{
 					/// Версия формата не предусмотрена
-					MNSFormatError.scalarError("", "", "Версия формата (реквизит ВерсФорм) '" + currentFileVersion + "' для акцизов на алкоголь не поддерживается. В настоящий момент принимается только отчетность по алкоголю версии 3.01", 2);
+					return MNSFormatError.scalarError("", "", "Версия формата (реквизит ВерсФорм) '" + currentFileVersion + "' для акцизов на алкоголь не поддерживается. В настоящий момент принимается только отчетность по алкоголю версии 3.01", 2);
 				}
 			}
 			else if(currentFileVersion.Equals("2.00") || currentFileVersion.Equals("2.01"))
