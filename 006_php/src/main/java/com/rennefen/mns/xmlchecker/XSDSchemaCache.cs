@@ -163,12 +163,13 @@ namespace com.rennefen.mns.xmlchecker
 				saxParser.reset();
 				return saxParser;
 			}
-			Schema schema = getSchema(fileName);
+			Schema schema = getSchema(schemaFileName);
 			if(schema == null)
 				return null;
 
 			SAXParserFactory spFactory = SAXParserFactory.newInstance();
 			spFactory.setNamespaceAware(true);
+			spFactory.setSchema(schema);
 			try
 			{
 				saxParser = spFactory.newSAXParser();
