@@ -26,7 +26,7 @@ namespace com.rennefen.mns.xmlchecker
 			{
 				this.inn = MNSXMLHeaderReader.getAttrValue(attrs, "ИННФЛ");
 				this.kpp = "";
-				if (String.instancehelper_isEmpty(this.payerName) && String.instancehelper_equals(sName, "НПФЛ"))
+				if (String.instancehelper_isEmpty(this.payerName))
 				{
 					this.payerName = MNSXMLHeaderReader.getAttrValue(attrs, "Фамилия") + " " + MNSXMLHeaderReader.getAttrValue(attrs, "Имя") + " " + MNSXMLHeaderReader.getAttrValue(attrs, "Отчество");
 					this.payerName = String.instancehelper_trim(this.payerName);
