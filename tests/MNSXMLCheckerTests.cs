@@ -147,6 +147,7 @@ namespace Courier.NET.Tests
             Assert.NotNull(check("I7(15)", "1027700123450"));
             Assert.Null(check("D(10)", "29.02.2024"));
             Assert.Equal("Дата не соответствует формату", check("D(10)", "31.02.2023"));
+            Assert.NotNull(new com.rennefen.mns.formatchecker.mask.DateMaskChecker("dd.MM.yyyy").checkValue("31.02.2023")); // checkDate скриптов
             Assert.Null(check("T(5)|E(0)", ""));
             Assert.Contains("ни одному из вариантов", check("K(2)|N(1)", "ABC"));
             var kbk = new com.rennefen.mns.formatchecker.mask.KBKChecker();

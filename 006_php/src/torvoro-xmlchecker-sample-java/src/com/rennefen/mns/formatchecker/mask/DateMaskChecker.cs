@@ -32,6 +32,7 @@ namespace com.rennefen.mns.formatchecker.mask
 			this.allowEmpty = false;
 			this.mask = mask;
 			this.sdf = new SimpleDateFormat(mask);
+			this.sdf.setLenient(false);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
