@@ -170,7 +170,7 @@ namespace Courier.NET.VisualComponents
             }
         }
 
-        private List<TextAndValueItem> dbItems = new List<TextAndValueItem>();
+        protected List<TextAndValueItem> dbItems = new List<TextAndValueItem>();
 
         /// <summary>
         /// Ссылка на форму, где расположен компонент.
