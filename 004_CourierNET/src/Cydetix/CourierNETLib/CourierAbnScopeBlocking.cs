@@ -19,7 +19,7 @@ namespace CourierNETLib.DB
         protected static String insertQuery;
         protected static String updateQuery;
 
-        public int Id { get; set; }
+        public new int Id { get { return id; } set { id = value; } }
         public CourierAbnScopeBlocking(DbConnection connection) : base(connection) { }
         public CourierAbnScopeBlocking() : base() { }
         public  int abnId { get; set; }
