@@ -919,7 +919,7 @@ namespace Courier.NET.GUI {
         /// </summary>
         protected override void makeExtraHighlighting(ListViewItem item, IGenericArmDocument doc) {
             base.makeExtraHighlighting(item, doc);
-            if (doc.extState.Equals("EDITING")) {
+            if (doc.extState == "EDITING") {
                 item.ForeColor = Color.Maroon;
                 item.UseItemStyleForSubItems = true;
             }
