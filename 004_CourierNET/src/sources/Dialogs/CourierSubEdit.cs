@@ -312,7 +312,7 @@ namespace Courier.NET.VisualComponents {
 				subEditForm.saveToXML(innerXMLDoc.DocumentElement);
 				updateInfoLabel();
 				if (subEditForm.IsReferenceModified) {
-					(ParentForm as CourierDocumentBaseForm).IsReferenceModified = true;
+					if (ParentForm is CourierDocumentBaseForm) (ParentForm as CourierDocumentBaseForm).IsReferenceModified = true;
 					VisualComponentUtils.refreshAfterReferenceUpdate(ParentForm, "");
 				}
                 return true;
