@@ -55,9 +55,9 @@ namespace Courier.NET.standard_actions
                     GenericArmEngine.viewInShell(GenericArmEngine.Folders.getFolder("ONLINESERVICE").url);
             }
             else if (parameter.Equals("ABOUT")) engine.getGUI().showAboutBox();
-            else if (parameter.Equals("SCREENSHOT")) openLogsDir();
+            else if (parameter.Equals("SCREENSHOT")) makeScreenShot();
             else if (parameter.Equals("TEAMVIEWER")) runTeamViewer();
-            else if (parameter.Equals("OPEN_LOGS_DIR")) makeScreenShot();
+            else if (parameter.Equals("OPEN_LOGS_DIR")) openLogsDir();
             else if (parameter.Equals("LICENSE")) showLicenseInfo();
 			return false;
         }
@@ -74,7 +74,7 @@ namespace Courier.NET.standard_actions
             }
         }
 
-        private void openLogsDir() {
+        private void makeScreenShot() {
             string path = Application.StartupPath + "/logs/Error" + System.DateTime.Now.ToString("yyyy-MM-dd_HH-mm-ss") + ".png";
             //http://msdn.microsoft.com/en-us/library/ms172249(v=vs.80).aspx
             System.Drawing.Bitmap bmpScreenshot = new System.Drawing.Bitmap(System.Windows.Forms.Screen.PrimaryScreen.Bounds.Width,
@@ -117,7 +117,7 @@ namespace Courier.NET.standard_actions
             
         }
 
-        void makeScreenShot() {
+        void openLogsDir() {
             //http://stackoverflow.com/questions/4837871/how-to-open-explorer-and-select-a-specific-file
             if (CourierEngine.isMono) GenericArmEngine.viewInShell(Application.StartupPath + "/logs"); else System.Diagnostics.Process.Start("explorer.exe", "/select, \"" + Application.StartupPath + "\\logs\\courier.log\"");
         }
