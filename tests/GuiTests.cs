@@ -86,11 +86,11 @@ namespace Courier.NET.Tests
         [Fact]
         public void StoredPasswordsAreScrambledAndRestored()
         {
-            string stored = DBLoginForm.func1("пароль-1");
+            string stored = DBLoginForm.hidePassword("пароль-1");
             Assert.StartsWith("`", stored);
             Assert.DoesNotContain("пароль", stored);
-            Assert.Equal("пароль-1", DBLoginForm.func2(stored));
-            Assert.Equal("plain", DBLoginForm.func2("plain")); // сохраненный до маскировки
+            Assert.Equal("пароль-1", DBLoginForm.revealPassword(stored));
+            Assert.Equal("plain", DBLoginForm.revealPassword("plain")); // сохраненный до маскировки
             Assert.Equal("пароль-1", DBLoginForm.ProxyPasswordScrambling(DBLoginForm.ProxyPasswordScrambling("пароль-1")));
         }
     }

@@ -87,7 +87,7 @@ namespace CourierMailboxWatcher
             return defaultValue;
         }
 
-        public static string func2(string s)
+        public static string revealPassword(string s)
         {
 			if (string.IsNullOrEmpty(s)) {
 				return "";
@@ -130,7 +130,7 @@ namespace CourierMailboxWatcher
 			}
 			proxyHost = getAttrValue(root, "ProxyHost");
 			proxyLogin = getAttrValue(root, "ProxyLogin");
-			proxyPwd = func2(getAttrValue(root, "ProxyPwd"));
+			proxyPwd = revealPassword(getAttrValue(root, "ProxyPwd"));
 
 			XmlNodeList accnodes = xmldoc.GetElementsByTagName("Account");
 			foreach (XmlNode account in accnodes)
@@ -241,7 +241,7 @@ namespace CourierMailboxWatcher
 			SOEDHttpPortalClient httpPortalClient = new SOEDHttpPortalClient();
 			httpPortalClient.Url = getAttrValue(accnode, "Host");
 			httpPortalClient.Email = getAttrValue(accnode, "Email");
-			httpPortalClient.Password = func2(getAttrValue(accnode, "Pwd"));
+			httpPortalClient.Password = revealPassword(getAttrValue(accnode, "Pwd"));
 
 			totalCount = 0;
 			totalSize = 0;
@@ -263,7 +263,7 @@ namespace CourierMailboxWatcher
 			IMailReceivingClient mySocket = new MelveLin.network.POP3Client(socket);
 
 			mySocket.UserName = getAttrValue(accnode, "Login");
-			mySocket.Password = func2(getAttrValue(accnode, "Pwd"));
+			mySocket.Password = revealPassword(getAttrValue(accnode, "Pwd"));
 			mySocket.AuthType = "PLAIN";
 			mySocket.UseSSL = getAttrValue(accnode, "useSSL").ToLower().Equals("true");
 			mySocket.UseStartTLS = getAttrValue(accnode, "useSTARTTLS").ToLower().Equals("true");

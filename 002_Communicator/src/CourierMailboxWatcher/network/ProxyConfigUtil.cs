@@ -25,7 +25,7 @@ namespace CourierMailboxWatcher.network
                     string pwd = Properties.Settings.Default.HttpProxyPwd;
                     if (String.IsNullOrEmpty(pwd))
                         pwd = MailBoxChecker.getAttrValue(settingsRoot, "ProxyPwd");
-                    proxy.Credentials = new NetworkCredential(login, MailBoxChecker.func2(pwd));
+                    proxy.Credentials = new NetworkCredential(login, MailBoxChecker.revealPassword(pwd));
                 }
                 WebRequest.DefaultWebProxy = proxy;
             }

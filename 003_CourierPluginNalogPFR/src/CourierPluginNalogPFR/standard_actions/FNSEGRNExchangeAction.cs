@@ -93,7 +93,7 @@ namespace CourierPluginNalogPFR.standard_actions
             return "";
         }
 
-        /// <summary>Пароль в файле мониторинга: "`" + base64 байтов cp1251, сложенных по XOR с ключом 0x48, 0x49... (обратное MailBoxChecker.func2)</summary>
+        /// <summary>Пароль в файле мониторинга: "`" + base64 байтов cp1251, сложенных по XOR с ключом 0x48, 0x49... (обратное MailBoxChecker.revealPassword)</summary>
         public static string hidePassword(string pwd)
         {
             if (string.IsNullOrEmpty(pwd))

@@ -19,13 +19,13 @@ namespace MelveLin.GUI
         }
 
         /// <summary>Маскирует пароль для сохранения в настройках.</summary>
-        public static string func1(string pwd)
+        public static string hidePassword(string pwd)
         {
             return String.IsNullOrEmpty(pwd) ? "" : PREFIX + Convert.ToBase64String(xor(Encoding.UTF8.GetBytes(pwd)));
         }
 
         /// <summary>Пароль из замаскированного значения настроек (незамаскированное возвращается как есть).</summary>
-        public static string func2(string stored)
+        public static string revealPassword(string stored)
         {
             if (String.IsNullOrEmpty(stored) || !stored.StartsWith(PREFIX)) return stored ?? "";
             try { return Encoding.UTF8.GetString(xor(Convert.FromBase64String(stored.Substring(PREFIX.Length)))); }
@@ -35,7 +35,7 @@ namespace MelveLin.GUI
         /// <summary>Маскирует открытый пароль и раскрывает замаскированный.</summary>
         public static string ProxyPasswordScrambling(string pwd)
         {
-            return pwd != null && pwd.StartsWith(PREFIX) ? func2(pwd) : func1(pwd);
+            return pwd != null && pwd.StartsWith(PREFIX) ? revealPassword(pwd) : hidePassword(pwd);
         }
 
         /// <summary>Забывает сохраненный пароль БД: при следующем входе он будет запрошен.</summary>

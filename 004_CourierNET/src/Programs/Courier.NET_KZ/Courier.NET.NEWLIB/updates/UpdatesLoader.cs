@@ -262,7 +262,7 @@ namespace Courier.NET.updates
                 }
                 else
                 {
-                    string proxyPwd = DBLoginForm.func2(Settings.Default.WebProxyPwd);
+                    string proxyPwd = DBLoginForm.revealPassword(Settings.Default.WebProxyPwd);
                     if (autoupdate_authenticate && String.IsNullOrEmpty(proxyPwd))
                     {
                         askForProxyPassword(ref autoupdate_proxy_login, ref savePwd, ref proxyPwd);
@@ -271,7 +271,7 @@ namespace Courier.NET.updates
                     {
                         if (CourierGUI.Instance.showWarningDlg("Сохраняйте пароль к прокси-серверу лишь в том случае, если к Вашей машине имеете доступ только Вы!" + "\r\nСохранить пароль?"))
                         {
-                            Settings.Default.WebProxyPwd = DBLoginForm.func1(proxyPassword);
+                            Settings.Default.WebProxyPwd = DBLoginForm.hidePassword(proxyPassword);
                             Settings.Default.Save();
                         }
                     }

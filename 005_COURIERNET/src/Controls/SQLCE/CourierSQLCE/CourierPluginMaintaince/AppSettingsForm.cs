@@ -134,7 +134,7 @@ namespace CourierPluginMaintaince
             useProxyComboBox.SelectedIndex = useProxy=="true" ? 1 : (useProxy=="false" ? 2 : 0);
             proxyHostTextBox.Text = engine.getSetting("Updater", "Proxy");
             proxyLoginTextBox.Text = Settings.Default.WebProxyLogin;
-            proxyPwdTextBox.Text = DBLoginForm.func2(Settings.Default.WebProxyPwd);
+            proxyPwdTextBox.Text = DBLoginForm.revealPassword(Settings.Default.WebProxyPwd);
             ProxyAuthCheckbox.Checked = engine.getBoolSetting("Updater", "Authenticate", false);
             FixPINBox.Checked = engine.getBoolSetting("Cryptography", "FixContainerPinPrompt", true);
             string manualMode = engine.getSetting("FZ229", "ManualMode", "true").ToLower();
@@ -207,7 +207,7 @@ namespace CourierPluginMaintaince
                     proxyPwdTextBox.Text = "";
                 }
             }
-            Settings.Default.WebProxyPwd = DBLoginForm.func1(proxyPwdTextBox.Text);
+            Settings.Default.WebProxyPwd = DBLoginForm.hidePassword(proxyPwdTextBox.Text);
             string typeOfMode = "confirm";
             if (NOTrebAnswerModeBox.SelectedIndex == 0) typeOfMode = "true";
             else if (NOTrebAnswerModeBox.SelectedIndex == 2) typeOfMode = "false";
