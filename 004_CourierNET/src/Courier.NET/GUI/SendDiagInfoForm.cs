@@ -22,11 +22,11 @@ namespace Courier.NET.GUI
             StartPosition = FormStartPosition.CenterParent;
             Label label = new Label { Text = "Опишите, что Вы делали перед появлением ошибки:", Dock = DockStyle.Top };
             Button send = new Button { Text = "Отправить", Dock = DockStyle.Bottom };
-            send.Click += (s, e) => { send1(); DialogResult = DialogResult.OK; };
+            send.Click += (s, e) => { sendReport(); DialogResult = DialogResult.OK; };
             Controls.AddRange(new Control[] { description, label, send });
         }
 
-        void send1()
+        void sendReport()
         {
             var files = new List<MemoryFile> { new MemoryFile("description.txt", Encoding.UTF8.GetBytes(description.Text)) };
             foreach (string f in new[] { HtmlPageFile, ScreenshotFileName })
