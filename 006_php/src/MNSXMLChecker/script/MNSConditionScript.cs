@@ -62,31 +62,31 @@ namespace com.rennefen.mns.formatchecker.script
 					foundIdentifiers.add(token);
                     token = "jsHelper.getValue('"+token + "')";
 				}
-                else if (java.lang.String.instancehelper_equals(token, (System.String)"or"))
+                else if (java.lang.String.instancehelper_equals(token, "or"))
                 {
                     token = "||";
                 }
-                else if (java.lang.String.instancehelper_equals(token, (System.String)"and"))
+                else if (java.lang.String.instancehelper_equals(token, "and"))
                 {
                     token = " && ";
                 }
-                else if (java.lang.String.instancehelper_equals(token, (System.String)"xor"))
+                else if (java.lang.String.instancehelper_equals(token, "xor"))
                 {
                     token = " != ";
                 }
-                else if (java.lang.String.instancehelper_equals(token, (System.String)"not"))
+                else if (java.lang.String.instancehelper_equals(token, "not"))
                 {
                     token = "!";
                 }
-                else if (java.lang.String.instancehelper_equals(token, (System.String)"empty"))
+                else if (java.lang.String.instancehelper_equals(token, "empty"))
                 {
                     token = "jsHelper.isEmpty";
                 }
-                else if (java.lang.String.instancehelper_equals(token, (System.String)"logError"))
+                else if (java.lang.String.instancehelper_equals(token, "logError"))
                 {
                     token = "jsHelper.logError";
                 }
-                else if (java.lang.String.instancehelper_equals(token, (System.String)"setValue"))
+                else if (java.lang.String.instancehelper_equals(token, "setValue"))
                 {
                     token = "jsHelper.setValue";
                 }
@@ -103,7 +103,7 @@ namespace com.rennefen.mns.formatchecker.script
 			}
 			else
 			{
-				return ((java.lang.Boolean)((java.lang.Boolean)script.exec(cx, scope))).booleanValue();
+				return ((java.lang.Boolean)script.exec(cx, scope)).booleanValue();
 			}
 		}
 
@@ -115,7 +115,7 @@ namespace com.rennefen.mns.formatchecker.script
 			}
 			else
 			{
-				return (System.String)((System.String)script.exec(cx, scope));
+				return (System.String)script.exec(cx, scope);
 			}
 		}
 
