@@ -157,7 +157,7 @@ namespace Courier.NET.Services
             {
                 var node = xml.DocumentElement.ChildNodes[i];
                 if (node.Attributes.GetNamedItem("thumbprint").Value.Equals(thumbprint, StringComparison.OrdinalIgnoreCase) && (!excludeDeclined || !isDeclined(node)))
-                    return (XmlNode)(node);
+                    return node;
             }
 
             return null;
@@ -165,20 +165,17 @@ namespace Courier.NET.Services
 
         public static string getThumbprint(XmlNode node)
         {
-            string ret = node.Attributes.GetNamedItem("thumbprint").Value;
-            return ret;
+            return node.Attributes.GetNamedItem("thumbprint").Value;
         }
 
         public static string cerStatus(XmlNode node)
         {
-            string ret = node.Attributes.GetNamedItem("state").Value;
-            return ret;
+            return node.Attributes.GetNamedItem("state").Value;
         }
 
         public static string getCerEndDate(XmlNode node)
         {
-            string ret = node.Attributes.GetNamedItem("certEndDate").Value;
-            return ret;
+            return node.Attributes.GetNamedItem("certEndDate").Value;
         }
 
         public static bool IsContains(string thumbprint, bool excludeDeclined = true)
@@ -193,7 +190,7 @@ namespace Courier.NET.Services
                     {
                         continue;
                     }
-                    nodef = (XmlNode)(node);
+                    nodef = node;
                     break;
                 }
             }
@@ -260,8 +257,7 @@ namespace Courier.NET.Services
         private static int getCertAccountId(XmlNode node)
         {
             checkStorageAccess();
-            int ret = XmlUtil.getIntAttrValue(node, "accountId", 0);
-            return ret;
+            return XmlUtil.getIntAttrValue(node, "accountId", 0);
         }
 
         private static void checkStorageAccess()
@@ -276,29 +272,25 @@ namespace Courier.NET.Services
         public static string getFioFromStorage(XmlNode node)
         {
             checkStorageAccess();
-            String ret = XmlUtil.getAttrValue(node, "fio");
-            return ret;
+            return XmlUtil.getAttrValue(node, "fio");
         }
 
         public static string getGuid(XmlNode node)
         {
             checkStorageAccess();
-            String ret = XmlUtil.getAttrValue(node, "guid");
-            return ret;
+            return XmlUtil.getAttrValue(node, "guid");
         }
 
         public static string getAccountTypeInfo(XmlNode node)
         {
             checkStorageAccess();
-            String ret = XmlUtil.getAttrValue(node, "accountType");
-            return ret;
+            return XmlUtil.getAttrValue(node, "accountType");
         }
 
         public static string getCerOwnerInfo(XmlNode node)
         {
             checkStorageAccess();
-            String ret = XmlUtil.getAttrValue(node, "orgname");
-            return ret;
+            return XmlUtil.getAttrValue(node, "orgname");
         }
     }
 }
