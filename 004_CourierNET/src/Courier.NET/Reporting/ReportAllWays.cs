@@ -93,8 +93,7 @@ namespace Courier.NET.Reports
             string type;
             string name;
             public string getFss(){
-                string a = this.courierAbn.code;
-                return a;
+                return this.courierAbn.code;
             }
             public string getIdent(){
                 return this.courierAbn.subjectIdentifier;
@@ -325,8 +324,7 @@ namespace Courier.NET.Reports
         private XmlNode getFirstDataset(XmlDocument xml, XmlNamespaceManager mng)
         {
             XmlNodeList datasets = xml.DocumentElement.SelectNodes("r:DataSets/r:DataSet", mng);
-            XmlNode dataset2 = datasets[0];
-            return dataset2;
+            return datasets[0];
         }
 
         private void processTable(XmlNode tab2, XmlNamespaceManager mng, Module mod, AbnItem abn)
@@ -354,8 +352,7 @@ namespace Courier.NET.Reports
         private XmlNode getLastTable(XmlDocument xml, XmlNamespaceManager mng)
         {
             XmlNodeList tables = xml.DocumentElement.SelectNodes("r:Body/r:ReportItems/r:Table", mng);
-            XmlNode tab1 = tables[tables.Count - 1];
-            return tab1;
+            return tables[tables.Count - 1];
         }
 
         int totalTables = 0;
