@@ -64,8 +64,7 @@ namespace CourierPluginBank.forms
             BankGarantXmlGenerator generator = new BankGarantXmlGenerator(this, this.Document);
 
             XmlDocument xmlDoc = generator.generateXMLForTransport();
-            byte[] xmlBytes = MelveLin.util.XmlUtil.getXmlByteArray(xmlDoc, Encoding.UTF8, false);
-            return xmlBytes;
+            return MelveLin.util.XmlUtil.getXmlByteArray(xmlDoc, Encoding.UTF8, false);
         }
 
 		
@@ -202,8 +201,7 @@ namespace CourierPluginBank.forms
                 foreach (string er in errs)
                     b.AppendLine(er);
 
-                string msgErr = b.ToString();
-                return msgErr;
+                return b.ToString();
             }
             return "";
         }
@@ -266,8 +264,7 @@ namespace CourierPluginBank.forms
 
         private XmlNode TovarGrid_GenerateExternalXml(object sender, XmlNode parent)
         {
-            XmlNode result = TovarGrid.writeToExternalXML1(parent);
-            return result;
+            return TovarGrid.writeToExternalXML1(parent);
         }
 
         private void GarantTypePicker_TextChanged(object sender, EventArgs e)
