@@ -168,7 +168,6 @@ namespace Courier.NET
             list.CheckBoxes = true;
             checkedKeys = new HashSet<string>(selectedKeys);
             load(true);
-            foreach (ListViewItem item in list.Items) item.Checked = selectedKeys.Contains(((CourierRefEntry)item.Tag).Key);
             if (ShowDialog() != DialogResult.OK) return null;
             rememberChecked();
             return entries.Where(i => checkedKeys.Contains(i.Key)).ToList();
