@@ -93,6 +93,9 @@ namespace Courier.NET.VisualComponents
                     Items.Insert(0, emptyItem);
             }
 
+            foreach (TextAndValueItem old in dbItems)
+                Items.Remove(old);
+            dbItems.Clear();
             fillDBItems();
 
             if (TooltipBaloon == null)
@@ -154,9 +157,6 @@ namespace Courier.NET.VisualComponents
         /// </summary>
         protected virtual void fillDBItems()
         {
-            foreach (TextAndValueItem old in dbItems)
-                Items.Remove(old);
-            dbItems.Clear();
             if (!String.IsNullOrEmpty(Reference))
             {
                 CourierReference reference = new CourierReference(CourierEngine.Instance);

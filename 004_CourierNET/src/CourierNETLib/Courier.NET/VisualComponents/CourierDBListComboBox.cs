@@ -39,10 +39,6 @@ namespace Courier.NET.VisualComponents
                 if (engine == null)
                     return;
 
-                foreach (TextAndValueItem old in dbItems)
-                    Items.Remove(old);
-                dbItems.Clear();
-
                 var rowsData = MelveLin.util.DBHelper.executeQuery(SQLQuery);
                 foreach (Dictionary<string, object> rowData in rowsData)
                 {
