@@ -274,6 +274,18 @@ namespace Courier.NET.Tests
             Assert.Empty(soed.Messages("ifns@soed.test"));
         }
 
+        // Обмен, не запустивший плагина (для типа учетной записи его нет; нотариат не обменивается), не оставляет признак идущего обмена
+        [Fact]
+        public void ExchangeThatRanNoPluginDoesNotBlockTheNextOne()
+        {
+            CourierEngine e = start("СверкаКлиент", "7707083893", "org@soed.test", "");
+            Assert.False(e.performAction("MAIL"));
+            Assert.False(Courier.NET.standard_actions.StandardExchangeAction.IsExchangeActive);
+            e.LocalOrganization.type = "Нотариат";
+            Assert.True(new CourierPluginNalogPFR.standard_actions.ExchangeActionPlugin().execute(e, ""));
+            Assert.False(Courier.NET.standard_actions.StandardExchangeAction.IsExchangeActive);
+        }
+
         // Входящие: ответ на неподписанный документ - отрицательный протокол (REJECTED); письмо неизвестного отправителя остается на сервере;
         // вложение, которое не является контейнером, - ошибка обработки
         [Fact]

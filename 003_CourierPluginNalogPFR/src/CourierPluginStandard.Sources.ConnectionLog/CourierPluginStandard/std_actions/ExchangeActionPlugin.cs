@@ -106,6 +106,7 @@ namespace CourierPluginNalogPFR.standard_actions
             }
             else if (engine.LocalOrganization.type == "Нотариат")
             {
+                StandardExchangeAction.IsExchangeActive = false;
                 return true;
             }
             else
@@ -113,11 +114,19 @@ namespace CourierPluginNalogPFR.standard_actions
                 a = engine.PluginsManager.getActionPlugin("CourierPluginSoedReport.SoedAdminMailAction");
             }
 
-            RennefenLogger.info("Выбранный плагин обмена: " + a.GetType().FullName);
+            bool result;
+            try
+            {
+                if (a == null) return false;
 
-            bool result = a.execute(engine, parameter);
+                RennefenLogger.info("Выбранный плагин обмена: " + a.GetType().FullName);
 
-            StandardExchangeAction.IsExchangeActive = false;
+                result = a.execute(engine, parameter);
+            }
+            finally
+            {
+                StandardExchangeAction.IsExchangeActive = false;
+            }
 
 
 
