@@ -325,6 +325,9 @@ namespace Courier.NET.Tests
                 CryptUtils.addCertToX509Store(c, StoreName.My, StoreLocation.CurrentUser);
                 CourierAbonent org = e.LocalOrganization;
                 org.appendNewCert(c, true, 3, false);
+                e.checkCertChain = false; // сертификат теста - самоподписанный
+                org.checkAbonentCertsOnServer(); // портал организацию еще не знает (ERROR): права сертификата не сбрасываются
+                Assert.Equal(3, org.getCertificateByThumbprint(c.Thumbprint).SignRights);
                 string warning;
                 Assert.True(org.addOrUpdateAbonentOnServer(new SOEDHttpPortalClient { Url = "http://127.0.0.1:" + soed.HttpPort }, out warning), string.Join("|", boxes)); // sendRegInfo
 
@@ -357,6 +360,15 @@ namespace Courier.NET.Tests
                 string subscribe = page();
                 Assert.Contains("2AE-NP-1 ", subscribe);
                 Assert.DoesNotContain("###", subscribe);
+
+                // на портале сертификат отозван: время отзыва - с часом из одной цифры
+                XmlDocument regDoc = new XmlDocument();
+                string regFile = Directory.GetFiles(Path.Combine(tmp, "reginfo"))[0];
+                regDoc.Load(regFile);
+                ((XmlElement)regDoc.GetElementsByTagName("CERTIFICATE")[0]).SetAttribute("ASG_REVOKED", "22.09.2015 8:32:03");
+                regDoc.Save(regFile);
+                Assert.True(e.performAction("UPDATE_ABN_INFO"));
+                Assert.Equal(new DateTime(2015, 9, 22, 8, 32, 3), org.getCertificateByThumbprint(c.Thumbprint).RevokeDate);
             }
         }
 

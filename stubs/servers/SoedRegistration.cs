@@ -100,7 +100,7 @@ namespace StubServers
                 rc.SetAttribute("ASG_SIGN_TYPE", c.GetAttribute("CERT_SIGN_RIGHTS") == "" ? "0" : c.GetAttribute("CERT_SIGN_RIGHTS"));
                 rc.SetAttribute("ASG_CRYPT_FLAG", c.GetAttribute("CERT_CRYPT_FLAG") == "1" || c.GetAttribute("CERT_CRYPT_FLAG") == "True" ? "1" : "0");
                 if (c.GetAttribute("CERT_REVOKE_DATE") != "")
-                    rc.SetAttribute("ASG_REVOKED", DateTime.Parse(c.GetAttribute("CERT_REVOKE_DATE")).ToString("dd.MM.yyyy HH:mm:ss"));
+                    rc.SetAttribute("ASG_REVOKED", DateTime.Parse(c.GetAttribute("CERT_REVOKE_DATE")).ToString("dd.MM.yyyy H:mm:ss"));
                 rc.InnerText = c.InnerText;
             }
 

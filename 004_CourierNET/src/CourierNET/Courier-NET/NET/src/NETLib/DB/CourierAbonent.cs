@@ -1187,7 +1187,7 @@ namespace Courier.NET.DB
                 cert.SignRights = fixSignRights(abn, Int32.Parse(XmlUtil.getAttrValue(certInfo, "ASG_SIGN_TYPE")));
                 cert.IsForEncryption = XmlUtil.getAttrValue(certInfo, "ASG_CRYPT_FLAG") == "1";				
                 string revokeDateStr = XmlUtil.getAttrValue(certInfo, "ASG_REVOKED");//22.09.2015 8:32:03
-                cert.RevokeDate = !String.IsNullOrEmpty(revokeDateStr) ? (DateTime?)DateTime.ParseExact(revokeDateStr, "dd.MM.yyyy HH:mm:ss", System.Globalization.CultureInfo.GetCultureInfo("En-US")) : null;
+                cert.RevokeDate = !String.IsNullOrEmpty(revokeDateStr) ? (DateTime?)DateTime.ParseExact(revokeDateStr, "dd.MM.yyyy H:mm:ss", System.Globalization.CultureInfo.GetCultureInfo("En-US")) : null;
                 if (cert.RevokeDate != null) {
                     RennefenLogger.info(string.Format("Сертификат {0} помечен на портале как отозванный {1}, метим у себя...", cert.Thumbprint, cert.RevokeDate));
                 }
@@ -1787,7 +1787,7 @@ namespace Courier.NET.DB
             if (!serverSideAbnTypes.TryGetValue(this.type, out online2AbnType))
                 online2AbnType = this.type;
             XmlDocument docRegInfo = client.getRegInfo(this.subjectIdentifier, online2AbnType, false);
-            if (docRegInfo == null)
+            if (docRegInfo == null || docRegInfo.DocumentElement.Name == "ERROR")
             {
                 RennefenLogger.warn("Не обнаружили на сервере абонента " + this.type + " " + this.subjectIdentifier);
                 return; //Что-то не то с сервером - скорее всего его нет для такого абонента - не мешаем работать!
