@@ -124,6 +124,7 @@ namespace Courier.NET.Tests
                 Assert.Equal(new[] { "a.bin", "отчет.xml" }, fs.getAssociatedFilenames(docId).OrderBy(f => f));
                 Assert.True(fs.deleteFile(docId, "отчет.xml") && fs.deleteFile(docId, "a.bin"));
                 Assert.Null(fs.readFile(docId, "отчет.xml", false));
+                Assert.Equal("", fs.readFileToTmp(docId, "отчет.xml", false)); // файла нет - нет и пути к нему
             }
         }
 

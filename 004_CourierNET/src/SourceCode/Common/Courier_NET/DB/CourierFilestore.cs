@@ -232,6 +232,7 @@ namespace Courier.NET.DB
 
             using (Stream src = readStream(docId, filename, failOnNotFound))
             {
+                if (src == null) return "";
                 using (FileStream fs = new FileStream(dstPath, FileMode.Create, FileAccess.Write))
                 {
                     ZipUtils.copyStream(src, fs);
