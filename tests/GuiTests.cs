@@ -1,7 +1,10 @@
 using System;
+using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
+using Courier.NET.DB;
 using Courier.NET.GUI;
+using MelveLin.DB;
 using MelveLin.GUI;
 using MelveLin.util;
 using Xunit;
@@ -55,10 +58,15 @@ namespace Courier.NET.Tests
                 run.Form.DocList.Items[0].Selected = true;
                 CourierGUI.Instance.GUIControls.updateActionState();
                 Assert.True(view.Enabled);
+                IGenericDocBlocking blk;
+                Assert.True(((CourierDocument)run.Form.DocList.Items[0].Tag).tryLockDocument("EDIT", out blk)); // свой документ
                 DataLayerTests.newDoc("second.xml", "DRAFT", DateTime.Now);
+                DBHelper.execute("INSERT INTO USERS (USER_LOGIN, USER_NAME, USER_POSITION, USER_PHONE, USER_EMAIL, USER_ABN_ID, USER_ROLE_ID) VALUES ('ivanov', 'Иванов', '', '', '', 1, 1)");
+                DBHelper.execute("INSERT INTO DOC_BLOCKINGS (BLK_DOC_ID, BLK_USER_ID, BLK_TIME, BLK_OPERATION) SELECT MAX(DOC_ID), MAX(USER_ID), getdate(), 'EDIT' FROM DOCS, USERS");
                 run.Form.MainToolBar.Items.Cast<ToolStripItem>().First(i => "REFRESH".Equals(i.Tag)).PerformClick();
                 StartJobsTests.waitFor(() => run.Form.DocList.Items.Count == 2);
                 Assert.Equal(2, run.Form.DocList.Items.Count);
+                Assert.Equal(new[] { "second.xml" }, run.Form.DocList.Items.Cast<ListViewItem>().Where(i => i.ForeColor == Color.Maroon).Select(i => ((CourierDocument)i.Tag).filename)); // заблокирован другим
             }
         }
 

@@ -62,7 +62,7 @@ namespace MelveLin.GUI
         {
             if (GenericArmGUI.DocList == null || GenericArmGUI.getInstance() == null) return;
             var blocked = new System.Collections.Generic.Dictionary<int, string>();
-            foreach (var row in DBHelper.executeQuery("SELECT B.BLK_DOC_ID, U.USER_NAME, B.BLK_OPERATION FROM DOC_BLOCKINGS B JOIN USERS U ON U.USER_ID=B.BLK_USER_ID"))
+            foreach (var row in DBHelper.executeQuery("SELECT B.BLK_DOC_ID, U.USER_NAME, B.BLK_OPERATION FROM DOC_BLOCKINGS B JOIN USERS U ON U.USER_ID=B.BLK_USER_ID WHERE B.BLK_USER_ID<>@param1", Courier.NET.engine.CourierEngine.Instance.User.Id))
                 blocked[Convert.ToInt32(row["BLK_DOC_ID"])] = row["USER_NAME"] + " (" + row["BLK_OPERATION"] + ")";
             foreach (ListViewItem item in GenericArmGUI.DocList.Items)
             {
