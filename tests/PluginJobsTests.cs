@@ -118,6 +118,7 @@ namespace Courier.NET.Tests
             Assert.Contains("#cc_action_REFERENCE NOTES\">Заметки", w.Page("REFERENCES"));
             Assert.Contains("ООО Ромашка", w.Page("WHATSNEW"));
             Assert.Contains("<html", w.Page("ONLINE_SERVICE"));
+            Assert.Equal("ИНН " + w.E.LocalOrganization.code, CourierNETLib.Utils.AbnHtmlPageTweaker.tweakPage("#ABN_CODE_NAME #ABN_CODE", w.E.LocalOrganization));
             int id = addDoc("blog.xml", DateTime.Now, "SENT");
             DBHelper.execute("UPDATE DOCS SET DOC_TRANSFER_DATE=@param1 WHERE DOC_ID=@param2", DateTime.Now, id); // дневник - по дате передачи
             Assert.Contains("#cc_view_attachment_0_" + id, w.Page("DAILY_BLOG"));

@@ -12,7 +12,6 @@ namespace CourierNETLib.Utils
         {
             CourierEngine Engine = CourierEngine.Instance;
             StringBuilder sb = new StringBuilder(html);
-            sb.Replace("#ABN_CODE", abn.code);
             sb.Replace("#ABN_NAME", abn.Name);
             try
             {
@@ -24,6 +23,7 @@ namespace CourierNETLib.Utils
                 }
             }
             catch { }
+            sb.Replace("#ABN_CODE", abn.code);
             html = sb.ToString();
             int ip;
             while ((ip = html.IndexOf("#DISPLAY_FOR_ABN_TYPE(")) > 0)
