@@ -22,7 +22,7 @@ namespace CourierPluginNalogPFR.standard_plugins
             ExtStateBox.SelectedIndex = 0;
             fieldFilename = "ATT_FILENAME";
 
-            if (!DesignMode)
+            if (!DesignMode && StateBox.Items.Count == 1) // списки не заполнены конструктором базового класса
             {
                 loadStatesList();
             }
