@@ -39,8 +39,6 @@ namespace CourierPluginNalogPFR.standard_actions
                 return true;
             }
 
-            StandardExchangeAction.IsExchangeActive = true;
-
             if ( engine.LocalOrganization.isPFRAbonent() )
             {
                 RennefenLogger.info("HttpPortal=" + engine.getSetting("PFRParams", "HttpPortal"));
@@ -106,7 +104,6 @@ namespace CourierPluginNalogPFR.standard_actions
             }
             else if (engine.LocalOrganization.type == "Нотариат")
             {
-                StandardExchangeAction.IsExchangeActive = false;
                 return true;
             }
             else
@@ -114,23 +111,19 @@ namespace CourierPluginNalogPFR.standard_actions
                 a = engine.PluginsManager.getActionPlugin("CourierPluginSoedReport.SoedAdminMailAction");
             }
 
-            bool result;
+            if (a == null) return false;
+
+            StandardExchangeAction.IsExchangeActive = true;
             try
             {
-                if (a == null) return false;
-
                 RennefenLogger.info("Выбранный плагин обмена: " + a.GetType().FullName);
 
-                result = a.execute(engine, parameter);
+                return a.execute(engine, parameter);
             }
             finally
             {
                 StandardExchangeAction.IsExchangeActive = false;
             }
-
-
-
-            return result;
         }
 
         #endregion
