@@ -332,14 +332,15 @@ namespace Courier.NET.Tests
                 Assert.True(org.addOrUpdateAbonentOnServer(new SOEDHttpPortalClient { Url = "http://127.0.0.1:" + soed.HttpPort }, out warning), string.Join("|", boxes)); // sendRegInfo
 
                 // на портале организация переименована
-                Action<string> rename = n =>
+                Action<Action<XmlDocument>> editReg = edit =>
                 {
                     string f = Directory.GetFiles(Path.Combine(tmp, "reginfo"))[0];
                     XmlDocument reg = new XmlDocument();
                     reg.Load(f);
-                    reg.DocumentElement.SetAttribute("ABN_NAME", n);
+                    edit(reg);
                     reg.Save(f);
                 };
+                Action<string> rename = n => editReg(reg => reg.DocumentElement.SetAttribute("ABN_NAME", n));
                 Func<string> name = () => DBHelper.executeScalar<string>("SELECT ABN_NAME FROM ABONENTS WHERE ABN_ID=@param1", org.Id);
                 rename("ООО Ромашка-2");
                 Assert.True(e.performAction("UPDATE_ABN_INFO")); // getRegInfo
@@ -362,11 +363,7 @@ namespace Courier.NET.Tests
                 Assert.DoesNotContain("###", subscribe);
 
                 // на портале сертификат отозван: время отзыва - с часом из одной цифры
-                XmlDocument regDoc = new XmlDocument();
-                string regFile = Directory.GetFiles(Path.Combine(tmp, "reginfo"))[0];
-                regDoc.Load(regFile);
-                ((XmlElement)regDoc.GetElementsByTagName("CERTIFICATE")[0]).SetAttribute("ASG_REVOKED", "22.09.2015 8:32:03");
-                regDoc.Save(regFile);
+                editReg(reg => ((XmlElement)reg.GetElementsByTagName("CERTIFICATE")[0]).SetAttribute("ASG_REVOKED", "22.09.2015 8:32:03"));
                 Assert.True(e.performAction("UPDATE_ABN_INFO"));
                 Assert.Equal(new DateTime(2015, 9, 22, 8, 32, 3), org.getCertificateByThumbprint(c.Thumbprint).RevokeDate);
             }
